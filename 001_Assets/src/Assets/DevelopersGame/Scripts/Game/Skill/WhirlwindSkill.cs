@@ -1,0 +1,117 @@
+using GameCommon.Data;
+using Holoville.HOTween.Core;
+using Holoville.HOTween.Core.Easing;
+using PathologicalGames;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+[AddComponentMenu("Scripts/Game/Skill/WhirlwindSkill")]
+public class WhirlwindSkill : SkillBase
+{
+    public Vector3 TargetPosition;
+
+    public float Range;
+
+    public float DragTime;
+
+    public float DragRange;
+
+    private float _stuntime;
+
+    public override IEnumerable<GameResourceEntry> GetPreloadEntries()
+    {
+        if (UseEffect != null)
+        {
+            yield return new GameResourceEntry
+            {
+                PoolName = "Particle",
+                ResourceName = UseEffect.name,
+                Prefab = UseEffect.transform,
+                Count = 1
+            };
+        }
+    }
+
+    protected override void OnInit()
+    {
+        if (Parameters.Length > 0)
+        {
+            _stuntime = Parameters[0];
+        }
+    }
+
+    protected override void Executed()
+    {
+        if (UseEffect != null)
+        {
+            ParticleUtil.Spawn(ParticleCategory.Skill, UseEffect, TargetPosition, Quaternion.identity, "Mid");
+        }
+        GameMonster[] affectMonsters = (from sm in Controller.WaveManager.GetSpawnedMonsters()
+                                        where Vector3.Distance(sm.transform.position, TargetPosition) <= Range
+                                        select sm).ToArray();
+        GameMonster[] array = affectMonsters;
+        foreach (GameMonster gm in array)
+        {
+            gm.TryCancelingAction();
+        }
+        Func<GameMonster, bool> immunePredicate = (GameMonster m) => m.IsImmuneSkill() || m.ImmuneCancelingAction;
+        GameMonster[] array2 = affectMonsters.Where(immunePredicate).ToArray();
+        foreach (GameMonster imm in array2)
+        {
+            imm.SpawnImmuneEffect();
+        }
+        GameMonster[] array3 = (from sm in affectMonsters
+                                where !immunePredicate(sm)
+                                orderby Vector3.Distance(sm.transform.position, TargetPosition)
+                                select sm).ToArray();
+        GameMonster[] monsters = array3;
+        if (!monsters.Any())
+        {
+            return;
+        }
+        List<Vector2[]> datas = new List<Vector2[]>();
+        GameMonster[] array4 = monsters;
+        foreach (GameMonster m in array4)
+        {
+            CollisionInstance col = m.Collision;
+            datas.Add(new Vector2[2]
+            {
+                col.Size,
+                col.Position
+            });
+            m.Collision.SetEnable(false);
+        }
+        array4 = monsters;
+        foreach (GameMonster gm2 in array4)
+        {
+            Vector3 dir = TargetPosition - gm2.transform.position;
+            Vector3 dirNormalized = dir.normalized;
+            float gap = G.GameSettings.MonsterCollisionGap;
+            int count = (int)(dir.magnitude / (gap + 1f));
+            Vector3 pos = Vector3.zero;
+            for (int i = 0; i <= count; i++)
+            {
+                pos = TargetPosition - dirNormalized * gap * i;
+                CollisionInfo[] cols;
+                int resultCount;
+                CollisionManager.QueryByBox(CollisionLayer.Enemy, pos.x - gap * 0.5f, pos.z - gap * 0.5f, pos.x + gap * 0.5f, pos.z + gap * 0.5f, 1, CollisionPredicate.MonsterPredicate, out cols, out resultCount);
+                if (resultCount == 0)
+                {
+                    break;
+                }
+            }
+            gm2.SetStun(DragTime + _stuntime, true);
+            gm2.Movement.StartForceMove(DragTime, Back.EaseInOut, pos - gm2.transform.position);
+            gm2.Collision.SetEnable(true);
+            CollisionManager.SetSize(gm2.Collision, gap, gap);
+            CollisionManager.SetPosition(gm2.Collision, pos);
+        }
+        for (int j = 0; j < monsters.Length; j++)
+        {
+            CollisionManager.SetSize(monsters[j].Collision, datas[j][0].x, datas[j][0].y);
+            CollisionManager.SetPosition(monsters[j].Collision, datas[j][1].x, datas[j][1].y);
+        }
+    }
+}

@@ -1,0 +1,22 @@
+public static class BuildSetting
+{
+    public static string Target = "Public";
+
+    public static bool UseAssetBundle = true;
+
+    public static string PatchFileDownloadUrl = string.Empty;
+
+    public static string BundleId = "com.pelvedex.saladbowl.global.aos";
+
+    /// <summary>
+    /// 퍼브릭 타겟 유무
+    /// </summary>
+    public static bool IsPublicTarget { get { return Target == "Public"; } }
+
+    /// <summary>
+    /// 433 타겟 유무
+    /// </summary>
+    public static bool Is433Target { get { return Target == "Beta" || IsPublicTarget; } }
+
+    public static string ServerName { get { return Target; } }
+}

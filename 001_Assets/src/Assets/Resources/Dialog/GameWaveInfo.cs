@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class GameWaveInfo : MonoBehaviour
+{
+	public UILabel CurrentWaveLabel;
+	public UILabel TotalWaveLabel;
+	public UILabel MonsterCountLabel;
+}

@@ -1,0 +1,22 @@
+using GameCommon.Data;
+using Holoville.HOTween;
+using UnityEngine;
+
+public class GoldItemDrop : LootItemDrop
+{
+    public static GoldItemDrop Spawn(GameController controller, Transform prefab, Vector3 pos, bool isBoss, float speed = 1f)
+    {
+        var iobj = PathologicalGames.PoolManager.Pools["InGameObject"].Spawn(prefab, pos + prefab.localPosition, prefab.localRotation);
+        var drop = iobj.GetComponent<GoldItemDrop>();
+        drop.SetController(controller);
+        drop.Init(isBoss, speed);
+        return drop;
+    }
+
+    protected override void OnTaken(Transform character)
+    {
+        base.OnTaken(character);
+
+        Controller.OnGoldGained();
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+using G = GameGlobal;
+
+public class ScreenVeilBlock : MonoBehaviour
+{
+    protected void Start()
+    {
+        var root = transform.parent.GetComponent<ScreenVeil>();
+        if (root != null)
+        {
+            root.OnBlockStart(this);
+        }
+    }
+}

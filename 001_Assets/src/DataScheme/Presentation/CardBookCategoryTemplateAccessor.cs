@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CardBookCategoryTemplateAccessor : MonoBehaviour
+{
+    public UILabel CountLabel;
+    public UILabel NameLabel;
+}

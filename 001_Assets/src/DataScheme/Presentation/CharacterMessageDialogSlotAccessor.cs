@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CharacterMessageDialogSlotAccessor : MonoBehaviour
+{
+    public UnityEngine.GameObject CharacterSlotPrefab;
+    public UILabel SlotMessage;
+}

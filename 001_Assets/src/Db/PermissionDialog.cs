@@ -1,0 +1,5 @@
+public class PermissionDialog : UiDialog
+{
+    public override void OnBackButtonClick() {
+    }
+}

@@ -1,0 +1,14 @@
+public class MainScene_Shop_Premium : TabPage
+{
+	public ShopProductView ShopProductView;
+
+	public override void OnPageLoad()
+	{
+		ShopProductView.OnPageLoad();
+	}
+
+	public override void OnPageShow(object parameter)
+	{
+		ShopProductView.OnPageShow(GameCommon.Data.SaleStandType.Premium);
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class SkillUseAccessor : MonoBehaviour
+{
+    public UISprite Bg;
+    public UISpine Character;
+    public UILabel Comment;
+    public UISprite Comment_Bg;
+}

@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class VersionIndicatorAccessor : MonoBehaviour
+{
+    public UILabel VersionLabel;
+}

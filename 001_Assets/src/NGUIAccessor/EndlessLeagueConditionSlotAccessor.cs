@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class EndlessLeagueConditionSlotAccessor : MonoBehaviour
+{
+    public UILabel Contents;
+    public UISprite LeagueMark;
+    public UILabel Title;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class EventCategoryTemplateAccessor : MonoBehaviour
+{
+    public GameObject Offset;
+    public UILabel Title;
+}

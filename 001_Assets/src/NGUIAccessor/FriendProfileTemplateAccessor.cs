@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class FriendProfileTemplateAccessor : MonoBehaviour
+{
+	public UISprite ProfileFrame;
+	public UITexture ProfileTexture;
+}

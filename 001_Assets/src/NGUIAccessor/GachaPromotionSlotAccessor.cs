@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GachaPromotionSlotAccessor : MonoBehaviour
+{
+	public CharacterSlot CharacterSlot;
+}

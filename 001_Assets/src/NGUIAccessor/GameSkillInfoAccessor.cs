@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class GameSkillInfoAccessor : MonoBehaviour
+{
+	public UILabel Desc;
+	public UILabel Name;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class GuildCategoryTemplateAccessor : MonoBehaviour
+{
+	public GameObject Offset;
+	public UILabel Title;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class HordeDailyCategoryTemplateAccessor : MonoBehaviour
+{
+	public GameObject Offset;
+	public UILabel Title;
+}

@@ -1,0 +1,5 @@
+public enum AN_CameraCaptureType
+{
+    Thumbnail = 0,
+    FullSizePhoto = 1
+}

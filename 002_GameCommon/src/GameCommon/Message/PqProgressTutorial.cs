@@ -1,0 +1,13 @@
+using Core.Message;
+using GameCommon.Model;
+using ProtoBuf;
+using TypeAlias;
+
+namespace GameCommon.Message
+{
+	[ProtoContract, TypeAlias]
+	public class PqProgressTutorial : MessageBase
+	{
+		[ProtoMember(1)] public UserTutorial Tutorial;
+	}
+}

@@ -1,0 +1,13 @@
+using Core.Message;
+using GameCommon.Model;
+using ProtoBuf;
+using TypeAlias;
+
+namespace GameCommon.Message
+{
+	[ProtoContract, TypeAlias]
+	public class PqSetComment : MessageBase
+	{
+		[ProtoMember(1)] public string Comment;
+	}
+}

@@ -1,0 +1,13 @@
+using Core.Message;
+using GameCommon.Data;
+using ProtoBuf;
+using TypeAlias;
+
+namespace GameCommon.Message
+{
+	[ProtoContract, TypeAlias]
+	public class PqTakeGrowPackageReward : MessageBase
+	{
+		[ProtoMember(1)] public int RewardIndex;
+	}
+}
