@@ -1,13 +1,9 @@
 using System;
 using System.Linq;
 using Core;
-using Core.Net;
-using Core.Data;
 using TemplateTable;
 using Core.Utility;
-using Core.Defines;
 using Newtonsoft.Json;
-using Log = Core.Logging.Log;
 using TemplateTable.Json;
 using GameCommon.Message;
 

@@ -1,12 +1,9 @@
 using System;
 using Core;
-using Core.Net;
-using Core.Data;
 using Core.Utility;
 using Newtonsoft.Json;
 using TemplateTable;
 
-using Log = Core.Logging.Log;
 using TemplateTable.Json;
 
 namespace GameCommon.Data

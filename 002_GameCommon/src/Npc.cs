@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Core;
-using Core.Net;
-using Core.Data;
 using Core.Utility;
 using GameCommon.Message;
 using TemplateTable;
-using Log = Core.Logging.Log;
 using Newtonsoft.Json;
 using TemplateTable.Json;
 

@@ -24,6 +24,27 @@ namespace GameCommon.Data
         Facebook = 7,
         // 애플 게임 센터
         GameCenter,
+        GoogleAccount = 4,
+        UserCustom = 3,
+        Apple = 4,
+        AppleID = 4,
+        Device = 2,
+        FacebookAccount = 2,
+        FacebookToken = 3,
+        GuestAccount = 3,
+        Twitter = 2,
+        LegacyGuest = 5,
+        TwitterAccount = 5,
+        GoogleUser = 7,
+        Dortedor = 7,
+        GooglePlayGamesNative = 8,
+        Line = 13,
+        Nintendo = 8,
+        GooglePlayGames = 9,
+        AppleNative = 10,
+        Arai = 11,
+        CBT = 12,
+        GooglePlayer = 13,
     }
 
     public enum AwakeningGrade
@@ -33,6 +54,8 @@ namespace GameCommon.Data
         Valuable,
         Rare,
         Legend,
+        Two = 2,
+        Three = 3,
     }
 
     public enum AwakeningSkillType
@@ -58,6 +81,19 @@ namespace GameCommon.Data
         CoreTotalHpModified = 104,
         CoreMaxHpModified = 105,
         PlayTimeModified = 106,
+        UnknownUser = 11,
+        Setting = 21,
+        Login = 31,
+        Guild = 32,
+        Shop = 41,
+        Auth = 42,
+        Vip = 43,
+        Chat = 102,
+        Mail = 103,
+        Chest = 104,
+        Friend = 105,
+        Room = 106,
+        HackDetected = 1,
     }
 
     public enum CharacterClass
@@ -84,6 +120,7 @@ namespace GameCommon.Data
         Fire,
         Water,
         Wood,
+        Earth = 5,
     }
 
     [Newtonsoft.Json.JsonConverter(typeof(Newtonsoft.Json.Converters.StringEnumConverter))]
@@ -161,6 +198,14 @@ namespace GameCommon.Data
         Group = 1,
         GuildMember = 2,
         Adventurer = 3,
+        Normal = 0,
+        Assist = 1,
+        DpsRobbery = 2,
+        Rabbit = 3,
+        BothLevelUp = 0,
+        JobChange = 1,
+        Maximum = 2,
+        TryCount = 3,
     }
 
     public enum DynDataId
@@ -173,6 +218,12 @@ namespace GameCommon.Data
 
         // push 알림
         ScheduledNotification = 11,
+        TdMaxScore = 1,
+        BdMaxScore = 2,
+        CompetitionResults = 11,
+        WeaponEvolveCount = 1,
+        ACCEvolveId = 2,
+        AccessoryEvolveCount = 11,
     }
 
     public enum EndlessGuildLeagueType
@@ -183,6 +234,12 @@ namespace GameCommon.Data
         A = 3,
         S = 4,
         Max = 5,
+        Bronze = 0,
+        Silver = 1,
+        Gold = 2,
+        Platinum = 3,
+        Diamond = 4,
+        Master = 5,
     }
 
     // 무한의탑 리그 타입
@@ -198,6 +255,16 @@ namespace GameCommon.Data
         Master = 7,
         Champion = 8,
         Max = 9,
+        Send0 = 0,
+        Send1 = 1,
+        Send2 = 2,
+        Send3 = 3,
+        Send4 = 4,
+        Send5 = 5,
+        Send6 = 6,
+        Count = 7,
+        Minimum = 8,
+        Maximum = 9,
     }
 
     public enum FestivalFameGachaType
@@ -255,6 +322,22 @@ namespace GameCommon.Data
         CharacterPickTicket = 23,
         QuickPlayTicket = 24,
         NameTicket = 31,
+        Coin = 0,
+        Honor = 2,
+        Rideable = 3,
+        AlchemiaCore = 4,
+        Weapon = 11,
+        Armor = 12,
+        Costume = 14,
+        Food = 15,
+        Charm = 16,
+        Exp = 18,
+        HeroTicket = 21,
+        Stat = 22,
+        Parts = 23,
+        CatalystResolve = 24,
+        Relic = 31,
+        Accessory = 32,
     }
 
     public enum LeaderBuffType
@@ -286,6 +369,29 @@ namespace GameCommon.Data
         SamsungStore = 16,  // 삼성 마켓
         AppFree = 17,       // 앱프리 마켓
         NStore = 18,        // 엔 스토어
+        Unknown = 0,
+        Android = 11,
+        iOS = 12,
+        WebGL = 14,
+        Web = 15,
+        Admin = 16,
+        FromAdmin = 17,
+        FromAdminRetention = 18,
+        Apple = 11,
+        Google = 12,
+        KakaoStory = 14,
+        Amazon = 15,
+        Furcraft = 16,
+        SamsungGalaxyApps = 17,
+        GFan = 18,
+        MarketTypeNone = 0,
+        MarketTypeApp = 11,
+        MarketTypeCoplay = 12,
+        MarketTypeGoogle = 14,
+        MarketTypeIos = 15,
+        MarketTypeYahoo = 16,
+        MarketTypeAmazon = 17,
+        MarketTypeOneStore = 18,
     }
 
     public enum MissionPeriodType
@@ -307,6 +413,20 @@ namespace GameCommon.Data
         Open = 4,       // 진행중
         Locked = 5,     // 잠김
         RewardReceived = 6,     // 보상 받음
+        Critical = 0,
+        Complete = 1,
+        ContinueCritical = 2,
+        ContinueComplete = 3,
+        RejectCritical = 4,
+        RejectComplete = 5,
+        NotActive = 6,
+        Available = 7,
+        InProgress = 8,
+        PendingApproval = 9,
+        Approved = 10,
+        Rejected = 11,
+        Canceled = 12,
+        NotAvailable = 13,
     }
 
     public enum MissionType
@@ -359,6 +479,15 @@ namespace GameCommon.Data
         Android = 2,
         Tizen = 3,
         Windows = 4,
+        None = 0,
+        iOS = 1,
+        Amazon = 3,
+        Wp8 = 4,
+        IPhone = 1,
+        IPad = 2,
+        Andoroid = 3,
+        WinPhone = 4,
+        MacOSX = 5,
     }
 
     public enum RegionSubType
@@ -1023,6 +1152,46 @@ namespace GameCommon.Data
         ContinueGame = 602,
         RewardAdditional = 603,
         JackpotBox = 700,
+        Coin = 100,
+        Diamond = 120,
+        PotionLimit = 200,
+        PotionRate = 201,
+        PotionRanker = 202,
+        ItemBoxAuto = 300,
+        ItemBoxOut = 301,
+        MasterBoltAmount = 400,
+        RuneAMagnet = 401,
+        RuneBPicker = 402,
+        RuneCPusher = 403,
+        RuneDStrike = 404,
+        RuneEExpander = 405,
+        RuneFInvincible = 406,
+        RuneGErasor = 407,
+        StagePass = 500,
+        StagePassGift = 501,
+        Item = 602,
+        Equip = 603,
+        StageTicket = 700,
+        Bomb100 = 100,
+        Bomb120 = 120,
+        Continue200 = 200,
+        Continue201 = 201,
+        Continue202 = 202,
+        DistanceUp = 300,
+        DistanceUp2 = 301,
+        LifeBuy = 400,
+        Appstore401 = 401,
+        Appstore402 = 402,
+        Appstore403 = 403,
+        Appstore404 = 404,
+        Appstore405 = 405,
+        Appstore406 = 406,
+        Appstore407 = 407,
+        TicketBuy500 = 500,
+        TicketBuy501 = 501,
+        HeldEmblem602 = 602,
+        HeldEmblem603 = 603,
+        CharaGacha = 700,
     }
 
     public enum StageMonsterBuffType

@@ -10,7 +10,7 @@ public sealed partial class GameCommonSerializer : TypeModel {
         if (obj.GetType() != typeof(TrackableData.EnvelopedObject<Core.Utility.LocaleCode>)) ThrowUnexpectedSubtype(typeof(TrackableData.EnvelopedObject<Core.Utility.LocaleCode>), obj.GetType());
         var value = obj.Value;
         if (value != default(Core.Utility.LocaleCode)) {
-            ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+            ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
             switch (value) {
                 case Core.Utility.LocaleCode.None: ProtoWriter.WriteInt32((int)Core.Utility.LocaleCode.None, writer); break;
                 case Core.Utility.LocaleCode.en_US: ProtoWriter.WriteInt32((int)Core.Utility.LocaleCode.en_US, writer); break;
@@ -71,7 +71,7 @@ public sealed partial class GameCommonSerializer : TypeModel {
         return obj;
     }
     static void Write(GameCommon.Data.MissionState value, ProtoWriter writer) {
-        ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+        ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
         switch (value) {
             case GameCommon.Data.MissionState.Available: ProtoWriter.WriteInt32((int)GameCommon.Data.MissionState.Available, writer); break;
             case GameCommon.Data.MissionState.InProgress: ProtoWriter.WriteInt32((int)GameCommon.Data.MissionState.InProgress, writer); break;
@@ -99,7 +99,7 @@ public sealed partial class GameCommonSerializer : TypeModel {
         return result;
     }
     static void Write(TrackableData.TrackableDictionaryOperation value, ProtoWriter writer) {
-        ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+        ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
         switch (value) {
             case TrackableData.TrackableDictionaryOperation.None: ProtoWriter.WriteInt32((int)TrackableData.TrackableDictionaryOperation.None, writer); break;
             case TrackableData.TrackableDictionaryOperation.Add: ProtoWriter.WriteInt32((int)TrackableData.TrackableDictionaryOperation.Add, writer); break;

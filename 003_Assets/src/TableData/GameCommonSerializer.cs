@@ -27,7 +27,7 @@ public sealed partial class GameCommonSerializer : TypeModel {
 						}
 						else {
 							SubItemToken subItemToken = ProtoReader.StartSubItem(b);
-							while(ProtoReader.HasSubValue(WireType.Varint, b)) {
+							while(ProtoReader.HasSubValue(WireType.Variant, b)) {
 								list.Add(b.ReadInt32());
 							}
 							ProtoReader.EndSubItem(subItemToken, b);
@@ -60,7 +60,7 @@ public sealed partial class GameCommonSerializer : TypeModel {
 			if(a.GetType() != typeof(GameCommon.Message.PqGetUserVisitData)) ThrowUnexpectedSubtype(typeof(GameCommon.Message.PqGetUserVisitData), a.GetType());
 			int num = a.Uid;
 			if(num != 0) {
-				ProtoWriter.WriteFieldHeader(1, WireType.Varint, b);
+				ProtoWriter.WriteFieldHeader(1, WireType.Variant, b);
 				ProtoWriter.WriteInt32(num, b);
 			}
         }
@@ -200,7 +200,7 @@ public sealed partial class GameCommonSerializer : TypeModel {
 			if(a.GetType() != typeof(GameCommon.Message.PqJoinGuild)) ThrowUnexpectedSubtype(typeof(GameCommon.Message.PqJoinGuild), a.GetType());
 			int num = a.GuildId;
 			if(num != 0) {
-				ProtoWriter.WriteFieldHeader(1, WireType.Varint, b);
+				ProtoWriter.WriteFieldHeader(1, WireType.Variant, b);
 				ProtoWriter.WriteInt32(num, b);
 			}
         }
@@ -240,7 +240,7 @@ public sealed partial class GameCommonSerializer : TypeModel {
 			if(a.GetType() != typeof(GameCommon.Message.PqJoinPrivateChatChannel)) ThrowUnexpectedSubtype(typeof(GameCommon.Message.PqJoinPrivateChatChannel), a.GetType());
 			long num = a.Channel;
 			if(num != 0L) {
-				ProtoWriter.WriteFieldHeader(1, WireType.Varint, b);
+				ProtoWriter.WriteFieldHeader(1, WireType.Variant, b);
 				ProtoWriter.WriteInt64(num, b);
 			}
         }
@@ -280,7 +280,7 @@ public sealed partial class GameCommonSerializer : TypeModel {
 			if(a.GetType() != typeof(GameCommon.Message.PqKickGuildMember)) ThrowUnexpectedSubtype(typeof(GameCommon.Message.PqKickGuildMember), a.GetType());
 			int num = a.TargetUid;
 			if(num != 0) {
-				ProtoWriter.WriteFieldHeader(1, WireType.Varint, b);
+				ProtoWriter.WriteFieldHeader(1, WireType.Variant, b);
 				ProtoWriter.WriteInt32(num, b);
 			}
         }
@@ -345,7 +345,7 @@ public sealed partial class GameCommonSerializer : TypeModel {
 			if(a.GetType() != typeof(GameCommon.Message.PqLeavePrivateChatChannel)) ThrowUnexpectedSubtype(typeof(GameCommon.Message.PqLeavePrivateChatChannel), a.GetType());
 			long num = a.Channel;
 			if(num != 0L) {
-				ProtoWriter.WriteFieldHeader(1, WireType.Varint, b);
+				ProtoWriter.WriteFieldHeader(1, WireType.Variant, b);
 				ProtoWriter.WriteInt64(num, b);
 			}
         }
@@ -385,7 +385,7 @@ public sealed partial class GameCommonSerializer : TypeModel {
 			if(a.GetType() != typeof(GameCommon.Message.PqLogin)) ThrowUnexpectedSubtype(typeof(GameCommon.Message.PqLogin), a.GetType());
 			GameCommon.Data.AuthType num = a.AuthType;
 			if(num != default(GameCommon.Data.AuthType)) {
-				ProtoWriter.WriteFieldHeader(1, WireType.Varint, b);
+				ProtoWriter.WriteFieldHeader(1, WireType.Variant, b);
 				switch(num) {
 					case GameCommon.Data.AuthType.Guest: {
 						ProtoWriter.WriteInt32(1, b);
@@ -433,7 +433,7 @@ public sealed partial class GameCommonSerializer : TypeModel {
 			}
 			GameCommon.Data.OsType osType = a.DeviceOs;
 			if(osType != GameCommon.Data.OsType.None) {
-				ProtoWriter.WriteFieldHeader(4, WireType.Varint, b);
+				ProtoWriter.WriteFieldHeader(4, WireType.Variant, b);
 				switch(osType) {
 					case GameCommon.Data.OsType.iOS: {
 						ProtoWriter.WriteInt32(1, b);
@@ -459,7 +459,7 @@ public sealed partial class GameCommonSerializer : TypeModel {
 			}
 			GameCommon.Data.MarketType market = a.Market;
 			if(market != GameCommon.Data.MarketType.None) {
-				ProtoWriter.WriteFieldHeader(5, WireType.Varint, b);
+				ProtoWriter.WriteFieldHeader(5, WireType.Variant, b);
 				switch(market) {
 					case GameCommon.Data.MarketType.None: {
 						ProtoWriter.WriteInt32(0, b);
@@ -506,7 +506,7 @@ public sealed partial class GameCommonSerializer : TypeModel {
 			}
 			Core.Utility.LocaleCode localeCode = a.Locale;
 			if(localeCode != Core.Utility.LocaleCode.English) {
-				ProtoWriter.WriteFieldHeader(7, WireType.Varint, b);
+				ProtoWriter.WriteFieldHeader(7, WireType.Variant, b);
 				switch(localeCode) {
 					case Core.Utility.LocaleCode.English: {
 						ProtoWriter.WriteInt32(0, b);
@@ -565,7 +565,7 @@ public sealed partial class GameCommonSerializer : TypeModel {
 			}
 			GameCommon.Data.AuthType authType = a.AdditionalAuthType;
 			if(authType != default(GameCommon.Data.AuthType)) {
-				ProtoWriter.WriteFieldHeader(9, WireType.Varint, b);
+				ProtoWriter.WriteFieldHeader(9, WireType.Variant, b);
 				switch(authType) {
 					case GameCommon.Data.AuthType.Guest: {
 						ProtoWriter.WriteInt32(1, b);
@@ -603,12 +603,12 @@ public sealed partial class GameCommonSerializer : TypeModel {
 			}
 			int clientAppVersion = a.ClientAppVersion;
 			if(clientAppVersion != 0) {
-				ProtoWriter.WriteFieldHeader(10, WireType.Varint, b);
+				ProtoWriter.WriteFieldHeader(10, WireType.Variant, b);
 				ProtoWriter.WriteInt32(clientAppVersion, b);
 			}
 			int clientBuildNumber = a.ClientBuildNumber;
 			if(clientBuildNumber != 0) {
-				ProtoWriter.WriteFieldHeader(11, WireType.Varint, b);
+				ProtoWriter.WriteFieldHeader(11, WireType.Variant, b);
 				ProtoWriter.WriteInt32(clientBuildNumber, b);
 			}
 		}

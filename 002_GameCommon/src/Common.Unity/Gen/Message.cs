@@ -3,7 +3,6 @@ using ProtoBuf;
 using GameCommon;
 using Core;
 using Core.Message;
-using ProxyObjects;
 using TrackableData;
 using TrackableData.Protobuf;
 using System.Collections.Generic;

@@ -21,6 +21,14 @@ namespace GameCommon.Model
         /// 길드 채팅
         /// </summary>
         Guild,
+        ChatSystem = 0,
+        ChatGuild = 1,
+        ChatHall = 2,
+        ChatRoom = 3,
+        System = 0,
+        Lobby = 1,
+        Game = 2,
+        Whisper = 3,
     }
 
     public enum ChatMessageType : byte
@@ -68,6 +76,12 @@ namespace GameCommon.Model
         GroupRequestDenied = 23,    // 친구 요청 거부
 
         DeleteGroup = 52,   // 친구 요청을 취소(/삭제)함
+        Default = 0,
+        GameRoom = 20,
+        Contact = 21,
+        Traveler = 22,
+        Mitra = 23,
+        RoomParty = 52,
     }
 
     [Flags]

@@ -26,6 +26,22 @@ namespace GameCommon.Message
         /// QuickPlay를 시작하기 전에 접속 종료됨
         /// </summary>
         Disconnected = 5,
+        Leave = 3,
+        Cheat = 4,
+        Disconnect = 5,
+        GiveUp = 6,
+        Completed = 0,
+        Fail = 1,
+        AI = 2,
+        Cancelled = 3,
+        Expired = 4,
+        Unknown = 5,
+        Player11Point = 0,
+        Player21Point = 1,
+        Player2Point = 2,
+        Player2Normal = 3,
+        Player1Point = 4,
+        Player1Normal = 5,
     }
 
     public enum KickedReason
@@ -58,5 +74,12 @@ namespace GameCommon.Message
         /// 서비스가 너무 오랫동안 이용되지 않는 등의 이유로 제거됨
         /// </summary>
         CloseByTimeout,
+        Duplicate = 1,
+        Expired = 2,
+        Maintenance = 3,
+        Shutdown = 4,
+        Ban = 5,
+        Check = 6,
+        NotLoginTimeout = 7,
     }
 }

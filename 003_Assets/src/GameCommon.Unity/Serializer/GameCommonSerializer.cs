@@ -1,6 +1,5 @@
 #pragma warning disable CS1591
 
-namespace GameCommon.Message {
 
     using ProtoBuf;
     using ProtoBuf.Meta;
@@ -634,5 +633,4 @@ namespace GameCommon.Message {
             }
         }
     }
-}
 #pragma warning restore CS1591
