@@ -1,0 +1,858 @@
+// The stand-in's own frame loop (not a Unity type): the Player calls Start(scene), Frame() and Run(seconds). It keeps the
+// object registry, calls the MonoBehaviour lifecycle, runs coroutines, destroys at the end of a frame, loads scenes by name
+// (a root object carrying the MonoBehaviour of that name), clones hierarchies for Instantiate and builds placeholder prefabs.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+    public static class Engine
+    {
+        public const float FrameStep = 1f / 30f;
+        public static RuntimePlatform Platform = RuntimePlatform.Android;
+        public static SystemLanguage Language = SystemLanguage.English;
+        public static bool QuitRequested { get; private set; }
+
+        internal static readonly List<GameObject> objects = new List<GameObject>();
+        static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
+        static readonly List<KeyValuePair<Object, double>> _pendingDestroy = new List<KeyValuePair<Object, double>>();
+        static readonly List<Tuple<string, bool, AsyncOperation>> _pendingLoads = new List<Tuple<string, bool, AsyncOperation>>();
+        static readonly Dictionary<Type, MethodInfo[]> _hooks = new Dictionary<Type, MethodInfo[]>();
+        static readonly Dictionary<Type, FieldInfo[]> _serialized = new Dictionary<Type, FieldInfo[]>();
+        static readonly string[] HookNames = { "Awake", "OnEnable", "Start", "FixedUpdate", "Update", "LateUpdate", "OnDisable", "OnDestroy" };
+        const int Awake = 0, OnEnable = 1, Start_ = 2, FixedUpdate = 3, Update = 4, LateUpdate = 5, OnDisable = 6, OnDestroy = 7;
+        static Dictionary<string, Type> _behaviourTypes;
+        static int _assemblyCount;
+        static string _resourcesPath, _dataRoot;
+        static bool _resourcesSearched;
+
+        public static string ResourcesPath
+        {
+            get
+            {
+                if (!_resourcesSearched)
+                {
+                    _resourcesSearched = true;
+                    _resourcesPath = _resourcesPath ?? SearchUpward(Directory.GetCurrentDirectory()) ?? SearchUpward(AppContext.BaseDirectory);
+                }
+                return _resourcesPath;
+            }
+            set
+            {
+                _resourcesPath = value;
+                _resourcesSearched = true;
+            }
+        }
+
+        public static string DataRoot
+        {
+            get
+            {
+                if (_dataRoot == null)
+                {
+                    var root = Path.Combine(Path.GetTempPath(), "unity-standin-" + Environment.ProcessId);
+                    AppDomain.CurrentDomain.ProcessExit += (s, e) =>
+                    {
+                        try
+                        {
+                            Directory.Delete(root, true);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    };
+                    _dataRoot = root;
+                }
+                return _dataRoot;
+            }
+            set { _dataRoot = value; }
+        }
+
+        public static GameObject[] Roots
+        {
+            get { return objects.Where(o => !o.destroyed && !o.asset && o.transform.parentT == null).ToArray(); }
+        }
+
+        public static void Start(string sceneName)
+        {
+            LoadScene(sceneName, false);
+        }
+
+        public static void Run(float seconds)
+        {
+            var frames = (int)Math.Ceiling(seconds / FrameStep - 1e-4);
+            for (var i = 0; i < frames && !QuitRequested; i++)
+            {
+                Frame();
+            }
+        }
+
+        public static void Frame()
+        {
+            Time.frames++;
+            Time.delta = FrameStep * Time.timeScale;
+            Time.now += Time.delta;
+            Time.real += FrameStep;
+            RunStarts();
+            while (Time.fixedNow + Time.fixedDeltaTime <= Time.now + 1e-6)
+            {
+                Time.fixedNow += Time.fixedDeltaTime;
+                Time.fixedSteps++;
+                Time.inFixed = true;
+                try
+                {
+                    CallAll(FixedUpdate);
+                    Coroutine.Run(Coroutine.Phase.Fixed);
+                }
+                finally
+                {
+                    Time.inFixed = false;
+                }
+            }
+            CallAll(Update);
+            Coroutine.Run(Coroutine.Phase.Update);
+            CallAll(LateUpdate);
+            Coroutine.Run(Coroutine.Phase.EndOfFrame);
+            ProcessDestroys();
+            ProcessLoads();
+            objects.RemoveAll(o => o.destroyed);
+            _behaviours.RemoveAll(b => b.destroyed);
+        }
+
+        internal static void Quit()
+        {
+            foreach (var b in _behaviours.ToArray())
+            {
+                var m = FindMethod(b.GetType(), "OnApplicationQuit");
+                if (!b.destroyed && m != null)
+                {
+                    Call(b, m, null);
+                }
+            }
+            QuitRequested = true;
+        }
+
+        internal static string DataFolder(string name)
+        {
+            var path = Path.Combine(DataRoot, name);
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        static string SearchUpward(string dir)
+        {
+            for (var d = dir; !string.IsNullOrEmpty(d); d = Path.GetDirectoryName(d))
+            {
+                var candidate = Path.Combine(d, "001_Assets", "Resources");
+                if (Directory.Exists(candidate))
+                {
+                    return candidate;
+                }
+            }
+            return null;
+        }
+
+        // Lifecycle
+
+        static MethodInfo Hook(MonoBehaviour b, int which)
+        {
+            var type = b.GetType();
+            if (!_hooks.TryGetValue(type, out var hooks))
+            {
+                hooks = _hooks[type] = HookNames.Select(n => FindMethod(type, n)).ToArray();
+            }
+            return hooks[which];
+        }
+
+        static MethodInfo FindMethod(Type type, string name)
+        {
+            for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                var m = t.GetMethod(name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                if (m != null)
+                {
+                    return m;
+                }
+            }
+            return null;
+        }
+
+        internal static MethodInfo FindMessageMethod(Type type, string name, object value)
+        {
+            MethodInfo best = null;
+            for (var t = type; t != null && t != typeof(MonoBehaviour) && best == null; t = t.BaseType)
+            {
+                foreach (var m in t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    var ps = m.Name == name ? m.GetParameters() : null;
+                    if (ps == null || ps.Length > 1 || m.IsGenericMethodDefinition)
+                    {
+                        continue;
+                    }
+                    if (ps.Length == 1 && value != null && ps[0].ParameterType.IsInstanceOfType(value))
+                    {
+                        return m;
+                    }
+                    if (best == null || ps.Length == 0)
+                    {
+                        best = m;
+                    }
+                }
+            }
+            return best;
+        }
+
+        internal static object Call(MonoBehaviour b, MethodInfo m, object value)
+        {
+            try
+            {
+                var ps = m.GetParameters();
+                object[] args = null;
+                if (ps.Length == 1)
+                {
+                    var pt = ps[0].ParameterType;
+                    args = new[] { pt.IsInstanceOfType(value) ? value : pt.IsValueType ? Activator.CreateInstance(pt) : null };
+                }
+                return m.Invoke(b, args);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
+            }
+            return null;
+        }
+
+        static void CallHook(MonoBehaviour b, int which)
+        {
+            var m = Hook(b, which);
+            if (m != null)
+            {
+                var result = Call(b, m, null);
+                if (which == Start_ && result is IEnumerator routine && b.Runnable)
+                {
+                    b.StartCoroutine(routine);
+                }
+            }
+        }
+
+        static void CallAll(int which)
+        {
+            foreach (var b in _behaviours.ToArray())
+            {
+                if (b.started && !b.destroyed && Hook(b, which) != null && b.isActiveAndEnabled)
+                {
+                    CallHook(b, which);
+                }
+            }
+        }
+
+        static void RunStarts()
+        {
+            for (var round = 0; round < 10; round++)
+            {
+                var pending = _behaviours.Where(b => b.awakened && !b.started && !b.destroyed && b.isActiveAndEnabled).ToList();
+                if (pending.Count == 0)
+                {
+                    return;
+                }
+                foreach (var b in pending)
+                {
+                    if (!b.started && !b.destroyed && b.isActiveAndEnabled)
+                    {
+                        b.started = true;
+                        CallHook(b, Start_);
+                    }
+                }
+            }
+        }
+
+        internal static void ActivationChanged(GameObject go, bool was)
+        {
+            var now = go.activeInHierarchy;
+            if (now && !was)
+            {
+                Activate(go);
+            }
+            else if (was && !now)
+            {
+                Deactivate(go);
+            }
+        }
+
+        static void Activate(GameObject go)
+        {
+            foreach (var c in go.components.ToArray())
+            {
+                if (!go.activeInHierarchy)
+                {
+                    return;
+                }
+                if (c is MonoBehaviour b)
+                {
+                    AwakeAndEnable(b);
+                }
+            }
+            foreach (var child in go.transform.children.ToArray())
+            {
+                if (child.gameObject.activeInHierarchy)
+                {
+                    Activate(child.gameObject);
+                }
+            }
+        }
+
+        static void AwakeAndEnable(MonoBehaviour b)
+        {
+            if (!b.awakened && !b.destroyed)
+            {
+                b.awakened = true;
+                CallHook(b, Awake);
+            }
+            if (b.enabledValue && !b.enableCalled && !b.destroyed && b.go.activeInHierarchy)
+            {
+                b.enableCalled = true;
+                CallHook(b, OnEnable);
+            }
+        }
+
+        static void Deactivate(GameObject go)
+        {
+            foreach (var c in go.components.ToArray())
+            {
+                if (c is MonoBehaviour b)
+                {
+                    b.StopAllCoroutines();
+                    Disable(b);
+                }
+            }
+            foreach (var child in go.transform.children.ToArray())
+            {
+                Deactivate(child.gameObject);
+            }
+        }
+
+        static void Disable(MonoBehaviour b)
+        {
+            if (b.enableCalled)
+            {
+                b.enableCalled = false;
+                CallHook(b, OnDisable);
+            }
+        }
+
+        internal static void EnabledChanged(MonoBehaviour b)
+        {
+            if (b.go != null && b.go.activeInHierarchy)
+            {
+                if (b.enabledValue)
+                {
+                    AwakeAndEnable(b);
+                }
+                else
+                {
+                    Disable(b);
+                }
+            }
+        }
+
+        internal static Component AddComponent(GameObject go, Type type)
+        {
+            if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform))
+            {
+                Debug.LogError("AddComponent: cannot add " + type + " to " + go.name);
+                return null;
+            }
+            foreach (RequireComponentAttribute r in type.GetCustomAttributes(typeof(RequireComponentAttribute), true))
+            {
+                if (r.required != null && !r.required.IsAbstract && go.GetComponent(r.required) == null)
+                {
+                    AddComponent(go, r.required);
+                }
+            }
+            var c = NewComponent(type, go);
+            if (c is MonoBehaviour b && go.activeInHierarchy)
+            {
+                AwakeAndEnable(b);
+            }
+            return c;
+        }
+
+        static Component NewComponent(Type type, GameObject go)
+        {
+            Component c;
+            try
+            {
+                c = (Component)Activator.CreateInstance(type, true);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e.InnerException ?? e);
+                c = (Component)RuntimeHelpers.GetUninitializedObject(type);
+            }
+            c.go = go;
+            go.components.Add(c);
+            if (c is MonoBehaviour b)
+            {
+                _behaviours.Add(b);
+            }
+            return c;
+        }
+
+        // Messages
+
+        internal static void Send(GameObject go, string method, object value, SendMessageOptions options, int direction)
+        {
+            var targets = new List<GameObject> { go };
+            if (direction < 0)
+            {
+                for (var t = go.transform.parentT; t != null; t = t.parentT)
+                {
+                    targets.Add(t.gameObject);
+                }
+            }
+            else if (direction > 0)
+            {
+                targets = go.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).ToList();
+            }
+            var received = false;
+            foreach (var target in targets)
+            {
+                if (!target.activeInHierarchy)
+                {
+                    continue;
+                }
+                foreach (var c in target.components.ToArray())
+                {
+                    var m = c is MonoBehaviour b && !b.destroyed ? FindMessageMethod(b.GetType(), method, value) : null;
+                    if (m != null)
+                    {
+                        received = true;
+                        Call((MonoBehaviour)c, m, value);
+                    }
+                }
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + method + " has no receiver!");
+            }
+        }
+
+        // Destroy
+
+        internal static void Destroy(Object obj, float t)
+        {
+            if (obj)
+            {
+                _pendingDestroy.Add(new KeyValuePair<Object, double>(obj, Time.now + t));
+            }
+        }
+
+        static void ProcessDestroys()
+        {
+            for (var round = 0; round < 10; round++)
+            {
+                var due = _pendingDestroy.Where(p => p.Value <= Time.now + 1e-6).ToList();
+                if (due.Count == 0)
+                {
+                    return;
+                }
+                _pendingDestroy.RemoveAll(p => p.Value <= Time.now + 1e-6);
+                foreach (var p in due)
+                {
+                    DestroyNow(p.Key);
+                }
+            }
+        }
+
+        internal static void DestroyNow(Object obj)
+        {
+            if (!obj)
+            {
+                return;
+            }
+            if (obj is Transform)
+            {
+                Debug.LogError("Destroying the Transform of " + obj.name + " is not allowed; destroy its GameObject");
+            }
+            else if (obj is GameObject go)
+            {
+                if (go.dying)
+                {
+                    return;
+                }
+                var was = go.activeInHierarchy;
+                MarkDying(go);
+                if (was)
+                {
+                    Deactivate(go);
+                }
+                CallOnDestroy(go);
+                go.transform.Link(null);
+                MarkDestroyed(go);
+            }
+            else if (obj is Component c)
+            {
+                if (c is MonoBehaviour b)
+                {
+                    b.StopAllCoroutines();
+                    Disable(b);
+                    if (b.awakened)
+                    {
+                        CallHook(b, OnDestroy);
+                    }
+                }
+                c.go?.components.Remove(c);
+                c.destroyed = true;
+            }
+            else
+            {
+                obj.destroyed = true;
+            }
+        }
+
+        static void MarkDying(GameObject go)
+        {
+            go.dying = true;
+            foreach (var child in go.transform.children)
+            {
+                MarkDying(child.gameObject);
+            }
+        }
+
+        static void CallOnDestroy(GameObject go)
+        {
+            foreach (var c in go.components.ToArray())
+            {
+                if (c is MonoBehaviour b && b.awakened && !b.destroyed)
+                {
+                    b.StopAllCoroutines();
+                    CallHook(b, OnDestroy);
+                }
+            }
+            foreach (var child in go.transform.children.ToArray())
+            {
+                CallOnDestroy(child.gameObject);
+            }
+        }
+
+        static void MarkDestroyed(GameObject go)
+        {
+            go.destroyed = true;
+            foreach (var c in go.components)
+            {
+                c.destroyed = true;
+            }
+            foreach (var child in go.transform.children)
+            {
+                MarkDestroyed(child.gameObject);
+            }
+        }
+
+        // Scenes
+
+        internal static AsyncOperation QueueLoad(string name, bool additive)
+        {
+            var op = new AsyncOperation();
+            _pendingLoads.Add(Tuple.Create(name, additive, op));
+            return op;
+        }
+
+        static void ProcessLoads()
+        {
+            while (_pendingLoads.Count > 0)
+            {
+                var load = _pendingLoads[0];
+                if (!load.Item3.allowSceneActivation)
+                {
+                    load.Item3.progress = 0.9f;
+                    return;
+                }
+                _pendingLoads.RemoveAt(0);
+                LoadScene(load.Item1, load.Item2);
+                load.Item3.progress = 1f;
+                load.Item3.isDone = true;
+            }
+        }
+
+        static void LoadScene(string name, bool additive)
+        {
+            if (!additive)
+            {
+                foreach (var root in Roots)
+                {
+                    if (!root.keepOnLoad)
+                    {
+                        DestroyNow(root);
+                    }
+                }
+                Application.loadedLevelName = name;
+                Time.levelStart = Time.now;
+            }
+            var go = new GameObject(name, true);
+            var type = FindBehaviourType(name);
+            if (type != null)
+            {
+                AddComponent(go, type);
+                Fill(go, new HashSet<Type> { type }, 0);
+            }
+            go.asset = false;
+            ActivationChanged(go, false);
+        }
+
+        internal static Type FindBehaviourType(string name)
+        {
+            var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+            if (_behaviourTypes == null)
+            {
+                foreach (var n in new[] { "Assembly-CSharp", "Plugins" })
+                {
+                    try
+                    {
+                        Assembly.Load(n);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+                assemblies = AppDomain.CurrentDomain.GetAssemblies();
+            }
+            if (_behaviourTypes == null || assemblies.Length != _assemblyCount)
+            {
+                _assemblyCount = assemblies.Length;
+                _behaviourTypes = new Dictionary<string, Type>();
+                foreach (var a in assemblies.OrderBy(a => a.GetName().Name == "Assembly-CSharp" ? 0 : 1))
+                {
+                    Type[] types;
+                    try
+                    {
+                        types = a.GetTypes();
+                    }
+                    catch (ReflectionTypeLoadException e)
+                    {
+                        types = e.Types.Where(t => t != null).ToArray();
+                    }
+                    foreach (var t in types.OrderBy(t => t.Namespace == null ? 0 : 1))
+                    {
+                        if (typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters && !_behaviourTypes.ContainsKey(t.Name))
+                        {
+                            _behaviourTypes[t.Name] = t;
+                        }
+                    }
+                }
+            }
+            return _behaviourTypes.TryGetValue(name, out var found) ? found : null;
+        }
+
+        // Placeholder prefabs
+
+        internal static GameObject NewPlaceholder(string name, Type type)
+        {
+            var go = new GameObject(name, true);
+            var named = FindBehaviourType(name);
+            if (named != null)
+            {
+                AddComponent(go, named);
+            }
+            if (type != null && type != typeof(GameObject) && !type.IsAbstract && go.GetComponent(type) == null
+                && type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour))
+            {
+                AddComponent(go, type);
+            }
+            Fill(go, new HashSet<Type>(go.components.Select(c => c.GetType())), 0);
+            return go;
+        }
+
+        static void Fill(GameObject go, HashSet<Type> chain, int depth)
+        {
+            foreach (var c in go.components.ToArray())
+            {
+                foreach (var f in SerializedFields(c.GetType()))
+                {
+                    var ft = f.FieldType;
+                    if ((f.GetValue(c) as Object) || depth >= 12 || (ft != typeof(GameObject) && ft != typeof(Transform) && chain.Contains(ft)))
+                    {
+                        continue;
+                    }
+                    var child = new GameObject(f.Name, true);
+                    child.transform.Link(go.transform);
+                    Object value = child;
+                    if (ft == typeof(Transform))
+                    {
+                        value = child.transform;
+                    }
+                    else if (ft != typeof(GameObject))
+                    {
+                        value = AddComponent(child, ft);
+                        chain.Add(ft);
+                        Fill(child, chain, depth + 1);
+                        chain.Remove(ft);
+                    }
+                    f.SetValue(c, value);
+                }
+            }
+        }
+
+        static FieldInfo[] SerializedFields(Type type)
+        {
+            if (!_serialized.TryGetValue(type, out var fields))
+            {
+                var list = new List<FieldInfo>();
+                for (var t = type; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                {
+                    foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                    {
+                        var ft = f.FieldType;
+                        var objectField = ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters
+                            && ft != typeof(Component) && ft != typeof(Behaviour) && ft != typeof(MonoBehaviour));
+                        if (objectField && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeFieldAttribute), true)))
+                        {
+                            list.Add(f);
+                        }
+                    }
+                }
+                fields = _serialized[type] = list.ToArray();
+            }
+            return fields;
+        }
+
+        // Instantiate
+
+        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+        {
+            if (!original)
+            {
+                throw new ArgumentException("The Object you want to instantiate is null.");
+            }
+            var source = original as GameObject ?? (original as Component)?.gameObject;
+            if (source == null)
+            {
+                return original.CloneAsset();
+            }
+            var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+            var root = CopyTree(source, map);
+            foreach (var pair in map.ToArray())
+            {
+                if (pair.Key is Component c && !(c is Transform))
+                {
+                    CopyFields(c, (Component)pair.Value, map);
+                }
+            }
+            root.name = source.name + "(Clone)";
+            var t = root.transform;
+            if (parent != null)
+            {
+                t.Link(parent);
+                if (worldPositionStays)
+                {
+                    t.position = source.transform.position;
+                    t.rotation = source.transform.rotation;
+                }
+            }
+            else
+            {
+                t.localPosition = source.transform.position;
+                t.localRotation = source.transform.rotation;
+            }
+            if (position.HasValue)
+            {
+                t.position = position.Value;
+            }
+            if (rotation.HasValue)
+            {
+                t.rotation = rotation.Value;
+            }
+            root.asset = false;
+            ActivationChanged(root, false);
+            return (Object)map[original];
+        }
+
+        static GameObject CopyTree(GameObject source, Dictionary<object, object> map)
+        {
+            var copy = new GameObject(source.name, true) { activeSelfValue = source.activeSelfValue, layer = source.layer, tag = source.tag };
+            map[source] = copy;
+            var st = source.transform;
+            var ct = copy.transform;
+            map[st] = ct;
+            ct.localPosition = st.localPosition;
+            ct.localRotation = st.localRotation;
+            ct.localScale = st.localScale;
+            foreach (var c in source.components)
+            {
+                if (!(c is Transform))
+                {
+                    map[c] = NewComponent(c.GetType(), copy);
+                }
+            }
+            foreach (var child in st.children)
+            {
+                CopyTree(child.gameObject, map).transform.Link(ct);
+            }
+            return copy;
+        }
+
+        static void CopyFields(Component source, Component copy, Dictionary<object, object> map)
+        {
+            if (source is Behaviour sb)
+            {
+                ((Behaviour)copy).enabledValue = sb.enabledValue;
+            }
+            for (var t = source.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    var value = f.GetValue(source);
+                    if (typeof(Delegate).IsAssignableFrom(f.FieldType) || (value is IEnumerable && !(value is IList) && !(value is string)
+                        && (value.GetType().Namespace ?? "").StartsWith("System.Collections", StringComparison.Ordinal)))
+                    {
+                        continue;
+                    }
+                    f.SetValue(copy, CopyValue(value, map));
+                }
+            }
+        }
+
+        static object CopyValue(object value, Dictionary<object, object> map)
+        {
+            if (value == null)
+            {
+                return null;
+            }
+            if (map.TryGetValue(value, out var mapped))
+            {
+                return mapped;
+            }
+            if (value is Array array)
+            {
+                var copy = (Array)array.Clone();
+                if (!array.GetType().GetElementType().IsValueType)
+                {
+                    for (var i = 0; i < copy.Length; i++)
+                    {
+                        var e = copy.GetValue(i);
+                        if (e != null && map.TryGetValue(e, out var m))
+                        {
+                            copy.SetValue(m, i);
+                        }
+                    }
+                }
+                return copy;
+            }
+            var type = value.GetType();
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var list = (IList)Activator.CreateInstance(type);
+                foreach (var e in (IList)value)
+                {
+                    list.Add(e != null && map.TryGetValue(e, out var m) ? m : e);
+                }
+                return list;
+            }
+            return value;
+        }
+    }
+}

@@ -1,0 +1,143 @@
+// Stand-in for UnityEngine.Resources: loads files under 001_Assets/Resources (Engine.ResourcesPath); where no file stands
+// behind a path it hands out a blank placeholder (a prefab GameObject carrying the component named after the path, or the
+// requested component; a blank instance of other asset types).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly string[] TextExtensions = { ".json", ".txt", ".bytes", ".xml", ".csv" };
+        static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
+
+        public static Object Load(string path)
+        {
+            return Load(path, null);
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return Load(path, typeof(T)) as T;
+        }
+
+        public static Object Load(string path, Type type)
+        {
+            path = (path ?? "").Replace('\\', '/').Trim('/');
+            if (type == typeof(Object))
+            {
+                type = null;
+            }
+            var key = path + "|" + type;
+            if (_cache.TryGetValue(key, out var cached) && cached)
+            {
+                return cached;
+            }
+            var loaded = LoadNew(path, type);
+            if (loaded != null)
+            {
+                _cache[key] = loaded;
+            }
+            return loaded;
+        }
+
+        static Object LoadNew(string path, Type type)
+        {
+            var name = path.Substring(path.LastIndexOf('/') + 1);
+            var file = FindFile(path);
+            if (file != null && (type == null || type == typeof(TextAsset)))
+            {
+                return new TextAsset(File.ReadAllBytes(file)) { name = name };
+            }
+            if (type == typeof(TextAsset))
+            {
+                return null;
+            }
+            if (type == null || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                var go = Engine.NewPlaceholder(name, type);
+                return type == null || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
+            }
+            if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
+            {
+                return null;
+            }
+            try
+            {
+                var asset = (Object)Activator.CreateInstance(type);
+                asset.name = name;
+                return asset;
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e.InnerException ?? e);
+                return null;
+            }
+        }
+
+        static string FindFile(string path)
+        {
+            var root = Engine.ResourcesPath;
+            var dir = root == null ? null : Path.GetDirectoryName(Path.Combine(root, path));
+            if (dir == null || !Directory.Exists(dir))
+            {
+                return null;
+            }
+            var name = Path.GetFileName(path);
+            return Directory.GetFiles(dir)
+                .Where(f => TextExtensions.Contains(Path.GetExtension(f).ToLowerInvariant()))
+                .Where(f => Path.GetFileNameWithoutExtension(f) == name || Path.GetFileName(f) == name)
+                .OrderBy(f => f, StringComparer.Ordinal)
+                .FirstOrDefault();
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            path = (path ?? "").Replace('\\', '/').Trim('/');
+            var root = Engine.ResourcesPath;
+            var dir = root == null ? null : Path.Combine(root, path);
+            if (dir == null || !Directory.Exists(dir))
+            {
+                return new T[0];
+            }
+            return Directory.GetFiles(dir, "*", SearchOption.AllDirectories)
+                .Where(f => !f.EndsWith(".meta", StringComparison.Ordinal))
+                .Select(f => Path.ChangeExtension(Path.GetRelativePath(root, f), null).Replace('\\', '/'))
+                .Distinct()
+                .OrderBy(p => p, StringComparer.Ordinal)
+                .Select(Load<T>)
+                .Where(o => o != null)
+                .ToArray();
+        }
+
+        public static ResourceRequest LoadAsync(string path)
+        {
+            return LoadAsync(path, null);
+        }
+
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object
+        {
+            return LoadAsync(path, typeof(T));
+        }
+
+        public static ResourceRequest LoadAsync(string path, Type type)
+        {
+            return new ResourceRequest { asset = Load(path, type), isDone = true, progress = 1f };
+        }
+
+        public static void UnloadAsset(Object assetToUnload)
+        {
+            foreach (var key in _cache.Where(p => ReferenceEquals(p.Value, assetToUnload)).Select(p => p.Key).ToList())
+            {
+                _cache.Remove(key);
+            }
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            return new AsyncOperation { isDone = true, progress = 1f };
+        }
+    }
+}
