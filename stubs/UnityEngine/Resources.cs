@@ -2,6 +2,7 @@
 // behind a path it hands out a blank placeholder (a prefab GameObject carrying the component named after the path, or the
 // requested component; a blank instance of other asset types).
 using System;
+using System.Reflection;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -60,13 +61,13 @@ namespace UnityEngine
                 var go = Engine.NewPlaceholder(name, type);
                 return type == null || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
             }
-            if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
+            if (type.IsAbstract || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
             {
                 return null;
             }
             try
             {
-                var asset = (Object)Activator.CreateInstance(type);
+                var asset = (Object)Activator.CreateInstance(type, true);
                 asset.name = name;
                 return asset;
             }
