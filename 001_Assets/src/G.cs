@@ -8,7 +8,6 @@ using GameCommon;
 using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
-using GameCommon.NetProtocol;
 using Holoville.HOTween;
 using ProtoBuf.Meta;
 using TrackableData;

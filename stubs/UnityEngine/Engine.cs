@@ -681,7 +681,16 @@ namespace UnityEngine
                     var child = new GameObject(f.Name, true);
                     child.transform.Link(go.transform);
                     Object value = child;
-                    if (ft == typeof(Transform))
+                    var named = ft == typeof(GameObject) ? FindBehaviourType(f.Name) : null;
+                    if (named != null && !chain.Contains(named))
+                    {
+                        // A GameObject field named after a class (a template, a prefab) carries that component.
+                        AddComponent(child, named);
+                        chain.Add(named);
+                        Fill(child, chain, depth + 1);
+                        chain.Remove(named);
+                    }
+                    else if (ft == typeof(Transform))
                     {
                         value = child.transform;
                     }

@@ -3,7 +3,6 @@ using System.Security.Cryptography;
 using System.Text;
 using Core.Utility;
 using GameCommon.Data;
-using HttpConnectClient;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Core;
-using Core.Model;
-using Core.Timer;
 using Core.Utility;
 using GameCommon.Data;
 using GameCommon.Message;

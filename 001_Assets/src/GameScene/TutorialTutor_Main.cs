@@ -4,30 +4,18 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Holoville.HOTween;
-using GameMessage;
-using GameMessage.Services;
-using GameMessage.Private;
-using Message = GameMessage.Private.Message;
 
-using ClientCommon;
 using GameCommon;
 using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
 
 using TemplateTable;
-using Core.Unity;
 using Core.Utility;
-using TutorialTestCore;
 
-using Fx;
 
-using EndTutorialType = TutorialTestCore.TT.TM.EndTutorial.Type;
 using VeilHoleType = TutorialVeil.HoleType;
-using FxCommon;
 
-using Core.Unity.Fx;
-using FxContainerExtension = Core.Unity.Fx.FxContainerExtension;
 
 public class TutorialTutor_Main : TutorialTutor
 {

@@ -598,7 +598,7 @@ public class MainScene_Character_Evolve : TabPage
                     UiMessageBox.QuestionType.YesNo);
                 yield return StartCoroutine(dlg.WaitForHide());
 
-                if (dlg.ReturnValue != UiMessageBox.QuestionResult.Ok) yield break;
+                if (!object.Equals(dlg.ReturnValue, UiMessageBox.QuestionResult.Yes)) yield break;
             }
         }
 

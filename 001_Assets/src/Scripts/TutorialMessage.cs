@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-using G = GameGlobal;
 
 public class TutorialMessage : TutorialMessageTextHelper
 {

@@ -3,13 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Holoville.HOTween;
-using GameMessage;
-using GameMessage.Services;
-using GameMessage.Private;
-using Message = GameMessage.Private.Message;
 using TutorialGame = TutorialTutor_Game;
 
-using ClientCommon;
 using GameCommon;
 using GameCommon.Data;
 using GameCommon.Message;

@@ -5,12 +5,7 @@ using System.Linq;
 
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
-using GameMessage;
-using GameMessage.Services;
-using GameMessage.Private;
-using Message = GameMessage.Private.Message;
 
-using ClientCommon;
 using GameCommon;
 using GameCommon.Data;
 using GameCommon.Message;

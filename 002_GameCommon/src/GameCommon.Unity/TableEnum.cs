@@ -45,6 +45,29 @@ namespace GameCommon.Data
         Arai = 11,
         CBT = 12,
         GooglePlayer = 13,
+        None = 0,
+        Unknown = None,
+        GooglePlus = Google,
+        Google_GooglePlus = Google,
+        AuthType_GooglePlus = Google,
+        GooglePlay = Google,
+        GooglePlayGame = Google,
+        GooglePlayService = Google,
+        AuthType_Facebook = Facebook,
+        FaceBook = Facebook,
+        AUTH_FACEBOOK__LEGACY = Facebook,
+        AppleGameCenter = GameCenter,
+        Apple_GameCenter = GameCenter,
+        AuthType_GameCenter = GameCenter,
+        GuestUser = Guest,
+        Impersonate = Impersonation,
+        TestAccount = Simple,
+        UserId = Simple,
+        Kakao = 14,
+        KakaoJp = 15,
+        TencentWeiyun = 16,
+        Fg = 17,
+        Garage = 18,
     }
 
     public enum AwakeningGrade
@@ -65,6 +88,8 @@ namespace GameCommon.Data
         AttackPowerMultiplyUp,
         SkillUp,
         LeaderSkillUp,
+        IncreaseAttackDamage = AttackPowerUp,
+        IncreaseSkillCooldown = SkillUp,
     }
 
     public enum BadActionType : byte
@@ -111,6 +136,14 @@ namespace GameCommon.Data
         Evolution = 92,
         Awaken = 94,
         Transcend = 95,
+        Priest = 102,
+        Siege = Cannon,
+        SoulStone = 96,
+        Equip = 97,
+        Weapon = 98,
+        Wing = 99,
+        Rare = 100,
+        Epic = 101,
     }
 
     public enum CharacterElement
@@ -121,6 +154,16 @@ namespace GameCommon.Data
         Water,
         Wood,
         Earth = 5,
+        FIRE = Fire,
+        Red = Fire,
+        Blue = Water,
+        Green = Wood,
+        Nature = Wood,
+        Physical = Neutral,
+        Wind = 6,
+        Dark = 7,
+        Holy = 8,
+        SpecialBullet = 9,
     }
 
     [Newtonsoft.Json.JsonConverter(typeof(Newtonsoft.Json.Converters.StringEnumConverter))]
@@ -206,6 +249,12 @@ namespace GameCommon.Data
         JobChange = 1,
         Maximum = 2,
         TryCount = 3,
+        Friend = Group,
+        Guild = GuildMember,
+        Adventure = Adventurer,
+        Full = Group,
+        Simple = GuildMember,
+        FullSP = Adventurer,
     }
 
     public enum DynDataId
@@ -240,6 +289,11 @@ namespace GameCommon.Data
         Platinum = 3,
         Diamond = 4,
         Master = 5,
+        OffSeason = None,
+        Beginner = C,
+        Normal = C,
+        Excellent = A,
+        Expert = S,
     }
 
     // 무한의탑 리그 타입
@@ -265,6 +319,8 @@ namespace GameCommon.Data
         Count = 7,
         Minimum = 8,
         Maximum = 9,
+        Normal = Newbie,
+        Challenger = Champion,
     }
 
     public enum FestivalFameGachaType
@@ -286,14 +342,20 @@ namespace GameCommon.Data
         Finder = 1,         // 발견
         Contributor = 2,    // 공헌
         Finisher = 3,       // 처치
-        Participant = 4,    // 참여
+        Participant = 4,    // 참여,
+        First = Finder,
+        Contribution = Contributor,
+        Play = Participant,
+        Point = Participant,
+        RaidTime = 5,
     }
 
     public enum FriendRaidType
     {
         None = 0,
         Normal = 1,     // 신녀의 레이드
-        Elite = 2,      // 정예 레이드
+        Elite = 2,      // 정예 레이드,
+        Monster_Elite = Elite,
     }
 
     public enum FriendRewardSenderBonusType
@@ -338,6 +400,41 @@ namespace GameCommon.Data
         CatalystResolve = 24,
         Relic = 31,
         Accessory = 32,
+        Crystal = Ruby,
+        CharacterGacha = CharacterPickTicket,
+        StarTicket = JackpotKey,
+        Mileage = Fame,
+        Box = RewardBag,
+        EventRaidStamina = RaidStamina,
+        NameOrder = NameTicket,
+        Char = Character,
+        SoulStoneItem = SoulStone,
+        SoulStonePiece = SoulStone,
+        SilverCurrency = Medal,
+        Point = Ruby,
+        Cash = Ruby,
+        Invalid = None,
+        Unknown = None,
+        none = None,
+        Free = None,
+        Item = 41,
+        Generate = 42,
+        GrowthSeed = 43,
+        Potion = 44,
+        StarPiece = 45,
+        Skill = 46,
+        SlotWarrior = 47,
+        ElementPoint = 48,
+        CharacterExp = 49,
+        Post = 50,
+        Random = 51,
+        Relief = 52,
+        SecretBox = 53,
+        BlackStone = 54,
+        EventQuickPlayCountNotice = 55,
+        AccCrashsaleTicket = 56,
+        Enchant = 57,
+        RubySubscription = 58,
     }
 
     public enum LeaderBuffType
@@ -347,6 +444,8 @@ namespace GameCommon.Data
         HpRegen = 2,
         HpPlus = 3,
         LootingRange = 4,
+        NotSpendSkillSp = NoSkill,
+        REGEN_CORE_HP = HpRegen,
     }
 
     public enum LeaderSkillType
@@ -356,6 +455,12 @@ namespace GameCommon.Data
         ClassHarmony = 2,
         SkillHarmony = 3,
         ElementHarmony = 4,
+        Class = ClassHarmony,
+        Element = ElementHarmony,
+        ActiveSkill = SkillHarmony,
+        PowerCharacterTypeA = ClassHarmony,
+        PowerCharacterTypeB = SkillHarmony,
+        PowerCharacterTypeC = ElementHarmony,
     }
 
     // 마켓 타입
@@ -392,6 +497,10 @@ namespace GameCommon.Data
         MarketTypeYahoo = 16,
         MarketTypeAmazon = 17,
         MarketTypeOneStore = 18,
+        AppStore = AppleStore,
+        GoogleMarket = GoogleStore,
+        Kakao = 19,
+        KakaoJp = 20,
     }
 
     public enum MissionPeriodType
@@ -401,6 +510,8 @@ namespace GameCommon.Data
         Weekly = 2,
         Monthly = 3,
         Infinitly = 4,
+        Infinite = Infinitly,
+        Achievement = Infinitly,
     }
 
     public enum MissionState
@@ -427,6 +538,10 @@ namespace GameCommon.Data
         Rejected = 11,
         Canceled = 12,
         NotAvailable = 13,
+        Opened = Open,
+        Cleared = Completed,
+        Reward = RewardReceived,
+        RewardTaken = RewardReceived,
     }
 
     public enum MissionType
@@ -463,6 +578,39 @@ namespace GameCommon.Data
         QuickPlay = 29,
         AchieveUserLevel = 30,
         MissionComplete = 31,
+        Stage = StageClear,
+        Raise = RaiseItem,
+        Evolve = EvolveItem,
+        Awaken = AwakenItem,
+        Transcend = TranscendItem,
+        Sell = SellItem,
+        GachaRoll = Gacha,
+        FriendAddOtherUser = FriendRequest,
+        ShopBuyItemFromOther = BuyProduct,
+        AllowanceReceive = GetItem,
+        Stage_Material = 32,
+        Stage_SimpleInit = 33,
+        DungeonSweep = 34,
+        SpecialStage_Clear = 35,
+        SpecialStage_Win = 36,
+        HordePlay = 37,
+        StagePlay_Any = 38,
+        LordcraftPlay_Any = 39,
+        LordcraftWin_Any = 40,
+        PracticePlay_Any = 41,
+        PracticeWin_Any = 42,
+        Team = 43,
+        Card_Collection = 44,
+        TributeBurn = 45,
+        FriendAddOtherLeader = 46,
+        PlazaMessagePost = 47,
+        PlazaLikesGive = 48,
+        React = 49,
+        DailySpecial = 50,
+        WeeklySpecial = 51,
+        DailyNormal = 52,
+        WeeklyNormal = 53,
+        MonthlyNormal = 54,
     }
 
     public enum MonsterBalloonType
@@ -471,6 +619,8 @@ namespace GameCommon.Data
         Hesitate = 1,
         Shout = 2,
         Thinking = 3,
+        Hesitation = Hesitate,
+        Think = Thinking,
     }
 
     public enum OsType : byte
@@ -488,6 +638,10 @@ namespace GameCommon.Data
         Andoroid = 3,
         WinPhone = 4,
         MacOSX = 5,
+        Aos = Android,
+        Ios = IOS,
+        IPhonePlayer = IOS,
+        Mac = MacOSX,
     }
 
     public enum RegionSubType
@@ -498,6 +652,8 @@ namespace GameCommon.Data
         Evolution = 3,
         KingSalad = 4,
         CaveOfTraining = 5,
+        CounterAttack = 6,
+        CounterAttackAndSiege = 7,
     }
 
     /// <summary>
@@ -517,6 +673,39 @@ namespace GameCommon.Data
         Endless = 7,
         Superior = 8,
         Test = 9,
+        HordeBattle = Horde,
+        EndlessBattle = Endless,
+        Friend = FriendRaid,
+        Raid = FriendRaid,
+        EventRegion = Event,
+        EventScenario = Event,
+        Stage = Normal,
+        Adventure = Normal,
+        Daily = Weekly,
+        Planet = Guerrilla,
+        Special = 10,
+        Colosseum = 11,
+        Encounter = 12,
+        Epic = 13,
+        ChallengeMode = 14,
+        Challenge = 15,
+        Gauntlet = 16,
+        ARENATOWER = 17,
+        Tutorial = 18,
+        Extinct = 19,
+        Elite = 20,
+        GuildRaid = 21,
+        Story = 22,
+        EventQuest5 = 23,
+        SpecialQuest = 24,
+        DailyDungeon = 25,
+        Episode = 26,
+        MiniGame = 27,
+        Festival = 28,
+        Riukirchen = 29,
+        Imperion = 30,
+        FantasyIsland = 31,
+        Chancirine = 32,
     }
 
     /// <summary>
@@ -1087,7 +1276,33 @@ namespace GameCommon.Data
         /// </summary>
         ServiceOffline = -50004,
 
-        #endregion
+        #endregion,
+        Success = Ok,
+        SUCCESS = Ok,
+        NoError = Ok,
+        Application_Success = Ok,
+        E_Fail = Fail,
+        GameCommonError = Fail,
+        AlreadyJoinedChatChannel = ChatChannelAlreadyJoined,
+        ERROR_BANNED_USER = UserBanned,
+        ERROR_INVALID_VERSION = InvalidClientVersion,
+        NotEnoughGeoleGold = -20115,
+        RAISE_FAILED_STAT_MAX = RaiseStatMaxFail,
+        ReceiptAlreadyExists = PaymentAlreadyGiven,
+        ReceiptAlreadyWithdrawn = PaymentRefunded,
+        ShopItemCountNotEnoughProduct = NotEnoughQuota,
+        ShopProducCheckBuyTypeExceedCount = BuyLimitExceed,
+        WebErrorClientNetworkError = NetworkFail,
+        INVALID_CONNECTION = NetworkFail,
+        UserFriendAlreadyProceeded = GroupAlreadyGroup,
+        UserFriendAlreadySentReq = GroupAlreadyRequested,
+        UserFriendAlreadyReceivedReq = GroupNeedConfirm,
+        ContainsInvalidWord = -20307,
+        NotProperWord = ContainsInvalidWord,
+        DigestUpdated = -20344,
+        UserCannotAddOrDeleteMyself = -20622,
+        FriendNotYou = UserCannotAddOrDeleteMyself,
+        FRIEND_REQUEST_ERROR_INVALID_REQUEST_ID = -20623,
     }
 
     public enum SaleStandType
@@ -1097,6 +1312,9 @@ namespace GameCommon.Data
         Functional = 2,
         Medal = 3,
         Ruby = 4,
+        JewelShop = Ruby,
+        Coin = Premium,
+        VipLevelUp = 5,
     }
 
     // 이벤트 상품 종류
@@ -1125,6 +1343,12 @@ namespace GameCommon.Data
         Fame = 4,
         Gold = 5,
         Medal = 6,
+        Currency = Cash,
+        ExternalPayment = Cash,
+        InAppPurchase = Cash,
+        Pay = Cash,
+        Real = Cash,
+        Receipt = Cash,
     }
 
     /// <summary>
@@ -1192,6 +1416,27 @@ namespace GameCommon.Data
         HeldEmblem602 = 602,
         HeldEmblem603 = 603,
         CharaGacha = 700,
+        ActionPointRefill = RefillStamina,
+        BoardSizeUp = InventorySize,
+        GoldCharge = Gold,
+        FriendWaitProductReset = ResetFriendsCoolTime,
+        NicknameChangeCard = NameTicket,
+        RubyAddTo = Ruby,
+        KeyAddTo = JackpotKey,
+        Cash = Ruby,
+        SubscriptionItem = RubySubscription,
+        GachaNew = RubyGacha,
+        CharacterJackpot = JackpotBox,
+        SinglePackage = Package,
+        GachaMedal = 800,
+        FameGachaDiscount = 801,
+        Premium = 802,
+        RevivalPackage = 803,
+        BeginnerPackage = 804,
+        ActivityPackage = 805,
+        CharacterPackage = 806,
+        GoldPackage = 807,
+        EnhancePack = 808,
     }
 
     public enum StageMonsterBuffType
@@ -1228,5 +1473,24 @@ namespace GameCommon.Data
         HpDrain = 10,
         SkillDamageMultiplier = 11,
         SkillCoolTimeReduce = 12,
+        RESIST_ARMOR = Armor,
+        WAVE_HEAL = WaveHeal,
+        SKILL_LEVEL = SkillLevel,
+        Skill = SkillLevel,
+        NEAR_DAMAGE_REDUCE = NearDamageReduce,
+        REDUCE_NEAR_DAMAGE = NearDamageReduce,
+        FAR_DAMAGE_REDUCE = FarDamageReduce,
+        REDUCE_FAR_DAMAGE = FarDamageReduce,
+        BIG_DAMAGE_REDUCE = BigDamageReduce,
+        REDUCE_BIG_DAMAGE = BigDamageReduce,
+        SMALL_DAMAGE_REDUCE = SmallDamageReduce,
+        REDUCE_SMALL_DAMAGE = SmallDamageReduce,
+        HP_BONUS = HpBonus,
+        HP_DRAIN = HpDrain,
+        SKILL_DAMAGE_MULTIPLIER = SkillDamageMultiplier,
+        SKILL_COOL_TIME_REDUCE = SkillCoolTimeReduce,
+        INCREASE_ACTIVE_SKILL_CHARGE = CoolDownCharge,
+        ExtraCoin = 13,
+        ProtectiveBarrier = 14,
     }
 }

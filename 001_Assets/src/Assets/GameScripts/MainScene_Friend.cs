@@ -1,18 +1,9 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using Core.Unity;
-using Core.Unity.Geometry;
-using Core.Unity.Graphics;
-using Core.Unity.Input;
-using Core.Unity.Google;
-using Core.Unity.Protocol;
-using Core.Unity.Mock;
 using Core.Utility;
 using IEnumerator = System.Collections.IEnumerator;
 
-using GameCommon.Shared;
-using GameCommon.Server.Context;
 using GameCommon.Model;
 using GameCommon.Data;
 using GameCommon.Message;

@@ -3,21 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Core.Unity;
-using Core.Unity.Geometry;
-using Core.Unity.Graphics;
-using Core.Unity.Input;
-using Core.Unity.Google;
-using Core.Unity.Protocol;
-using Core.Unity.Mock;
 using Core.Utility;
 
-using GameCommon.Shared;
-using GameCommon.Server.Context;
 using GameCommon.Model;
 using GameCommon.Data;
 using GameCommon.Message;
-using Data = GameCommon.Data;
 
 public class MainScene_FriendRaid_Entrance : PageItem
 {
@@ -37,7 +27,7 @@ public class MainScene_FriendRaid_Entrance : PageItem
 	public FriendRaidRewardDialog FriendRaidRewardDialog;
 
 	private UiDialogHandle _friendRaidRewardDialogHandle;
-	private Data.FriendRaid _raid;
+	private FriendRaid _raid;
 	private FriendRaidData _instance;
 	private FriendRaidParticipant _myData;
 	private List<Item> _participants;
@@ -68,7 +58,7 @@ public class MainScene_FriendRaid_Entrance : PageItem
 		if (_instance == null)
 			return;
 
-		_raid = Data.FriendRaid.Table.TryGet(_instance.FriendRaidId);
+		_raid = FriendRaid.Table.TryGet(_instance.FriendRaidId);
 		if (_raid == null)
 			return;
 
@@ -86,7 +76,7 @@ public class MainScene_FriendRaid_Entrance : PageItem
 			UiUtility.SetButtonEnable(EnterButton.gameObject, false);
 			StaminaLabel.color = new Color32(91, 91, 91, 255);
 		}
-		StaminaLabel.text = Data.GameRule.Data.FriendRaidStaminaCost.ToString();
+		StaminaLabel.text = GameRule.Data.FriendRaidStaminaCost.ToString();
 
 		StartCoroutine(PrepareListAndShow());
 	}
@@ -125,13 +115,13 @@ public class MainScene_FriendRaid_Entrance : PageItem
 			UiMessageBox.ShowMessageBox(Nls.Str("이미 종료된 레이드 입니다."), Nls.Str("오류"));
 			return;
 		}
-		var stage = Data.Stage.Table[_raid.StageId];
+		var stage = Stage.Table[_raid.StageId];
 		if (stage.RequiredRank > G.Uc.User.Rank)
 		{
 			UiMessageBox.ShowMessageBox(Nls.Str("입장 불가능한 랭크입니다."), Nls.Str("입장 불가"));
 			return;
 		}
-		if (G.Uc.User.RaidStamina < Data.GameRule.Data.FriendRaidStaminaCost)
+		if (G.Uc.User.RaidStamina < GameRule.Data.FriendRaidStaminaCost)
 		{
 			UiMessageBox.ShowMessageBox(Nls.Str("레이드 행동력이 부족합니다."), Nls.Str("입장 불가"));
 			return;
@@ -154,7 +144,7 @@ public class MainScene_FriendRaid_Entrance : PageItem
 		GoTo("Adventure_Team", arg);
 	}
 
-	private void SetFriendRaidInfo(Data.FriendRaid raid, FriendRaidData instance)
+	private void SetFriendRaidInfo(FriendRaid raid, FriendRaidData instance)
 	{
 		// Validation
 		if (raid == null || instance == null)
@@ -185,7 +175,7 @@ public class MainScene_FriendRaid_Entrance : PageItem
 			FriendRaidInfo.TimeLabel.text = Nls.Str("토벌 보상 우편으로 지급");
 		}
 
-		var monster = Data.Monster.Table.TryGet(raid.MonsterId);
+		var monster = Monster.Table.TryGet(raid.MonsterId);
 
 		FriendRaidInfo.RaidNameLabel.text = string.Format("{0}\n({1})", raid.Name, Nls.Format("랭크{0}", raid.Rank));
 		G.ResourceManager.LoadCharacterIconAsync(monster.CharacterId, (characterId, tex) =>
@@ -228,7 +218,7 @@ public class MainScene_FriendRaid_Entrance : PageItem
 		FriendRaidInfo.ClearReward_Label.text = clearReward.Value.ToString();
 	}
 
-	private void SetUserInfo(Data.FriendRaid raid, FriendRaidData instance, FriendRaidParticipant myData)
+	private void SetUserInfo(FriendRaid raid, FriendRaidData instance, FriendRaidParticipant myData)
 	{
 		if (myData == null)
 		{

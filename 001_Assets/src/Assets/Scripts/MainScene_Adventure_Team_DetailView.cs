@@ -4,7 +4,7 @@ using System.Linq;
 using GameCommon;
 using GameCommon.Data;
 using GameCommon.Model;
-using GameContext;
+using static GameContext;
 using UnityEngine;
 
 /// <summary>

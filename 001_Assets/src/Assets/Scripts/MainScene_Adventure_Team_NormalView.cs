@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GameCommon.Data;
 using GameCommon.Model;
-using GameContext;
+using static GameContext;
 using UnityEngine;
 
 /// <summary>

@@ -54,7 +54,7 @@ public class MainScene_Character_Sell : TabPage
             SoulStoneInventory.gameObject.SetActive(false);
 
         Inventory.Bind(OnItemSelected, OnItemShown, hideUsedItems: false, showMedal: true);
-        Inventory.SortDropDown.SetValue((int)GameCommon.InventorySortType.Sell, "InventorySortValue_Sell");
+        Inventory.SortDropDown.SetValue((int)Data.ItemSort.Criteria.Cost, "InventorySortValue_Sell");
 
         if (parameter != null)
         {

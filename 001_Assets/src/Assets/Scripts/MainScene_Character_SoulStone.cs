@@ -219,7 +219,7 @@ public class MainScene_Character_SoulStone : TabPage
 
 		yield return StartCoroutine(dlg.WaitForHide());
 
-		if(UiMessageBox.QuestionResult.Yes != dlg.ReturnValue)
+		if(!object.Equals(dlg.ReturnValue, UiMessageBox.QuestionResult.Yes))
 		{	// 다시 생각
 			yield break;
 		}

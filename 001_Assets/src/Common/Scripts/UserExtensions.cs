@@ -155,7 +155,7 @@ public static class UserExtensions
 
     public static bool CheckInventorySize(this TrackableUserContext uc)
     {
-        return uc.Items.Count < uc.User.GetInventorySize() || G.MainContext.TutorialSequenceId != MainContext.TutorialSequence.None || !GameRule.Data.CanUserSell(G.Uc.User);
+        return uc.Items.Count < uc.User.GetInventorySize() || G.MainContext.TutorialSequenceId != TutorialSequenceId.None || !GameRule.Data.CanUserSell(G.Uc.User);
     }
 
     public static List<UserDigestData> GetFriendListInStage(this TrackableUserContext uc, int stageId)

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Core;
-using Core.Event.StructureV2;
 using Core.Utility;
 using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.Zip;
@@ -241,7 +240,7 @@ public class PatchManager : IDisposable
                         Nls.Str("경고"),
                         UiMessageBox.QuestionType.ContinueStop);
                     yield return _sceneObject.StartCoroutine(dlg.WaitForHide());
-                    if (dlg.ReturnValue == MessageBoxResult.Stop)
+                    if (object.Equals(dlg.ReturnValue, UiMessageBox.QuestionResult.Stop))
                     {
                         _patchResultCode = PatchResultCode.UserCancel;
                         yield break;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using GameCommon;
+using GameCommon.Data;
 
 using UnityEngine;
 

@@ -4,10 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using Communicator;
-using GameCommon.Exception;
+using static Communicator;
 using GameCommon.Message;
-using GameMessage = GameCommon.Message.Message;
 
 using GameCommon.Data;
 using Data;

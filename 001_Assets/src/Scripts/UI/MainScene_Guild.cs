@@ -8,6 +8,7 @@ using GameCommon.Message;
 using GameCommon.Model;
 using System.Linq;
 using UnityEngine;
+using Core.Utility;
 using Object = System.Object;
 
 #endregion

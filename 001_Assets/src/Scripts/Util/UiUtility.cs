@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 
-using G = GameGlobal;
 
 static class UiUtility
 {

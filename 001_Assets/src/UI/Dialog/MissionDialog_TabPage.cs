@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Communicator;
+using static Communicator;
 using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;

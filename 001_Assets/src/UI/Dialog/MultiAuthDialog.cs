@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using GameCommon.Data;
-using Communicator;
+using static Communicator;
 using Core;
 using Core.Utility;
 using UnityEngine;

@@ -3,15 +3,13 @@ using System.Collections;
 using System.Linq;
 using Core.Utility;
 using GameCommon.Data;
-using GameCommon.Event;
 using UnityEngine;
 using Region = GameCommon.Data.Region;
 using Stage = GameCommon.Data.Stage;
 using RegionType = GameCommon.Data.RegionType;
-using TutorialToolkit;
+using static TutorialToolkit;
 using System.Collections.Generic;
 using GameCommon.Message;
-using TutorialSequenceId = GameCommon.Data.TutorialSequenceId;
 
 /// <summary>
 /// 스테이지 선택 화면.

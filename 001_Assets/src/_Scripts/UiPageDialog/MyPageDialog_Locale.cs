@@ -62,7 +62,7 @@ public class MyPageDialog_Locale : TabPage
             UiMessageBox.QuestionType.YesNo);
         yield return StartCoroutine(dlg.WaitForHide());
 
-        if (dlg.ReturnValue == (int)DialogResult.Ok)
+        if (object.Equals(dlg.ReturnValue, UiMessageBox.QuestionResult.Yes))
         {
             UpdateLocale(locale);
         }

@@ -1,10 +1,7 @@
 using System.Collections;
-using Core.Utility.TaskProcessor;
-using GameCommon.Event;
 using GameCommon.Message;
 using UnityEngine;
 using GameCommon.Model;
-using SendOption = Communicator.SendOption;
 using Core.Utility;
 
 public class MyPageDialog_Option : TabPage

@@ -16,6 +16,8 @@ namespace GameCommon.Data
 
         public int VisibleWeight { get; set; }
 
+        public string BannerImageUrl { get; set; } public string PopupImageUrl { get; set; } public string PopupImageLink { get; set; } public MarketType[] Markets { get; set; }
+        public bool CanShowMarket(MarketType market) { return Markets == null || Markets.Length == 0 || Markets.Contains(market); }
         public override IEnumerable<ValidationResult> Validate()
         {
             foreach (var value in base.Validate())

@@ -50,6 +50,9 @@ namespace GameCommon.Model
         /// 관제 메시지
         /// </summary>
         Tip,
+        System = Notice,
+        Announce = Admin,
+        UserChat = User,
     }
 
     // 친구 관계
@@ -82,6 +85,18 @@ namespace GameCommon.Model
         Traveler = 22,
         Mitra = 23,
         RoomParty = 52,
+        Group = GroupRequest,
+        JoinGroup = GroupRequest,
+        General = GroupRequest,
+        Request = GroupRequested,
+        Invite = GroupRequested,
+        InviteGroup = GroupRequested,
+        GroupMateRequest = GroupRequested,
+        BestFriend = GroupRequested,
+        BestFriendAccepted = GroupRequestAccepted,
+        BestFriendRejected = GroupRequestDenied,
+        BestFriendCancel = DeleteGroup,
+        RecvGiftPoint = 60,
     }
 
     [Flags]

@@ -14,7 +14,11 @@ namespace GameCommon.Data
 
         public static string GetCountryKey<T>(this Dictionary<string, T> table, TrackableUserContext uc)
         {
-            var country = uc == null || uc.User == null ? null : uc.User.RegisterCountry;
+            return table.GetCountryKey(uc == null || uc.User == null ? null : uc.User.RegisterCountry);
+        }
+
+        public static string GetCountryKey<T>(this Dictionary<string, T> table, string country)
+        {
             return !string.IsNullOrEmpty(country) && table.ContainsKey(country) ? country : DefaultCountry;
         }
 

@@ -20,6 +20,14 @@ namespace GameCommon.Data
         public FestivalUserSupportContext UserSupport { get; private set; }
         public FestivalVisitContext VisitContext { get; private set; }
         public FestivalIncreaseRegionPlayCountContext IncreaseRegionPlayCountContext { get; private set; }
+        public FestivalRegionOpenContext RegionOpenContext { get; private set; }
+        public FestivalEventRegionOpenContext EventRegionOpenContext { get; private set; }
+        public FestivalRegionRewardContext RegionRewardContext { get; private set; }
+        public FestivalJackpotBoxContext JackpotBoxContext { get; private set; }
+        public FestivalCustomVisitContext CustomVisitContext { get; private set; }
+        public FestivalFameGachaContext FameGachaContext { get; private set; }
+        public FestivalInviteFriendsContext InviteFriendsContext { get; private set; }
+        public FestivalAppQuitPopupContext AppQuitPopupContext { get; private set; }
 
         public Festival[] Festivals { get; private set; }
 
@@ -54,6 +62,14 @@ namespace GameCommon.Data
             UserSupport = new FestivalUserSupportContext(Festivals.OfType<FestivalUserSupport>());
             VisitContext = new FestivalVisitContext(Festivals.OfType<FestivalVisit>());
             IncreaseRegionPlayCountContext = new FestivalIncreaseRegionPlayCountContext(Festivals.OfType<FestivalIncreaseRegionPlayCount>());
+            RegionOpenContext = new FestivalRegionOpenContext(Festivals.OfType<FestivalRegionOpen>());
+            EventRegionOpenContext = new FestivalEventRegionOpenContext(Festivals.OfType<FestivalEventRegionOpen>());
+            RegionRewardContext = new FestivalRegionRewardContext(Festivals.OfType<FestivalRegionReward>());
+            JackpotBoxContext = new FestivalJackpotBoxContext(Festivals.OfType<FestivalJackpotBox>());
+            CustomVisitContext = new FestivalCustomVisitContext(Festivals.OfType<FestivalCustomVisit>());
+            FameGachaContext = new FestivalFameGachaContext(Festivals.OfType<FestivalFameGacha>());
+            InviteFriendsContext = new FestivalInviteFriendsContext(Festivals.OfType<FestivalInviteFriends>());
+            AppQuitPopupContext = new FestivalAppQuitPopupContext(Festivals.OfType<FestivalAppQuitPopup>());
         }
     }
 }

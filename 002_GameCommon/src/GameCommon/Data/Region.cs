@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using Core.Utility;
+using GameCommon.Model;
 using Newtonsoft.Json;
 using TemplateTable;
 
@@ -23,6 +25,11 @@ namespace GameCommon.Data
         public float MascotPosY;
         public DayOfWeek[] OpenDays;
         public Goods[] ClearRewards;
+        // The rank-up rewards of clearing the region.
+        [Ref(typeof(Character), false)]
+        public int RewardCid;
+        public int RewardRuby;
+        public int RewardStamina;
 
         public static RegionTable Table;
 
@@ -45,10 +52,58 @@ namespace GameCommon.Data
             return ClearRewards ?? new Goods[0];
         }
 
-        // No open days means open every day.
-        public bool IsOpenDay(DayOfWeek day)
+        // The normal region a superior region repeats: the normal region with the same number.
+        [JsonIgnore]
+        public Region NormalRegion
         {
-            return OpenDays == null || OpenDays.Length == 0 || OpenDays.Contains(day);
+            get { return Type == RegionType.Normal ? this : Table.Values.FirstOrDefault(r => r.Type == RegionType.Normal && r.OrdinalNumber == OrdinalNumber); }
+        }
+
+        // Normal and superior regions open in order: the one before of the same type must be cleared up to its
+        // last stage. Every region needs the user's rank to reach RequiredRank.
+        public bool IsEnterable(TrackableUserContext uc, int clearedMaxStage, bool developerMode)
+        {
+            if (developerMode)
+                return true;
+            if (uc.User.Rank < RequiredRank)
+                return false;
+            if (Type != RegionType.Normal && Type != RegionType.Superior)
+                return true;
+            var previous = Table.Values.Where(r => r.Type == Type && r.Id < Id).OrderByDescending(r => r.Id).FirstOrDefault();
+            if (previous == null || previous.Stages.Length == 0)
+                return true;
+            return clearedMaxStage >= previous.Stages[previous.Stages.Length - 1].Id;
+        }
+
+        // Open on this day of the week (service time); no open days means open every day.
+        [JsonIgnore]
+        public bool IsOpenDay
+        {
+            get { return OpenDays == null || OpenDays.Length == 0 || OpenDays.Contains(Clock.ServiceNow.DayOfWeek); }
+        }
+
+        // Event regions open only while a festival opens them, guerrilla regions too; day dungeons on
+        // their days or while a festival opens them; the other regions always.
+        public bool IsOpen(TrackableUserContext uc)
+        {
+            if (Type == RegionType.Event)
+                return FestivalManager.Instance.EventRegionOpenContext.IsRegionOpen(uc, Id);
+            if (Type == RegionType.Guerrilla)
+                return FestivalManager.Instance.RegionOpenContext.IsRegionOpen(uc, Id);
+            return IsOpenDay || FestivalManager.Instance.RegionOpenContext.IsRegionOpen(uc, Id);
+        }
+
+        // A running festival opens the region.
+        public bool HasFestival(TrackableUserContext uc)
+        {
+            return FestivalManager.Instance.EventRegionOpenContext.IsRegionOpen(uc, Id) || FestivalManager.Instance.RegionOpenContext.IsRegionOpen(uc, Id);
+        }
+
+        // A running festival gives bonus loot in the region or in one of its stages.
+        public bool HasEvent(TrackableUserContext uc)
+        {
+            return FestivalManager.Instance.RegionRewardContext.GetRegionReward(uc, Id) != null
+                || FestivalManager.Instance.StageRewardContext.CheckRegionHasEventStage(uc, Id);
         }
     }
 

@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using Core.Utility;
+using GameCommon.Model;
 using Newtonsoft.Json;
 using TemplateTable;
 
@@ -55,6 +57,65 @@ namespace GameCommon.Data
         public Stage PreviousStage
         {
             get { return Table.TryGet(Id - 1); }
+        }
+
+        // The stage's number in its region (the last two digits of its id).
+        [JsonIgnore]
+        public int OrdinalNumber
+        {
+            get { return Id - Id.GetRegionId(); }
+        }
+
+        [JsonIgnore]
+        public int RequiredRank
+        {
+            get { var region = ParentRegion; return region != null ? region.RequiredRank : 0; }
+        }
+
+        // Dungeon stages (day and event dungeons) cost less stamina while the region's daily discount count lasts.
+        public bool IsDiscountable(TrackableUserContext uc, bool developerMode = false)
+        {
+            if (Type != RegionType.Weekly && Type != RegionType.Event)
+                return false;
+            return developerMode || uc.GetRemainingRegionDiscountCount(Id.GetRegionId()) > 0;
+        }
+
+        public short GetRequiredStamina(bool coplayQuickBonus, bool discount)
+        {
+            double stamina = RequiredStamina;
+            if (discount)
+                stamina *= 1.0 - GameRule.Data.RegionDiscountRate;
+            if (coplayQuickBonus)
+                stamina *= 1.0 - GameRule.Data.CoplayQuickBonusRate;
+            return (short)Math.Max(0, Math.Ceiling(stamina - 1e-6));
+        }
+
+        // A stage opens once the stage before it is cleared (or it is cleared itself); the first stage of a
+        // region when the region is enterable. The user's rank must reach the region's required rank.
+        public bool IsEnterable(TrackableUserContext uc, int maxStage, int superiorMaxStage, bool prevStageCleared, bool developerMode)
+        {
+            if (developerMode)
+                return true;
+            var region = ParentRegion;
+            if (region != null && uc.User.Rank < region.RequiredRank)
+                return false;
+            var clearedMaxStage = Type == RegionType.Superior ? superiorMaxStage : maxStage;
+            if (Id <= clearedMaxStage)
+                return true;
+            if (PreviousStage == null && region != null)
+                return region.IsEnterable(uc, clearedMaxStage, false);
+            return prevStageCleared;
+        }
+
+        public string ToLocaleString()
+        {
+            return Nls.Str(Name ?? string.Empty);
+        }
+
+        public string ToLocaleStringWithRegionNumber()
+        {
+            var region = ParentRegion;
+            return region == null ? ToLocaleString() : string.Format("{0}-{1} {2}", region.OrdinalNumber, OrdinalNumber, ToLocaleString());
         }
 
         public float GetTankDamageTakenMultiplier()

@@ -14,9 +14,16 @@ namespace GameCommon.Model
             return user.RubyCash + user.RubyEvent;
         }
 
+        // The user's level row, or null below level 1 or without a table.
+        static UserLevel GetUserLevel(TrackableUserData user)
+        {
+            return user.Level > 0 && UserLevel.Table != null ? UserLevel.Table.TryGet(EidHelper.MakeUserLevelId(user.Level)) : null;
+        }
+
         public static int GetStaminaMaxCount(this TrackableUserData user)
         {
-            return GameRule.Data.StaminaBaseCount;
+            var level = GetUserLevel(user);
+            return GameRule.Data.StaminaBaseCount + (level != null ? level.StaminaBonus : 0);
         }
 
         public static int GetRaidStaminaMaxCount(this TrackableUserData user)
@@ -31,7 +38,8 @@ namespace GameCommon.Model
 
         public static int GetGroupSize(this TrackableUserData user)
         {
-            return GameRule.Data.GetGroupBaseSize(user.VipLevel) + user.GroupExtraSize;
+            var level = GetUserLevel(user);
+            return GameRule.Data.GetGroupBaseSize(user.VipLevel) + user.GroupExtraSize + (level != null ? level.GroupFriendCountBonus : 0);
         }
 
         public static int GetGroupPostBoxSize(this TrackableUserData user)

@@ -42,6 +42,10 @@ namespace GameCommon.Message
         Player2Normal = 3,
         Player1Point = 4,
         Player1Normal = 5,
+        Win = Victory,
+        Clear = Victory,
+        GameOver = Defeat,
+        FirstDefeat = 7,
     }
 
     public enum KickedReason
@@ -81,5 +85,11 @@ namespace GameCommon.Message
         Ban = 5,
         Check = 6,
         NotLoginTimeout = 7,
+        SessionInvalidated = DoubleLogin,
+        UnderInspection = ServiceStop,
+        Exception = ServerException,
+        PacketInconsistent = SerializeException,
+        DisconnectedByAdmin = UserKick,
+        GagedByAdmin = UserBan,
     }
 }

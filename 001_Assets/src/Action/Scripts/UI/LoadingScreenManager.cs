@@ -5,7 +5,6 @@ using System.Linq;
 using Common.Logging;
 using Core.Utility;
 using GameCommon.Data;
-using GameCommon.Unity;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Common.Logging;
 using Core;
-using Core.Unity;
 using Data;
 using GameCommon;
 using GameCommon.Data;
@@ -554,7 +553,7 @@ public class MainScene_Character_Awaken : TabPage
 		{
 			UiDialogHandle questionDlg = UiMessageBox.ShowQuestionBox(Nls.Format("공격력 강화는 +{0}를 초과 할 수 없습니다.", GameRule.Data.CharacterPowerLevelMax) + "\n" + Nls.Str("정말 진행 하시겠습니까?"), Nls.Str("경고"), UiMessageBox.QuestionType.YesNo);
 			yield return StartCoroutine(questionDlg.WaitForHide());
-			if (questionDlg.ReturnValue != MessageBoxReturnValue.Yes)
+			if (!object.Equals(questionDlg.ReturnValue, UiMessageBox.QuestionResult.Yes))
 			{
 				yield break;
 			}

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Core.Utility;
+using GameCommon.Data;
 
 public class MainScene_FriendRaid_List_Unparticipated : TabPage
 {

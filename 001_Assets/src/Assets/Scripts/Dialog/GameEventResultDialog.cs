@@ -1,7 +1,6 @@
 using System;
 using Core;
 using Core.Utility;
-using GameCommon.Collision;
 using GameCommon.Data;
 using GameCommon.Message;
 using TrackableData;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Core;
 using Core.Utility;
-using GameCommon.Collision;
 using GameCommon.Data;
 using GameCommon.Message;
 using TrackableData;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Common.Utils;
 using Core.Utility;
 using GameCommon;
 using GameCommon.Data;

@@ -1,6 +1,5 @@
 using System.Collections;
 using GameCommon.Data;
-using GameCommon.Packet.Common;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using PathologicalGames;

@@ -4,7 +4,6 @@ using UnityEngine;
 
 using GameCommon.Data;
 
-using G = GameGlobal;
 
 public class ScreenVeil : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using G = GameGlobal;
 
 public class ScreenVeilBlock : MonoBehaviour
 {

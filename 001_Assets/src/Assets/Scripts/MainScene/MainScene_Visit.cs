@@ -2,13 +2,11 @@ using System.Collections;
 using System.Linq;
 using Core;
 using Core.Utility;
-using Core.Unity;
 using GameCommon;
 using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 public class MainScene_Visit : PageItem
 {

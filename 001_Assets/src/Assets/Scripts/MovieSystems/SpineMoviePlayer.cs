@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Holoville.HOTween.Core;
 using UnityEngine;
+using Core.Utility;
 
 public class SpineMoviePlayer : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using GameCommon;
 using GameCommon.Data;
 using GameCommon.Message;
-using GameCommon.Message.Mp;
 using UnityEngine;
 
 public static class GameSceneExtension_Finish

@@ -1,4 +1,3 @@
-using Common.Utils;
 using Core.Utility;
 using GameCommon;
 using GameCommon.Data;

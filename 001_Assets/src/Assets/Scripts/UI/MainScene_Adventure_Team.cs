@@ -9,6 +9,7 @@ using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
 using UnityEngine;
+using Core.Utility;
 
 public class MainScene_Adventure_Team : PageItem {
 	// UI

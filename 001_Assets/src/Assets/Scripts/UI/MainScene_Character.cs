@@ -1,10 +1,8 @@
-using Common.Log;
-using Common.Unity;
-using GameCommon.Data.GameRule;
+using static GameCommon.Data.GameRule;
 using GameCommon.Model;
 using TemplateTable.Row;
 using UnityEngine;
-using MonoDef;
+using Core.Utility;
 
 public class MainScene_Character : PageItem
 {

@@ -5,7 +5,6 @@ using System.Text;
 using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
-using Core.Wdf;
 using Core.Utility;
 using GameCommon.Model;
 using GameCommon.Data;

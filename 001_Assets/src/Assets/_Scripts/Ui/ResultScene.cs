@@ -1,10 +1,8 @@
-using Zenvalia.Tutorial.Manages;
 using Core.Utility;
 using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
 using Holoville.HOTween;
-using Lumberjack;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using Core.Utility;
 using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
-using UnityCommon;
 using UnityEngine;
 
 public class CreateScene : SceneObject

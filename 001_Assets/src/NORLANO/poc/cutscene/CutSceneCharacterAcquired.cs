@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Core.Utility;
 using GameCommon.Data;
-using UnityCommon;
 using UnityEngine;
 
 public class CutSceneCharacterAcquired : CutSceneObject

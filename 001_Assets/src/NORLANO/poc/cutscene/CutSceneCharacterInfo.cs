@@ -2,7 +2,6 @@ using System.Collections;
 using Core.Utility;
 using GameCommon.Data;
 using GameCommon.Model;
-using UnityCommon;
 using UnityEngine;
 
 public class CutSceneCharacterInfo : MonoBehaviour

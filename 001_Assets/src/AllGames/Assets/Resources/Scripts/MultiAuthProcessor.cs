@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Core.Utility;
-using Core.Unity.Extension;
 using GameCommon.Message;
 using GameCommon.Data;
-using Communicator = Communicator.Communicator;
 using GameCommon;
 
 public static class MultiAuthProcessor {

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Communicator;
+using static Communicator;
 using Core.Utility;
 using GameCommon;
 using GameCommon.Data;

@@ -4,7 +4,6 @@ using Common.Logging;
 using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
-using GameCommon.Utility;
 using UnityEngine;
 
 public class UserInfoDialog : UiDialog

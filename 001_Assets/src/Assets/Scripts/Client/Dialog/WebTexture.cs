@@ -7,7 +7,6 @@ using System.Security.Cryptography;
 using System.Text;
 using Common.Logging;
 using Core;
-using Core.Asset;
 using Core.Utility;
 using UnityEngine;
 

@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
+using Core.Utility;
 
 public class WithdrawalTermsLabel : MonoBehaviour
 {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using PathologicalGames;
 using GameCommon;
 using GameCommon.Data;
-using GameCommon.Unity;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Core.Utility;
 using GameCommon.Data;
-using GameCommon.Info;
 using GameCommon.Message;
 using GameCommon.Model;
 using UnityEngine;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using GameCommon;
 using GameCommon.Data;
 using Holoville.HOTween;
-using UI.Tween.Dsl;
 using UnityEngine;
 
 public class UiNoticeDisplay : MonoBehaviour

@@ -1,6 +1,5 @@
 using System;
 using Holoville.HOTween;
-using UI.Tween.Dsl;
 using UnityEngine;
 
 public class UnlockToolTip : MonoBehaviour

@@ -8,7 +8,6 @@ using GameCommon;
 using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
-using GameCommon.Unity;
 using GameCommon.Utility;
 using Object = UnityEngine.Object;
 

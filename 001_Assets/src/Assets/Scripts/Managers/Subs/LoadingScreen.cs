@@ -6,7 +6,6 @@ using System.Linq;
 using GameCommon.Data;
 
 using Core.Utility;
-using Core.Logging;
 
 using TemplateTable;
 

@@ -8,11 +8,9 @@ using UnityEngine;
 using Common.Logging;
 
 using Core;
-using Core.Unity;
 using Core.Utility;
 
 using GameCommon.Data;
-using GameCommon.Json;
 
 using Newtonsoft.Json.Linq;
 

@@ -6,7 +6,7 @@ using GameCommon.Data;
 using GameCommon.Message;
 using Holoville.HOTween;
 using TemplateTable;
-using TutorialToolkit;
+using static TutorialToolkit;
 using UnityEngine;
 using Core.Utility;
 using GameCommon.Model;

@@ -8,6 +8,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Core.Utility;
 
 public class MainScene_Plaza :  PageItem, IDragForwardTarget
 {

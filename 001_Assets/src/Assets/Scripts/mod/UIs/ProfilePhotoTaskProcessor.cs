@@ -1,5 +1,5 @@
 using System.Collections;
-using Communicator;
+using static Communicator;
 using GameCommon.Message;
 using GameCommon.Model;
 using UnityEngine;

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.UiEffectComponent;
 using GameCommon;
 using Holoville.HOTween;
-using UI.Tween.Dsl;
 using UnityEngine;
 
 public class UIScrollVirtualView : MonoBehaviour, IDragForwardTarget

@@ -4,6 +4,7 @@ using System.Linq;
 using Core;
 using GameCommon.Data;
 using UnityEngine;
+using Core.Utility;
 
 public class OfflineGameDialog : UiDialog
 {

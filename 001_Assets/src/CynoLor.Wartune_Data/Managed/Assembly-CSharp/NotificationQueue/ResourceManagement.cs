@@ -5,10 +5,6 @@ using System.IO;
 using System.Security.Cryptography;
 using Common.Logging;
 using GameCommon;
-using GameCommon.Json.Serializers;
-using GameCommon.RefData;
-using GameCommon.Security;
-using GameCommon.Unity;
 using Newtonsoft.Json;
 using UnityEngine;
 

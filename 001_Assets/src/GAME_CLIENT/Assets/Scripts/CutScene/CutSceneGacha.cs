@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Core.Utility;
-using Core.Unity.Localization;
 using GameCommon.Data;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;

@@ -7,7 +7,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Communicator = App.Communicator;
 using GameCommon.Message;
 
 public class HallOfFameDialog_HordeWeekly : TabPage

@@ -4,7 +4,6 @@ using UnityEngine;
 using GameCommon;
 using GameCommon.Data;
 using TemplateTable;
-using Communicator = App.Communicator;
 
 public class HarmonicLeaderSkillDescDialog : UiDialog
 {

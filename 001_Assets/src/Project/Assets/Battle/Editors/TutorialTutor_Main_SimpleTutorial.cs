@@ -5,6 +5,7 @@ using Common.Logging;
 using Core;
 using Core.Utility;
 using GameCommon;
+using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
 using TemplateTable;

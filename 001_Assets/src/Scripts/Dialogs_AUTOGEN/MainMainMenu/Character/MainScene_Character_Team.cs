@@ -4,7 +4,7 @@ using UnityEngine;
 using Data;
 using GameCommon;
 using GameCommon.Data;
-using GameCommon.Data.GameRule;
+using static GameCommon.Data.GameRule;
 using GameCommon.Model;
 using GameCommon.Utility;
 using Core.Utility;

@@ -3,14 +3,11 @@ using GameCommon.Message;
 using GameCommon.Model;
 using UnityEngine;
 using Common.Logging;
-using Lumberjack;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Core.Utility;
-using Json;
-using Data = GameCommon.Data;
 
 public class CharacterDetailDialog : UiDialog
 {
@@ -120,7 +117,7 @@ public class CharacterDetailDialog : UiDialog
             }
         }
 
-		Accessor.Base_WebBoardButton.gameObject.SetActive(Data.GameRule.Data.EnableCharacterWebBoard);
+		Accessor.Base_WebBoardButton.gameObject.SetActive(GameRule.Data.EnableCharacterWebBoard);
     }
 
 	private void InitItem(UserItem c)
@@ -162,10 +159,10 @@ public class CharacterDetailDialog : UiDialog
 		Accessor.Base_Stat_Class_NameLabel.text = string.Format("{0} {1}", cd.Element.ToColoredLocaleString(), cd.GetClassString());
 		Accessor.Base_Stat_Class_LevelLabel.text = Nls.Format("(직업Lv.{0})", cd.ShootingLevel);
 
-		var rule = Data.GameRule.Data;
+		var rule = GameRule.Data;
 
 		var base_power_value = rule.GetBaseAttackPower(new UserItem(Clock.ServiceNow, cd.Id, 0, (short)Mathf.Max(1, level), 0, 0, 0, 0, awakeningData));
-		var power_level_bonus = powerLevel * Data.GameRule.Data.PowerLevelFactor;
+		var power_level_bonus = powerLevel * GameRule.Data.PowerLevelFactor;
 
 		Accessor.Base_Stat_Power_Value.text = string.Format("{0:#,###0}", base_power_value);
 		Accessor.Base_Stat_Power_ValuePlus.text = string.Format("(+{0:#,###0})", power_level_bonus);
@@ -265,10 +262,10 @@ public class CharacterDetailDialog : UiDialog
 		Accessor.Base_AwakeningSkill.SetActive(true);
 		_awakeningToolTips = new List<GameObject>();
 
-		for (int i = 0; i < Data.GameRule.Data.CharacterAwakeningSlotMaxCount; ++i)
+		for (int i = 0; i < GameRule.Data.CharacterAwakeningSlotMaxCount; ++i)
 		{
 			int slotIndex = i + 1;
-			int awakeningId = Data.GameRule.Data.GetAwakeningId(awakeningData, slotIndex);
+			int awakeningId = GameRule.Data.GetAwakeningId(awakeningData, slotIndex);
 			Awakening awakeningObj = Awakening.Table.TryGet(awakeningId);
 
 			var slotInstance = NGUITools.AddChild(Accessor.Base_AwakeningSkill_Slots, Accessor.Base_AwakeningSkill_SlotTemplate.gameObject);
@@ -362,7 +359,7 @@ public class CharacterDetailDialog : UiDialog
 		// 경험치
 		if (level < cd.MaxLevel)
 		{
-			int maxExp = Data.GameRule.Data.GetCharacterLevelExp(cd.ExpTableId, level);
+			int maxExp = GameRule.Data.GetCharacterLevelExp(cd.ExpTableId, level);
 			Accessor.Item_Level_ExpLabel.text = string.Format("{0}/{1}", exp, maxExp);
 			Accessor.Item_Level_ExpBar.value = ((float)exp / (float)maxExp);
 		}
@@ -398,7 +395,7 @@ public class CharacterDetailDialog : UiDialog
 
 		// 레벨
 		Accessor.HallOfFame_Level.text = string.Format("Lv. {0}", level);
-		Accessor.HallOfFame_MaxLabel.text = string.Format("/{0}", cd.MaxLevel + transcendence * Data.GameRule.Data.TranscendenceLevelFactor);
+		Accessor.HallOfFame_MaxLabel.text = string.Format("/{0}", cd.MaxLevel + transcendence * GameRule.Data.TranscendenceLevelFactor);
 
 		// 트랜센드
 		Accessor.HallOfFame_Transcend_CountLabel.text = string.Format("{0}", transcendence);
@@ -443,7 +440,7 @@ public class CharacterDetailDialog : UiDialog
 
 		_userId = fi.Uid;
 
-		SetFriendDescription(fi, character.Level, cd.MaxLevel + character.Transcendence * Data.GameRule.Data.TranscendenceLevelFactor, character.Transcendence);
+		SetFriendDescription(fi, character.Level, cd.MaxLevel + character.Transcendence * GameRule.Data.TranscendenceLevelFactor, character.Transcendence);
 	}
 
 	private void SetFriendDescription(UserDigestData fi, int level, int maxLevel, int transcendence)
@@ -461,7 +458,7 @@ public class CharacterDetailDialog : UiDialog
 
 		if (string.IsNullOrEmpty(fi.Comment))
 		{
-			Accessor.Friend_CommentLabel.text = Data.GameRule.Data.CommentInitial;
+			Accessor.Friend_CommentLabel.text = GameRule.Data.CommentInitial;
 		}
 		else
 		{
@@ -585,7 +582,7 @@ public class CharacterDetailDialog : UiDialog
 
 	public void OnWebBoardClick()
 	{
-		if (Data.GameRule.Data.EnableCharacterWebBoard)
+		if (GameRule.Data.EnableCharacterWebBoard)
 			CharacterWebBoardDialog.Show(_characterId);
 	}
 
@@ -637,18 +634,18 @@ public class CharacterDetailDialog : UiDialog
 		var dlg = UiMessageBox.ShowQuestionBox(
 			Nls.Format("{0} 님을\n절친에서 삭제하시겠습니까?", data.Name) + "\n" +
 			Nls.Str("친구목록에서는 삭제되지 않습니다.") + "\n\n" +
-			Nls.Format("(절친은 일일 {0}회만 삭제 가능합니다.)", Data.GameRule.Data.GroupDeleteMaxCountInDay), 
+			Nls.Format("(절친은 일일 {0}회만 삭제 가능합니다.)", GameRule.Data.GroupDeleteMaxCountInDay), 
 			Nls.Str("절친 삭제"), 
 			UiMessageBox.QuestionType.YesNo);
 		yield return StartCoroutine(dlg.WaitForHide());
-		if ((int)dlg.ReturnValue == (int)UiMessageBox.Result.No)
+		if ((int)dlg.ReturnValue == (int)UiMessageBox.QuestionResult.No)
 			yield break;
 
 		if (FriendTaskProcessor.IsFriendParticipatedInUserRaid(uid) || FriendTaskProcessor.IsUserParticipatedInFriendRaid(uid))
 		{
 			var dlg2 = UiMessageBox.ShowQuestionBox(Nls.Str("함께 진행중인 레이드가 있습니다.") + "\n" + Nls.Str("정말 삭제하시겠습니까?") + "\n\n" + Nls.Str("(삭제 시 친구 레이드 입장이 불가하고,\n토벌보상을 수령할 수 없습니다.)"), Nls.Str("경고"), UiMessageBox.QuestionType.YesNo);
 			yield return StartCoroutine(dlg2.WaitForHide());
-			if (dlg2.ReturnValue != null && (int)dlg2.ReturnValue == (int)UiMessageBox.Result.No)
+			if (dlg2.ReturnValue != null && (int)dlg2.ReturnValue == (int)UiMessageBox.QuestionResult.No)
 				yield break;
 		}
 

@@ -4,16 +4,6 @@ using System.Linq;
 using Common.Logging;
 using Common.Logging.Configuration;
 using PathologicalGames;
-using UI2DSprite = GameUnityInterface.UI2DSprite;
-using UI2DSpriteAnimation = GameUnityInterface.UI2DSpriteAnimation;
-using UITable = GameUnityInterface.UITable;
-using UISprite = GameUnityInterface.UISprite;
-using UITexture = GameUnityInterface.UITexture;
-using UILabel = GameUnityInterface.UILabel;
-using UIPanel = GameUnityInterface.UIPanel;
-using UITweener = GameUnityInterface.UITweener;
-using UIAnimation = GameUnityInterface.UIAnimation;
-using UIButton = GameUnityInterface.UIButton;
 using UnityEngine;
 
 public class GameResourceEntry 

@@ -6,16 +6,6 @@ using Core.Utility;
 using Holoville.HOTween;
 using GameCommon;
 using GameCommon.Data;
-using UI2DSprite = GameUnityInterface.UI2DSprite;
-using UI2DSpriteAnimation = GameUnityInterface.UI2DSpriteAnimation;
-using UITable = GameUnityInterface.UITable;
-using UISprite = GameUnityInterface.UISprite;
-using UITexture = GameUnityInterface.UITexture;
-using UILabel = GameUnityInterface.UILabel;
-using UIPanel = GameUnityInterface.UIPanel;
-using UITweener = GameUnityInterface.UITweener;
-using UIAnimation = GameUnityInterface.UIAnimation;
-using UIButton = GameUnityInterface.UIButton;
 
 
 [AddComponentMenu("Scripts/Game/Skill/BulletClearSkill")]

@@ -1,14 +1,11 @@
 using Core;
-using Core.Unity;
 using Core.Utility;
 using Newtonsoft.Json;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Template;
 using TypeAlias;
 using UnityEngine;
-using Logger = Lumberjack.Logger;
 
 public class TextSpine : MonoBehaviour
 {

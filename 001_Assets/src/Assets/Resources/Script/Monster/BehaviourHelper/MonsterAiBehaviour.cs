@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using GameCommon.Data;
-using LitJson;
 using TemplateTable;
 using TemplateTable.Json;
 using TrackableData;

@@ -1,5 +1,4 @@
 using System.Collections;
-using Common.Utils;
 using UnityEngine;
 
 [AddComponentMenu("Scripts/Game/Bullet/BulletTargetableType")]

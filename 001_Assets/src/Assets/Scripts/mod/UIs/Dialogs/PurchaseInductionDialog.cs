@@ -6,7 +6,6 @@ using GameCommon.Data;
 using GameCommon.Model;
 using UnityEngine;
 using TemplateTable;
-using Framework;
 using Core.Utility;
 
 public class PurchaseInductionDialog : UiDialog

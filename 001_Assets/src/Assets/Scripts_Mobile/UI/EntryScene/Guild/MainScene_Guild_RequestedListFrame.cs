@@ -1,23 +1,16 @@
 using System.Linq;
 using UnityEngine;
 
-using DataResource = GameCommon.DataResource;
-using GameCommon.Map;
 using GameCommon.Message;
-using GameCommon.IO;
-using TemplateTable = GameCommon.TemplateTable;
 
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using Core.Message;
-using Core.Res;
-using Core.Tasking;
 using Core.Utility;
 using Data;
 using GameCommon;
 using GameCommon.Data;
-using LitJson;
 
 public class MainScene_Guild_RequestedListFrame : MonoBehaviour
 {

@@ -6,7 +6,6 @@ using Core.Utility;
 using GameCommon;
 using GameCommon.Data;
 using GameCommon.Message;
-using GameCommon.Unity;
 using GameCommon.Utility;
 
 public class MainScene_Guild_Tab_GuildManagement : TabPage

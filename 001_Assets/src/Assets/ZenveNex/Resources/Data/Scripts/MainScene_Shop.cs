@@ -2,10 +2,10 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using LitJson;
 using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
+using Core.Utility;
 
 public class MainScene_Shop : PageItem
 {

@@ -25,7 +25,7 @@ public class TweenUpdateObject<T>
 }
 
 #if !DOTWEEN
-public static class TweenUtility
+public static partial class TweenUtility
 {
     private static int _tweenId = 0;
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Holoville.HOTween;
+using Core.Utility;
 
 public class EndlessPowerUpBar : MonoBehaviour
 {

@@ -2,6 +2,7 @@ using UnityEngine;
 using GameCommon;
 using GameCommon.Data;
 using GameCommon.Message;
+using Core.Utility;
 
 public class EndlessGuildLeagueConditionDialog : UiDialog
 {	

@@ -5,6 +5,7 @@ using UnityEngine;
 using GameCommon;
 using GameCommon.Data;
 using GameCommon.Message;
+using Core.Utility;
 
 public class EndlessViewDetailDialog : UiDialog
 {

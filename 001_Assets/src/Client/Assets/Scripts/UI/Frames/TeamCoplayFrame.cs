@@ -9,10 +9,8 @@ using GameCommon.Model;
 using Core.Utility;
 using UnityEngine;
 using Data;
-using GameCommon.Tracking;
 using TemplateTable;
-using TutorialToolkit;
-using Logger = Core.Logger;
+using static TutorialToolkit;
 
 public class TeamCoplayFrame : MonoBehaviour
 {

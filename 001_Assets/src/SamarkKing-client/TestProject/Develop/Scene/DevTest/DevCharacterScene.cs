@@ -1,7 +1,5 @@
 using System.Collections;
-using Core.Unity;
 using Core.Utility;
-using GameCommon.Graphics;
 using UnityEngine;
 
 public class DevCharacterScene : SceneObject

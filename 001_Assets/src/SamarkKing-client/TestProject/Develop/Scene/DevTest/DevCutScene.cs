@@ -1,5 +1,3 @@
-using Core.Unity;
-using GameCommon.Graphics;
 using UnityEngine;
 
 /**

@@ -1,11 +1,8 @@
 using System;
 using GameCommon.Data;
 using UnityEngine;
-using GameCommon.Graphics;
 using System.Linq;
 using System.Collections.Generic;
-using Core.Resource;
-using Core.Unity;
 
 /**
  * 개발자 테스트 모드 씬

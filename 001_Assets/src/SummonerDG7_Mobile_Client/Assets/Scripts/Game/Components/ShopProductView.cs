@@ -7,9 +7,9 @@ using Core.Utility;
 using GameCommon;
 using GameCommon.Data;
 using GameCommon.Message;
-using GameCommon.Message.Messages;
 using GameCommon.Model;
 using UnityEngine;
+using ModalResult = UiMessageBox.QuestionResult;
 
 public class ShopProductView : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using Nrg;
 using GameCommon;
 using GameCommon.Data;
 using GameCommon.Message;

@@ -7,6 +7,7 @@ using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
 using UnityEngine;
+using ModalResult = UiMessageBox.QuestionResult;
 
 public static class ShopTaskProcessor
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Arena;
 using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
@@ -642,7 +641,7 @@ public class MainScene_Character_Transcend : TabPage
 				Nls.Str("경고"), UiMessageBox.QuestionType.YesNo);
 
 			yield return StartCoroutine(dlg.WaitForHide());
-			if (dlg.ReturnValue != UiMessageBox.QuestionResult.Yes)
+			if (!object.Equals(dlg.ReturnValue, UiMessageBox.QuestionResult.Yes))
 				yield break;
 		}
 		

@@ -1,10 +1,7 @@
-using Core.Unity.Extension;
 using GameCommon;
 using GameCommon.Data;
 using GameCommon.Message;
-using Communicator = Communicator.Communicator;
 #if !DEPLOY
-using Core.DebugUtility;
 #endif
 
 public class MyPageDialog : UiDialog {

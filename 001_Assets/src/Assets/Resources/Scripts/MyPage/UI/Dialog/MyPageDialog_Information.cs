@@ -1,17 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Core.Unity.Extension;
 using Core.Utility;
 using UnityEngine;
-using Core.DebugUtility;
-using Core.Net;
-using Core.Utils;
 using GameCommon;
 using GameCommon.Data;
 using GameCommon.Message;
-using GameCommon.Unity.Data;
-using Communicator = Communicator.Communicator;
 
 public class MyPageDialog_Information : TabPage {
 	public UILabel AccountLabel;

@@ -32,7 +32,7 @@ public class MainScene_Character_Dev : TabPage
             SoulStoneInventory.gameObject.SetActive(false);
 
         Inventory.Bind(OnItemSelected, OnItemShown, false, true);
-        Inventory.SortDropDown.SetValue((int)InventorySortOrder.Rarity, "InventorySortValue_Dev");
+        Inventory.SortDropDown.SetValue((int)Data.ItemSort.Criteria.Rarity, "InventorySortValue_Dev");
     }
     public override void OnPageHide(bool onDestroy)
     {

@@ -3,7 +3,6 @@ using Core;
 using Core.Utility;
 using GameCommon.Data;
 using GameCommon.Model;
-using GameMain.GlobalManager;
 using UnityEngine;
 
 public class TutorialTutor_Main_Raise : TutorialTutor_Main_Base

@@ -1,12 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Bridge;
 using Core.Utility;
 using Facebook.Unity;
 using GameCommon.Data;
 using GameCommon.Message;
-using Network;
 using UnityEngine;
 using Nls = Core.Utility.Nls;
 

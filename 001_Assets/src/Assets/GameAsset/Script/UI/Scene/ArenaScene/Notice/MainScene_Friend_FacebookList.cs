@@ -2,12 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Bridge;
 using Core.Utility;
 using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
-using Network;
 using UnityEngine;
 using Nls = Core.Utility.Nls;
 

@@ -5,7 +5,6 @@ using Core.Utility;
 using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
-using Network;
 using UnityEngine;
 using Nls = Core.Utility.Nls;
 

@@ -305,7 +305,7 @@ public class MainScene_Adventure_Endless_IndividualDivision : TabPage
 
 	private IEnumerator ShowLeaguePlacement()
 	{
-		if (G.MainContext.TutorialSequenceId != TutorialSequence.None)
+		if (G.MainContext.TutorialSequenceId != TutorialSequenceId.None)
 			yield break;
 
 		// 이번 주에 리그 배치 화면을 보여줬는지 확인

@@ -85,7 +85,7 @@ public class MainScene_Adventure_Event_RankingList : TabPage
 
 		yield return StartCoroutine(dlg.WaitForHide());
 
-		if (dlg.ReturnValue != null && (GameCommon.DialogResult)dlg.ReturnValue != GameCommon.DialogResult.Ok)
+		if (dlg.ReturnValue != null && (UiMessageBox.QuestionResult)dlg.ReturnValue != UiMessageBox.QuestionResult.Yes)
 			yield break;
 
 		FriendTaskProcessor.VisitFriend(playData.Uid);

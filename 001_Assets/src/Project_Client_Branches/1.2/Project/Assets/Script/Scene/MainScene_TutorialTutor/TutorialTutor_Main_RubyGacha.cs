@@ -1,12 +1,9 @@
 using System.Collections;
 using System.Linq;
-using Common.Utility;
 using Core;
 using Core.Utility;
 using GameCommon.Data;
 using GameCommon.Model;
-using GameCommon.Rule;
-using Lumberjack.Domain;
 using UnityEngine;
 
 

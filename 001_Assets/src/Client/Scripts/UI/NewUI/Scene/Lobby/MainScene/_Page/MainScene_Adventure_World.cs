@@ -236,7 +236,7 @@ public class MainScene_Adventure_World : PageItem
 
         if (showRankUpNudgeMoment)
         {
-            if(G.MainContext.TutorialSequenceId == TutorialToolkit.TutorialSequenceIds.Invalid && !nudgeMomentDone)
+            if(G.MainContext.TutorialSequenceId == TutorialSequenceId.Invalid && !nudgeMomentDone)
                 G.NudgeManager.ShowMessage(NudgeManager.MomentType.AfterRankUp);
 
             nudgeMomentDone = true;
@@ -244,7 +244,7 @@ public class MainScene_Adventure_World : PageItem
 
         if (G.MainContext.LastGameDefeatedAndNeedToShowMessage)
         {
-            if (G.MainContext.TutorialSequenceId == TutorialToolkit.TutorialSequenceIds.Invalid && !nudgeMomentDone)
+            if (G.MainContext.TutorialSequenceId == TutorialSequenceId.Invalid && !nudgeMomentDone)
                 G.NudgeManager.ShowMessage(NudgeManager.MomentType.StageAfterDefeat);
 
             nudgeMomentDone = true;
@@ -253,7 +253,7 @@ public class MainScene_Adventure_World : PageItem
 
         if (G.MainContext.LastGameDoneAndNeedToShowMessage)
         {
-            if (G.MainContext.TutorialSequenceId == TutorialToolkit.TutorialSequenceIds.Invalid && !nudgeMomentDone)
+            if (G.MainContext.TutorialSequenceId == TutorialSequenceId.Invalid && !nudgeMomentDone)
                 G.NudgeManager.ShowMessage(NudgeManager.MomentType.StageAfterGame);
 
             nudgeMomentDone = true;

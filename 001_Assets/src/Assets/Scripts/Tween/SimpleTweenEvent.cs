@@ -1,0 +1,2 @@
+// Called when a tween of a SimpleAnimationSequence completes.
+public delegate void SimpleTweenEvent();

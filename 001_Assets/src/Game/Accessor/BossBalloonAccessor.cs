@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class BossBalloonAccessor : MonoBehaviour
+{
+    public UISprite Bg;
+    public UILabel Label;
+}
