@@ -393,7 +393,7 @@ public static class G
 		_newlyCollectedCardList.Clear();
 	}
 
-	public static IEnumerator ShowAcquiredItemsInfo(bool showCutSceneOnly, IList<Goods> itemList = null)
+	public static IEnumerator ShowAcquiredItemsInfo(bool showCutSceneOnly = false, IList<Goods> itemList = null)
 	{
 		// 이미 보상 보여주는 중일 경우 스크립트로 보여주지 않는다.
 		var alreadyDlg = UiManager.GetModalHandle<CharacterRewardDialog>(); 

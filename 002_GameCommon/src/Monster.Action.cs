@@ -227,6 +227,7 @@ namespace GameCommon.Data
 	{
 		public Vector3f Direction;
 		public float Duration;
+		public bool CounterClockwise;
 	}
 
 	public class SummonSequenceItem

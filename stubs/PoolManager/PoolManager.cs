@@ -110,6 +110,11 @@ namespace PathologicalGames
             }
         }
 
+        public Transform Spawn(string prefabName)
+        {
+            return Spawn(prefabs[prefabName]);
+        }
+
         public Transform Spawn(Transform prefab)
         {
             return Spawn(prefab, Vector3.zero, Quaternion.identity, null);

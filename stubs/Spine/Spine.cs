@@ -300,6 +300,11 @@ namespace Spine
             return Slots.Find(s => s.Data.Name == slotName);
         }
 
+        public Bone FindBone(string boneName)
+        {
+            return _bones.Find(b => b.data.Name == boneName);
+        }
+
         public void SetSkin(string skinName)
         {
             _skin = skinName;

@@ -32,6 +32,7 @@ namespace UnityEngine
         public float startSize { get; set; } = 1f;
         public float startSpeed { get; set; } = 5f;
         public float startRotation { get; set; }
+        public Color startColor { get; set; } = Color.white;
 
         public float time
         {

@@ -9,7 +9,7 @@ using GameCommon.Model;
 
 namespace Data
 {
-	public static class UserSort
+	public static partial class UserSort
 	{
 		#region Nested types
 
@@ -30,6 +30,8 @@ namespace Data
 			CharacterAttackPower = 110,
 			Npc = 120,
 			CoplayBonus = 130,
+			Connection = 140, GamePointRequest = 150, GamePointSend = 160, Level = 170, LoginRecentOrder = 180, LoginOldOrder = 190, StageLow = 200,
+			StageHigh = 210, NicknameLow = 220, NicknameHigh = 230, BestFriend = 240, PowerHigh = 250, PowerLow = 260,
 		}
 
 		#endregion

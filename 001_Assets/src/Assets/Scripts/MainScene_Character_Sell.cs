@@ -53,7 +53,7 @@ public class MainScene_Character_Sell : TabPage
         if (SoulStoneInventory.gameObject.activeSelf) 
             SoulStoneInventory.gameObject.SetActive(false);
 
-        Inventory.Bind(OnItemSelected, OnItemShown, hideUsedItems: false, showMedal: true);
+        Inventory.Bind(OnItemSelected, OnItemShown, false, true);
         Inventory.SortDropDown.SetValue((int)Data.ItemSort.Criteria.Cost, "InventorySortValue_Sell");
 
         if (parameter != null)

@@ -611,7 +611,7 @@ public class MainScene_Character_Raise : TabPage
             UiDialogHandle dlg = UiMessageBox.ShowQuestionBox(message, Nls.Str("경고"), UiMessageBox.QuestionType.YesNo);
             yield return StartCoroutine(dlg.WaitForHide());
             
-            if (dlg.ReturnValue != (int)UiMessageBox.QuestionResult.No)
+            if (dlg.ReturnValue == null || (int)dlg.ReturnValue != (int)UiMessageBox.QuestionResult.Yes)
             {
                 yield break;
             }

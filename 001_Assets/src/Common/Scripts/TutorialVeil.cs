@@ -124,7 +124,7 @@ public class TutorialVeil : MonoBehaviour
         }
     }
 
-    public void Hide(float duration, System.Action completeAction = null)
+    public void Hide(float duration = 0f, System.Action completeAction = null)
     {
         if (duration <= 0f)
         {

@@ -255,7 +255,7 @@ public class TutorialTutor_Game : TutorialTutor
                 {
                     if (_dropBuffItem == null)
                     {
-                        _dropBuffItem = BuffItemDrop.Spawn(GameController, name, monster.Position, 0.0f, autoMerge: false);
+                        _dropBuffItem = BuffItemDrop.Spawn(GameController, name, monster.Position, 0.0f, false);
                     }
                 };
 

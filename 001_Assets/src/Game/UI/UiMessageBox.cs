@@ -53,7 +53,7 @@ public class UiMessageBox : UiDialog
     }
 
     public static UiDialogHandle ShowQuestionBox(string message, string caption, QuestionType type = QuestionType.YesNo,
-        Action<QuestionResult> callback = null, string[] buttonTexts = null)
+        Action<QuestionResult> callback = null, params string[] buttonTexts)
     {
         QuestionResult[] results;
         string[] texts;
@@ -72,12 +72,17 @@ public class UiMessageBox : UiDialog
                 texts = new[] { Core.Utility.Nls.Str("예"), Core.Utility.Nls.Str("아니오") };
                 break;
         }
+        // Given texts name the buttons from the first (a single one names the positive button).
+        for (var i = 0; buttonTexts != null && i < buttonTexts.Length && i < texts.Length; ++i)
+        {
+            texts[i] = buttonTexts[i];
+        }
         return Show(new Argument
         {
             Message = message,
             Caption = caption,
             Results = results,
-            ButtonTexts = buttonTexts ?? texts,
+            ButtonTexts = texts,
             Callback = callback,
         });
     }

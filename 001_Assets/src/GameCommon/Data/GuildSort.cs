@@ -3,7 +3,7 @@ using GameCommon.Message;
 using UnityEngine;
 
 namespace Data {
-    public static class GuildMemberSort {
+    public static partial class GuildMemberSort {
         #region 정렬 기준
 
         public enum Criteria {
@@ -23,7 +23,9 @@ namespace Data {
 
             RegisterTime = 70,
 
-            League = 80
+            League = 80,
+
+            Role = 90, Level = 100, Tower = 110, ContributionMax = 120, ContributionDailyMax = 130, LastCheckIn = 140
         }
 
         #endregion
@@ -40,7 +42,8 @@ namespace Data {
             Compare_UserLevel,
             Compare_Contribution,
             Compare_RegisterTime,
-            Compare_League
+            Compare_League,
+            Compare_Role, Compare_UserLevel, Compare_League, Compare_Contribution, Compare_DailyContribution, Compare_OnlineTime
         };
 
         public static int Compare_Base(GuildMemberDigest x, GuildMemberDigest y) {
@@ -174,7 +177,7 @@ namespace Data {
         }
     }
 
-    public static class GuildSort {
+    public static partial class GuildSort {
         #region 정렬 기준
 
         public enum Criteria
@@ -182,6 +185,7 @@ namespace Data {
             None,
 
             LevelDescending = 10,
+            OpenStatus = 20,
         }
 
         /// <summary>
@@ -190,6 +194,7 @@ namespace Data {
         public static Comparison<GuildDigestData>[] Comparisons = new Comparison<GuildDigestData>[] {
             Compare_None,
             Compare_LevelDescending,
+            Compare_OpenStatus,
             Compare_LevelAscending,
         };
         #endregion

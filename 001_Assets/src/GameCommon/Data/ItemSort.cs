@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using GameCommon.Data;
 using GameCommon.Model;
 
@@ -68,26 +67,29 @@ namespace Data
             return (itemY != null && itemY.IsProtected).CompareTo(itemX != null && itemX.IsProtected);
         }
 
-        public static Comparison<KeyValuePair<int, UserItem>> GetComparison(Criteria criteria)
+        // Compares inventory item ids by the items' values.
+        public static Comparison<int> GetComparison(Criteria criteria)
         {
             var compare = GetItemComparison(criteria);
             return (x, y) =>
             {
                 int result;
-                if (!CheckParameter(x.Key, y.Key, out result))
+                if (!CheckParameter(x, y, out result))
                 {
                     return result;
                 }
-                if (x.Value == null || y.Value == null)
+                var itemX = G.Uc != null ? G.Uc.GetItem(x) : null;
+                var itemY = G.Uc != null ? G.Uc.GetItem(y) : null;
+                if (itemX == null || itemY == null)
                 {
-                    return (x.Value == null).CompareTo(y.Value == null);
+                    return (itemX == null).CompareTo(itemY == null);
                 }
-                result = compare(x.Value, y.Value);
+                result = compare(itemX, itemY);
                 if (result == 0 && criteria != Criteria.Id)
                 {
-                    result = x.Value.CharacterId.CompareTo(y.Value.CharacterId);
+                    result = itemX.CharacterId.CompareTo(itemY.CharacterId);
                 }
-                return result != 0 ? result : x.Key.CompareTo(y.Key);
+                return result != 0 ? result : x.CompareTo(y);
             };
         }
 

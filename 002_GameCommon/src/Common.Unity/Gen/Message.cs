@@ -546,6 +546,7 @@ namespace GameCommon.Message {
 	[TypeAlias]
 	public class PqContributeToGuild : Core.Message.MessageBase 
 	{
+		public enum ErrorCode { Success = 0 }
 		[ProtoMember(1)] 
 		public GameCommon.Data.Goods Goods;
 

@@ -12,6 +12,15 @@ namespace Core.Utility
         }
     }
 
+    public static class StringExtensions
+    {
+        // "{0}s".Format(x): string.Format with the text as the format.
+        public static string Format(this string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+    }
+
     public static class EnumerableExtensions
     {
         // One item as a sequence.

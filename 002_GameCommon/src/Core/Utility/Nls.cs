@@ -29,6 +29,18 @@ namespace Core.Utility
             return name;
         }
 
+        // An enum value shown in a list of one kind ("Item", "Guild", ...): keyed "@Prefix.Name", else as Str(value).
+        public static string Str(Enum value, string prefix)
+        {
+            if (value == null || string.IsNullOrEmpty(prefix))
+                return Str(value);
+            var table = DefaultTranslationTable;
+            string text;
+            if (table != null && table.Table.TryGetValue(TranslationTable.GetKeyHash("@" + prefix + "." + GetName(value)), out text) && text != null)
+                return text;
+            return Str(value);
+        }
+
         static string GetName(Enum value)
         {
             foreach (var field in value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static))
@@ -56,6 +68,11 @@ namespace Core.Utility
         public static string Str(this Enum value)
         {
             return global::Core.Utility.Nls.Str(value);
+        }
+
+        public static string Str(this Enum value, string prefix)
+        {
+            return global::Core.Utility.Nls.Str(value, prefix);
         }
 
         public static string Nls(this string text)

@@ -55,9 +55,15 @@ namespace GameCommon.Data
             return (int)category * range + data;
         }
 
-        public static int GetData(int id)
+        public static int GetData(this int id)
         {
             return id % DataRangeOfId(id);
+        }
+
+        public static int GetActiveSkillId(this int characterId)
+        {
+            var character = Character.Table == null ? null : Character.Table.TryGet(characterId);
+            return character == null ? 0 : character.ActiveSkillId;
         }
 
         public static int MakeUserLevelId(int level)

@@ -38,6 +38,11 @@ namespace GameCommon.Data
             get { return Monster.Table.TryGet(MonsterId); }
         }
 
+        [JsonIgnore] public Goods FinderReward { get { return GetReward(FriendRaidRewardType.Finder); } }
+        [JsonIgnore] public Goods ContributionReward { get { return GetReward(FriendRaidRewardType.Contribution); } }
+        [JsonIgnore] public Goods FinisherReward { get { return GetReward(FriendRaidRewardType.Finisher); } }
+        [JsonIgnore] public Goods ParticipantReward { get { return GetReward(FriendRaidRewardType.Participant); } }
+
         public int GetMaxPlayCount(TrackableUserContext uc)
         {
             return MaxPlayCount;

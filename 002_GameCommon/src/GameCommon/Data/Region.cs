@@ -25,11 +25,13 @@ namespace GameCommon.Data
         public float MascotPosY;
         public DayOfWeek[] OpenDays;
         public Goods[] ClearRewards;
-        // The rank-up rewards of clearing the region.
+        // The rank-up rewards of clearing the region, and the goods posted on reaching RewardRank.
         [Ref(typeof(Character), false)]
         public int RewardCid;
         public int RewardRuby;
         public int RewardStamina;
+        public Goods RewardGoods;
+        public int RewardRank;
 
         public static RegionTable Table;
 
@@ -59,6 +61,21 @@ namespace GameCommon.Data
             get { return Type == RegionType.Normal ? this : Table.Values.FirstOrDefault(r => r.Type == RegionType.Normal && r.OrdinalNumber == OrdinalNumber); }
         }
 
+        // A normal or superior region past the last one of its kind (GameRule NormalRegionMaxId,
+        // SuperiorRegionMaxId) or without stages is still in preparation, except in developer mode.
+        public bool IsLock(bool developerMode)
+        {
+            if (developerMode)
+                return false;
+            if (Stages.Length == 0)
+                return true;
+            if (Type == RegionType.Normal)
+                return GameRule.Data.NormalRegionMaxId > 0 && Id > GameRule.Data.NormalRegionMaxId;
+            if (Type == RegionType.Superior)
+                return GameRule.Data.SuperiorRegionMaxId > 0 && Id > GameRule.Data.SuperiorRegionMaxId;
+            return false;
+        }
+
         // Normal and superior regions open in order: the one before of the same type must be cleared up to its
         // last stage. Every region needs the user's rank to reach RequiredRank.
         public bool IsEnterable(TrackableUserContext uc, int clearedMaxStage, bool developerMode)
@@ -73,6 +90,11 @@ namespace GameCommon.Data
             if (previous == null || previous.Stages.Length == 0)
                 return true;
             return clearedMaxStage >= previous.Stages[previous.Stages.Length - 1].Id;
+        }
+
+        public string ToLocaleString()
+        {
+            return Nls.Str(Name ?? string.Empty);
         }
 
         // Open on this day of the week (service time); no open days means open every day.

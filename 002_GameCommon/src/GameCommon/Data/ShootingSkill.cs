@@ -9,6 +9,9 @@ namespace GameCommon.Data
         public int Id;
         public string Name;
         public string Description;
+        // The form shot normally, and the one of a shifted class (null when it has none).
+        public IClassShootingForm MainShootingForm;
+        public IClassShootingForm SubShootingForm;
 
         public static ShootingSkillTable Table;
     }

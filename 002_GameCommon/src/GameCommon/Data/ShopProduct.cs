@@ -44,6 +44,11 @@ namespace GameCommon.Data
         public int BuyCountLimitAtOneTime;
         public int VipPoint;
         public short VipLevel;
+        // The product's place on its sale stand, and whether the stand offers it at all.
+        public int StandOrder;
+        public bool OnSale = true;
+        // The row the product refers to (a gacha product's character class, ...), 0 for none.
+        public int ReferenceId;
 
         public static ShopProductTable Table;
 
@@ -88,6 +93,20 @@ namespace GameCommon.Data
             return PackageItems ?? new Goods[0];
         }
 
+        public bool IsGacha()
+        {
+            switch (Type)
+            {
+                case ShopProductType.RubyGacha:
+                case ShopProductType.FameGacha:
+                case ShopProductType.GachaMedal:
+                case ShopProductType.FameGachaDiscount:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
         public string GetDescription() { return Description ?? string.Empty; }
         public string GetSubDescription() { return SubDescription ?? string.Empty; }
         public string GetDetailDescription() { return DetailDescription ?? string.Empty; }
@@ -106,5 +125,10 @@ namespace GameCommon.Data
 
     public class ShopProductTable : TemplateTable<int, ShopProduct>
     {
+        // The products the stand offers, in their stand order.
+        public ShopProduct[] GetAvailableProducts(SaleStandType saleStand)
+        {
+            return Values.Where(p => p.SaleStand == saleStand && p.OnSale).OrderBy(p => p.StandOrder).ThenBy(p => p.Id).ToArray();
+        }
     }
 }

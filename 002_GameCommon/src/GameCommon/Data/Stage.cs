@@ -36,8 +36,10 @@ namespace GameCommon.Data
         public Goods[] ClearRewards;
         public Goods[] HordeWaveRewards;
         public Goods HordeClearReward;
-        public StageMonsterBuffType[] BuffBox;
-        public StageMonsterBuffType[] BossBuffBox;
+        // The buffs the stage gives its monsters, and the buff boxes of its waves (the boss wave's own, if any).
+        public StageMonsterBuffType[] MonsterBuffs;
+        public BuffBox BuffBox;
+        public BuffBox BossBuffBox;
 
         public static StageTable Table;
 
@@ -135,12 +137,17 @@ namespace GameCommon.Data
 
         bool HasBuff(StageMonsterBuffType type)
         {
-            return (BuffBox != null && BuffBox.Contains(type)) || (BossBuffBox != null && BossBuffBox.Contains(type));
+            return MonsterBuffs != null && MonsterBuffs.Contains(type);
         }
 
-        public int GetRequiredPlayTime()
+        // The play time within which a clear earns the grade: GradeTimeLimit (seconds) holds the limits from
+        // the Excellent grade down; null for a grade without one.
+        public TimeSpan? GetRequiredPlayTime(UserStageGrade grade)
         {
-            return RequiredPlayTime;
+            var index = (int)UserStageGrade.Excellent - (int)grade;
+            if (GradeTimeLimit == null || index < 0 || index >= GradeTimeLimit.Length)
+                return null;
+            return TimeSpan.FromSeconds(GradeTimeLimit[index]);
         }
 
         public string GetFullName()

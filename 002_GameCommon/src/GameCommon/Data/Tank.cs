@@ -4,7 +4,8 @@ using TemplateTable;
 
 namespace GameCommon.Data
 {
-    // A tank row: its stats per tank level (StatTables[level][stat]).
+    // A tank row: its stats per tank level (StatTables[level][stat]); the stat getters (GetTankArmor, ...)
+    // are TankSkillExtensions in the client.
     public class Tank
     {
         [EidCategory(EidHelper.Category.Tank)]
@@ -12,12 +13,15 @@ namespace GameCommon.Data
         public string Name;
         public string MainDescription;
         public string SubDescription;
+        public string TeamPageDescription;
         public bool Enable;
         public int Price;
         public int[] RaisePrice;
         public int FreeRequiredUserLevel;
         public int[] RaiseRequiredUserLevel;
         public Dictionary<TankStatType, float>[] StatTables;
+        // The tank's skill in battle, or null (its level is the SkillLevel stat).
+        public TankSkill Skill;
 
         public static TankTable Table;
 
@@ -29,17 +33,6 @@ namespace GameCommon.Data
             float value;
             return stats != null && stats.TryGetValue(statType, out value) ? value : 0f;
         }
-
-        public int GetSkillLevel(int level) { return (int)GetStatValue(level, TankStatType.SkillLevel); }
-        public float GetTankArmor(int level) { return GetStatValue(level, TankStatType.Armor); }
-        public float GetWaveHeal(int level) { return GetStatValue(level, TankStatType.WaveHeal); }
-        public float GetNearDamageReduce(int level) { return GetStatValue(level, TankStatType.NearDamageReduce); }
-        public float GetFarDamageReduce(int level) { return GetStatValue(level, TankStatType.FarDamageReduce); }
-        public float GetBigDamageReduce(int level) { return GetStatValue(level, TankStatType.BigDamageReduce); }
-        public float GetSmallDamageReduce(int level) { return GetStatValue(level, TankStatType.SmallDamageReduce); }
-        public float GetHpDrain(int level) { return GetStatValue(level, TankStatType.HpDrain); }
-        public float GetSkillDamageMultiplier(int level) { return GetStatValue(level, TankStatType.SkillDamageMultiplier); }
-        public float GetSkillCoolTimeReduce(int level) { return GetStatValue(level, TankStatType.SkillCoolTimeReduce); }
     }
 
     public class TankTable : TemplateTable<int, Tank>

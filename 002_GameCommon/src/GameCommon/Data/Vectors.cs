@@ -37,6 +37,9 @@ namespace GameCommon.Data
         }
 
         public override string ToString() { return string.Format("({0}, {1}, {2})", X, Y, Z); }
+
+        // The client adds table offsets to Unity positions (position + offset).
+        public static implicit operator UnityEngine.Vector3(Vector3f v) { return new UnityEngine.Vector3(v.X, v.Y, v.Z); }
     }
 
     [JsonConverter(typeof(Vector2iJsonConverter))]

@@ -2,6 +2,7 @@
 // changed copy, which the caller stores back so that the dictionary tracks the change.
 using System;
 using System.Linq;
+using Core.Utility;
 using GameCommon.Data;
 using ProtoBuf;
 
@@ -42,6 +43,16 @@ namespace GameCommon.Model
         public int[] Members
         {
             get { return new[] { Member0, Member1, Member2, Member3 }; }
+        }
+
+        public int MembersGet(int index)
+        {
+            return Members[index];
+        }
+
+        public int MembersIndexOf(int itemId)
+        {
+            return Array.IndexOf(Members, itemId);
         }
 
         public bool MembersContains(int itemId)
@@ -205,6 +216,28 @@ namespace GameCommon.Model
         public Goods Goods
         {
             get { return new Goods((GoodsType)Type, Value, ValueExtra); }
+        }
+
+        // The text the post box shows: the sender's comment, else what the comment type and value name.
+        public string GetComment()
+        {
+            if (!string.IsNullOrEmpty(Comment))
+                return Nls.Str(Comment);
+            switch (CommentType)
+            {
+                case PostCommentType.ShopProduct:
+                case PostCommentType.BuyShopProduct:
+                    var product = ShopProduct.Table == null ? null : ShopProduct.Table.TryGet(CommentValue);
+                    return product != null ? Nls.Format("{0} 구매 보상", Nls.Str(product.Name ?? string.Empty)) : Nls.Str("상품 구매 보상");
+                case PostCommentType.VipLevel:
+                    return Nls.Format("VIP {0} 달성 보상", CommentValue);
+                case PostCommentType.DailyJackpotKey:
+                    return Nls.Str("매일 지급되는 대박 상자 열쇠");
+                case PostCommentType.DailyQuickPlayTicket:
+                    return Nls.Str("매일 지급되는 빠른 플레이 티켓");
+                default:
+                    return SendReason == PostSendReason.Unknown ? Nls.Str("선물이 도착했습니다.") : Nls.Str(SendReason);
+            }
         }
     }
 

@@ -19,6 +19,7 @@ namespace GameCommon.Data
 		public CharacterElement Element;
 		public HashSet<CharacterTag> Tags;
 		public int Grade;
+		public const int MAX_STAR = 6;
 		public int ShootingLevel;
 		public int MaxLevel;
 		public int ExpTableId;

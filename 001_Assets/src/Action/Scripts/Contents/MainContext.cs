@@ -22,6 +22,7 @@ public class MainContext
 		FriendRaidList = 12,
 		FriendRaidEntrance = 13,
 		Endless = 14,
+		AdventureRegion = 15, // back to the world map with the played stage's (event) region open
 	}
 
 	public ReturnModeType ReturnMode;

@@ -172,7 +172,7 @@ public class Inventory : MonoBehaviour
 	}
 
 	public void Bind(Action<int> itemClicked, ItemShowDelegate itemShown,
-		bool removeVisible, bool sortItemIsUse)
+		bool removeVisible = false, bool sortItemIsUse = false)
 	{
 		ItemClicked = itemClicked;
 		ItemShown = itemShown;

@@ -196,10 +196,14 @@ namespace Data {
 
 		public string LocalPushTakeRubySubscriptionAlarmTime;
 		public string LocalPushHordeRankingEndAlarmTime;
+		public string GetLocalPushTitleTakeRubySubscription() { return Core.Utility.Nls.Str("매일 루비 수령"); }
+		public string GetLocalPushMessageTakeRubySubscription() { return Core.Utility.Nls.Str("오늘의 루비가 도착했습니다. 지금 받아 가세요!"); }
+		public string GetLocalPushMessageHordeRankingEnd() { return Core.Utility.Nls.Str("도전의 땅 랭킹이 곧 종료됩니다. 순위를 확인해 보세요!"); }
 
 		public string AdPopcornPromotionAdName;
 		public string GoogleAppReviewUrl;
 		public string IOSAppReviewUrl;
+		public string GetAppReviewUrl() { return Application.platform == RuntimePlatform.IPhonePlayer ? IOSAppReviewUrl : GoogleAppReviewUrl; }
 
 		public string WithdrawalTermsUrl;
 		public string WithdrawalTermsUrlGlobal;

@@ -589,6 +589,7 @@ namespace Data
             Fame = 10,
             LeaderEffect = 20,
             Skill = 30,
+            User = 40, Guild = 50, Nickname = 60,
         }
     }
 }

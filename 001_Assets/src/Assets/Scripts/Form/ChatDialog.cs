@@ -72,7 +72,7 @@ public class ChatDialog : UiDialog
 
 		OnChatChange();
 
-		StartCoroutine(G.ChatManager.ProcessUpdatePrivateChatRequests(callback: null, showToast: false));
+		StartCoroutine(G.ChatManager.ProcessUpdatePrivateChatRequests());
 
 		Accessor.MessageInput.selectionStart = 0;
 		var channelNumber = G.ChatManager.CurrentChannel.GetChannelNumber();
@@ -392,7 +392,7 @@ public class ChatDialog : UiDialog
 	IEnumerator ProcessGetPrivateChatRequests()
 	{
 		var arg = new ChatManager.PrivateChatRequestListData();
-		yield return StartCoroutine(G.ChatManager.ProcessUpdatePrivateChatRequests(arg, showToast: true));
+		yield return StartCoroutine(G.ChatManager.ProcessUpdatePrivateChatRequests(arg, forced: true));
 		// 해당 채널에 유저 초대하는 다이얼로그 활성화
 		UiDialogHandle dlg = G.UiManager.ShowModalRoot<PrivateChatConfirmDialog>(
 			new PrivateChatConfirmDialog.Argument()

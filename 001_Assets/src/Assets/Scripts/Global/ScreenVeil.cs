@@ -16,7 +16,7 @@ public class ScreenVeil : MonoBehaviour
             _root = null;
         }
     }
-    public void Create(Vector2i pos, Vector2i size, int type)
+    public void Create(Vector2i pos, Vector2i size, int type = 0)
     {
         if (_root != null)
         {

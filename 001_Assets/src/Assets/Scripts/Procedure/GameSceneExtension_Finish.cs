@@ -170,14 +170,14 @@ public static class GameSceneExtension_Finish
 
         AudioController.Play("Defeat");
 
-        UiDialogHandle dlg = G.UiManager.ShowModalRoot<GameSelectRewardDialog>(new GameSelectRewardDialog.Argument
+        UiDialogHandle rewardDlg = G.UiManager.ShowModalRoot<GameSelectRewardDialog>(new GameSelectRewardDialog.Argument
         {
             Rewards = gameScene.Rewards,
             RewardMores = gameScene.RewardMores,
             BuyMoreProductId = 0,
             Result = GameCommon.Message.GameResult.GameOver
         }, UiManager.ShowModalOption.None);
-        yield return gameScene.StartCoroutine(dlg.WaitForHide());
+        yield return gameScene.StartCoroutine(rewardDlg.WaitForHide());
 
         G.MainContext.LastGameDefeatedAndNeedToShowMessage = true;
 

@@ -26,12 +26,12 @@ public class SimpleAnimationSequence<T>
     private float _elapsedTime;
     private readonly bool _isFixedUpdate;
 
-    public SimpleAnimationSequence(Action<float, float, SimpleAnimationTween<T>> updateProperty, bool isFixedUpdate = false, int preloadCount = 1)
+    public SimpleAnimationSequence(Action<float, float, SimpleAnimationTween<T>> updateProperty, bool isFixedUpdate = false, int partCount = 1)
     {
         _updateProperty = updateProperty;
         _isFixedUpdate = isFixedUpdate;
 
-        for (var i = 0; i < preloadCount; i++)
+        for (var i = 0; i < partCount; i++)
         {
             TweenList.Add(new SimpleAnimationTween<T>());
         }

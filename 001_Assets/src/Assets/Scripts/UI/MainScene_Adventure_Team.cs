@@ -453,7 +453,7 @@ public class MainScene_Adventure_Team : PageItem {
 		float maxPercentDamage = Mathf.Ceil(table.BossMaxHp * GameRule.Data.QuickPlayFriendRaidAttackMaxPercent);
 		float maxRemainDamage = Mathf.Ceil(raidInstance.BossHp - (table.BossMaxHp * GameRule.Data.QuickPlayFriendRaidRequireHpPercent));
 		float damage = CalcFriendRaidDamage(G.MainContext.TeamId);
-		damage = GameRule.Data.GetFriendRaidAttackDamage((float)damage, (float)table.BossMaxHp);
+		damage = GameRule.Data.GetFriendRaidAttackDamage((float)damage, table.BossMaxHp);
 		if(damage > maxPercentDamage) {
 			damage = maxPercentDamage;
 			message = "\n" + Core.Utility.Nls.Format("(빠른전투로는 최대{0}의 피해만 입힐 수 있습니다)", string.Format("{0:0%}", GameRule.Data.QuickPlayFriendRaidAttackMaxPercent));

@@ -17,6 +17,7 @@ public class MainScene_Character : PageItem
     public GameObject SoulStoneNotice;
 
     private static int _lastTabIndex;
+    static GameCommon.Data.GameRule Data { get { return GameCommon.Data.GameRule.Data; } } // the GameRule.Data that the imported GameRule names (namespace Data would hide it)
 
     protected void OnEnable()
     {

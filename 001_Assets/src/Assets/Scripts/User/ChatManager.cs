@@ -856,7 +856,7 @@ public class ChatManager : MonoBehaviour
                     });
                     break;
                 default:
-                    UiMessageBox.ShowMessageBox(Nls.Str<ResultCode>(code), Nls.Str("오류"));
+                    UiMessageBox.ShowMessageBox(Nls.Str(code), Nls.Str("오류"));
                     break;
             }
             yield break;

@@ -878,11 +878,11 @@ public class GameControlHandler : GameControlListener
 		// 초기화 end
 
 		var panel = cutScene.GetComponent<UIPanel>();
-		TweenUtility.TweenTo(panel, "alpha", 1f, 0.2f, false, 0f, 1, LoopType.Restart, true, ignoreTimeScale: true);
+		TweenUtility.TweenTo(panel, "alpha", 1f, 0.2f, false, 0f, 1, LoopType.Restart, true, realTimeUpdate: true);
 		yield return _scene.StartCoroutine(CoroutineUtil.WaitForSecondsOnIndependentTimeScale(0.2f));
 
 		// 회전시키는 효과
-		TweenUtility.TweenTo(cutScene.EffectBg.transform, "localRotation", new Vector3(0, 0, -360), 12f, true, 0f, 1, LoopType.Restart, true, ignoreTimeScale: true);
+		TweenUtility.TweenTo(cutScene.EffectBg.transform, "localRotation", new Vector3(0, 0, -360), 12f, true, 0f, 1, LoopType.Restart, true, realTimeUpdate: true);
 
 		// 몬스터도 등장
 		var spine = cutScene.Model;
@@ -891,14 +891,14 @@ public class GameControlHandler : GameControlListener
 		{
 			targetScale *= monster.Descriptor.BossCutSceneScale;
 		}
-		TweenUtility.TweenTo(spine.transform, "localScale", targetScale, 0.1f, false, 0f, 1, LoopType.Restart, true, ignoreTimeScale: true);
+		TweenUtility.TweenTo(spine.transform, "localScale", targetScale, 0.1f, false, 0f, 1, LoopType.Restart, true, realTimeUpdate: true);
 		yield return _scene.StartCoroutine(CoroutineUtil.WaitForSecondsOnIndependentTimeScale(0.1f));
 
 		// 등장 후 옆으로 붙어서 커짐
 		var addPos = Vector3.right * 1280f;
-		TweenUtility.TweenTo(cutScene.NameBg.transform, "localPosition", addPos, 0.2f, true, 0f, 1, LoopType.Restart, true, EaseType.EaseOutExpo, ignoreTimeScale: true);
-		TweenUtility.TweenTo(cutScene.Warning.transform, "localPosition", addPos, 0.2f, true, 0f, 1, LoopType.Restart, true, EaseType.EaseOutExpo, ignoreTimeScale: true);
-		TweenUtility.TweenTo(cutScene.TextRoot.transform, "localPosition", addPos, 0.2f, true, 0f, 1, LoopType.Restart, true, EaseType.EaseOutExpo, ignoreTimeScale: true);
+		TweenUtility.TweenTo(cutScene.NameBg.transform, "localPosition", addPos, 0.2f, true, 0f, 1, LoopType.Restart, true, EaseType.EaseOutExpo, realTimeUpdate: true);
+		TweenUtility.TweenTo(cutScene.Warning.transform, "localPosition", addPos, 0.2f, true, 0f, 1, LoopType.Restart, true, EaseType.EaseOutExpo, realTimeUpdate: true);
+		TweenUtility.TweenTo(cutScene.TextRoot.transform, "localPosition", addPos, 0.2f, true, 0f, 1, LoopType.Restart, true, EaseType.EaseOutExpo, realTimeUpdate: true);
 		yield return _scene.StartCoroutine(CoroutineUtil.WaitForSecondsOnIndependentTimeScale(0.2f));
 
 		// Attack이 있는 경우에만 Attack하고 Idle로 돌아간다. (인간형 보스임)
@@ -916,8 +916,8 @@ public class GameControlHandler : GameControlListener
 		_scene.Controller.Party.SetBlockInput(false);
 
 		// 문도 사라짐
-		TweenUtility.TweenTo(spine.transform, "localScale", Vector3.one * 3f, 0.2f, false, 0f, 1, LoopType.Restart, true, ignoreTimeScale: true);
-		TweenUtility.TweenTo(panel, "alpha", 0f, 0.2f, false, 0f, 1, LoopType.Restart, true, ignoreTimeScale: true);
+		TweenUtility.TweenTo(spine.transform, "localScale", Vector3.one * 3f, 0.2f, false, 0f, 1, LoopType.Restart, true, realTimeUpdate: true);
+		TweenUtility.TweenTo(panel, "alpha", 0f, 0.2f, false, 0f, 1, LoopType.Restart, true, realTimeUpdate: true);
 		yield return _scene.StartCoroutine(CoroutineUtil.WaitForSecondsOnIndependentTimeScale(0.2f));
 
 		cutScene.gameObject.SetActive(false);

@@ -251,12 +251,12 @@ public class EventRegionDialog : UiDialog
         }
 
         // 탑 랭킹 아닌 원본
-        topListController.OnRankingListUpdate(data.TopRankings, startIndex:1);
+        topListController.OnRankingListUpdate(data.TopRankings, rankingStartFrom:1);
 
         // 원본 리스트 출력을 위해서 순위 데이터 변경 (ORIGINAL)
         var firstrank = data.MyRanking != null ? Math.Max(0, (int)data.MyRanking
                                                               - GameRule.Data.EventRegionRankShowCount/2) : 0;
-        ranksListController.OnRankingListUpdate(data.Rankings, startIndex:firstrank+1);
+        ranksListController.OnRankingListUpdate(data.Rankings, rankingStartFrom:firstrank+1);
     }
 
     public class RegionRankingData

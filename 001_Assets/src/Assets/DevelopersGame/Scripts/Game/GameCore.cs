@@ -81,7 +81,7 @@ public class GameCore : GameControlObject
         }
         if (G.Uc != null && G.GameContext.Members[4].CharacterId != 0)
         {
-            string coplayUid = G.GameContext.CoplayFriendUid;
+            int coplayUid = G.GameContext.CoplayFriendUid;
             if (G.Uc.Friends.ContainsKey(coplayUid))
             {
                 LeaderSkillItem[] leaderSkill2 = G.GameContext.Members[4].GetLeaderSkillItems();

@@ -663,8 +663,8 @@ public class PartyController : MonoBehaviour
 
             LeaderSkillItem[] leaderSkillItems = GetLeaderSkillItems(members, G.GameContext.CoplayType);
             Character[] characters = members.Select(m => m.CharacterDesc).ToArray();
-            int[] levels = members.Select(m => m.Level).ToArray();
-            int[] powerLevels = members.Select(m => m.PowerLevel).ToArray();
+            int[] levels = members.Select(m => (int)m.Level).ToArray();
+            int[] powerLevels = members.Select(m => (int)m.PowerLevel).ToArray();
             int[] awakeningDataList = members.Select(m => m.AwakeningData).ToArray();
             GameRule.AttackPowerItem[] attackPowerItems = GameRule.Data.GetAttackPowerItems(leaderSkillItems, characters, levels, powerLevels, awakeningDataList);
 

@@ -46,12 +46,12 @@ public class InAppPurchaseManager : MonoBehaviour
       return _iapStore != null ? _iapStore.GetStoreProductPrice(productId) : string.Empty;
     }
 
-    public void Purchase(int productId, Action onPurchased)
+    public void Purchase(int productId, Action onPurchased = null)
     {
         StartCoroutine(ProcessPurchase(productId, onPurchased));
     }
 
-    public IEnumerator ProcessPurchase(int productId, Action onPurchased)
+    public IEnumerator ProcessPurchase(int productId, Action onPurchased = null)
     {
         // 결제 중 대기 메시지 보여줌
         var handle = ShowLoadingDialog();

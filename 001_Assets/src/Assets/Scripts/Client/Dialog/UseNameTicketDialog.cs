@@ -109,7 +109,7 @@ public class UseNameTicketDialog : UiDialog
             var pr = call.Reply;
             if (pr != null)
             {
-                if (pr.Code == ResultCode.Ok)
+                if ((ResultCode)pr.Code == ResultCode.Ok)
                     UiMessageBox.ShowMessageBox(Nls.Str("사용 가능한 닉네임입니다!"), Nls.Str("닉네임 변경"));
             }
         }
@@ -123,7 +123,7 @@ public class UseNameTicketDialog : UiDialog
         {
             var call = new Communicator.Call(new PqUseNameTicket {NewName = name, PostId = _postId});
             yield return StartCoroutine(G.ChannelSend(call, SendOption.Normal));
-            if (call.Reply.Code == ResultCode.Ok)
+            if ((ResultCode)call.Reply.Code == ResultCode.Ok)
             {
                 UiMessageBox.ShowMessageBox(Nls.Str("닉네임이 변경되었습니다."), Nls.Str("닉네임 변경"));
 

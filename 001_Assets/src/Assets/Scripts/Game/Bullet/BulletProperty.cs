@@ -28,7 +28,7 @@ public class BulletProperty
     public int HealDropPointIncrease;	//获得能量左上角显示
     public string WeaponSoundType;
 
-    public BulletProperty(GameObject owner, CollisionLayer layer, CollisionLayer[] targetLayers)
+    public BulletProperty(GameObject owner, CollisionLayer layer, params CollisionLayer[] targetLayers)
     {
         Owner = owner;
         Layer = layer;

@@ -107,7 +107,7 @@ public class GameCharacter : GameControlObject
         _shootingForms[name] = shootingFormBehaviour;
     }
 
-    public void SetShootingSkill(int shootingSkillId, bool subForm)
+    public void SetShootingSkill(int shootingSkillId, bool subForm = false)
     {
         SetShootingSkillInternal(0, null);
 

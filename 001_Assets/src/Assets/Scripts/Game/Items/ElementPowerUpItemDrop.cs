@@ -29,9 +29,9 @@ public class ElementPowerUpItemDrop : BuffItemDrop
 
         if (UseEffect != null)
         {
-            foreach (var character in Controller.Party.GetCharacters())
+            foreach (var gameCharacter in Controller.Party.GetCharacters())
             {
-                ParticleUtil.Spawn(ParticleCategory.Skill,UseEffect, character.transform, "Near", true, true);
+                ParticleUtil.Spawn(ParticleCategory.Skill,UseEffect, gameCharacter.transform, "Near", true, true);
             }
         }
         if (DurationEffect != null)

@@ -140,7 +140,7 @@ public class ItemDrop : GameControlObject
         SpawnPoolUtil.Despawn("InGameObject", Tf);
     }
 
-    public void SetTarget(Transform target, float speed)
+    public void SetTarget(Transform target, float speed = 1f)
     {
         if (_target != null)
             return;

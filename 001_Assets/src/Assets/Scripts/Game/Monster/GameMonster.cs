@@ -76,7 +76,7 @@ public class GameMonster : GameControlObject
 
 	public CharacterElement Element
 	{
-		get { return EidHelper.GetElement(Cid); }
+		get { return (CharacterElement)EidHelper.GetElement(Cid); }
 	}
 
 	public bool IsDead
@@ -351,7 +351,7 @@ public class GameMonster : GameControlObject
 		StartCoroutine(ProcessDamaged(source, info));
 	}
 
-    public void TryDestroy(bool forceDie, bool dieTrigger, bool isDropItem, int hitState = 0,
+    public void TryDestroy(bool forceDie = false, bool dieTrigger = true, bool isDropItem = true, int hitState = 0,
 	    MonsterDeathAnimation deathAnimation = null)
 	{
 		if (forceDie && _reviveCount > 0)

@@ -94,7 +94,7 @@ public class ArmorBreakSkill : SkillBase
 
             if (DurationEffect != null)
             {
-                StartCoroutine(ParticleUtil.ProcessEveryEmitDuration(DurationEffect, _duration, () => ParticleUtil.Spawn(ParticleCategory.Skill, DurationEffect, tf, "Mid", isParent:true)));
+                StartCoroutine(ParticleUtil.ProcessEveryEmitDuration(DurationEffect, _duration, () => ParticleUtil.Spawn(ParticleCategory.Skill, DurationEffect, tf, "Mid", isChild:true)));
             } 
         }
     }

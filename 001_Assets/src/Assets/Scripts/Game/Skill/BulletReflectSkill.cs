@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using GameCommon.Data;
 
 using Random = UnityEngine.Random;
 

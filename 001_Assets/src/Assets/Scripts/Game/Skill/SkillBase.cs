@@ -8,7 +8,7 @@ using ShootingSkill = GameCommon.Data.ShootingSkill;
 ///     스킬의 기본 부모 클래스. 
 ///     쿨타임관리, 초기화, UI처리(사용버튼누를시)
 /// </summary>
-public class SkillBase : MonoBehaviour
+public partial class SkillBase : MonoBehaviour
 {
     /// <summary>
     ///     스킬 시전 범위가 있으면 여기에 이펙트 설정

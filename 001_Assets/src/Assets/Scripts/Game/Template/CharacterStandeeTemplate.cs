@@ -44,7 +44,7 @@ public class CharacterStandeeTemplate : UnityEngine.MonoBehaviour
         SetCharacter_Common(characterId, "Idle");
     }
 
-    public void SetCharacter(int characterId, short level, bool isLeader, bool isFriend)
+    public void SetCharacter(int characterId, short level, bool isLeader, bool isFriend = false)
     {
         var character = Character.Table[characterId];
         Accessor.LevelAndStar.SetActive(true);

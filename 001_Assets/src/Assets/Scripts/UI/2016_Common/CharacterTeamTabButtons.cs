@@ -12,7 +12,7 @@ public class CharacterTeamTabButtons : MonoBehaviour
     // 지금 현재는 하이라이팅된 상태
     private Color _selectedPress;
 
-    readonly static Color[] _normalColors = new[]
+    readonly static Color[] _normalColors = new Color[]
     {
         new Color32(50, 170,100, 255), // UnSelected
         new Color32(70, 220,125, 255), // 하이라이트
@@ -20,7 +20,7 @@ public class CharacterTeamTabButtons : MonoBehaviour
         new Color32(70, 220,125, 255) // 하이라이트
     };
 
-    readonly static Color[] _endlessColors = new[] 
+    readonly static Color[] _endlessColors = new Color[] 
     {
         new Color32( 60,125,175, 255), // UnSelected
         new Color32( 75,175,220, 255), // 하이라이트

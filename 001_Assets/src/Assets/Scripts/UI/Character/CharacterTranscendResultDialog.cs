@@ -101,7 +101,7 @@ public class CharacterTranscendResultDialog : UiDialog
         yield return StartCoroutine(ProcessTranscendAnimation());
 
         float statsMoveDuration = (_skipAnimationRequested) ? 0.4f : 1.0f;
-        TweenUtility.TweenTo(Accessor.StatsAfter.transform, "localPosition", new Vector3(430.0f, -41.0f), statsMoveDuration, easetype: EaseType.EaseOutExpo);
+        TweenUtility.TweenTo(Accessor.StatsAfter.transform, "localPosition", new Vector3(430.0f, -41.0f), statsMoveDuration, easeType: EaseType.EaseOutExpo);
 
         yield return new WaitForSeconds(statsMoveDuration);
 

@@ -30,7 +30,7 @@ public class PackageBuyResultDialog : UiDialog
         _accessor.TitleLabel.text = Nls.Format("{0} 구매 완료!", product.Name);
 
         // NPC 친구 업그레이드인 경우
-        if (product.Type == GoodsType.NpcUpgrade)
+        if (product.Type == ShopProductType.NpcUpgrade)
         {
             var npcName = "NPC";
             var npcUid = G.Uc.Friends.Keys.FirstOrDefault(Npc.IsNpcUid);
@@ -43,7 +43,7 @@ public class PackageBuyResultDialog : UiDialog
             _accessor.MessageLabel.text = Nls.Format("{0}가 업그레이드 되었습니다.", npcName) + "\n\n" + Nls.Str("친구 대기시간이 초기화되었습니다.");
         }
         // 빠른 전투 횟수 증가권의 경우
-        else if (product.Type == GoodsType.QuickPlayCountUp)
+        else if (product.Type == ShopProductType.QuickPlayBonus)
         {
             _accessor.Frame.height = 420;
             _accessor.MessageLabel.text = Nls.Format("{0}일동안 빠른 전투 일일 횟수가 {1}회 증가합니다.", product.PurchaseCoolTimeDays, product.GetValue(G.Uc.User.VipLevel));

@@ -393,7 +393,7 @@ public class ResourceManager : MonoBehaviour
         StartCoroutine(ProcessLoadAudioController(controllerName, dontDestroyOnLoad, onLoad));
     }
 
-    public IEnumerator ProcessLoadAudioController(string controllerName, bool dontDestroyOnLoad)
+    public IEnumerator ProcessLoadAudioController(string controllerName, bool dontDestroyOnLoad = false)
     {
         return ProcessLoadAudioController(controllerName, dontDestroyOnLoad, null);
     }
@@ -524,12 +524,13 @@ public class ResourceManager : MonoBehaviour
         }
     }
 
-    public IEnumerator ProcessLoadTexture2DAndSet(UITexture uiTexture, string id, bool useCache = false)
+    public IEnumerator ProcessLoadTexture2DAndSet(UITexture uiTexture, string id, bool useCache = false, bool makePixelPerfect = false)
     {
         var arg = new ResourceRequest<Texture2D>{ Id = id };
         yield return StartCoroutine(G.ResourceManager.ProcessLoadTexture2D(arg, useCache));
 
         uiTexture.mainTexture = arg.Result;
+        if (makePixelPerfect) uiTexture.MakePixelPerfect();
     }
 
     #endregion Texture2D
@@ -656,7 +657,7 @@ public class ResourceManager : MonoBehaviour
         return loader.Load(true);
     }
 
-    public static Tuple<object, object> LoadGameDataFile(string dataName, bool loadAdditional, string bundlePrefix, string resourcePrefix, string devPostfix)
+    public static Tuple<object, object> LoadGameDataFile(string dataName, bool withConv = true, string bundlePrefix = "Data_", string resourcePrefix = "", string devPostfix = null)
     {
         if (!string.IsNullOrEmpty(devPostfix))
         {
@@ -702,7 +703,7 @@ public class ResourceManager : MonoBehaviour
         }
 
         // NOTE: 추가 데이터를 로딩하지 않는 경우 mainData만 리턴한다.
-        if (!loadAdditional)
+        if (!withConv)
         {
             return Tuple.Create<object, object>(mainData, null);
         }

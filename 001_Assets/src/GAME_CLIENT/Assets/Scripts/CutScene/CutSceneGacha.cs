@@ -44,7 +44,14 @@ public partial class CutSceneGacha : CutSceneObject
         RubySingle,
         RubyMultiple,
         FameSingle,
-        FameMultiple
+        FameMultiple,
+        MedalGachaSingle,
+        MedalGachaMulti,
+        SingleAdd,
+        MultiAdd,
+
+        GachaSingle = RubySingle,
+        GachaMulti = RubyMultiple,
     }
 
     // camera
@@ -271,7 +278,8 @@ public partial class CutSceneGacha : CutSceneObject
     private bool IsMultipleTypeMachine()
     {
         return _machineType == GachaType.RubyMultiple ||
-               _machineType == GachaType.FameMultiple;
+               _machineType == GachaType.FameMultiple ||
+               _machineType == GachaType.MedalGachaMulti || _machineType == GachaType.MultiAdd;
     }
     
     private void SetCamera()

@@ -101,7 +101,7 @@ public class BuyShopProductDialog : UiDialog
   Accessor.BuyButton.gameObject.SetActive(true);
   Accessor.ContinueButton.gameObject.SetActive(false);
 
-  Utility.BindOnClick(Accessor.BuyButton, go => Hide(confirmed: true));
+  Utility.BindOnClick(Accessor.BuyButton, go => Hide(true));
  }
 
  void ShowFirstOrderBonus(ShopProduct product, Goods[] bonus, bool enableContinueButton)
@@ -120,7 +120,7 @@ public class BuyShopProductDialog : UiDialog
   var button = (enableContinueButton) ?
    Accessor.ContinueButton : Accessor.BuyButton;
 
-  Utility.BindOnClick(button, go => Hide(confirmed: true));
+  Utility.BindOnClick(button, go => Hide(true));
  }
 
  void SetPackageItems(Goods[] packageItems, BuyShopProductDialogSlotTemplateAccessor dummyItem = null)

@@ -85,7 +85,7 @@ public class MainScene_Character_Team : TabPage
         _currentItemId = -1;
         _currentSlotIdx = -1;
 
-        Inventory.Bind(OnItemSelected, OnItemShown, signalSelect: true);
+        Inventory.Bind(OnItemSelected, OnItemShown, removeVisible: true);
         Inventory.SortDropDown.SetValue(70, "InventorySortValue_Team");
 
         if (!GameRule.Data.EnableEndless) // 끝판요왕 사용중지

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Holoville.HOTween.Core;
+using Easing = Holoville.HOTween.Core.Easing;
 
 using GameCommon.Data;
 

@@ -302,7 +302,7 @@ public class SummonActionBehaviour : MonsterActionBehaviour
             var resource = poolParticle.prefabs["Monster_SpawnMark"].GetComponent<ParticleSystem>();
             
             // 맵 Y 위치 없이 Monster Y 위치가 Map 좌표계 상 Y 값에 있으니, 일단 0으로 떄려넣음. 큰 문제 없을듯..
-            var ps = ParticleUtil.Spawn(ParticleCategory.Monster, resource, new Vector3(spawnPos.x, 0f, spawnPos.z));
+            var ps = ParticleUtil.Spawn(ParticleCategory.Monster, resource, new Vector3(spawnPos.x, 0f, spawnPos.z), Quaternion.identity, null);
             ParticleUtil.SetSizeScale(ps, resource, _desc.Patterns[patternIdx].SpawnDelayEffectScale);
         }
     }

@@ -65,7 +65,7 @@ public class GravitySkill : SkillBase
             TargetPosition.y - Size.y * 0.5f,
             TargetPosition.x + Size.x * 0.5f,
             TargetPosition.y + Size.y * 0.5f,
-            predicate: CollisionPredicate.MonsterPredicate,
+            -1, condition: CollisionPredicate.MonsterPredicate,
             results: out results,
             resultCount: out resultCount);
 

@@ -88,7 +88,7 @@ public class MegaSlashSkill : SkillBase
             TargetPosition.y - Size.y * 0.5f,
             TargetPosition.x + Size.x * 0.5f,
             TargetPosition.y + Size.y * 0.5f,
-            predicate: CollisionPredicate.TargetablePredicate,
+            -1, condition: CollisionPredicate.TargetablePredicate,
             results: out results,
             resultCount: out resultCount);
 

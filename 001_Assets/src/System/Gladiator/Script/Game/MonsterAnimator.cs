@@ -468,10 +468,10 @@ public class MonsterAnimator : MonoBehaviour
         if(Mathf.Abs(currentSize.y) < Mathf.Epsilon) currentSize.y = 15;
         hitScale = new Vector3(1f + (hitScale.x - 1f) * skeletonDataSize.x / currentSize.x, 1f + (hitScale.y - 1f) * skeletonDataSize.x / currentSize.y, hitScale.z);
 
-        _scaleAnimation.SetTween(0, hitScale * DefaultScale, Vector3.one * DefaultScale, hit.ScaleDuration, easing : Elastic.EaseOut, amplitude : hit.ScaleAmplitude, period : hit.ScalePeriod);
+        _scaleAnimation.SetTween(0, hitScale * DefaultScale, Vector3.one * DefaultScale, hit.ScaleDuration, Elastic.EaseOut, easeOvershootOrAmplitude: hit.ScaleAmplitude, easePeriod: hit.ScalePeriod);
         _scaleAnimation.InitTween(1);
 
-        _positionOffsetAnimation.SetTween(0, shake, Vector3.zero, hit.ShakeDuration, easing: Elastic.EaseOut, amplitude : hit.ShakeAmplitude, period : hit.ShakePeriod);
+        _positionOffsetAnimation.SetTween(0, shake, Vector3.zero, hit.ShakeDuration, Elastic.EaseOut, easeOvershootOrAmplitude: hit.ShakeAmplitude, easePeriod: hit.ShakePeriod);
         _positionOffsetAnimation.InitTween(1);
     }
 
@@ -573,7 +573,7 @@ public class MonsterAnimator : MonoBehaviour
             case 2: targetScale = resistScale; break;
         }
 
-        _scaleAnimation.SetTween(0, targetScale * DefaultScale, Vector3.one * DefaultScale, 0.2f, easing : Elastic.EaseOut, amplitude : 1, period : 0.6f);
+        _scaleAnimation.SetTween(0, targetScale * DefaultScale, Vector3.one * DefaultScale, 0.2f, Elastic.EaseOut, easeOvershootOrAmplitude: 1, easePeriod: 0.6f);
         _scaleAnimation.InitTween(1);
     }
 
@@ -618,7 +618,7 @@ public class MonsterAnimator : MonoBehaviour
                     SetShadowColorTransition(new Color(1, 1, 1, 0), 0.5f, 0f);
                 };
             }
-            _colorAnimation.SetTween(i, _colorAnimation.TweenList[i - 1].EndValue, normalColor, 0.1f, Linear.EaseNone, complete : complete);
+            _colorAnimation.SetTween(i, _colorAnimation.TweenList[i - 1].EndValue, normalColor, 0.1f, Linear.EaseNone, onCompletEvent: complete);
             i++;
         }
 
@@ -678,7 +678,7 @@ public class MonsterAnimator : MonoBehaviour
 
         var normalScale = G.GameSettings.MonsterDeathScaleNormal;
 
-        _scaleAnimation.SetTween(0, normalScale * DefaultScale, Vector3.one * DefaultScale, 1f, easing : Elastic.EaseOut, amplitude : 1, period : 0.6f);
+        _scaleAnimation.SetTween(0, normalScale * DefaultScale, Vector3.one * DefaultScale, 1f, Elastic.EaseOut, easeOvershootOrAmplitude: 1, easePeriod: 0.6f);
         _scaleAnimation.InitTween(1);
     }
 

@@ -370,7 +370,7 @@ public class CharacterDetailDialog : UiDialog
 		}
 	}
 
-	public void SetCardBook(int characterId, int exp, short powerLevel, int awakeningData)
+	public void SetCardBook(int characterId, int exp = 0, short powerLevel = 0, int awakeningData = 0)
 	{
 		_characterId = characterId;
 

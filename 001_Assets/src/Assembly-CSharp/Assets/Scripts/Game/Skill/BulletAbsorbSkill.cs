@@ -134,7 +134,7 @@ public class BulletAbsorbSkill : SkillBase
 
     private void AbsorbBullet(BulletBase bullet)
     {
-        var effect = ParticleUtil.Spawn(ParticleCategory.Skill, BulletEffect, bullet.transform, "Mid", localReset:false);
+        var effect = ParticleUtil.Spawn(ParticleCategory.Skill, BulletEffect, bullet.transform, "Mid", false, false);
         var duration = UnityEngine.Random.Range(MoveDurationRange.x, MoveDurationRange.y);
 
         _tweeners.Add(

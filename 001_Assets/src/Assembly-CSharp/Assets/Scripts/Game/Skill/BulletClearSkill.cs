@@ -66,8 +66,8 @@ public class BulletClearSkill : SkillBase
 
             foreach (var bullet in bullets)
             {
-                bullet.OnHitEvent(dead:true);
-                bullet.Despawn(hitEffect:true);
+                bullet.OnHitEvent(true);
+                bullet.Despawn(true);
             }
 
             yield return StartCoroutine(CoroutineUtil.WaitForSecondsOnFixedUpdate(TargetInterval));

@@ -12,6 +12,8 @@ public class AuthConfirmDialog : UiDialog
         public int ChangeUid;
     }
 
+    public enum Result { CreateNewGuest = 1, KeepCurrent = 2 }
+
     public AuthConfirmDialogAccessor Accessor;
 
     public override void OnShow(object param)
@@ -60,11 +62,11 @@ public class AuthConfirmDialog : UiDialog
 
     public void OnYesButtonClick()
     {
-        Hide(UiMessageBox.QuestionResult.Yes);
+        Hide(Result.CreateNewGuest);
     }
 
     public void OnNoButtonClick()
     {
-        Hide(UiMessageBox.QuestionResult.No);
+        Hide(Result.KeepCurrent);
     }
 }

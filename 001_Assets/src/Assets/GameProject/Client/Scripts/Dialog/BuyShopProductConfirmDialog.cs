@@ -25,7 +25,7 @@ public class BuyShopProductConfirmDialog : UiDialog
         string costCaption = null;
         string confirmText = null;
 
-        if (shopProduct.Type == ProductType.JackpotKey)
+        if (shopProduct.Type == ShopProductType.JackpotKey)
         {
             amount = G.Uc.User.JackpotKey;
             costMessage = Nls.Format("{0}의 열쇠가 소모됩니다.", cost);

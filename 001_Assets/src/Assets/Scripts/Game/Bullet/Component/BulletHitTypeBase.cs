@@ -41,7 +41,7 @@ public abstract class BulletHitTypeBase : MonoBehaviour
         int hitCount;
 
         CollisionManager.QueryByBox(BulletBase.Property.TargetLayers,
-            BulletBase.Collision.Bounds,
+            BulletBase.Collision.Bounds, -1, null,
             out collisionInfos, out hitCount);
 
         for (var i = 0; i < hitCount; ++i)

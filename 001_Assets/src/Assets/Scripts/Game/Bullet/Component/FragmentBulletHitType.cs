@@ -21,7 +21,7 @@ public class FragmentBulletHitType : BulletHitTypeBase
         int hitCount;
 
         CollisionManager.QueryByCircle(BulletBase.Property.DamageLayers ?? BulletBase.Property.TargetLayers,
-            Tf.position.x, Tf.position.z, ExplosionRadius, CollisionPredicate.TargetablePredicate,
+            Tf.position.x, Tf.position.z, ExplosionRadius, -1, CollisionPredicate.TargetablePredicate,
             out collisionInfos, out hitCount);
 
         for (var i = 0; i < hitCount; ++i)

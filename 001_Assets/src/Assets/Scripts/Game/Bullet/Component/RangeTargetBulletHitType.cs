@@ -11,7 +11,7 @@ public class RangeTargetBulletHitType : BulletHitTypeBase
         int hitCount;
 
         CollisionManager.QueryByCircle(BulletBase.Property.DamageLayers ?? BulletBase.Property.TargetLayers,
-            Tf.position.x, Tf.position.z, AttackRadius, CollisionPredicate.TargetablePredicate,
+            Tf.position.x, Tf.position.z, AttackRadius, -1, CollisionPredicate.TargetablePredicate,
             out collisionInfos, out hitCount);
 
         for (var i = 0; i < hitCount; ++i)

@@ -189,7 +189,7 @@ public static class ParticleUtil
         }
     }
 
-    public static ParticleSystem Spawn(ParticleCategory category, string prefabName, Transform tf, string layer, bool isChild, 
+    public static ParticleSystem Spawn(ParticleCategory category, string prefabName, Transform tf, string layer = null, bool isChild = true, 
         bool autoDespawn = true)
     {
         if ((SpawnFlag & (int)category) == 0)
@@ -201,7 +201,7 @@ public static class ParticleUtil
     }
 
     public static ParticleSystem Spawn(ParticleCategory category, ParticleSystem prefab, Transform tf, string layer,
-        bool isChild, bool autoDespawn = true)
+        bool isChild = true, bool autoDespawn = true)
     {
         if ((SpawnFlag & (int)category) == 0)
             return null;

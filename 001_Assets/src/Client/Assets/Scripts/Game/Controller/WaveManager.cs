@@ -563,7 +563,7 @@ public class WaveManager
 		}
 	}
 
-	public void DespawnAllMonsters( GameMonster[] excepts )
+	public void DespawnAllMonsters( GameMonster[] excepts = null )
 	{
 		var count = 0;
 		for( ; ; )

@@ -85,7 +85,7 @@ public class TeamCoplayFrame : MonoBehaviour
     public void OnHide()
     {
         Toolkit.HideIndicator();
-        TypeTabController.NotifyHide();
+        TypeTabController.NotifyHide(false);
     }
 
     private void OnTabChange(int tabIdx)

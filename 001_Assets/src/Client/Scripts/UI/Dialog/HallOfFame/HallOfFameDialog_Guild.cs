@@ -177,7 +177,7 @@ public class HallOfFameDialog_Guild : TabPage
 			yield return StartCoroutine(G.ChannelSend(call));
 
 			PrJoinGuild pr = (PrJoinGuild)call.Reply.Message;
-			if (pr != null && call.Reply.Code == (int)ProcessResult.Success)
+			if (pr != null && call.Reply.Code == Communicator.Call.ReplyCode.Success)
 			{
 				if (pr.GuildDigestData != null)
 				{
@@ -198,7 +198,7 @@ public class HallOfFameDialog_Guild : TabPage
 					UiMessageBox.ShowMessageBox(Nls.Str("길드에 가입되었습니다."), Nls.Str("길드 가입"));
 				}
 			}
-			else if (call.Reply.Code == (int)ProcessResult.Success)
+			else if (call.Reply.Code == Communicator.Call.ReplyCode.Success)
 			{
 				G.Guild.UserJoinRequests.Add(new GuildUserJoinRequest { GuildId = guildId, RequestTime = Clock.ServiceNow, });
 				G.EventSystem.Trigger<GuildUserJoinRequestReceived>(new GuildUserJoinRequestReceived());

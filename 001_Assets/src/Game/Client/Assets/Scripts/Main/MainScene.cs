@@ -122,6 +122,10 @@ public class MainScene : SceneObject
                 navigator.AddPageHistory("Adventure_World");
                 break;
 
+            case MainContext.ReturnModeType.AdventureRegion:
+                navigator.AddPageHistory("Adventure_World", G.GameContext != null ? new MainScene_Adventure_World.Argument { StageId = G.GameContext.StageId } : null);
+                break;
+
             case MainContext.ReturnModeType.AdventureStage:
             case MainContext.ReturnModeType.AdventureTeam:
                 Region region = Region.Table.TryGet(G.MainContext.RegionId);

@@ -243,7 +243,7 @@ public class DevTestScene : SceneObject
                     CharacterId = testMembers[i].CharacterId,
                     Level = testMembers[i].Level,
                     PowerLevel = testMembers[i].PowerLevel,
-                    InventoryItemId = i == 4 ? (long)0 : 1,
+                    InventoryItemId = i == 4 ? 0 : 1,
                     SkillId = testMembers[i].SkillId,
                 };
             }
@@ -265,7 +265,7 @@ public class DevTestScene : SceneObject
                     CharacterId = testMembers[i].CharacterId,
                     Level = testMembers[i].Level,
                     PowerLevel = testMembers[i].PowerLevel,
-                    InventoryItemId = i == 4 ? (long)0 : 1,
+                    InventoryItemId = i == 4 ? 0 : 1,
                     SkillId = testMembers[i].SkillId,
                 };
             }

@@ -386,7 +386,7 @@ public class MainScene_Character_Transcend : TabPage
                     }
                     else
                     {
-                        var itemIdPowerLevel = UserExtensions.GetItem(G.Uc, itemId).PowerLevel;
+                        var itemIdPowerLevel = G.Uc.GetItem(itemId).PowerLevel;
                         if (itemIdPowerLevel > 0)
                         {
                             accessor.PowerUp_OverlayLabel.text = "[f29e00]" + Nls.Str("공격력강화") + "[-]";

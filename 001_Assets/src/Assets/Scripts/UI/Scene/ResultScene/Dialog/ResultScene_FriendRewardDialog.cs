@@ -130,7 +130,7 @@ public class ResultScene_FriendRewardDialog : UiDialog
                 // 선택 창이 뜰 땐 모든 보상이 돌면서 다이나믹하게 배치되도록
                 go.transform.TweenFrom("localRotation",
                     Quaternion.Euler(0, 90, 0),
-                    0.3f, easeType: Holoville.HOTween.EaseType.Linear);
+                    0.3f, ease: Holoville.HOTween.EaseType.Linear);
             }
 
             SetSpecialGiftMode(false);

@@ -163,7 +163,7 @@ public class MainScene_Friend_FacebookList : TabPage
         var user = G.UserDigestCache.Get(uid);
 
         FriendTaskProcessor.SendRequest(uid, user.Name, FriendRequestType.GroupRequest,
-            onComplete: ret => { if (ret) Slots.RefreshItem(uid); });
+            completed: ret => { if (ret) Slots.RefreshItem(uid); });
     }
 
     private void OnVisitButton(GameObject sender)

@@ -72,7 +72,7 @@ public class SummonerAiBehaviour : MonsterAiBehaviour
         foreach (var spawn in _spawns)
         {
             var spawnPos = spawn.Length > 1 ? CommonUtil.RandomVector3Range(spawn[0], spawn[1]) : spawn[0];
-            var monster = GameMonster.Spawn(Monster.Controller, monsterPrefab, Transform.position + spawnPos, isEnemy: true);
+            var monster = GameMonster.Spawn(Monster.Controller, monsterPrefab, Transform.position + spawnPos);
             monster.Movement.StartMovePattern(_desc.MonsterMovePattern);
             if (_desc.MaxSummonCount > 0)
                 _summonedMonster.Add(monster);

@@ -162,7 +162,7 @@ public class TutorialTutor_Main_RubyGacha : TutorialTutor_Main_Base
 	private IEnumerator Sequence_TeamSetting()
 	{
 
-		if(G.Uc.Teams[PlayerTeam.TYPE_MAIN].Members.Count(p => p != 0) < 4)
+		if(G.Uc.Teams[(byte)TeamType.Primary].Members.Count(p => p != 0) < 4)
 		{
 			yield return StartCoroutine(_tutorMain.AddLastItemToTeam(null));
 			yield return new WaitForSeconds(0.5f);

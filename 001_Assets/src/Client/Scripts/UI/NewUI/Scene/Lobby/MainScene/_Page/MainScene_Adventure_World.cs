@@ -80,7 +80,7 @@ public class MainScene_Adventure_World : PageItem
                 BuildRegionButtons();
             }
 
-            var currentRegion = ((Region)Region.Table).TryGet(G.MainContext.RegionId);
+            var currentRegion = Region.Table.TryGet(G.MainContext.RegionId);
             if (currentRegion != null && currentRegion.Type == RegionType.Superior)
             {
                 SetWorldMapSuperior(true);
@@ -124,7 +124,7 @@ public class MainScene_Adventure_World : PageItem
 
     void ShowStage(int stageId)
     {
-        var stage = ((Stage)Stage.Table).TryGet(stageId);
+        var stage = Stage.Table.TryGet(stageId);
         if (stage == null)
         {
             return;
@@ -150,7 +150,7 @@ public class MainScene_Adventure_World : PageItem
         }
 
         // stage 바뀜
-        var nextStageId = G.Uc.User.MaxStage == 0 ? 200101 : ((Stage)Stage.Table)[G.Uc.User.MaxStage].NextStage.Id;
+        var nextStageId = G.Uc.User.MaxStage == 0 ? 200101 : Stage.Table[G.Uc.User.MaxStage].NextStage.Id;
         var regionId = EidHelper.GetRegionId(nextStageId);
         var worldMapRegion = _regionIdMap[regionId];
 
@@ -196,7 +196,7 @@ public class MainScene_Adventure_World : PageItem
             G.MainContext.LastClearedRegionId = null;
             G.UiManager.HideInputBlocker();
 
-            var clearedRegion = ((Region)Region.Table)[regionId];
+            var clearedRegion = Region.Table[regionId];
             if (clearedRegion.RewardGoods.Type != GoodsType.None)
             {
                 var goodsName = clearedRegion.RewardGoods.ToLocaleString();
@@ -221,7 +221,7 @@ public class MainScene_Adventure_World : PageItem
         {
             yield return StartCoroutine(TalkBox.ProcessTalkBox(this, TalkSequence.TalkSequenceAppearTime.RankUp, G.Uc.User.Rank));
         
-            var maxNormalRegion = ((Region)Region.Table)[GameCommon.Data.GameRule.Data.NormalRegionMaxId];
+            var maxNormalRegion = Region.Table[GameCommon.Data.GameRule.Data.NormalRegionMaxId];
             var maxRank = maxNormalRegion.Id % 10000 / 100 + 1;
             if (G.Uc.User.Rank == maxRank)
             {
@@ -277,7 +277,7 @@ public class MainScene_Adventure_World : PageItem
         foreach (var pair in MapData.NormalPositions.Concat(MapData.SuperiorPositions))
         {
             var id = pair.Key;
-            var regionDesc = ((Region)Region.Table).TryGet(id);
+            var regionDesc = Region.Table.TryGet(id);
             var isLock = regionDesc == null || regionDesc.IsLock(G.DeveloperMode);
 
             var child = NGUITools.AddChild(Accessor.Atlas_Regions, Accessor.Atlas_RegionTemplate.gameObject);
@@ -358,7 +358,7 @@ public class MainScene_Adventure_World : PageItem
 
     void RefreshRegion_NormalSuperior(WorldMapRegion worldMapRegion, int regionId)
     {
-        var region = ((Region)Region.Table).TryGet(regionId);
+        var region = Region.Table.TryGet(regionId);
 
         if (region != null && !region.IsLock(G.DeveloperMode))
         {
@@ -432,7 +432,7 @@ public class MainScene_Adventure_World : PageItem
         else
         {
             // 오픈된 지역에 대한 처리
-            var openRegions = ((Region)Region.Table).Values.
+            var openRegions = Region.Table.Values.
                 Where(r => r.Type == regionType && r.IsEnterable(G.Uc, G.Uc.User.SuperiorMaxStage, G.DeveloperMode)).
                 ToArray();
 
@@ -525,7 +525,7 @@ public class MainScene_Adventure_World : PageItem
 
     IEnumerator ProcessShowRegionClearReward(int regionId)
     {
-        var clearedRegion = ((Region)Region.Table)[regionId];
+        var clearedRegion = Region.Table[regionId];
         var cid = clearedRegion.RewardCid;
         if (cid <= 0)
         {
@@ -550,7 +550,7 @@ public class MainScene_Adventure_World : PageItem
 
     void SelectRegionById(int regionId)
     {
-        var regionDesc = ((Region)Region.Table).TryGet(regionId);
+        var regionDesc = Region.Table.TryGet(regionId);
 
         WorldMapRegion worldMapRegion = _regionIdMap[regionId];
 
@@ -606,7 +606,7 @@ public class MainScene_Adventure_World : PageItem
 
         if (regionType == RegionType.Guerrilla)
         {
-            if (((Region)Region.Table).Values.Any(r => r.Type == RegionType.Guerrilla && r.IsOpen(G.Uc)) == false)
+            if (Region.Table.Values.Any(r => r.Type == RegionType.Guerrilla && r.IsOpen(G.Uc)) == false)
             {
                 UiMessageBox.ShowMessageBox(Nls.Str("열려 있는 게릴라 던전이 없습니다."), Nls.Str("알림"), null);
                 return;
@@ -728,14 +728,14 @@ public class MainScene_Adventure_World : PageItem
             _vignettingWidthTweener.Kill();
         }
 
-        _vignettingWidthTweener = Accessor.DialogVignetting.TweenTo("width", width, 0.2f, complete: () => _vignettingWidthTweener = null);
+        _vignettingWidthTweener = Accessor.DialogVignetting.TweenTo("width", width, 0.2f, onComplete: () => _vignettingWidthTweener = null);
 
         if (_vignettingAlphaTweener != null)
         {
             _vignettingAlphaTweener.Kill();
         }
 
-        _vignettingAlphaTweener = Accessor.DialogVignetting.TweenTo("alpha", alpha, 0.2f, complete: () => _vignettingAlphaTweener = null);
+        _vignettingAlphaTweener = Accessor.DialogVignetting.TweenTo("alpha", alpha, 0.2f, onComplete: () => _vignettingAlphaTweener = null);
     }
 
     void ShowDialogVignetting(UiDialogHandle handle)

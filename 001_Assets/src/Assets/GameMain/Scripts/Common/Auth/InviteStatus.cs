@@ -1,0 +1,6 @@
+// The outcome of inviting friends through the social platform.
+public enum InviteStatus
+{
+    Failed,
+    Succeeded,
+}

@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+namespace Player
+{
+    // The Unity player's part: loads the first scene, runs frames and feeds input read from a text stream,
+    // one command a line: click NAME, wait SECONDS, show, quit.
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            Common.Logging.LogManager.Adapter = new ConsoleLoggerFactoryAdapter();
+            Run(args.Length > 0 ? args[0] : "LoginScene", Console.In, Console.Out);
+            return 0;
+        }
+
+        public static void Run(string scene, TextReader input, TextWriter output)
+        {
+            Engine.Start(scene);
+            Engine.Run(1f);
+            string line;
+            while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
+            {
+                var command = line.Trim();
+                var argument = command.Contains(' ') ? command.Substring(command.IndexOf(' ') + 1).Trim() : string.Empty;
+                if (command == "quit")
+                    break;
+                if (command == "show")
+                    output.Write(Show());
+                else if (command.StartsWith("wait "))
+                    Engine.Run(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture));
+                else if (command.StartsWith("click "))
+                    Click(argument, output);
+                else if (command.Length > 0)
+                    output.WriteLine("? " + command);
+            }
+        }
+
+        // The active object with that name or path (a/b/c), clicked the way NGUI delivers it.
+        static void Click(string name, TextWriter output)
+        {
+            var target = Active().FirstOrDefault(go => go.name == name || PathOf(go) == name || PathOf(go).EndsWith("/" + name));
+            if (target == null)
+            {
+                output.WriteLine("no active object " + name);
+                return;
+            }
+            UICamera.Notify(target, "OnClick", null);
+            Engine.Run(0.5f);
+        }
+
+        // The screen as text: every active label with its text, and every active object that takes a click.
+        public static string Show()
+        {
+            var text = new StringBuilder();
+            text.AppendLine("scene " + Application.loadedLevelName);
+            foreach (var go in Active())
+            {
+                var label = go.GetComponent<UILabel>();
+                if (label != null && !string.IsNullOrEmpty(label.text))
+                    text.AppendLine(PathOf(go) + ": " + label.text);
+                else if (go.GetComponent<UIButton>() != null || go.GetComponent<UIEventListener>() != null)
+                    text.AppendLine(PathOf(go) + " [button]");
+            }
+            return text.ToString();
+        }
+
+        static System.Collections.Generic.IEnumerable<GameObject> Active()
+        {
+            return Engine.Roots.SelectMany(Tree).Where(go => go.activeInHierarchy);
+        }
+
+        static System.Collections.Generic.IEnumerable<GameObject> Tree(GameObject go)
+        {
+            yield return go;
+            foreach (Transform child in go.transform)
+                foreach (var descendant in Tree(child.gameObject))
+                    yield return descendant;
+        }
+
+        static string PathOf(GameObject go)
+        {
+            var parent = go.transform.parent;
+            return parent == null ? go.name : PathOf(parent.gameObject) + "/" + go.name;
+        }
+    }
+
+    // Common.Logging's logs to standard output.
+    class ConsoleLoggerFactoryAdapter : Common.Logging.Simple.AbstractSimpleLoggerFactoryAdapter
+    {
+        public ConsoleLoggerFactoryAdapter() : base(Common.Logging.LogLevel.Info, false, true, true, null)
+        {
+        }
+
+        protected override Common.Logging.ILog CreateLogger(string name, Common.Logging.LogLevel level, bool showLevel, bool showDateTime, bool showLogName, string dateTimeFormat)
+        {
+            return new ConsoleLogger(name, level, showLevel, showDateTime, showLogName, dateTimeFormat);
+        }
+    }
+
+    class ConsoleLogger : Common.Logging.Simple.AbstractSimpleLogger
+    {
+        public ConsoleLogger(string name, Common.Logging.LogLevel level, bool showLevel, bool showDateTime, bool showLogName, string dateTimeFormat)
+            : base(name, level, showLevel, showDateTime, showLogName, dateTimeFormat)
+        {
+        }
+
+        protected override void WriteInternal(Common.Logging.LogLevel level, object message, Exception exception)
+        {
+            var text = new StringBuilder();
+            FormatOutput(text, level, message, exception);
+            Console.WriteLine(text);
+        }
+    }
+}
