@@ -158,6 +158,10 @@ public class GameCenterManager : MonoBehaviour
     {
     }
 
+    public static void ShowAchievements()
+    {
+    }
+
     public static void ReportScore(long score, string leaderboardId)
     {
     }
@@ -285,6 +289,10 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager>
     }
 
     public void ResetAllAchievements()
+    {
+    }
+
+    public void ShowAchievementsUI()
     {
     }
 

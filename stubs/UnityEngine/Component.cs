@@ -46,12 +46,13 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
-            return go.GetComponent<T>();
+            var c = go.GetComponent<T>();
+            return c != null ? c : (T)(object)Engine.Sibling(go, typeof(T));
         }
 
         public Component GetComponent(Type type)
         {
-            return go.GetComponent(type);
+            return go.GetComponent(type) ?? Engine.Sibling(go, type);
         }
 
         public Component GetComponent(string type)

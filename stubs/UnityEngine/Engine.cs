@@ -593,15 +593,43 @@ namespace UnityEngine
                 Application.loadedLevelName = name;
                 Time.levelStart = Time.now;
             }
-            var go = new GameObject(name, true);
+            var go = new GameObject(name, true) { placeholder = true };
             var type = FindBehaviourType(name);
             if (type != null)
             {
                 AddComponent(go, type);
                 Fill(go, new HashSet<Type> { type }, 0);
+                AddPages(go, name);
             }
             go.asset = false;
             ActivationChanged(go, false);
+        }
+
+        // A scene's pages: the page items named <scene>_<page> (the game's partial scenes) stand under the
+        // scene root's "Pages" object, one child named <page> each.
+        static void AddPages(GameObject root, string scene)
+        {
+            var holder = root.components.Select(c => c.GetType().GetField("Pages")?.GetValue(c) as GameObject).FirstOrDefault(p => p != null);
+            if (holder == null)
+            {
+                return;
+            }
+            foreach (var pair in _behaviourTypes.Where(p => p.Key.StartsWith(scene + "_")).OrderBy(p => p.Key, StringComparer.Ordinal))
+            {
+                var baseType = pair.Value.BaseType;
+                while (baseType != null && baseType.Name != "PageItem")
+                {
+                    baseType = baseType.BaseType;
+                }
+                if (baseType == null)
+                {
+                    continue;
+                }
+                var page = new GameObject(pair.Key.Substring(scene.Length + 1), true) { placeholder = true };
+                page.transform.Link(holder.transform);
+                AddComponent(page, pair.Value);
+                Fill(page, new HashSet<Type> { pair.Value }, 0);
+            }
         }
 
         internal static Type FindBehaviourType(string name)
@@ -650,9 +678,26 @@ namespace UnityEngine
 
         // Placeholder prefabs
 
+        // A component's lookup of a sibling that a placeholder lacks: the prefab held it, so it is there.
+        internal static Component Sibling(GameObject go, Type type)
+        {
+            if (!go.placeholder || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.ContainsGenericParameters
+                || type == typeof(Transform) || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
+            {
+                return null;
+            }
+            var c = NewComponent(type, go);
+            Fill(go, new HashSet<Type> { type }, 0);
+            if (c is MonoBehaviour b && go.activeInHierarchy)
+            {
+                AwakeAndEnable(b);
+            }
+            return c;
+        }
+
         internal static GameObject NewPlaceholder(string name, Type type)
         {
-            var go = new GameObject(name, true);
+            var go = new GameObject(name, true) { placeholder = true };
             var named = FindBehaviourType(name);
             if (named != null)
             {
@@ -671,6 +716,7 @@ namespace UnityEngine
         {
             foreach (var c in go.components.ToArray())
             {
+                SerializedDefaults(c);
                 foreach (var f in SerializedFields(c.GetType()))
                 {
                     var ft = f.FieldType;
@@ -678,7 +724,8 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    var child = new GameObject(f.Name, true);
+                    // Filled inactive, so that its components wake with their own fields in place.
+                    var child = new GameObject(f.Name, true) { placeholder = true, activeSelfValue = false };
                     child.transform.Link(go.transform);
                     Object value = child;
                     var named = ft == typeof(GameObject) ? FindBehaviourType(f.Name) : null;
@@ -702,6 +749,35 @@ namespace UnityEngine
                         chain.Remove(ft);
                     }
                     f.SetValue(c, value);
+                    child.SetActive(true);
+                }
+            }
+        }
+
+        // As Unity deserializes them, serialized strings, arrays and lists of prefab content are never null.
+        static void SerializedDefaults(Component c)
+        {
+            for (var t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    var ft = f.FieldType;
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeFieldAttribute), true)) || f.GetValue(c) != null)
+                    {
+                        continue;
+                    }
+                    if (ft == typeof(string))
+                    {
+                        f.SetValue(c, string.Empty);
+                    }
+                    else if (ft.IsArray && ft.GetArrayRank() == 1)
+                    {
+                        f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    }
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        f.SetValue(c, Activator.CreateInstance(ft));
+                    }
                 }
             }
         }
@@ -782,7 +858,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject source, Dictionary<object, object> map)
         {
-            var copy = new GameObject(source.name, true) { activeSelfValue = source.activeSelfValue, layer = source.layer, tag = source.tag };
+            var copy = new GameObject(source.name, true) { activeSelfValue = source.activeSelfValue, layer = source.layer, tag = source.tag, placeholder = source.placeholder };
             map[source] = copy;
             var st = source.transform;
             var ct = copy.transform;

@@ -9,6 +9,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfValue = true;
         internal bool asset;
+        internal bool placeholder;
         internal bool keepOnLoad;
         internal bool dying;
 

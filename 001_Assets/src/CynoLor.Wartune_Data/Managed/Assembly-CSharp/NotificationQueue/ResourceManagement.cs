@@ -90,7 +90,7 @@ public class ResourceManager : MonoBehaviour
             return model;
         }
 
-        model = Resources.Load(string.Format("CharacterSpine/{0}/ModelBack", id)) as SkeletonDataAsset;
+        model = Resources.Load<SkeletonDataAsset>(string.Format("CharacterSpine/{0}/ModelBack", id));
         if (model == null)
         {
             return null;
@@ -108,7 +108,7 @@ public class ResourceManager : MonoBehaviour
             return model;
         }
 
-        model = Resources.Load(string.Format("CharacterSpine/{0}/ModelFront", id)) as SkeletonDataAsset;
+        model = Resources.Load<SkeletonDataAsset>(string.Format("CharacterSpine/{0}/ModelFront", id));
         if (model == null)
         {
             return null;

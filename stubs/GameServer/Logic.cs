@@ -1,0 +1,338 @@
+// Stand-in for the game server's request handling: each request PqX gets its reply PrX built plainly (a new
+// instance, fields left default; a request with no Pr type gets an empty success reply). The login flow gets what
+// the client waits for (LoginTaskProcessor, MultiAuthProcessor, CreateScene, CreateNameDialog, LogoutTaskProcessor):
+// the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
+// the name check and the new user. Accounts and users live in memory for the server's life.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Core.Message;
+using Core.Utility;
+using GameCommon.Data;
+using GameCommon.Message;
+using GameCommon.Model;
+using GameCommon.Utility;
+
+namespace GameServer
+{
+    internal sealed class Account
+    {
+        public string Token;
+        public string Name;
+        public AuthType AuthType;
+        public int Uid;
+        public DateTime RegisterTime;
+        public DateTime LastLoginTime;
+        public LocaleCode Locale;
+        public string Country;
+        public TrackableUserContext User;
+    }
+
+    internal sealed class Logic
+    {
+        private const int Ok = (int)ResultCode.Ok;
+
+        private static readonly Dictionary<string, Type> MessageTypes = typeof(MessageBase).Assembly.GetTypes()
+            .Where(t => typeof(MessageBase).IsAssignableFrom(t) && !t.IsAbstract && Server.HasAlias(t))
+            .GroupBy(t => t.Name)
+            .ToDictionary(g => g.Key, g => g.First());
+
+        private readonly Server _server;
+        private readonly Dictionary<string, Account> _accountsByToken = new Dictionary<string, Account>();
+        private readonly Dictionary<long, Account> _sessions = new Dictionary<long, Account>();
+        private readonly Random _random = new Random();
+        private int _lastUid;
+        private int _lastGuest;
+
+        public Logic(Server server, string resourcesPath)
+        {
+            _server = server;
+            GameData.EnsureLoaded(resourcesPath);
+        }
+
+        public bool NewUserTutorialPending { get; set; }
+
+        public Answer Handle(Connection connection, MessageBase request)
+        {
+            var checkAuth = request as PqCheckAuth;
+            if (checkAuth != null)
+                return CheckAuth(checkAuth);
+            var login = request as PqLogin;
+            if (login != null)
+                return Login(connection, login);
+            var bind = request as PqBindSession;
+            if (bind != null)
+                return BindSession(connection, bind);
+            var checkName = request as PqCheckCreateUserName;
+            if (checkName != null)
+                return new Answer(CheckName(checkName.Name));
+            var create = request as PqCreateUser;
+            if (create != null)
+                return CreateUser(connection, create);
+            if (request is PqUnregister)
+                return Unregister(connection);
+            if (request is PqQueryConnectPoint)
+                return new Answer(Ok, new PrQueryConnectPoint { IsConnectable = true, ConnectPointDataHash = ConnectPointDataHash() });
+            if (request is PqQueryConnectPointData)
+                return new Answer(Ok, new PrQueryConnectPointData { ConnectAddrs = new[] { _server.Address }, Hash = ConnectPointDataHash() });
+            var registerAuth = request as PqRegisterAuth;
+            if (registerAuth != null)
+                return new Answer(Ok, new PrRegisterAuth { AuthType = registerAuth.AuthType, CurrentUid = connection.Account == null ? 0 : connection.Account.Uid });
+            if (request is PqReloadFriendData)
+                return new Answer(Ok, new PrReloadFriendData { FriendRequestData = new FriendRequestData() });
+            return Plain(request);
+        }
+
+        public void Logout(Connection connection)
+        {
+            connection.Account = null;
+        }
+
+        // The plain reply: PqX -> a new PrX.
+        private static Answer Plain(MessageBase request)
+        {
+            var name = request.GetType().Name;
+            Type replyType;
+            if (name.StartsWith("Pq") && MessageTypes.TryGetValue("Pr" + name.Substring(2), out replyType))
+                return new Answer(Ok, (MessageBase)Activator.CreateInstance(replyType));
+            return new Answer(Ok);
+        }
+
+        // Same as ServerEndPointData's hash of its address list, so that the client keeps this server's address.
+        private int ConnectPointDataHash()
+        {
+            return Djb2Hash.GetPositiveHash(_server.Address);
+        }
+
+        // The guest auth service's sign-up: a new account with its token.
+        public Account SignUpGuest()
+        {
+            lock (_accountsByToken)
+            {
+                var account = NewAccount(Guid.NewGuid().ToString("N"), AuthType.Guest);
+                account.Name = "Guest" + (++_lastGuest);
+                return account;
+            }
+        }
+
+        // The simple auth service: the login id is the token.
+        public Account SimpleAuth(string loginId)
+        {
+            lock (_accountsByToken)
+            {
+                Account account;
+                if (!_accountsByToken.TryGetValue(loginId, out account))
+                {
+                    account = NewAccount(loginId, AuthType.Simple);
+                    account.Name = loginId;
+                }
+                return account;
+            }
+        }
+
+        private Account NewAccount(string token, AuthType authType)
+        {
+            var account = new Account { Token = token, AuthType = authType, Name = token, RegisterTime = DateTime.UtcNow };
+            _accountsByToken[token] = account;
+            return account;
+        }
+
+        private Account FindAccount(string token)
+        {
+            Account account;
+            lock (_accountsByToken)
+                return token != null && _accountsByToken.TryGetValue(token, out account) ? account : null;
+        }
+
+        private Answer CheckAuth(PqCheckAuth request)
+        {
+            var uidMap = new Dictionary<AuthType, int>();
+            if (request.AuthMap != null)
+            {
+                foreach (var pair in request.AuthMap)
+                {
+                    var account = FindAccount(pair.Value);
+                    uidMap[pair.Key] = account != null && account.User != null ? account.Uid : 0;
+                }
+            }
+            return new Answer(Ok, new PrCheckAuth { UidMap = uidMap });
+        }
+
+        private Answer Login(Connection connection, PqLogin request)
+        {
+            if (string.IsNullOrEmpty(request.AuthToken))
+                return new Answer((int)ResultCode.AuthenticationFail);
+
+            Account account;
+            lock (_accountsByToken)
+            {
+                account = FindAccount(request.AuthToken) ?? NewAccount(request.AuthToken, request.AuthType);
+                if (account.Uid == 0)
+                    account.Uid = ++_lastUid;
+            }
+            account.Locale = request.Locale;
+            account.Country = request.Country;
+            var lastLogin = account.LastLoginTime;
+            account.LastLoginTime = DateTime.UtcNow;
+
+            long sessionToken;
+            do
+                sessionToken = (long)(_random.NextDouble() * long.MaxValue);
+            while (sessionToken == 0 || _sessions.ContainsKey(sessionToken));
+            _sessions[sessionToken] = account;
+            connection.Account = account;
+
+            Server.Logger.InfoFormat("Login uid={0} name={1} user={2}", account.Uid, account.Name, account.User == null ? "not created" : account.User.User.Name);
+            return new Answer(Ok, new PrLogin
+            {
+                SessionToken = sessionToken,
+                AuthId = account.Token,
+                AuthLoginId = account.Token,
+                AuthName = account.Name,
+                Uid = account.Uid,
+                UserContext = account.User == null ? null : _server.Serialize(account.User),
+                RegisterTime = account.RegisterTime,
+                LastLoginTime = lastLogin,
+                IsDayChanged = lastLogin.Date != account.LastLoginTime.Date,
+            });
+        }
+
+        private Answer BindSession(Connection connection, PqBindSession request)
+        {
+            Account account;
+            if (!_sessions.TryGetValue(request.SessionToken, out account) || account.Uid == 0)
+                return new Answer((int)ResultCode.SessionNotFound);
+            connection.Account = account;
+            return new Answer(Ok, new PrBindSession());
+        }
+
+        private int CheckName(string name)
+        {
+            var rule = GameRule.Data;
+            if (NameChecker.Check(name, rule.UserNameMinLength, rule.UserNameMaxLength) != NameChecker.Result.Ok)
+                return (int)ResultCode.UserNameInvalid;
+            lock (_accountsByToken)
+            {
+                if (_accountsByToken.Values.Any(a => a.User != null && a.User.User.Name == name))
+                    return (int)ResultCode.UserNameDuplicate;
+            }
+            return Ok;
+        }
+
+        private Answer CreateUser(Connection connection, PqCreateUser request)
+        {
+            var account = connection.Account;
+            if (account == null)
+                return new Answer((int)ResultCode.SessionNotFound);
+            if (account.User != null)
+                return new Answer((int)ResultCode.Fail);
+            var initials = GameRule.Data.CharacterInitials;
+            if (request.CharacterInitialId < 1 || request.CharacterInitialId > initials.Length)
+                return new Answer((int)ResultCode.ParameterFail);
+            var code = CheckName(request.Name);
+            if (code != Ok)
+                return new Answer(code);
+
+            account.User = NewUser(account, request.Name, initials[request.CharacterInitialId - 1], request.UserConfigFlag);
+            Server.Logger.InfoFormat("CreateUser uid={0} name={1}", account.Uid, request.Name);
+            return new Answer(Ok, new PrCreateUser { UserContext = _server.Serialize(account.User) });
+        }
+
+        // A new user with the starter values of GameRule: gold, ruby, stamina, comment, tank, the chosen starter characters in team 1.
+        private TrackableUserContext NewUser(Account account, string name, int[] characterIds, UserConfigFlag configFlag)
+        {
+            var rule = GameRule.Data;
+            var now = Clock.ServiceNow;
+            var uc = new TrackableUserContext();
+            var user = uc.User;
+            user.Name = name;
+            user.Permission = UserPermission.Public;
+            user.Rank = 1;
+            user.Level = 1;
+            user.Gold = rule.GoldInitial;
+            user.RubyEvent = rule.RubyInitial;
+            user.VipLevel = rule.VipLevelInitial;
+            user.JackpotKey = rule.JackpotKeyInitial;
+            user.Stamina = (short)rule.StaminaBaseCount;
+            user.StaminaRefillTime = now;
+            user.RaidStamina = (short)rule.RaidStaminaBaseCount;
+            user.RaidStaminaRefillTime = now;
+            user.DayChangeTime = now;
+            user.Comment = rule.CommentInitial;
+            user.DesiredFriendRewardSetting = rule.DesiredFriendRewardDefaultSetting;
+            user.Tutorial = NewUserTutorialPending ? UserTutorial.None : Enum.GetValues(typeof(UserTutorial)).Cast<UserTutorial>().Aggregate((a, b) => a | b);
+            user.UserConfigFlag = configFlag;
+            user.Locale = account.Locale;
+            user.RegisterCountry = account.Country;
+            user.MainTankId = rule.TankInitial;
+            uc.Tanks.Add(rule.TankInitial, new UserTank(0, 0));
+
+            var members = new int[4];
+            for (int i = 0; i < characterIds.Length; ++i)
+            {
+                var itemId = uc.GainItem(characterIds[i]).Key;
+                if (i < members.Length)
+                    members[i] = itemId;
+            }
+            user.MainItemId = members[0];
+            uc.Teams.Add(1, new UserTeam(string.Empty, members));
+            user.MainTeamId = 1;
+            return uc;
+        }
+
+        private Answer Unregister(Connection connection)
+        {
+            var account = connection.Account;
+            if (account != null)
+            {
+                lock (_accountsByToken)
+                    _accountsByToken.Remove(account.Token);
+                foreach (var session in _sessions.Where(s => s.Value == account).Select(s => s.Key).ToList())
+                    _sessions.Remove(session);
+                connection.Account = null;
+            }
+            return new Answer(Ok);
+        }
+    }
+
+    // The game's tables, read from 001_Assets/Resources through the game's own DataLoader (the server has no Unity).
+    internal static class GameData
+    {
+        private static readonly object Gate = new object();
+
+        public static void EnsureLoaded(string resourcesPath)
+        {
+            lock (Gate)
+            {
+                if (GameRule.Data != null && Character.Table != null)
+                    return;
+                var root = resourcesPath ?? FindResources(Directory.GetCurrentDirectory()) ?? FindResources(AppContext.BaseDirectory);
+                if (root == null)
+                    throw new DirectoryNotFoundException("001_Assets/Resources not found");
+                var loader = new DataLoader
+                {
+                    OnLoad = name =>
+                    {
+                        var path = Path.Combine(root, name + ".json");
+                        return File.Exists(path) ? Tuple.Create<object, object>(File.ReadAllText(path), null) : null;
+                    },
+                    OnError = (name, e) => Server.Logger.ErrorFormat("DataLoader({0}): {1}", name, e.Message),
+                };
+                if (!loader.Load(false))
+                    throw new InvalidDataException("Game data failed to load from " + root);
+            }
+        }
+
+        private static string FindResources(string dir)
+        {
+            for (; dir != null; dir = Path.GetDirectoryName(dir))
+            {
+                var candidate = Path.Combine(dir, "001_Assets", "Resources");
+                if (Directory.Exists(candidate))
+                    return candidate;
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The stand-in engine is one process-wide player: tests that drive it run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    // The program's start through the stand-in frame loop: the scene roots and what their Awake/Start reach.
+    public class StartTests
+    {
+        // Runs a scene for a while and returns the exceptions the frame loop logged.
+        internal static List<string> Run(string scene, float seconds)
+        {
+            var exceptions = new List<string>();
+            Application.LogCallback log = (message, stack, type) =>
+            {
+                if (type == LogType.Exception)
+                    exceptions.Add(message + "\n" + stack);
+            };
+            Application.logMessageReceived += log;
+            try
+            {
+                Engine.Start(scene);
+                Engine.Run(seconds);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            return exceptions;
+        }
+
+        [Fact]
+        public void MainSceneStartsOnTheOfflinePath()
+        {
+            var exceptions = Run("MainScene", 2f);
+
+            // Pages' frames whose scene settings (a drop-down's list type, ...) no placeholder carries may
+            // fail in their own Awake; the start itself must not.
+            Assert.Empty(exceptions.FindAll(e => e.Contains("at OfflineHelper.") || e.Contains("at MainScene.") || e.Contains("at TopBar.")
+                || e.Contains("at PageNavigator.") || e.Contains("at MainScene_Lobby.")));
+            Assert.Equal("MainScene", Application.loadedLevelName);
+            Assert.NotNull(G.Uc);
+            Assert.Equal(1000, G.Uc.User.Gold);
+            Assert.NotNull(G.ActivePageNavigator);
+        }
+
+        [Fact]
+        public void LoginSceneStartsItsFirstSteps()
+        {
+            var exceptions = Run("LoginScene", 2f);
+
+            Assert.Empty(exceptions);
+            Assert.Equal("LoginScene", Application.loadedLevelName);
+            Assert.NotNull(Object.FindObjectOfType<LoginScene>());
+        }
+    }
+}
