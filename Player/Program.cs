@@ -7,20 +7,44 @@ using UnityEngine;
 namespace Player
 {
     // The Unity player's part: loads the first scene, runs frames and feeds input read from a text stream,
-    // one command a line: click NAME, wait SECONDS, show, quit.
+    // one command a line: click NAME, wait SECONDS, show, quit. With --server it starts the game-server stand-in
+    // in this process and points the client at it.
     public static class Program
     {
         public static int Main(string[] args)
         {
             Common.Logging.LogManager.Adapter = new ConsoleLoggerFactoryAdapter();
-            Run(args.Length > 0 ? args[0] : "LoginScene", Console.In, Console.Out);
+            var server = args.Contains("--server") ? StartServer() : null;
+            try
+            {
+                Run(args.FirstOrDefault(a => !a.StartsWith("--")) ?? "LoginScene", Console.In, Console.Out);
+            }
+            finally
+            {
+                server?.Stop();
+            }
             return 0;
         }
 
+        // The game-server stand-in on this machine at the port of the client's "Localhost" server (localhost:5012), which
+        // a dev build uses; a Beta/Public build keeps its server list in PlayerPrefs (ServerEndPointData), set to it here.
+        public static GameServer.Server StartServer(int port = 5012)
+        {
+            var server = GameServer.Server.Start(port, Engine.ResourcesPath);
+            PlayerPrefs.SetString("GameServiceAddrs_" + BuildSetting.ServerName, server.Address);
+            return server;
+        }
+
+        // scene null: go on with the scene that runs.
         public static void Run(string scene, TextReader input, TextWriter output)
         {
-            Engine.Start(scene);
-            Engine.Run(1f);
+            // Frames run faster than real time: each first waits (bounded) for replies the client is waiting for.
+            Engine.Busy = () => G.Comm != null && G.Comm.IsWaiting;
+            if (scene != null)
+            {
+                Engine.Start(scene);
+                Engine.Run(1f);
+            }
             string line;
             while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
             {
@@ -59,10 +83,10 @@ namespace Player
             text.AppendLine("scene " + Application.loadedLevelName);
             foreach (var go in Active())
             {
-                var label = go.GetComponent<UILabel>();
+                var label = go.GetComponents<UILabel>().FirstOrDefault();
                 if (label != null && !string.IsNullOrEmpty(label.text))
                     text.AppendLine(PathOf(go) + ": " + label.text);
-                else if (go.GetComponent<UIButton>() != null || go.GetComponent<UIEventListener>() != null)
+                else if (go.GetComponents<UIButton>().Any() || go.GetComponents<UIEventListener>().Any())
                     text.AppendLine(PathOf(go) + " [button]");
             }
             return text.ToString();
@@ -89,7 +113,7 @@ namespace Player
     }
 
     // Common.Logging's logs to standard output.
-    class ConsoleLoggerFactoryAdapter : Common.Logging.Simple.AbstractSimpleLoggerFactoryAdapter
+    public class ConsoleLoggerFactoryAdapter : Common.Logging.Simple.AbstractSimpleLoggerFactoryAdapter
     {
         public ConsoleLoggerFactoryAdapter() : base(Common.Logging.LogLevel.Info, false, true, true, null)
         {

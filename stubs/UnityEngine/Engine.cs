@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -17,6 +18,10 @@ namespace UnityEngine
         public static RuntimePlatform Platform = RuntimePlatform.Android;
         public static SystemLanguage Language = SystemLanguage.English;
         public static bool QuitRequested { get; private set; }
+        // Outside work still under way (network replies): each frame first gives it real time, up to MaxWaitMs.
+        public static Func<bool> Busy;
+        public static int MaxWaitMs = 2000;
+        internal static int requestsInFlight;
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
@@ -94,6 +99,11 @@ namespace UnityEngine
 
         public static void Frame()
         {
+            var waited = System.Diagnostics.Stopwatch.StartNew();
+            while ((Volatile.Read(ref requestsInFlight) > 0 || (Busy != null && Busy())) && waited.ElapsedMilliseconds < MaxWaitMs)
+            {
+                Thread.Sleep(1);
+            }
             Time.frames++;
             Time.delta = FrameStep * Time.timeScale;
             Time.now += Time.delta;
@@ -600,6 +610,7 @@ namespace UnityEngine
                 AddComponent(go, type);
                 Fill(go, new HashSet<Type> { type }, 0);
                 AddPages(go, name);
+                AddButtons(go);
             }
             go.asset = false;
             ActivationChanged(go, false);
@@ -709,7 +720,47 @@ namespace UnityEngine
                 AddComponent(go, type);
             }
             Fill(go, new HashSet<Type>(go.components.Select(c => c.GetType())), 0);
+            AddButtons(go);
             return go;
+        }
+
+        // The prefab's buttons wired to its root (NGUI's UIButtonMessage): each public parameterless On<X>Click method of
+        // the game's components on the root gets the child <X> (the one a field made, or a new one) carrying a UIButton
+        // and a UIButtonMessage that sends On<X>Click to the root.
+        static void AddButtons(GameObject go)
+        {
+            var button = FindBehaviourType("UIButton");
+            var message = FindBehaviourType("UIButtonMessage");
+            if (button == null || message == null)
+            {
+                return;
+            }
+            var methods = go.components.Where(c => c.GetType().Assembly != typeof(Object).Assembly && c.GetType().Assembly != message.Assembly)
+                .SelectMany(c => c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+                .Where(m => m.Name.Length > 7 && m.Name.StartsWith("On", StringComparison.Ordinal) && m.Name.EndsWith("Click", StringComparison.Ordinal)
+                    && m.GetParameters().Length == 0 && !m.IsGenericMethodDefinition)
+                .Select(m => m.Name).Distinct().ToArray();
+            foreach (var method in methods)
+            {
+                var name = method.Substring(2, method.Length - 7);
+                var child = go.transform.children.Select(t => t.gameObject).FirstOrDefault(c => c.name == name);
+                if (child == null)
+                {
+                    child = new GameObject(name, true) { placeholder = true };
+                    child.transform.Link(go.transform);
+                }
+                if (child.components.Any(c => c.GetType() == message && (string)message.GetField("functionName").GetValue(c) == method))
+                {
+                    continue;
+                }
+                if (child.GetComponent(button) == null)
+                {
+                    AddComponent(child, button);
+                }
+                var sender = AddComponent(child, message);
+                message.GetField("target").SetValue(sender, go);
+                message.GetField("functionName").SetValue(sender, method);
+            }
         }
 
         static void Fill(GameObject go, HashSet<Type> chain, int depth)
@@ -736,6 +787,7 @@ namespace UnityEngine
                         chain.Add(named);
                         Fill(child, chain, depth + 1);
                         chain.Remove(named);
+                        AddButtons(child);
                     }
                     else if (ft == typeof(Transform))
                     {
@@ -747,6 +799,7 @@ namespace UnityEngine
                         chain.Add(ft);
                         Fill(child, chain, depth + 1);
                         chain.Remove(ft);
+                        AddButtons(child);
                     }
                     f.SetValue(c, value);
                     child.SetActive(true);

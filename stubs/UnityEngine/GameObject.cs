@@ -114,7 +114,16 @@ namespace UnityEngine
                     return t;
                 }
             }
-            return default(T);
+            // What a placeholder's prefab held: an engine component (AudioSource, Renderer, ...), an NGUI widget (UIWidget,
+            // UISprite, UILabel, ...), a list's UIScrollView (no caller tests for it) or the game's view holder (*Accessor); other
+            // types stay absent, as callers test for them.
+            var type = typeof(T);
+            var held = type.Assembly == typeof(GameObject).Assembly || type.Name.EndsWith("Accessor") || type.Name == "UIScrollView";
+            for (var t = type; t != null && !held; t = t.BaseType)
+            {
+                held = t.Name == "UIWidget";
+            }
+            return placeholder && held ? (T)(object)Engine.Sibling(this, type) : default(T);
         }
 
         public Component GetComponent(Type type)

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -21,6 +22,7 @@ namespace UnityEngine
         public WWW(string url)
         {
             this.url = url;
+            Interlocked.Increment(ref Engine.requestsInFlight);
             Task.Run(() => Fetch(null, null));
         }
 
@@ -29,6 +31,7 @@ namespace UnityEngine
             this.url = url;
             var data = form.data;
             var headers = form.headers;
+            Interlocked.Increment(ref Engine.requestsInFlight);
             Task.Run(() => Fetch(data, headers));
         }
 
@@ -99,6 +102,7 @@ namespace UnityEngine
             finally
             {
                 _done = true;
+                Interlocked.Decrement(ref Engine.requestsInFlight);
             }
         }
 

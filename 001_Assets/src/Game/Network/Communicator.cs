@@ -163,6 +163,12 @@ public class Communicator
 
     public Dictionary<Type, Action<object>> SimplePacketHandlerMap { get; private set; }
 
+    // A connect or a call is under way and nothing has arrived for the frame loop yet (the Player gives it real time).
+    public bool IsWaiting
+    {
+        get { return _inbox.IsEmpty && (State == StateType.Connecting || (State == StateType.Connected && (_pendingCalls.Count > 0 || _bindCall != null))); }
+    }
+
     public void Start()
     {
         if (State != StateType.Stopped)

@@ -1,8 +1,8 @@
 public static class BuildSetting
 {
-    public static string Target = "Public";
+    public static string Target = string.Empty;
 
-    public static bool UseAssetBundle = true;
+    public static bool UseAssetBundle = false;
 
     public static string PatchFileDownloadUrl = string.Empty;
 

@@ -60,7 +60,7 @@ public static class MultiAuthProcessor {
 			yield break;
 		}
 
-		if (!G.SocialPlatformManager.IsAuthenticated(AuthType.GuestAccount)) {
+		if (!G.SocialPlatformManager.IsAuthenticated(AuthType.Guest)) {
 			yield break;
 		}
 
@@ -85,19 +85,19 @@ public static class MultiAuthProcessor {
 				var allHaveSameUid = pr.UidMap.Where(uid => uid.Value != 0).GroupBy(uid => uid.Value).Count() <= 1;
 				if (!allHaveSameUid) {
 					var authInfo = pr.UidMap.FirstOrDefault(auth => auth.Value != 0 && auth.Value != G.Uid);
-					if (G.Uc == null && pr.UidMap.ContainsKey(AuthType.GuestAccount)) {
-						authInfo = pr.UidMap.FirstOrDefault(auth => auth.Value != 0 && auth.Value != pr.UidMap[AuthType.GuestAccount]);
+					if (G.Uc == null && pr.UidMap.ContainsKey(AuthType.Guest)) {
+						authInfo = pr.UidMap.FirstOrDefault(auth => auth.Value != 0 && auth.Value != pr.UidMap[AuthType.Guest]);
 					}
 
 					var authToken = G.SocialPlatformManager.GetAuthToken(authInfo.Key);
 					while (true) {
-						var dlg = G.UiManager.ShowModalRoot<AuthConfirmDialog>(new AuthConfirmDialog.Argument() { AuthType = authInfo.Key, BeforeUid = G.Uc == null && pr.UidMap.ContainsKey(AuthType.GuestAccount) ? pr.UidMap[AuthType.GuestAccount] : G.Uid, ChangeUid = authInfo.Value }, UiManager.ShowModalOption.BlackCurtain);
+						var dlg = G.UiManager.ShowModalRoot<AuthConfirmDialog>(new AuthConfirmDialog.Argument() { AuthType = authInfo.Key, BeforeUid = G.Uc == null && pr.UidMap.ContainsKey(AuthType.Guest) ? pr.UidMap[AuthType.Guest] : G.Uid, ChangeUid = authInfo.Value }, UiManager.ShowModalOption.BlackCurtain);
 						yield return caller.StartCoroutine(dlg.WaitForHide());
 						if (dlg.ReturnValue != null && (AuthConfirmDialog.Result)dlg.ReturnValue == AuthConfirmDialog.Result.CreateNewGuest) {
-							var guestAuth = new Dictionary<AuthType, string> { { AuthType.GuestAccount, G.SocialPlatformManager.AuthMap[AuthType.GuestAccount] } };
+							var guestAuth = new Dictionary<AuthType, string> { { AuthType.Guest, G.SocialPlatformManager.AuthMap[AuthType.Guest] } };
 							yield return caller.StartCoroutine(ProcessBindAuth(caller, authInfo.Key, authToken, guestAuth));
 
-							var resetList = G.SocialPlatformManager.AuthMap.Keys.Where(authType => authType != authInfo.Key && authType != AuthType.GuestAccount).ToList();
+							var resetList = G.SocialPlatformManager.AuthMap.Keys.Where(authType => authType != authInfo.Key && authType != AuthType.Guest).ToList();
 							foreach (var auth in resetList) {
 								yield return caller.StartCoroutine(G.SocialPlatformManager.ResetSavedAuth(auth));
 							}

@@ -343,7 +343,7 @@ public class ResourceManager : MonoBehaviour
             }
         }
 
-        var request = Resources.LoadAsync(id);
+        var request = Resources.LoadAsync<SkeletonDataAsset>(id);
         yield return request;
 
         arg.Result = request.asset as SkeletonDataAsset;

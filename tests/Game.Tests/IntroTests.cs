@@ -1,0 +1,102 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // LoginScene's start as a new user runs it (J1, J2, J3, J8): the Player's frame loop and clicks by name.
+    public class IntroTests
+    {
+        // A first start on this device: no connection left from an earlier run, and the answers it kept are gone.
+        static void FirstStart()
+        {
+            if (G.Comm != null)
+            {
+                G.Comm.Stop(Communicator.StopReasonType.Explicit);
+                G.Comm = null;
+            }
+            foreach (var key in new[] { "PermissionDialog", "LastSelectedServer", "Locale", "DownloadLocalization" })
+                PlayerPrefs.DeleteKey(key);
+            foreach (var permission in new[] { PermissionGranter.GET_ACCOUNTS, PermissionGranter.READ_PHONE_STATE, PermissionGranter.WRITE_EXTERNAL_STORAGE })
+                PlayerPrefs.DeleteKey("PermissionGranter." + permission);
+            AssetBundleLoader.IsAssetBundleUpToDated = false;
+        }
+
+        static string Play(string commands)
+        {
+            FirstStart();
+            var output = new StringWriter();
+            Player.Program.Run("LoginScene", new StringReader(commands), output);
+            return output.ToString();
+        }
+
+        static LoginSceneAccessor Login
+        {
+            get { return Object.FindObjectOfType<LoginScene>().Accessor; }
+        }
+
+        // The active object carrying a label with that text (the items of a list share one name).
+        static void ClickLabel(string text)
+        {
+            var label = Object.FindObjectsOfType<UILabel>().First(l => l.gameObject.activeInHierarchy && l.text == text);
+            UICamera.Notify(label.gameObject, "OnClick", null);
+            Engine.Run(0.5f);
+        }
+
+        [Fact]
+        public void PatchStepGoesOnToTheLoginButtons() // J1
+        {
+            Play("click DialogCloseButton\nwait 8\nquit\n");
+
+            Assert.True(AssetBundleLoader.IsAssetBundleUpToDated);
+            Assert.True(Login.Widgets.activeSelf);
+            Assert.True(Login.LoginButton.activeSelf);
+        }
+
+        [Fact]
+        public void PermissionDialogAndServerChoice() // J2
+        {
+            var screen = Play("show\nclick DialogCloseButton\nwait 8\nclick ServerPanelWidget\nshow\nclick ServerItem(Clone)\nquit\n");
+
+            Assert.Contains("DialogRoot/PermissionDialog/DialogCloseButton [button]", screen);
+            Assert.True(PermissionGranter.IsGranted(PermissionGranter.GET_ACCOUNTS));
+            Assert.Equal(1, PlayerPrefs.GetInt("PermissionDialog"));
+            Assert.Contains("ServerDialog/Accessor/ServerList/ServerItem(Clone): Hot", screen);
+            Assert.Equal("Localhost", PlayerPrefs.GetString("LastSelectedServer"));
+            Assert.Null(Object.FindObjectOfType<ServerDialog>());
+        }
+
+        [Fact]
+        public void LocaleDialogSetsTheLocale() // J3
+        {
+            Play("click DialogCloseButton\nwait 8\nclick LocalePanelWidget\nquit\n");
+            try
+            {
+                ClickLabel("ko-KR");
+                var dialog = Object.FindObjectOfType<LocaleDialog>();
+                UICamera.Notify(dialog.transform.Find("OkButton").gameObject, "OnClick", null);
+                Engine.Run(0.5f);
+
+                Assert.Equal("ko-KR", PlayerPrefs.GetString("Locale"));
+                Assert.Equal("ko-KR", LocalizationManager.GetLangKey());
+                Assert.False(dialog.gameObject.activeSelf);
+            }
+            finally
+            {
+                PlayerPrefs.DeleteKey("Locale");
+                LocalizationManager.Initialize();
+            }
+        }
+
+        [Fact]
+        public void DevPanelStartsTheOfflineLobby() // J8
+        {
+            var screen = Play("click DialogCloseButton\nwait 8\nclick DevPanelWidget\nshow\nclick OfflineLobbyButton\nwait 3\nshow\nquit\n");
+
+            Assert.Contains("StartDevPanel/OfflineLobbyButton [button]", screen);
+            Assert.Contains("scene MainScene", screen);
+            Assert.Contains("ProfileBar_Name: Offline", screen);
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.Linq;
+using GameCommon.Data;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // LoginScene's jobs as a user runs them: the Player's frame loop and clicks by name, against the game-server
+    // stand-in that each test starts (a fresh server, so a fresh guest account).
+    public class LoginTests : IDisposable
+    {
+        // Guest login from the start: intro, "log in as a guest?" Yes, the guest warning OK, touch to start.
+        const string GuestLogin = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n";
+        // CreateScene: the second starter character, the create dialog with the proposed name, OK and Yes.
+        const string CreatePlayer = "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
+
+        readonly GameServer.Server _server;
+
+        public LoginTests()
+        {
+            _server = Player.Program.StartServer();
+            // The user answered the permission and agreement dialogs before (J2); no account on this device yet.
+            PlayerPrefs.SetInt("PermissionDialog", 1);
+            PlayerPrefs.SetInt("AgreementSigned", 1);
+            PlayerPrefs.SetInt("PushSignedExt", 1);
+            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
+                PlayerPrefs.DeleteKey(key);
+        }
+
+        public void Dispose()
+        {
+            G.Comm?.Stop(Communicator.StopReasonType.Explicit);
+            _server.Stop();
+        }
+
+        static string Play(string scene, string commands)
+        {
+            var output = new StringWriter();
+            Player.Program.Run(scene, new StringReader(commands + "show\nquit\n"), output);
+            return output.ToString();
+        }
+
+        [Fact]
+        public void NewGuestLogsInToCreateScene()
+        {
+            var screen = Play("LoginScene", GuestLogin);
+
+            Assert.Contains("scene CreateScene", screen);
+            Assert.NotEqual(0, G.Uid);
+            Assert.Null(G.Uc);
+        }
+
+        [Fact]
+        public void NewPlayerGetsTheNameAndTheChosenStarterCharacter()
+        {
+            var screen = Play("LoginScene", GuestLogin + CreatePlayer);
+
+            Assert.Contains("scene MainScene", screen);
+            Assert.Contains("TopBar/ProfileBar_Name: Guest1", screen);
+            Assert.Equal("Guest1", G.Uc.User.Name);
+            Assert.Equal(GameRule.Data.CharacterInitials[1][0], G.Uc.Items[G.Uc.User.MainItemId].CharacterId);
+        }
+
+        [Fact]
+        public void LogoutGoesBackToLoginSceneAndTheUserLogsInAgainToMainScene()
+        {
+            Play("LoginScene", GuestLogin + CreatePlayer);
+            G.ApplicationComponent.StartCoroutine(LogoutTaskProcessor.ProcessLogout(false));
+
+            var screen = Play(null, "wait 5\n");
+            Assert.Contains("scene LoginScene", screen);
+            Assert.Null(G.Uc);
+
+            screen = Play(null, GuestLogin);
+            Assert.Contains("scene MainScene", screen);
+            Assert.Equal("Guest1", G.Uc.User.Name);
+        }
+
+        [Fact]
+        public void CreateNameDialogRefusesAnEmptyName()
+        {
+            Play("LoginScene", GuestLogin + "click CreateButton\n");
+            var dialog = UnityEngine.Object.FindObjectOfType<CreateNameDialog>();
+            dialog.NameInput.value = string.Empty;
+
+            var screen = Play(null, "click ButtonOk\n");
+
+            Assert.False(dialog.CheckName());
+            Assert.Contains("MessageLabel: Enter at least 2 characters", screen);
+            Assert.DoesNotContain("Use the nickname", screen);
+            Assert.Equal("CreateScene", Application.loadedLevelName);
+        }
+    }
+}
