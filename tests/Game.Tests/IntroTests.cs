@@ -11,11 +11,7 @@ namespace Game.Tests
         // A first start on this device: no connection left from an earlier run, and the answers it kept are gone.
         static void FirstStart()
         {
-            if (G.Comm != null)
-            {
-                G.Comm.Stop(Communicator.StopReasonType.Explicit);
-                G.Comm = null;
-            }
+            StartTests.FreshStart();
             foreach (var key in new[] { "PermissionDialog", "LastSelectedServer", "Locale", "DownloadLocalization" })
                 PlayerPrefs.DeleteKey(key);
             foreach (var permission in new[] { PermissionGranter.GET_ACCOUNTS, PermissionGranter.READ_PHONE_STATE, PermissionGranter.WRITE_EXTERNAL_STORAGE })

@@ -31,7 +31,7 @@ namespace Game.Tests
 
         public void Dispose()
         {
-            G.Comm?.Stop(Communicator.StopReasonType.Explicit);
+            StartTests.FreshStart();
             _server.Stop();
         }
 

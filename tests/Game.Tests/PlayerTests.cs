@@ -10,6 +10,7 @@ namespace Game.Tests
         public void MainSceneShowsTheOfflineUser()
         {
             var output = new StringWriter();
+            StartTests.FreshStart();
 
             Player.Program.Run("MainScene", new StringReader("show\nquit\n"), output);
 

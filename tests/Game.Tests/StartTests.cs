@@ -10,9 +10,21 @@ namespace Game.Tests
     // The program's start through the stand-in frame loop: the scene roots and what their Awake/Start reach.
     public class StartTests
     {
+        // A program started anew: no connection and no user left from an earlier test in this process.
+        internal static void FreshStart()
+        {
+            if (G.Comm != null)
+            {
+                G.Comm.Stop(Communicator.StopReasonType.Explicit);
+                G.Comm = null;
+            }
+            G.Uc = null;
+        }
+
         // Runs a scene for a while and returns the exceptions the frame loop logged.
         internal static List<string> Run(string scene, float seconds)
         {
+            FreshStart();
             var exceptions = new List<string>();
             Application.LogCallback log = (message, stack, type) =>
             {
