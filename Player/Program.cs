@@ -63,10 +63,12 @@ namespace Player
             }
         }
 
-        // The active object with that name or path (a/b/c), clicked the way NGUI delivers it.
+        // The active object with that name or path (a/b/c), else the button whose label shows that text (the items of a
+        // list share one name), clicked the way NGUI delivers it.
         static void Click(string name, TextWriter output)
         {
-            var target = Active().FirstOrDefault(go => go.name == name || PathOf(go) == name || PathOf(go).EndsWith("/" + name));
+            var target = Active().FirstOrDefault(go => go.name == name || PathOf(go) == name || PathOf(go).EndsWith("/" + name))
+                ?? Active().Where(go => go.GetComponents<UILabel>().Any(l => l.text == name)).Select(Clickable).FirstOrDefault(go => go != null);
             if (target == null)
             {
                 output.WriteLine("no active object " + name);
@@ -74,6 +76,14 @@ namespace Player
             }
             UICamera.Notify(target, "OnClick", null);
             Engine.Run(0.5f);
+        }
+
+        static GameObject Clickable(GameObject go)
+        {
+            for (var t = go.transform; t != null; t = t.parent)
+                if (t.GetComponents<UIButton>().Any() || t.GetComponents<UIEventListener>().Any())
+                    return t.gameObject;
+            return null;
         }
 
         // The screen as text: every active label with its text, and every active object that takes a click.

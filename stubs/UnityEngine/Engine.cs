@@ -699,6 +699,11 @@ namespace UnityEngine
             }
             var c = NewComponent(type, go);
             Fill(go, new HashSet<Type> { type }, 0);
+            var owner = go.components.FirstOrDefault(o => o != c && o.GetType().Assembly == type.Assembly);
+            if (owner != null)
+            {
+                AddTabs(c, owner.GetType(), new HashSet<Type> { type, owner.GetType() }, 0);
+            }
             if (c is MonoBehaviour b && go.activeInHierarchy)
             {
                 AwakeAndEnable(b);
@@ -763,6 +768,83 @@ namespace UnityEngine
             }
         }
 
+        // A TabController's tabs: the TabPage classes <X>_<Tab> of the component X that holds it (in a field, or on its object),
+        // not <X>_<Tab>_<Sub> (a tab's own), each a child <Tab> of the controller's object in TabPages, with its tab button
+        // <Tab>TabButton (NGUI's button, labelled <Tab>) in TabButtons; the first two buttons give the tab styles. Order: an
+        // enum of tab indices (nested in X, or named <X>Tab or, for a dialog, <X without Dialog>Tab like MyPageTab) places
+        // the tabs its members name; the others take the free indices in name order.
+        static void AddTabs(Component controller, Type owner, HashSet<Type> chain, int depth)
+        {
+            var ct = controller.GetType();
+            var buttonsField = ct.GetField("TabButtons");
+            var pagesField = ct.GetField("TabPages");
+            if (ct.Name != "TabController" || FindBehaviourType(ct.Name) == null || buttonsField == null || pagesField == null || ((Array)buttonsField.GetValue(controller))?.Length > 0 || depth >= 12)
+            {
+                return;
+            }
+            var prefix = owner.Name + "_";
+            var tabs = _behaviourTypes.Where(p => p.Key.StartsWith(prefix, StringComparison.Ordinal) && pagesField.FieldType.GetElementType().IsAssignableFrom(p.Value))
+                .Select(p => p.Key.Substring(prefix.Length)).OrderBy(t => t, StringComparer.Ordinal).ToList();
+            tabs.RemoveAll(t => tabs.Any(o => t.StartsWith(o + "_", StringComparison.Ordinal)));
+            if (tabs.Count == 0)
+            {
+                return;
+            }
+            var stem = owner.Name.EndsWith("Dialog", StringComparison.Ordinal) ? owner.Name.Substring(0, owner.Name.Length - 6) : owner.Name;
+            var indices = owner.GetNestedTypes(BindingFlags.Public | BindingFlags.NonPublic)
+                .Concat(new[] { owner.Assembly.GetType(owner.Name + "Tab"), owner.Assembly.GetType(stem + "Tab") })
+                .FirstOrDefault(t => t != null && t.IsEnum && Enum.GetNames(t).Any(tabs.Contains));
+            var order = new string[tabs.Count];
+            foreach (var tab in tabs.Where(t => indices != null && Enum.IsDefined(indices, t)))
+            {
+                var i = Convert.ToInt32(Enum.Parse(indices, tab));
+                order[i >= 0 && i < order.Length && order[i] == null ? i : Array.IndexOf(order, null)] = tab;
+            }
+            foreach (var tab in tabs.Where(t => !order.Contains(t)))
+            {
+                order[Array.IndexOf(order, null)] = tab;
+            }
+            var holder = controller.gameObject;
+            var buttons = new GameObject[order.Length];
+            var pages = Array.CreateInstance(pagesField.FieldType.GetElementType(), order.Length);
+            for (var i = 0; i < order.Length; i++)
+            {
+                var type = _behaviourTypes[prefix + order[i]];
+                var page = new GameObject(order[i], true) { placeholder = true, activeSelfValue = false };
+                page.transform.Link(holder.transform);
+                pages.SetValue(AddComponent(page, type), i);
+                chain.Add(type);
+                Fill(page, chain, depth + 1);
+                chain.Remove(type);
+                AddButtons(page);
+                page.SetActive(true);
+                buttons[i] = new GameObject(order[i] + "TabButton", true) { placeholder = true };
+                buttons[i].transform.Link(holder.transform);
+                MakeButton(buttons[i], order[i]);
+            }
+            buttonsField.SetValue(controller, buttons);
+            pagesField.SetValue(controller, pages);
+            foreach (var name in new[] { "SelectedTabButton", "NormalTabButton" })
+            {
+                var f = ct.GetField(name);
+                if (f?.GetValue(controller) is GameObject blank && blank.GetComponent(FindBehaviourType("UIButton")) == null)
+                {
+                    f.SetValue(controller, null);
+                    DestroyNow(blank);
+                }
+            }
+        }
+
+        // NGUI's button prefab: a UIButton, and a "Label" child UILabel with the text.
+        static void MakeButton(GameObject go, string text)
+        {
+            AddComponent(go, FindBehaviourType("UIButton"));
+            var label = new GameObject("Label", true) { placeholder = true };
+            label.transform.Link(go.transform);
+            var c = AddComponent(label, FindBehaviourType("UILabel"));
+            c.GetType().GetProperty("text").SetValue(c, text ?? string.Empty);
+        }
+
         static void Fill(GameObject go, HashSet<Type> chain, int depth)
         {
             foreach (var c in go.components.ToArray())
@@ -798,8 +880,14 @@ namespace UnityEngine
                         value = AddComponent(child, ft);
                         chain.Add(ft);
                         Fill(child, chain, depth + 1);
+                        AddTabs((Component)value, c.GetType(), chain, depth + 1);
                         chain.Remove(ft);
                         AddButtons(child);
+                    }
+                    // A button or option template (a list's item to clone) is NGUI's button.
+                    else if (f.Name.EndsWith("ButtonTemplate", StringComparison.Ordinal) || f.Name.EndsWith("OptionTemplate", StringComparison.Ordinal))
+                    {
+                        MakeButton(child, null);
                     }
                     f.SetValue(c, value);
                     child.SetActive(true);

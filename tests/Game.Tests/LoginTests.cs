@@ -15,6 +15,9 @@ namespace Game.Tests
         const string GuestLogin = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n";
         // CreateScene: the second starter character, the create dialog with the proposed name, OK and Yes.
         const string CreatePlayer = "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
+        // The game's logout from MainScene (J6): TopBar's config button opens MyPageDialog, whose locale tab logs out
+        // after the language changes: the other language, Yes.
+        const string Logout = "click ConfigButton\nclick LocaleTabButton\nclick ko_KR\nclick Button1\nwait 5\n";
 
         readonly GameServer.Server _server;
 
@@ -25,7 +28,7 @@ namespace Game.Tests
             PlayerPrefs.SetInt("PermissionDialog", 1);
             PlayerPrefs.SetInt("AgreementSigned", 1);
             PlayerPrefs.SetInt("PushSignedExt", 1);
-            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
+            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "Locale", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
                 PlayerPrefs.DeleteKey(key);
         }
 
@@ -33,6 +36,8 @@ namespace Game.Tests
         {
             StartTests.FreshStart();
             _server.Stop();
+            PlayerPrefs.DeleteKey("Locale");
+            LocalizationManager.Initialize();
         }
 
         static string Play(string scene, string commands)
@@ -66,12 +71,11 @@ namespace Game.Tests
         [Fact]
         public void LogoutGoesBackToLoginSceneAndTheUserLogsInAgainToMainScene()
         {
-            Play("LoginScene", GuestLogin + CreatePlayer);
-            G.ApplicationComponent.StartCoroutine(LogoutTaskProcessor.ProcessLogout(false));
+            var screen = Play("LoginScene", GuestLogin + CreatePlayer + Logout);
 
-            var screen = Play(null, "wait 5\n");
             Assert.Contains("scene LoginScene", screen);
             Assert.Null(G.Uc);
+            Assert.Equal("ko-KR", PlayerPrefs.GetString("Locale"));
 
             screen = Play(null, GuestLogin);
             Assert.Contains("scene MainScene", screen);
