@@ -1,7 +1,8 @@
 // Stand-in for the game server's HTTP side services, at the ports that ServerEndPointData derives from the game
-// address: simple auth (port - 1: GET /user/ID, /friend/TOKEN), guest auth (port + 1: POST /signup gives a new
-// account's token and name) and the client error report (port + 2: accepts anything). Plain HTTP/1.1, one request
-// a connection, JSON answers as SocialAuthManager and SocialPlatformManager read them.
+// address: simple auth (port - 1: GET /user/ID, /friend/TOKEN; and a dev build's notice service: GET
+// /API/GetTermsInfo.aspx gives the URLs of the terms and privacy pages, served there too), guest auth (port + 1: POST
+// /signup gives a new account's token and name) and the client error report (port + 2: accepts anything). Plain
+// HTTP/1.1, one request a connection, JSON answers as SocialAuthManager, SocialPlatformManager and AgreementDialog read them.
 using System;
 using System.IO;
 using System.Net.Sockets;
@@ -38,7 +39,7 @@ namespace GameServer
                 read += n;
             }
 
-            var answer = Route(offset, method, path, logic);
+            var answer = Route(offset, method, path, logic, "http://" + client.Client.LocalEndPoint);
             Server.Logger.InfoFormat("HTTP {0} {1} (port {2:+0;-0}) -> {3}", method, path, offset, answer == null ? "404" : "200");
             var content = Encoding.UTF8.GetBytes(answer == null ? string.Empty : answer.ToString(Newtonsoft.Json.Formatting.None));
             var status = answer == null ? "404 Not Found" : "200 OK";
@@ -48,7 +49,7 @@ namespace GameServer
             stream.Flush();
         }
 
-        private static JObject Route(int offset, string method, string path, Logic logic)
+        private static JObject Route(int offset, string method, string path, Logic logic, string self)
         {
             if (offset == 1 && method == "POST" && path == "/signup")
             {
@@ -62,6 +63,10 @@ namespace GameServer
             }
             if (offset == -1 && path.StartsWith("/friend/"))
                 return new JObject { ["friendList"] = new JArray() };
+            if (offset == -1 && path.StartsWith("/API/GetTermsInfo.aspx"))
+                return new JObject { ["Terms"] = self + "/terms", ["Privacy"] = self + "/privacy" };
+            if (offset == -1 && (path == "/terms" || path == "/privacy"))
+                return new JObject { ["title"] = path.Substring(1) };
             if (offset == 2)
                 return new JObject();
             return null;

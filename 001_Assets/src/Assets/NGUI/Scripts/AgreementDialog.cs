@@ -71,7 +71,7 @@ public class AgreementDialog : UiDialog
     {
 
         
-        var url = "http://notice.example:10015";
+        var url = BuildSetting.IsPublicTarget ? "http://notice.example:10015" : G.ServerEndPoint.GetSimpleAuthServerUrl();
         var requestUrl = string.Format("{0}/API/GetTermsInfo.aspx?ssn=1002&market={1}&zone=1", url, (byte)CommonConst.MarketType);
         var www = new WWW(requestUrl);
         yield return www;
