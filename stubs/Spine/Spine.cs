@@ -49,7 +49,8 @@ namespace Spine
             {
                 return null;
             }
-            var blank = new Animation(animationName, new List<Timeline>(), 0f);
+            // One second long, so a one-shot play (a movie, a cut) runs its course before it ends.
+            var blank = new Animation(animationName, new List<Timeline>(), 1f);
             Animations.Add(blank);
             return blank;
         }
