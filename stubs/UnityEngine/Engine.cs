@@ -605,7 +605,18 @@ namespace UnityEngine
             }
             var go = new GameObject(name, true) { placeholder = true };
             var type = FindBehaviourType(name);
-            if (type != null)
+            if (type != null && IsPage(type) && FindBehaviourType("PartialScene") != null)
+            {
+                // A page's partial scene: its PartialScene links the page under its anchor in the root scene.
+                var link = AddComponent(go, FindBehaviourType("PartialScene"));
+                link.GetType().GetField("SceneName").SetValue(link, name);
+                var page = new GameObject(name.Substring(name.IndexOf('_') + 1), true) { placeholder = true };
+                page.transform.Link(go.transform);
+                AddComponent(page, type);
+                Fill(page, new HashSet<Type> { type }, 0);
+                AddButtons(page);
+            }
+            else if (type != null)
             {
                 AddComponent(go, type);
                 Fill(go, new HashSet<Type> { type }, 0);
@@ -616,30 +627,38 @@ namespace UnityEngine
             ActivationChanged(go, false);
         }
 
-        // A scene's pages: the page items named <scene>_<page> (the game's partial scenes) stand under the
-        // scene root's "Pages" object, one child named <page> each.
+        static bool IsPage(Type type)
+        {
+            for (var t = type.BaseType; t != null; t = t.BaseType)
+            {
+                if (t.Name == "PageItem")
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        // A scene's pages: the page items named <scene>_<page> are the game's partial scenes. The scene root's
+        // "Pages" object holds one anchor named <page> each (PartialScenePageAnchor + PartialSceneAnchor with
+        // SubSceneName <scene>_<page>), and the page's scene is loaded additively when the page is first shown.
         static void AddPages(GameObject root, string scene)
         {
             var holder = root.components.Select(c => c.GetType().GetField("Pages")?.GetValue(c) as GameObject).FirstOrDefault(p => p != null);
-            if (holder == null)
+            var pageAnchor = FindBehaviourType("PartialScenePageAnchor");
+            var sceneAnchor = FindBehaviourType("PartialSceneAnchor");
+            if (holder == null || pageAnchor == null || sceneAnchor == null)
             {
                 return;
             }
-            foreach (var pair in _behaviourTypes.Where(p => p.Key.StartsWith(scene + "_")).OrderBy(p => p.Key, StringComparer.Ordinal))
+            foreach (var pair in _behaviourTypes.Where(p => p.Key.StartsWith(scene + "_") && IsPage(p.Value)).OrderBy(p => p.Key, StringComparer.Ordinal))
             {
-                var baseType = pair.Value.BaseType;
-                while (baseType != null && baseType.Name != "PageItem")
-                {
-                    baseType = baseType.BaseType;
-                }
-                if (baseType == null)
-                {
-                    continue;
-                }
-                var page = new GameObject(pair.Key.Substring(scene.Length + 1), true) { placeholder = true };
-                page.transform.Link(holder.transform);
-                AddComponent(page, pair.Value);
-                Fill(page, new HashSet<Type> { pair.Value }, 0);
+                var anchor = new GameObject(pair.Key.Substring(scene.Length + 1), true) { placeholder = true };
+                anchor.transform.Link(holder.transform);
+                AddComponent(anchor, pageAnchor);
+                var link = NewComponent(sceneAnchor, anchor);
+                link.GetType().GetField("SubSceneName").SetValue(link, pair.Key);
+                SerializedDefaults(anchor.GetComponent(pageAnchor));
             }
         }
 

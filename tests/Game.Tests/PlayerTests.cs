@@ -18,7 +18,7 @@ namespace Game.Tests
             Assert.Contains("scene MainScene", screen);
             Assert.Contains("ProfileBar_Name: Offline", screen);
             Assert.Contains("StatBar_Gold_Label: 1,000", screen);
-            Assert.Contains("Pages/Lobby/CharacterButton [button]", screen);
+            Assert.Contains("Pages/Lobby/Lobby/CharacterButton [button]", screen);
         }
     }
 }

@@ -49,10 +49,7 @@ namespace Game.Tests
         {
             var exceptions = Run("MainScene", 2f);
 
-            // Pages' frames whose scene settings (a drop-down's list type, ...) no placeholder carries may
-            // fail in their own Awake; the start itself must not.
-            Assert.Empty(exceptions.FindAll(e => e.Contains("at OfflineHelper.") || e.Contains("at MainScene.") || e.Contains("at TopBar.")
-                || e.Contains("at PageNavigator.") || e.Contains("at MainScene_Lobby.")));
+            Assert.Empty(exceptions);
             Assert.Equal("MainScene", Application.loadedLevelName);
             Assert.NotNull(G.Uc);
             Assert.Equal(1000, G.Uc.User.Gold);
