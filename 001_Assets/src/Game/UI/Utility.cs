@@ -140,12 +140,6 @@ public static class Utility
         UiUtility.SetTabButtonEnable(go, enable);
     }
 
-    public static string GetRgbHexString(this Color color)
-    {
-        Color32 c = color;
-        return string.Format("{0:X2}{1:X2}{2:X2}", c.r, c.g, c.b);
-    }
-
     // Insets (in screen pixels) that leave a web view the size of a width x height UI area, moved by the offsets (UI units, y up).
     public static UniWebViewEdgeInsets GetWebViewInsets(int width, int height, int offsetX, int offsetY)
     {
