@@ -4,10 +4,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text.Json;
 using System.Threading;
 
 namespace UnityEngine
@@ -730,7 +732,7 @@ namespace UnityEngine
             return c;
         }
 
-        internal static GameObject NewPlaceholder(string name, Type type)
+        internal static GameObject NewPlaceholder(string name, Type type, string content = null)
         {
             var go = new GameObject(name, true) { placeholder = true };
             var named = FindBehaviourType(name);
@@ -743,9 +745,102 @@ namespace UnityEngine
             {
                 AddComponent(go, type);
             }
+            if (content != null)
+            {
+                var json = JsonDocument.Parse(File.ReadAllText(content)).RootElement;
+                AddContent(go, json, go, false);
+                AddContent(go, json, go, true);
+            }
             Fill(go, new HashSet<Type>(go.components.Select(c => c.GetType())), 0);
             AddButtons(go);
             return go;
+        }
+
+        // The prefab content that no rule gives, from a <path>.prefab.json in Resources: an object is a JSON object whose keys
+        // name its components (each with its serialized field values) and "children" (child name -> object). The objects and
+        // components come first, then the fields: a field of an object type takes a path in the prefab ("" for its root) to
+        // that object or its component of the field's type; a serializable class (NGUI's EventDelegate) takes its fields, an
+        // array or list a JSON array.
+        static void AddContent(GameObject go, JsonElement json, GameObject root, bool fields)
+        {
+            foreach (var p in json.EnumerateObject())
+            {
+                if (p.Name == "children")
+                {
+                    foreach (var c in p.Value.EnumerateObject())
+                    {
+                        var child = go.transform.Find(c.Name)?.gameObject;
+                        if (child == null)
+                        {
+                            child = new GameObject(c.Name, true) { placeholder = true };
+                            child.transform.Link(go.transform);
+                        }
+                        AddContent(child, c.Value, root, fields);
+                        if (fields)
+                        {
+                            Fill(child, new HashSet<Type>(child.components.Select(o => o.GetType())), 1);
+                        }
+                    }
+                    continue;
+                }
+                var type = FindBehaviourType(p.Name);
+                var component = go.components.FirstOrDefault(c => c.GetType() == type) ?? AddComponent(go, type);
+                if (fields)
+                {
+                    SetFields(component, p.Value, root);
+                }
+            }
+        }
+
+        static void SetFields(object target, JsonElement json, GameObject root)
+        {
+            foreach (var p in json.EnumerateObject())
+            {
+                var t = target.GetType();
+                FieldInfo f = null;
+                for (; f == null && t != null; t = t.BaseType)
+                {
+                    f = t.GetField(p.Name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                }
+                f.SetValue(target, ContentValue(f.FieldType, p.Value, root));
+            }
+        }
+
+        static object ContentValue(Type type, JsonElement json, GameObject root)
+        {
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                var path = json.GetString();
+                var go = path.Length == 0 ? root : root.transform.Find(path)?.gameObject;
+                return go == null || type == typeof(GameObject) ? go : (object)go.components.FirstOrDefault(type.IsInstanceOfType);
+            }
+            if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
+            {
+                var element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                var items = json.EnumerateArray().Select(e => ContentValue(element, e, root)).ToArray();
+                var list = type.IsArray ? Array.CreateInstance(element, items.Length) : (IList)Activator.CreateInstance(type);
+                for (var i = 0; i < items.Length; i++)
+                {
+                    if (type.IsArray)
+                    {
+                        list[i] = items[i];
+                    }
+                    else
+                    {
+                        list.Add(items[i]);
+                    }
+                }
+                return list;
+            }
+            if (json.ValueKind == JsonValueKind.Object)
+            {
+                var o = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
+                SetFields(o, json, root);
+                return o;
+            }
+            var text = json.ValueKind == JsonValueKind.String ? json.GetString() : json.GetRawText();
+            return type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
 
         // The prefab's buttons wired to its root (NGUI's UIButtonMessage): each public parameterless On<X>Click method of
@@ -1078,11 +1173,7 @@ namespace UnityEngine
                 {
                     for (var i = 0; i < copy.Length; i++)
                     {
-                        var e = copy.GetValue(i);
-                        if (e != null && map.TryGetValue(e, out var m))
-                        {
-                            copy.SetValue(m, i);
-                        }
+                        copy.SetValue(CopyValue(copy.GetValue(i), map), i);
                     }
                 }
                 return copy;
@@ -1093,9 +1184,23 @@ namespace UnityEngine
                 var list = (IList)Activator.CreateInstance(type);
                 foreach (var e in (IList)value)
                 {
-                    list.Add(e != null && map.TryGetValue(e, out var m) ? m : e);
+                    list.Add(CopyValue(e, map));
                 }
                 return list;
+            }
+            // Unity copies a serializable class (NGUI's EventDelegate) with the object, its references pointing into the copy.
+            if (type.IsClass && type.IsSerializable && !(value is Object) && !(value is Delegate) && type.Assembly != typeof(object).Assembly)
+            {
+                var copy = RuntimeHelpers.GetUninitializedObject(type);
+                map[value] = copy;
+                for (var t = type; t != null; t = t.BaseType)
+                {
+                    foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                    {
+                        f.SetValue(copy, CopyValue(f.GetValue(value), map));
+                    }
+                }
+                return copy;
             }
             return value;
         }

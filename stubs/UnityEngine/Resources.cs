@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Resources: loads files under 001_Assets/Resources (Engine.ResourcesPath); where no file stands
 // behind a path it hands out a blank placeholder (a prefab GameObject carrying the component named after the path, or the
-// requested component; a blank instance of other asset types).
+// requested component; a blank instance of other asset types). A <path>.prefab.json beside it holds the prefab content that
+// no placeholder rule gives (Engine.AddContent).
 using System;
 using System.Reflection;
 using System.Collections.Generic;
@@ -58,7 +59,7 @@ namespace UnityEngine
             }
             if (type == null || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                var go = Engine.NewPlaceholder(name, type);
+                var go = Engine.NewPlaceholder(name, type, FindFile(path + ".prefab"));
                 return type == null || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
             }
             if (type.IsAbstract || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)

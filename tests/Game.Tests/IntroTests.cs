@@ -8,10 +8,13 @@ namespace Game.Tests
     // LoginScene's start as a new user runs it (J1, J2, J3, J8): the Player's frame loop and clicks by name.
     public class IntroTests
     {
-        // A first start on this device: no connection left from an earlier run, and the answers it kept are gone.
+        // A first start on this device: no connection left from an earlier run, and the answers it kept are gone but the
+        // agreements (no terms service without the server stand-in; LoginTests signs them).
         static void FirstStart()
         {
             StartTests.FreshStart();
+            PlayerPrefs.SetInt("AgreementSigned", 1);
+            PlayerPrefs.SetInt("PushSignedExt", 1);
             foreach (var key in new[] { "PermissionDialog", "LastSelectedServer", "Locale", "DownloadLocalization" })
                 PlayerPrefs.DeleteKey(key);
             foreach (var permission in new[] { PermissionGranter.GET_ACCOUNTS, PermissionGranter.READ_PHONE_STATE, PermissionGranter.WRITE_EXTERNAL_STORAGE })

@@ -58,6 +58,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FirstStartAsksForTheAgreementsAndGoesOnToLogin() // J2
+        {
+            PlayerPrefs.DeleteKey("AgreementSigned");
+            PlayerPrefs.DeleteKey("PushSignedExt");
+
+            var screen = Play("LoginScene", "wait 5\nshow\nclick TermsAgreementButton\nclick PrivacyAgreementButton\nwait 1\n"
+                + "click PushAgreementButton\nclick Button1\nclick NightPushDisagreementButton\nclick Button1\n" + GuestLogin);
+
+            Assert.Contains("AgreementDialog/TermsTitle: Terms of Service", screen);
+            Assert.Equal(1, PlayerPrefs.GetInt("AgreementSigned"));
+            Assert.Equal(1, PlayerPrefs.GetInt("PushSignedExt"));
+            Assert.Equal(1, PlayerPrefs.GetInt("PushSigned_Receive"));
+            Assert.Equal(0, PlayerPrefs.GetInt("PushSigned_ReceiveNight"));
+            Assert.Contains("scene CreateScene", screen);
+        }
+
+        [Fact]
         public void NewPlayerGetsTheNameAndTheChosenStarterCharacter()
         {
             var screen = Play("LoginScene", GuestLogin + CreatePlayer);

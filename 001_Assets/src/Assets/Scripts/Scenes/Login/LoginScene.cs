@@ -321,6 +321,9 @@ public class LoginScene : SceneObject
             G.CommErrorMessage = null;
         }
 
+        yield return this.StartCoroutine(this.ProcessShowAgreement());
+        yield return this.StartCoroutine(this.ProcessShowPushAgreement());
+
         this.StartCoroutine(this.ProcessDownloadLocalization());
         this.StartCoroutine(this.ProcessPatch());
     }
