@@ -155,6 +155,14 @@ public class UIPopupList : UIWidgetContainer
 
     private string mSelectedItem;
 
+    // As NGUI does, the selection a prefab or a clone holds is announced when the list starts.
+    protected void Start()
+    {
+        var selected = string.IsNullOrEmpty(mSelectedItem) && items.Count > 0 ? items[0] : mSelectedItem;
+        mSelectedItem = null;
+        value = selected;
+    }
+
     public string value
     {
         get { return mSelectedItem; }

@@ -97,5 +97,16 @@ namespace Game.Tests
             Assert.Contains("scene MainScene", screen);
             Assert.Contains("ProfileBar_Name: Offline", screen);
         }
+
+        [Fact]
+        public void OfflineGameDialogStartsTheTestStageWithAPartyOfEachClass() // J8
+        {
+            Play("click DialogCloseButton\nwait 8\nclick DevPanelWidget\nclick OfflineGameButton\nwait 1\nclick StartButton\nwait 0.1\nquit\n");
+
+            Assert.Equal("GameScene", Application.loadedLevelName);
+            Assert.True(G.GameContext.OfflineGameMode);
+            Assert.Equal(209901, G.GameContext.StageId);
+            Assert.Equal(new[] { 10000321, 10000221, 10000521, 10000621, 10000122 }, G.GameContext.Members.Select(m => m.CharacterId));
+        }
     }
 }

@@ -150,7 +150,7 @@ public class AgreementDialog : UiDialog
 
     public override void OnHide()
     {
-        foreach (var go in _webViewObjects)
+        foreach (var go in _webViewObjects ?? new List<GameObject>())
             DestroyWebView(go);
 
          _webViewObjects = null;
