@@ -834,13 +834,12 @@ namespace UnityEngine
             }
             if (json.ValueKind == JsonValueKind.Object)
             {
-                var o = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                    ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
+                var o = RuntimeHelpers.GetUninitializedObject(type);
                 SetFields(o, json, root);
                 return o;
             }
             var text = json.ValueKind == JsonValueKind.String ? json.GetString() : json.GetRawText();
-            return type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
 
         // The prefab's buttons wired to its root (NGUI's UIButtonMessage): each public parameterless On<X>Click method of
