@@ -605,8 +605,17 @@ namespace UnityEngine
                 Application.loadedLevelName = name;
                 Time.levelStart = Time.now;
             }
+            // A scene's objects stand under its NGUI "UI Root"; an additive scene's are linked where its code puts them.
+            var uiRoot = additive ? null : FindBehaviourType("UIRoot");
+            var top = uiRoot == null ? null : new GameObject("UI Root", true) { placeholder = true };
+            if (top != null)
+            {
+                AddComponent(top, uiRoot);
+            }
             var go = new GameObject(name, true) { placeholder = true };
+            go.transform.Link(top?.transform);
             var type = FindBehaviourType(name);
+            var content = Resources.FindFile("Scenes/" + name + ".prefab");
             if (type != null && IsPage(type) && FindBehaviourType("PartialScene") != null)
             {
                 // A page's partial scene: its PartialScene links the page under its anchor in the root scene.
@@ -615,18 +624,20 @@ namespace UnityEngine
                 var page = new GameObject(name.Substring(name.IndexOf('_') + 1), true) { placeholder = true };
                 page.transform.Link(go.transform);
                 AddComponent(page, type);
+                AddContent(page, content);
                 Fill(page, new HashSet<Type> { type }, 0);
                 AddButtons(page);
             }
             else if (type != null)
             {
                 AddComponent(go, type);
+                AddContent(go, content);
                 Fill(go, new HashSet<Type> { type }, 0);
                 AddPages(go, name);
                 AddButtons(go);
             }
-            go.asset = false;
-            ActivationChanged(go, false);
+            (top ?? go).asset = false;
+            ActivationChanged(top ?? go, false);
         }
 
         static bool IsPage(Type type)
@@ -745,12 +756,7 @@ namespace UnityEngine
             {
                 AddComponent(go, type);
             }
-            if (content != null)
-            {
-                var json = JsonDocument.Parse(File.ReadAllText(content)).RootElement;
-                AddContent(go, json, go, false);
-                AddContent(go, json, go, true);
-            }
+            AddContent(go, content);
             Fill(go, new HashSet<Type>(go.components.Select(c => c.GetType())), 0);
             AddButtons(go);
             return go;
@@ -761,6 +767,16 @@ namespace UnityEngine
         // components come first, then the fields: a field of an object type takes a path in the prefab ("" for its root) to
         // that object or its component of the field's type; a serializable class (NGUI's EventDelegate) takes its fields, an
         // array or list a JSON array.
+        static void AddContent(GameObject go, string content)
+        {
+            if (content != null)
+            {
+                var json = JsonDocument.Parse(File.ReadAllText(content)).RootElement;
+                AddContent(go, json, go, false);
+                AddContent(go, json, go, true);
+            }
+        }
+
         static void AddContent(GameObject go, JsonElement json, GameObject root, bool fields)
         {
             foreach (var p in json.EnumerateObject())
@@ -907,8 +923,11 @@ namespace UnityEngine
             var indices = owner.GetNestedTypes(BindingFlags.Public | BindingFlags.NonPublic)
                 .Concat(new[] { owner.Assembly.GetType(owner.Name + "Tab"), owner.Assembly.GetType(stem + "Tab") })
                 .FirstOrDefault(t => t != null && t.IsEnum && Enum.GetNames(t).Any(tabs.Contains));
+            var holder = controller.gameObject;
             var order = new string[tabs.Count];
-            foreach (var tab in tabs.Where(t => indices != null && Enum.IsDefined(indices, t)))
+            var given = holder.transform.children.Select(t => t.gameObject.name).Where(tabs.Contains).ToList();
+            given.CopyTo(order);
+            foreach (var tab in tabs.Where(t => indices != null && Enum.IsDefined(indices, t) && !order.Contains(t)))
             {
                 var i = Convert.ToInt32(Enum.Parse(indices, tab));
                 order[i >= 0 && i < order.Length && order[i] == null ? i : Array.IndexOf(order, null)] = tab;
@@ -917,21 +936,21 @@ namespace UnityEngine
             {
                 order[Array.IndexOf(order, null)] = tab;
             }
-            var holder = controller.gameObject;
             var buttons = new GameObject[order.Length];
             var pages = Array.CreateInstance(pagesField.FieldType.GetElementType(), order.Length);
             for (var i = 0; i < order.Length; i++)
             {
                 var type = _behaviourTypes[prefix + order[i]];
-                var page = new GameObject(order[i], true) { placeholder = true, activeSelfValue = false };
+                var page = holder.transform.Find(order[i])?.gameObject ?? new GameObject(order[i], true) { placeholder = true };
                 page.transform.Link(holder.transform);
-                pages.SetValue(AddComponent(page, type), i);
+                page.activeSelfValue = false;
+                pages.SetValue(page.GetComponent(type) ?? AddComponent(page, type), i);
                 chain.Add(type);
                 Fill(page, chain, depth + 1);
                 chain.Remove(type);
                 AddButtons(page);
                 page.SetActive(true);
-                buttons[i] = new GameObject(order[i] + "TabButton", true) { placeholder = true };
+                buttons[i] = holder.transform.Find(order[i] + "TabButton")?.gameObject ?? new GameObject(order[i] + "TabButton", true) { placeholder = true };
                 buttons[i].transform.Link(holder.transform);
                 MakeButton(buttons[i], order[i]);
             }
@@ -970,9 +989,15 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    // Filled inactive, so that its components wake with their own fields in place.
-                    var child = new GameObject(f.Name, true) { placeholder = true, activeSelfValue = false };
-                    child.transform.Link(go.transform);
+                    // Filled inactive, so that its components wake with their own fields in place; where the content made a
+                    // child of the field's name (and no components), that child is the field's.
+                    var child = go.transform.children.Select(t => t.gameObject).FirstOrDefault(o => o.name == f.Name && o.components.Count == 1);
+                    if (child == null)
+                    {
+                        child = new GameObject(f.Name, true) { placeholder = true };
+                        child.transform.Link(go.transform);
+                    }
+                    child.activeSelfValue = false;
                     Object value = child;
                     var named = ft == typeof(GameObject) ? FindBehaviourType(f.Name) : null;
                     if (named != null && !chain.Contains(named))

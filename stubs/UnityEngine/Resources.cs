@@ -79,7 +79,7 @@ namespace UnityEngine
             }
         }
 
-        static string FindFile(string path)
+        internal static string FindFile(string path)
         {
             var root = Engine.ResourcesPath;
             var dir = root == null ? null : Path.GetDirectoryName(Path.Combine(root, path));

@@ -19,6 +19,7 @@ public static class OfflineHelper
             return;
 
         G.MainContext = new MainContext();
+        G.ServerEndPoint = G.ServerEndPoint ?? new ServerEndPointData(BuildSetting.ServerName);
 
         if (!LoadGameData())
             G.Logger.Error("GameSettings failed to initialize.");
