@@ -2,7 +2,9 @@
 // instance, fields left default; a request with no Pr type gets an empty success reply). The login flow gets what
 // the client waits for (LoginTaskProcessor, MultiAuthProcessor, CreateScene, CreateNameDialog, LogoutTaskProcessor):
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
-// the name check and the new user. Accounts and users live in memory for the server's life.
+// the name check and the new user. A shop buy (by the game's own UserExtensions rules), a comment and a day change
+// change the user and send that change (PcUserContextChange); the festivals (DynData) come from Festival.json.
+// Accounts and users live in memory for the server's life.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +15,9 @@ using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
 using GameCommon.Utility;
+using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
+using Newtonsoft.Json.Bson;
+using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
@@ -53,6 +58,8 @@ namespace GameServer
 
         public bool NewUserTutorialPending { get; set; }
 
+        public Action<TrackableUserContext> NewUserSetup { get; set; }
+
         public Answer Handle(Connection connection, MessageBase request)
         {
             var checkAuth = request as PqCheckAuth;
@@ -81,6 +88,17 @@ namespace GameServer
                 return new Answer(Ok, new PrRegisterAuth { AuthType = registerAuth.AuthType, CurrentUid = connection.Account == null ? 0 : connection.Account.Uid });
             if (request is PqReloadFriendData)
                 return new Answer(Ok, new PrReloadFriendData { FriendRequestData = new FriendRequestData() });
+            var buy = request as PqBuyShopProduct;
+            if (buy != null)
+                return BuyShopProduct(connection.Account.User, buy);
+            var comment = request as PqSetComment;
+            if (comment != null)
+                return Change(connection.Account.User, uc => uc.User.Comment = comment.Comment);
+            if (request is PqProcessDayChange)
+                return Change(connection.Account.User, uc => uc.User.DayChangeTime = Clock.ServiceNow);
+            var dynData = request as PqGetDynData;
+            if (dynData != null && dynData.DataId == DynDataId.Festival)
+                return new Answer(Ok, new PrGetDynData { DataId = DynDataId.Festival, Hash = Djb2Hash.GetPositiveHash(GameData.Festivals), Data = GameData.Festivals });
             return Plain(request);
         }
 
@@ -97,6 +115,46 @@ namespace GameServer
             if (name.StartsWith("Pq") && MessageTypes.TryGetValue("Pr" + name.Substring(2), out replyType))
                 return new Answer(Ok, (MessageBase)Activator.CreateInstance(replyType));
             return new Answer(Ok);
+        }
+
+        // The product asked for, by the game's own buy rules (UserExtensions: condition, price, first-free use, gain).
+        private Answer BuyShopProduct(TrackableUserContext uc, PqBuyShopProduct request)
+        {
+            var product = ShopProduct.Table.TryGet(request.ProductId);
+            if (product == null)
+                return new Answer((int)ResultCode.ParameterFail);
+            var code = uc.CheckBuyCondition(product, request.Parameter);
+            var price = uc.GetProductPrice(product);
+            if (code == ResultCode.Ok && product.PaymentOption == ShopProductPaymentOption.Ruby && uc.User.GetRuby() < price)
+                code = ResultCode.NotEnoughRuby;
+            if (code != ResultCode.Ok)
+                return new Answer((int)code);
+            return Change(uc, u =>
+            {
+                if (u.HasFirstFreeProduct(product))
+                    u.UseFirstFreeProduct(product);
+                else if (product.PaymentOption == ShopProductPaymentOption.Ruby)
+                    u.SpendRuby(price);
+                u.GainShopProduct(product, request.Parameter);
+            });
+        }
+
+        // A change of the user, sent before the reply as its PcUserContextChange (the tracker of that change).
+        private Answer Change(TrackableUserContext uc, Action<TrackableUserContext> change)
+        {
+            var tracker = new TrackableUserContextTracker();
+            uc.Tracker = tracker;
+            try
+            {
+                change(uc);
+            }
+            finally
+            {
+                uc.Tracker = null;
+            }
+            var answer = new Answer(Ok);
+            answer.Extras.Add(new PcUserContextChange { UserContextChange = _server.Serialize(tracker) });
+            return answer;
         }
 
         // Same as ServerEndPointData's hash of its address list, so that the client keeps this server's address.
@@ -195,6 +253,7 @@ namespace GameServer
                 RegisterTime = account.RegisterTime,
                 LastLoginTime = lastLogin,
                 IsDayChanged = lastLogin.Date != account.LastLoginTime.Date,
+                DynDataDigests = new List<DynDataDigest> { new DynDataDigest { DataId = DynDataId.Festival, Hash = Djb2Hash.GetPositiveHash(GameData.Festivals) } },
             });
         }
 
@@ -235,6 +294,8 @@ namespace GameServer
                 return new Answer(code);
 
             account.User = NewUser(account, request.Name, initials[request.CharacterInitialId - 1], request.UserConfigFlag);
+            if (NewUserSetup != null)
+                NewUserSetup(account.User);
             Server.Logger.InfoFormat("CreateUser uid={0} name={1}", account.Uid, request.Name);
             return new Answer(Ok, new PrCreateUser { UserContext = _server.Serialize(account.User) });
         }
@@ -301,15 +362,20 @@ namespace GameServer
     {
         private static readonly object Gate = new object();
 
+        // The festivals (DynData "Festival"): Festival.json, BSON and deflated as DynDataManager reads it.
+        public static byte[] Festivals { get; private set; }
+
         public static void EnsureLoaded(string resourcesPath)
         {
             lock (Gate)
             {
-                if (GameRule.Data != null && Character.Table != null)
-                    return;
                 var root = resourcesPath ?? FindResources(Directory.GetCurrentDirectory()) ?? FindResources(AppContext.BaseDirectory);
                 if (root == null)
                     throw new DirectoryNotFoundException("001_Assets/Resources not found");
+                if (Festivals == null)
+                    Festivals = Pack(JArray.Parse(File.ReadAllText(Path.Combine(root, "Festival.json"))));
+                if (GameRule.Data != null && Character.Table != null)
+                    return;
                 var loader = new DataLoader
                 {
                     OnLoad = name =>
@@ -321,6 +387,17 @@ namespace GameServer
                 };
                 if (!loader.Load(false))
                     throw new InvalidDataException("Game data failed to load from " + root);
+            }
+        }
+
+        private static byte[] Pack(JToken data)
+        {
+            using (var stream = new MemoryStream())
+            {
+                using (var deflater = new DeflaterOutputStream(stream) { IsStreamOwner = false })
+                using (var bson = new BsonWriter(deflater))
+                    data.WriteTo(bson);
+                return stream.ToArray();
             }
         }
 

@@ -63,6 +63,13 @@ namespace GameServer
             set { Logic.NewUserTutorialPending = value; }
         }
 
+        // A change that each new user gets before it is sent (a test's user with less stamina or ruby).
+        public Action<GameCommon.Model.TrackableUserContext> NewUserSetup
+        {
+            get { return Logic.NewUserSetup; }
+            set { Logic.NewUserSetup = value; }
+        }
+
         public void Stop()
         {
             if (_stopping.IsCancellationRequested)
