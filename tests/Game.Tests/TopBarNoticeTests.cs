@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using Core.Utility;
+using GameCommon.Data;
+using GameCommon.Model;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The top bar's resource bar (J10) and the Lobby's notices (J13) as a user runs them: the Player's frame loop and
+    // clicks, offline from MainScene or against the game-server stand-in after a guest login.
+    public class TopBarNoticeTests : IDisposable
+    {
+        // Guest login and a new player, as LoginTests runs them, to MainScene.
+        const string ToMainScene = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
+            + "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
+        // The top bar's stamina button opens the shop at the refill; its buy dialog's buy button.
+        const string Refill = "click StaminaButton\nwait 2\nclick Refill Stamina\nclick BuyButton\nwait 2\n";
+
+        readonly GameServer.Server _server;
+
+        public TopBarNoticeTests()
+        {
+            _server = Player.Program.StartServer();
+            PlayerPrefs.SetInt("PermissionDialog", 1);
+            PlayerPrefs.SetInt("AgreementSigned", 1);
+            PlayerPrefs.SetInt("PushSignedExt", 1);
+            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
+                PlayerPrefs.DeleteKey(key);
+        }
+
+        public void Dispose()
+        {
+            StartTests.FreshStart();
+            _server.Stop();
+        }
+
+        static string Play(string scene, string commands)
+        {
+            var output = new StringWriter();
+            Player.Program.Run(scene, new StringReader(commands + "show\nquit\n"), output);
+            return output.ToString();
+        }
+
+        [Fact]
+        public void StaminaAndRubyButtonsOpenTheShopAtTheirProducts()
+        {
+            StartTests.FreshStart();
+            var screen = Play("MainScene", "click StaminaButton\nwait 2\n");
+
+            Assert.Contains("SlotTemplate(Clone)/Default_Name: Refill Stamina", screen);
+            Assert.Equal("Shop", G.ActivePageNavigator.CurrentPageName);
+
+            screen = Play(null, "click RubyButton\nwait 2\n");
+            var shop = G.ActivePageNavigator.CurrentPageItem.GetComponent<MainScene_Shop>();
+            Assert.Equal(shop.TabController.GetTabIndex<MainScene_Shop_Ruby>(), shop.TabController.CurrentTabIndex);
+            Assert.DoesNotContain("Exception", screen);
+        }
+
+        [Fact]
+        public void RefillFillsTheStaminaAndRefusesWhenItIsFull()
+        {
+            _server.NewUserSetup = uc => uc.User.Stamina = 5;
+
+            var screen = Play("LoginScene", ToMainScene + Refill);
+
+            Assert.Equal(35, G.Uc.User.Stamina);
+            Assert.Contains("StatBar_Stamina_Label: 35/30", screen);
+            Assert.Equal(30, G.Uc.User.GetRuby());
+
+            screen = Play(null, "click Button1\nwait 1\nclick Refill Stamina\nclick BuyButton\nwait 2\n");
+            Assert.Contains("MessageLabel: " + ResultCode.StaminaFulled.ToLocaleString(), screen);
+            Assert.Equal(35, G.Uc.User.Stamina);
+        }
+
+        [Fact]
+        public void RefillRefusesWithoutEnoughRuby()
+        {
+            _server.NewUserSetup = uc =>
+            {
+                uc.User.Stamina = 5;
+                uc.User.RubyEvent = 0;
+                uc.User.UserFlag |= UserFlag.FirstFreeStaminaRefill;
+            };
+
+            var screen = Play("LoginScene", ToMainScene + Refill);
+
+            Assert.Contains("MessageLabel: " + Nls.Str("루비가 부족합니다."), screen);
+            Assert.Equal(5, G.Uc.User.Stamina);
+        }
+    }
+}
