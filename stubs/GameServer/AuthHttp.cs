@@ -1,8 +1,9 @@
 // Stand-in for the game server's HTTP side services, at the ports that ServerEndPointData derives from the game
 // address: simple auth (port - 1: GET /user/ID, /friend/TOKEN; and a dev build's notice service: GET
-// /API/GetTermsInfo.aspx gives the URLs of the terms and privacy pages, served there too), guest auth (port + 1: POST
-// /signup gives a new account's token and name) and the client error report (port + 2: accepts anything). Plain
-// HTTP/1.1, one request a connection, JSON answers as SocialAuthManager, SocialPlatformManager and AgreementDialog read them.
+// /API/GetTermsInfo.aspx gives the URLs of the terms and privacy pages, served there too; /API/GetEndingInfo.aspx the
+// notice lists NoticeDialog reads, with one event), guest auth (port + 1: POST /signup gives a new account's token and
+// name) and the client error report (port + 2: accepts anything). Plain HTTP/1.1, one request a connection, JSON
+// answers as SocialAuthManager, SocialPlatformManager, AgreementDialog and NoticeDialog read them.
 using System;
 using System.IO;
 using System.Net.Sockets;
@@ -65,6 +66,8 @@ namespace GameServer
                 return new JObject { ["friendList"] = new JArray() };
             if (offset == -1 && path.StartsWith("/API/GetTermsInfo.aspx"))
                 return new JObject { ["Terms"] = self + "/terms", ["Privacy"] = self + "/privacy" };
+            if (offset == -1 && path.StartsWith("/API/GetEndingInfo.aspx"))
+                return new JObject { ["Event"] = new JObject { ["List"] = new JArray(new JObject { ["URL"] = self + "/notice/event", ["Link"] = "" }) }, ["Notice"] = new JObject { ["List"] = new JArray() } };
             if (offset == -1 && (path == "/terms" || path == "/privacy"))
                 return new JObject { ["title"] = path.Substring(1) };
             if (offset == 2)

@@ -36,10 +36,24 @@ namespace Game.Tests
             _server.Stop();
         }
 
+        // The screen after the commands, with the exceptions the frame loop logged ("Exception: ...").
         static string Play(string scene, string commands)
         {
             var output = new StringWriter();
-            Player.Program.Run(scene, new StringReader(commands + "show\nquit\n"), output);
+            Application.LogCallback log = (message, stack, type) =>
+            {
+                if (type == LogType.Exception)
+                    output.WriteLine("Exception: " + message);
+            };
+            Application.logMessageReceived += log;
+            try
+            {
+                Player.Program.Run(scene, new StringReader(commands + "show\nquit\n"), output);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
             return output.ToString();
         }
 
@@ -55,7 +69,7 @@ namespace Game.Tests
             screen = Play(null, "click RubyButton\nwait 2\n");
             var shop = G.ActivePageNavigator.CurrentPageItem.GetComponent<MainScene_Shop>();
             Assert.Equal(shop.TabController.GetTabIndex<MainScene_Shop_Ruby>(), shop.TabController.CurrentTabIndex);
-            Assert.DoesNotContain("Exception", screen);
+            Assert.DoesNotContain("Exception:", screen);
         }
 
         [Fact]
@@ -67,6 +81,7 @@ namespace Game.Tests
 
             Assert.Equal(35, G.Uc.User.Stamina);
             Assert.Contains("StatBar_Stamina_Label: 35/30", screen);
+            Assert.DoesNotContain("Exception:", screen);
             Assert.Equal(30, G.Uc.User.GetRuby());
 
             screen = Play(null, "click Button1\nwait 1\nclick Refill Stamina\nclick BuyButton\nwait 2\n");
@@ -88,6 +103,24 @@ namespace Game.Tests
 
             Assert.Contains("MessageLabel: " + Nls.Str("루비가 부족합니다."), screen);
             Assert.Equal(5, G.Uc.User.Stamina);
+        }
+
+        [Fact]
+        public void LobbyNoticeButtonsShowTheEventNoticeAndTheFestivals() // J13
+        {
+            var screen = Play("LoginScene", ToMainScene + "click EventNoticeButton\nwait 3\n");
+
+            Assert.Contains("DialogRoot/NoticeDialog/CloseButton [button]", screen);
+
+            screen = Play(null, "click CloseButton\nclick EventButton\nwait 2\n");
+            var slot = GameObject.Find("SlotTemplate(Clone)");
+            Assert.Equal("festival/refill_banner_" + LocalizationManager.GetLangKey() + ".png", slot.GetComponent<WebTexture>().Url);
+            Assert.DoesNotContain("DialogRoot/NoticeDialog/", screen);
+
+            screen = Play(null, "click SlotTemplate(Clone)\nwait 1\n");
+            Assert.Equal("festival/refill_popup_" + LocalizationManager.GetLangKey() + ".png", UnityEngine.Object.FindObjectOfType<FestivalNoticePopupDialog>().Image.Url);
+            Assert.Contains("FestivalNoticePopupDialog/GoShopButton [button]", screen);
+            Assert.DoesNotContain("Exception:", screen);
         }
     }
 }

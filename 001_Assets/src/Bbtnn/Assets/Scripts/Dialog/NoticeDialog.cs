@@ -170,7 +170,7 @@ public class NoticeDialog : UiDialog
 	    _isBusy = true;
 
 		// 데이터 로드 요청
-	    string baseUrl = BuildSetting.IsPublicTarget ? "http://notice.example:10015" : "http://ts-notice.example:10015";
+	    string baseUrl = BuildSetting.IsPublicTarget ? "http://notice.example:10015" : G.ServerEndPoint.GetSimpleAuthServerUrl();
         string url = string.Format("{0}/API/GetEndingInfo.aspx?ssn=1002&market={1}&zone=1&lang={2}", baseUrl, (byte)CommonConst.MarketType, LocalizationManager.GetLangCode433());
         var www = new WWW(url);
 		while (!www.isDone)
