@@ -107,6 +107,7 @@ namespace Game.Tests
             Assert.True(G.GameContext.OfflineGameMode);
             Assert.Equal(209901, G.GameContext.StageId);
             Assert.Equal(new[] { 10000321, 10000221, 10000521, 10000621, 10000122 }, G.GameContext.Members.Select(m => m.CharacterId));
+            Assert.Equal("UI Root", Object.FindObjectOfType<LoadingScreen>().transform.parent.name); // J64
         }
     }
 }
