@@ -766,7 +766,7 @@ namespace UnityEngine
         // name its components (each with its serialized field values) and "children" (child name -> object). The objects and
         // components come first, then the fields: a field of an object type takes a path in the prefab ("" for its root) to
         // that object or its component of the field's type; a serializable class (NGUI's EventDelegate) takes its fields, an
-        // array or list a JSON array.
+        // array or list a JSON array, an enum its member's name.
         static void AddContent(GameObject go, string content)
         {
             if (content != null)
@@ -855,7 +855,7 @@ namespace UnityEngine
                 return o;
             }
             var text = json.ValueKind == JsonValueKind.String ? json.GetString() : json.GetRawText();
-            return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            return type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
 
         // The prefab's buttons wired to its root (NGUI's UIButtonMessage): each public parameterless On<X>Click method of
