@@ -7,7 +7,7 @@ using UnityEngine;
 namespace Player
 {
     // The Unity player's part: loads the first scene, runs frames and feeds input read from a text stream,
-    // one command a line: click NAME, wait SECONDS, show, quit. With --server it starts the game-server stand-in
+    // one command a line: click NAME, key KEYCODE (released: Escape is the device's back key), wait SECONDS, show, quit. With --server it starts the game-server stand-in
     // in this process and points the client at it.
     public static class Program
     {
@@ -58,6 +58,11 @@ namespace Player
                     Engine.Run(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture));
                 else if (command.StartsWith("click "))
                     Click(argument, output);
+                else if (command.StartsWith("key "))
+                {
+                    Input.ReleaseKey((KeyCode)Enum.Parse(typeof(KeyCode), argument));
+                    Engine.Run(0.5f);
+                }
                 else if (command.Length > 0)
                     output.WriteLine("? " + command);
             }

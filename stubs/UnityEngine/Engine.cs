@@ -87,6 +87,7 @@ namespace UnityEngine
 
         public static void Start(string sceneName)
         {
+            QuitRequested = false;
             LoadScene(sceneName, false);
         }
 

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Input, KeyCode, Touch and TouchPhase: no key, button or touch is ever pressed (the Player clicks through NGUI).
+// Stand-in for UnityEngine.Input, KeyCode, Touch and TouchPhase: no button or touch is ever pressed (the Player clicks through NGUI);
+// a key is released only where the Player says so (the device's back key is Escape).
 namespace UnityEngine
 {
     public enum KeyCode
@@ -27,12 +28,22 @@ namespace UnityEngine
 
     public static class Input
     {
+        static KeyCode _released;
+        static int _releasedFrame = -1;
+
+        // The key is up in the next frame.
+        public static void ReleaseKey(KeyCode key)
+        {
+            _released = key;
+            _releasedFrame = Time.frameCount + 1;
+        }
+
         public static Vector3 mousePosition { get { return Vector3.zero; } }
         public static int touchCount { get { return 0; } }
         public static Touch[] touches { get { return new Touch[0]; } }
 
         public static bool GetKey(KeyCode key) { return false; }
-        public static bool GetKeyUp(KeyCode key) { return false; }
+        public static bool GetKeyUp(KeyCode key) { return key == _released && Time.frameCount == _releasedFrame; }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }
