@@ -1,7 +1,9 @@
 // Stand-in for Stan's Assets' push and device services (GoogleCloudMessageService and GCMEvents,
 // IOSNotificationController, AndroidNotificationManager, AndroidToast, AndroidNative): nothing is registered,
-// scheduled, shown or sent; a device registration is answered with REGISTRATION_FAILED; no token, no message.
+// shown or sent; a device registration is answered with REGISTRATION_FAILED; no token, no message. Local
+// notifications scheduled are kept (by id, until cancelled), never delivered.
 using System;
+using System.Collections.Generic;
 
 public static class GCMEvents
 {
@@ -61,17 +63,23 @@ public class AndroidNotificationManager : SA_Singleton<AndroidNotificationManage
 {
     int _lastId;
 
+    // The scheduled notifications by id: title, message and seconds from scheduling.
+    public readonly Dictionary<int, Tuple<string, string, int>> Scheduled = new Dictionary<int, Tuple<string, string, int>>();
+
     public int ScheduleLocalNotification(string title, string message, int seconds)
     {
-        return ++_lastId;
+        Scheduled[++_lastId] = Tuple.Create(title, message, seconds);
+        return _lastId;
     }
 
     public void CancelLocalNotification(int id, bool clearFromPrefs = true)
     {
+        Scheduled.Remove(id);
     }
 
     public void CancelAllLocalNotifications()
     {
+        Scheduled.Clear();
     }
 }
 

@@ -86,11 +86,11 @@ public class MyPageDialog_Option : TabPage
 
 		if (G.Uc.User.UserConfigFlag != configFlag)
 		{
+            G.Uc.User.UserConfigFlag = configFlag;
             G.NotificationManager.RefreshLocalNotification();
 
             if (G.Uc != null && G.Comm != null)
             {
-                G.Uc.User.UserConfigFlag = configFlag;
                 G.ApplicationComponent.StartCoroutine(ProcessSendToServer(configFlag));
             }
 		}
