@@ -855,7 +855,7 @@ namespace UnityEngine
                 return o;
             }
             var text = json.ValueKind == JsonValueKind.String ? json.GetString() : json.GetRawText();
-            return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            return type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }
 
         // The prefab's buttons wired to its root (NGUI's UIButtonMessage): each public parameterless On<X>Click method of
