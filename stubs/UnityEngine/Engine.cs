@@ -729,6 +729,11 @@ namespace UnityEngine
             {
                 return null;
             }
+            // An object is one of a kind of the game's (a tab page, a dialog): asked for another of that kind, it has none.
+            if (type.BaseType.Assembly.GetName().Name == "Assembly-CSharp" && go.components.Any(o => o.GetType().BaseType == type.BaseType))
+            {
+                return null;
+            }
             var c = NewComponent(type, go);
             Fill(go, new HashSet<Type> { type }, 0);
             var owner = go.components.FirstOrDefault(o => o != c && o.GetType().Assembly == type.Assembly);
