@@ -63,12 +63,14 @@ namespace Game.Tests
             StartTests.FreshStart();
             var screen = Play("MainScene", "click StaminaButton\nwait 2\n");
 
-            Assert.Contains("SlotTemplate(Clone)/Default_Name: Refill Stamina", screen);
+            Assert.Contains("Functional/ShopProductView/Slots/Page/SlotTemplate(Clone)/Accessor/Default_Name: Refill Stamina", screen);
             Assert.Equal("Shop", G.ActivePageNavigator.CurrentPageName);
 
-            screen = Play(null, "click RubyButton\nwait 2\n");
+            StartTests.FreshStart();
+            screen += Play("MainScene", "click RubyButton\nwait 2\n");
             var shop = G.ActivePageNavigator.CurrentPageItem.GetComponent<MainScene_Shop>();
             Assert.Equal(shop.TabController.GetTabIndex<MainScene_Shop_Ruby>(), shop.TabController.CurrentTabIndex);
+            Assert.Contains("Ruby/RubyProducts/RubyProductTemplate(Clone)/BonusCount: +200", screen);
             Assert.DoesNotContain("Exception:", screen);
         }
 
@@ -103,6 +105,7 @@ namespace Game.Tests
 
             Assert.Contains("MessageLabel: " + Nls.Str("루비가 부족합니다."), screen);
             Assert.Equal(5, G.Uc.User.Stamina);
+            Assert.DoesNotContain("Exception:", screen);
         }
 
         [Fact]
