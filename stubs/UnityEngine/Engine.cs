@@ -801,6 +801,7 @@ namespace UnityEngine
                         if (fields)
                         {
                             Fill(child, new HashSet<Type>(child.components.Select(o => o.GetType())), 1);
+                            AddButtons(child);
                         }
                     }
                     continue;

@@ -108,6 +108,27 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception:", screen);
         }
 
+        // The Player has no keyboard: the comment is typed into the profile bar's input and submitted (its Enter).
+        [Fact]
+        public void CommentEditIsSentAndAStaffWordIsRefused()
+        {
+            Play("LoginScene", ToMainScene);
+            var input = GameObject.Find("ProfileBar_CommentInput").GetComponent<UIInput>();
+
+            input.value = "Hello";
+            input.Submit();
+            var screen = Play(null, "wait 2\n");
+            Assert.Equal("Hello", G.Uc.User.Comment);
+            Assert.Contains("ProfileBar_CommentInput/label: Hello", screen);
+
+            input.value = "I am an admin";
+            input.Submit();
+            screen = Play(null, "wait 1\n");
+            Assert.Contains("MessageLabel: " + ResultCode.NotProperWord.ToLocaleString(), screen);
+            Assert.Equal("Hello", input.value);
+            Assert.DoesNotContain("Exception:", screen);
+        }
+
         [Fact]
         public void LobbyNoticeButtonsShowTheEventNoticeAndTheFestivals() // J13
         {
