@@ -88,6 +88,7 @@ namespace UnityEngine
         public static void Start(string sceneName)
         {
             QuitRequested = false;
+            Random.InitState(12345);
             LoadScene(sceneName, false);
         }
 

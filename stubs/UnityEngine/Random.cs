@@ -3,7 +3,13 @@ namespace UnityEngine
 {
     public static class Random
     {
-        static readonly System.Random _random = new System.Random(12345);
+        static System.Random _random = new System.Random(12345);
+
+        // A program start (Engine.Start) begins the same sequence, so runs repeat.
+        public static void InitState(int seed)
+        {
+            _random = new System.Random(seed);
+        }
 
         public static float value
         {

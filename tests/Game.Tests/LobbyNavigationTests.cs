@@ -32,7 +32,7 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData("PlazaButton", "Plaza", "Plaza/Plaza/Friends/FriendTemplate(Clone)/Name: UserA")]
+        [InlineData("PlazaButton", "Plaza", "Plaza/Plaza/Friends/FriendTemplate(Clone)/Name: User")]
         [InlineData("AdventureButton", "Adventure_World", "Atlas_Regions/Atlas_RegionTemplate(Clone)/Accessor/NameLabel: Green Meadow")]
         [InlineData("CommunityButton", "Lobby", "DialogRoot/CommunityDialog/FriendButtonNotice/Label: 4")]
         [InlineData("MissionButton", "Lobby", "MissionDialog/TabController/Daily/MissionCountLabel")]

@@ -13,6 +13,8 @@ namespace Game.Tests
         // A program started anew: no connection and no user left from an earlier test in this process.
         internal static void FreshStart()
         {
+            // The scene of an earlier test ends first, while its user is still there, as when a program quits.
+            Engine.Start("Empty");
             if (G.Comm != null)
             {
                 G.Comm.Stop(Communicator.StopReasonType.Explicit);
