@@ -642,6 +642,18 @@ namespace UnityEngine
             ActivationChanged(top ?? go, false);
         }
 
+        static bool IsDialog(Type type)
+        {
+            for (var t = type; t != null; t = t.BaseType)
+            {
+                if (t.Name == "UiDialog")
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         static bool IsPage(Type type)
         {
             for (var t = type.BaseType; t != null; t = t.BaseType)
@@ -1035,7 +1047,8 @@ namespace UnityEngine
                         MakeButton(child, null);
                     }
                     f.SetValue(c, value);
-                    child.SetActive(true);
+                    // A prefab keeps the dialogs it holds hidden until they are shown (UiManager.ShowModal).
+                    child.SetActive(!IsDialog(ft));
                 }
             }
         }

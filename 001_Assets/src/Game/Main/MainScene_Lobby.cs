@@ -74,13 +74,12 @@ public class MainScene_Lobby : PageItem
             settings.LobbyChallengingButtonCharacterYPosDelta, settings.LobbyChallengingButtonCharacterScale);
 
         // The team pages are TeamTemplate copies under Teams, each carrying the team's standees; arrows,
-        // no page indicator (the accessor names none), tell of the other teams. The level-up dialog waits hidden.
+        // no page indicator (the accessor names none), tell of the other teams.
         a.PageControl.PagePlaceholder = a.Teams;
         a.PageControl.PageTemplate = a.TeamTemplate;
         a.PageControl.PageIndicatorControl = null;
         a.TeamTemplate.SetActive(false);
         a.CharacterStandeeTemplate.gameObject.SetActive(false);
-        a.UserLevelUpDialog.gameObject.SetActive(false);
         a.PageControl.OnPageShow += OnTeamPageShow;
         a.PageControl.OnPageChanged += OnTeamPageChanged;
 
