@@ -2,8 +2,9 @@
 // instance, fields left default; a request with no Pr type gets an empty success reply). The login flow gets what
 // the client waits for (LoginTaskProcessor, MultiAuthProcessor, CreateScene, CreateNameDialog, LogoutTaskProcessor):
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
-// the name check and the new user. A shop buy (by the game's own UserExtensions rules), a comment and a day change
-// change the user and send that change (PcUserContextChange); the festivals (DynData) come from Festival.json.
+// the name check and the new user. A shop buy (by the game's own UserExtensions rules), a due stamina refill, a comment
+// and a day change change the user and send that change (PcUserContextChange); the festivals (DynData) come from
+// Festival.json.
 // Accounts and users live in memory for the server's life.
 using System;
 using System.Collections.Generic;
@@ -94,6 +95,8 @@ namespace GameServer
             var comment = request as PqSetComment;
             if (comment != null)
                 return Change(connection.Account.User, uc => uc.User.Comment = comment.Comment);
+            if (request is PqRefillStamina || request is PqRefillRaidStamina)
+                return Refill(connection.Account.User, request is PqRefillRaidStamina);
             if (request is PqProcessDayChange)
                 return Change(connection.Account.User, uc => uc.User.DayChangeTime = Clock.ServiceNow);
             var dynData = request as PqGetDynData;
@@ -136,6 +139,35 @@ namespace GameServer
                 else if (product.PaymentOption == ShopProductPaymentOption.Ruby)
                     u.SpendRuby(price);
                 u.GainShopProduct(product, request.Parameter);
+            });
+        }
+
+        // The refill the client asks for when one is due: a point for each refill period (GameRule) passed since the user's
+        // refill time, up to the max (as the client counts them for its refill notice, NotificationManager).
+        private Answer Refill(TrackableUserContext uc, bool raid)
+        {
+            var user = uc.User;
+            var period = raid ? GameRule.Data.RaidStaminaRefillPeriod : GameRule.Data.StaminaRefillPeriod;
+            var last = raid ? user.RaidStaminaRefillTime : user.StaminaRefillTime;
+            var stamina = raid ? user.RaidStamina : user.Stamina;
+            var max = raid ? user.GetRaidStaminaMaxCount() : user.GetStaminaMaxCount();
+            var count = (int)((Clock.ServiceNow - last).Ticks / period.Ticks);
+            if (count <= 0 || stamina >= max)
+                return new Answer(Ok);
+            var value = (short)Math.Min(max, stamina + count);
+            var time = last + TimeSpan.FromTicks(period.Ticks * count);
+            return Change(uc, u =>
+            {
+                if (raid)
+                {
+                    u.User.RaidStamina = value;
+                    u.User.RaidStaminaRefillTime = time;
+                }
+                else
+                {
+                    u.User.Stamina = value;
+                    u.User.StaminaRefillTime = time;
+                }
             });
         }
 

@@ -92,6 +92,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TopBarAsksForTheDueRefillsAndTheDayChange()
+        {
+            _server.NewUserSetup = uc =>
+            {
+                uc.User.Stamina = 5;
+                uc.User.StaminaRefillTime = uc.User.StaminaRefillTime.AddMinutes(-11);
+                uc.User.RaidStamina = 5;
+                uc.User.RaidStaminaRefillTime = uc.User.RaidStaminaRefillTime.AddMinutes(-61);
+                uc.User.DayChangeTime = uc.User.DayChangeTime.AddDays(-1);
+            };
+
+            var screen = Play("LoginScene", ToMainScene + "wait 2\n");
+
+            Assert.Contains("StatBar_Stamina_Label: 7/30", screen);
+            Assert.Contains("StatBar_RaidStamina_Label: 7/10", screen);
+            Assert.Equal(Clock.ServiceNow.Date, G.Uc.User.DayChangeTime.Date);
+            Assert.DoesNotContain("Exception:", screen);
+        }
+
+        [Fact]
         public void RefillRefusesWithoutEnoughRuby()
         {
             _server.NewUserSetup = uc =>
