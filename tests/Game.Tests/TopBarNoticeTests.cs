@@ -77,18 +77,26 @@ namespace Game.Tests
         [Fact]
         public void RefillFillsTheStaminaAndRefusesWhenItIsFull()
         {
-            _server.NewUserSetup = uc => uc.User.Stamina = 5;
+            // The first refill, free for a new user, is used.
+            _server.NewUserSetup = uc =>
+            {
+                uc.User.Stamina = 5;
+                uc.User.UserFlag |= UserFlag.FirstFreeStaminaRefill;
+            };
 
-            var screen = Play("LoginScene", ToMainScene + Refill);
+            var screen = Play("LoginScene", ToMainScene + "click StaminaButton\nwait 2\nclick Refill Stamina\nshow\nclick BuyButton\nwait 2\n");
 
+            Assert.Contains("BuyShopProductDialog/Accessor/BuyButton_PriceLabel: 10", screen);
             Assert.Equal(35, G.Uc.User.Stamina);
             Assert.Contains("StatBar_Stamina_Label: 35/30", screen);
+            Assert.Contains("StatBar_Ruby_Label: 20", screen);
             Assert.DoesNotContain("Exception:", screen);
-            Assert.Equal(30, G.Uc.User.GetRuby());
 
             screen = Play(null, "click Button1\nwait 1\nclick Refill Stamina\nclick BuyButton\nwait 2\n");
             Assert.Contains("MessageLabel: " + ResultCode.StaminaFulled.ToLocaleString(), screen);
             Assert.Equal(35, G.Uc.User.Stamina);
+            Assert.Equal(20, G.Uc.User.GetRuby());
+            Assert.DoesNotContain("Exception:", screen);
         }
 
         [Fact]
@@ -155,11 +163,13 @@ namespace Game.Tests
             var screen = Play("LoginScene", ToMainScene + "click EventNoticeButton\nwait 3\n");
 
             Assert.Contains("DialogRoot/NoticeDialog/CloseButton [button]", screen);
+            Assert.DoesNotContain("Exception:", screen);
 
             screen = Play(null, "click CloseButton\nclick EventButton\nwait 2\n");
             var slot = GameObject.Find("SlotTemplate(Clone)");
             Assert.Equal("festival/refill_banner_" + LocalizationManager.GetLangKey() + ".png", slot.GetComponent<WebTexture>().Url);
             Assert.DoesNotContain("DialogRoot/NoticeDialog/", screen);
+            Assert.DoesNotContain("Exception:", screen);
 
             screen = Play(null, "click SlotTemplate(Clone)\nwait 1\n");
             Assert.Equal("festival/refill_popup_" + LocalizationManager.GetLangKey() + ".png", UnityEngine.Object.FindObjectOfType<FestivalNoticePopupDialog>().Image.Url);
