@@ -2,10 +2,9 @@
 // instance, fields left default; a request with no Pr type gets an empty success reply). The login flow gets what
 // the client waits for (LoginTaskProcessor, MultiAuthProcessor, CreateScene, CreateNameDialog, LogoutTaskProcessor):
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
-// the name check and the new user. A shop buy (by the game's own UserExtensions rules), a due stamina refill, a comment
-// and a day change change the user and send that change (PcUserContextChange); the festivals (DynData) come from
-// Festival.json.
-// Accounts and users live in memory for the server's life.
+// the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a due stamina
+// refill, a comment and a day change change the user and send that change (PcUserContextChange); the festivals
+// (DynData) come from Festival.json. Accounts and users live in memory for the server's life.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -785,7 +785,7 @@ namespace UnityEngine
         // name its components (each with its serialized field values) and "children" (child name -> object). The objects and
         // components come first, then the fields: a field of an object type takes a path in the prefab ("" for its root) to
         // that object or its component of the field's type; a serializable class (NGUI's EventDelegate) takes its fields, an
-        // array or list a JSON array, an enum its member's name.
+        // array or list a JSON array, an enum its member's name. Each object gets the buttons its components' On<X>Click wire.
         static void AddContent(GameObject go, string content)
         {
             if (content != null)
