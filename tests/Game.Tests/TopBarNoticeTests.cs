@@ -57,17 +57,25 @@ namespace Game.Tests
             return output.ToString();
         }
 
-        [Fact]
-        public void StaminaAndRubyButtonsOpenTheShopAtTheirProducts()
+        [Theory]
+        [InlineData("StaminaButton", "Refill Stamina")]
+        [InlineData("StatBar_Gold_ShopButton", "Gold Pouch")]
+        public void StaminaAndGoldButtonsOpenTheShopAtTheirProducts(string button, string product)
         {
             StartTests.FreshStart();
-            var screen = Play("MainScene", "click StaminaButton\nwait 2\n");
+            var screen = Play("MainScene", "click " + button + "\nwait 2\n");
 
-            Assert.Contains("Functional/ShopProductView/Slots/Page/SlotTemplate(Clone)/Accessor/Default_Name: Refill Stamina", screen);
+            Assert.Contains("Functional/ShopProductView/Slots/Page/SlotTemplate(Clone)/Accessor/Default_Name: " + product, screen);
             Assert.Equal("Shop", G.ActivePageNavigator.CurrentPageName);
+            Assert.DoesNotContain("Exception:", screen);
+        }
 
+        [Fact]
+        public void RubyButtonOpensTheShopAtItsProduct()
+        {
             StartTests.FreshStart();
-            screen += Play("MainScene", "click RubyButton\nwait 2\n");
+            var screen = Play("MainScene", "click RubyButton\nwait 2\n");
+
             var shop = G.ActivePageNavigator.CurrentPageItem.GetComponent<MainScene_Shop>();
             Assert.Equal(shop.TabController.GetTabIndex<MainScene_Shop_Ruby>(), shop.TabController.CurrentTabIndex);
             Assert.Contains("Ruby/RubyProducts/RubyProductTemplate(Clone)/BonusCount: +200", screen);
