@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -20,27 +17,10 @@ namespace Game.Tests
         [InlineData("CouponButton", "Lobby", "DialogRoot/CouponDialog/DialogCloseButton [button]")]
         public void LobbyButtonOpensItsPage(string button, string page, string shown)
         {
-            StartTests.FreshStart();
-            var exceptions = new List<string>();
-            Application.LogCallback log = (message, stack, type) =>
-            {
-                if (type == LogType.Exception)
-                    exceptions.Add(message + "\n" + stack);
-            };
-            var output = new StringWriter();
-            Application.logMessageReceived += log;
-            try
-            {
-                Player.Program.Run("MainScene", new StringReader("click " + button + "\nwait 2\nshow\nquit\n"), output);
-            }
-            finally
-            {
-                Application.logMessageReceived -= log;
-            }
+            var screen = StartTests.Play("MainScene", "click " + button + "\nwait 2\n");
 
-            Assert.Empty(exceptions);
             Assert.Equal(page, G.ActivePageNavigator.CurrentPageName);
-            Assert.Contains(shown, output.ToString());
+            Assert.Contains(shown, screen);
         }
     }
 }

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using GameCommon.Data;
 using GameCommon.Model;
@@ -27,35 +25,10 @@ namespace Game.Tests
             AndroidNotificationManager.instance.Scheduled.Clear();
         }
 
-        // The Player's run (scene null: go on with the scene that runs), the screen shown at its end; no exception logged.
-        static string Play(string scene, string commands)
-        {
-            if (scene != null)
-                StartTests.FreshStart();
-            var exceptions = new List<string>();
-            Application.LogCallback log = (message, stack, type) =>
-            {
-                if (type == LogType.Exception)
-                    exceptions.Add(message + "\n" + stack);
-            };
-            var output = new StringWriter();
-            Application.logMessageReceived += log;
-            try
-            {
-                Player.Program.Run(scene, new StringReader(commands + "show\nquit\n"), output);
-            }
-            finally
-            {
-                Application.logMessageReceived -= log;
-            }
-            Assert.Empty(exceptions);
-            return output.ToString();
-        }
-
         [Fact]
         public void ProfileShowsTheUserLevelAndTheVipTabOpensTheVipGuide() // J11
         {
-            var screen = Play("MainScene", "click ProfileButton\nshow\nclick VipTabButton\nclick VipAdvantageInformationButton\n");
+            var screen = StartTests.Play("MainScene", "click ProfileButton\nshow\nclick VipTabButton\nclick VipAdvantageInformationButton\n");
 
             Assert.Contains("MyPageDialog/TabController/UserLevel/UserLevelLabel: 7", screen);
             Assert.Contains("MyPageDialog/TabController/UserLevel/UserExpLabel: 12/755", screen);
@@ -67,7 +40,7 @@ namespace Game.Tests
         [Fact]
         public void PushOptionTurnedOnIsReadBackWhenTheOptionsOpenAgain() // J12
         {
-            var screen = Play("MainScene", "click ConfigButton\nclick ReceiveNotification/ToggleButton\nshow\nclick Button1\n" + Close + "click ConfigButton\n");
+            var screen = StartTests.Play("MainScene", "click ConfigButton\nclick ReceiveNotification/ToggleButton\nshow\nclick Button1\n" + Close + "click ConfigButton\n");
 
             Assert.Contains("UiMessageBox/MessageLabel: Push notifications and SMS are allowed.", screen);
             Assert.Contains("Option/ReceiveNotification/Label: ON", screen.Substring(screen.LastIndexOf("scene MainScene")));
@@ -77,10 +50,10 @@ namespace Game.Tests
         [Fact]
         public void MusicTurnedOffIsStillOffAfterTheSceneStartsAgain() // J12
         {
-            Play("MainScene", "click ConfigButton\nclick Music/ToggleButton\n" + Close);
+            StartTests.Play("MainScene", "click ConfigButton\nclick Music/ToggleButton\n" + Close);
             G.Config.Load(); // a new start reads its config from PlayerPrefs
 
-            var screen = Play("MainScene", "click ConfigButton\n");
+            var screen = StartTests.Play("MainScene", "click ConfigButton\n");
 
             Assert.Equal(0, PlayerPrefs.GetInt("Config_Music"));
             Assert.Contains("Option/Music/Label: OFF", screen);
@@ -90,7 +63,7 @@ namespace Game.Tests
         [Fact]
         public void LinkingGoogleEndsInTheSignInFailedMessage() // J5
         {
-            var screen = Play("MainScene", "click ProfileButton\nclick InformationTabButton\nclick GooglePlusLoginButton\nwait 5\n");
+            var screen = StartTests.Play("MainScene", "click ProfileButton\nclick InformationTabButton\nclick GooglePlusLoginButton\nwait 5\n");
 
             Assert.Contains("UiMessageBox/MessageLabel: Google 계정 로그인에 실패하였습니다.", screen);
             Assert.Contains("Information/GooglePlusLoginButton [button]", screen);
@@ -100,7 +73,7 @@ namespace Game.Tests
         [Fact]
         public void StaminaRefillPushOnSchedulesItsNotification() // J63
         {
-            Play("MainScene", "click ConfigButton\nclick ReceiveNotification/ToggleButton\nclick Button1\nclick ReceiveNightNotification/ToggleButton\n"
+            StartTests.Play("MainScene", "click ConfigButton\nclick ReceiveNotification/ToggleButton\nclick Button1\nclick ReceiveNightNotification/ToggleButton\n"
                 + "click Button1\nclick ReceiveNotificationStaminaRefill/ToggleButton\n" + Close);
 
             var scheduled = AndroidNotificationManager.instance.Scheduled.Values.Single();

@@ -23,6 +23,32 @@ namespace Game.Tests
             G.Uc = null;
         }
 
+        // The Player's commands from a new start of the scene (null: go on with the scene that runs), with a last show: the
+        // screens shown. The frame loop logs no exception.
+        internal static string Play(string scene, string commands)
+        {
+            if (scene != null)
+                FreshStart();
+            var exceptions = new List<string>();
+            Application.LogCallback log = (message, stack, type) =>
+            {
+                if (type == LogType.Exception)
+                    exceptions.Add(message + "\n" + stack);
+            };
+            var output = new System.IO.StringWriter();
+            Application.logMessageReceived += log;
+            try
+            {
+                Player.Program.Run(scene, new System.IO.StringReader(commands + "show\nquit\n"), output);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            Assert.Empty(exceptions);
+            return output.ToString();
+        }
+
         // Runs a scene for a while and returns the exceptions the frame loop logged.
         internal static List<string> Run(string scene, float seconds)
         {

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Core.Utility;
 using GameCommon.Data;
 using GameCommon.Model;
@@ -36,50 +35,27 @@ namespace Game.Tests
             _server.Stop();
         }
 
-        // The screen after the commands, with the exceptions the frame loop logged ("Exception: ...").
-        static string Play(string scene, string commands)
-        {
-            var output = new StringWriter();
-            Application.LogCallback log = (message, stack, type) =>
-            {
-                if (type == LogType.Exception)
-                    output.WriteLine("Exception: " + message);
-            };
-            Application.logMessageReceived += log;
-            try
-            {
-                Player.Program.Run(scene, new StringReader(commands + "show\nquit\n"), output);
-            }
-            finally
-            {
-                Application.logMessageReceived -= log;
-            }
-            return output.ToString();
-        }
-
         [Theory]
         [InlineData("StaminaButton", "Refill Stamina")]
         [InlineData("StatBar_Gold_ShopButton", "Gold Pouch")]
         public void StaminaAndGoldButtonsOpenTheShopAtTheirProducts(string button, string product)
         {
             StartTests.FreshStart();
-            var screen = Play("MainScene", "click " + button + "\nwait 2\n");
+            var screen = StartTests.Play("MainScene", "click " + button + "\nwait 2\n");
 
             Assert.Contains("Functional/ShopProductView/Slots/Page/SlotTemplate(Clone)/Accessor/Default_Name: " + product, screen);
             Assert.Equal("Shop", G.ActivePageNavigator.CurrentPageName);
-            Assert.DoesNotContain("Exception:", screen);
         }
 
         [Fact]
         public void RubyButtonOpensTheShopAtItsProduct()
         {
             StartTests.FreshStart();
-            var screen = Play("MainScene", "click RubyButton\nwait 2\n");
+            var screen = StartTests.Play("MainScene", "click RubyButton\nwait 2\n");
 
             var shop = G.ActivePageNavigator.CurrentPageItem.GetComponent<MainScene_Shop>();
             Assert.Equal(shop.TabController.GetTabIndex<MainScene_Shop_Ruby>(), shop.TabController.CurrentTabIndex);
             Assert.Contains("Ruby/RubyProducts/RubyProductTemplate(Clone)/BonusCount: +200", screen);
-            Assert.DoesNotContain("Exception:", screen);
         }
 
         [Fact]
@@ -92,19 +68,17 @@ namespace Game.Tests
                 uc.User.UserFlag |= UserFlag.FirstFreeStaminaRefill;
             };
 
-            var screen = Play("LoginScene", ToMainScene + "click StaminaButton\nwait 2\nclick Refill Stamina\nshow\nclick BuyButton\nwait 2\n");
+            var screen = StartTests.Play("LoginScene", ToMainScene + "click StaminaButton\nwait 2\nclick Refill Stamina\nshow\nclick BuyButton\nwait 2\n");
 
             Assert.Contains("BuyShopProductDialog/Accessor/BuyButton_PriceLabel: 10", screen);
             Assert.Equal(35, G.Uc.User.Stamina);
             Assert.Contains("StatBar_Stamina_Label: 35/30", screen);
             Assert.Contains("StatBar_Ruby_Label: 20", screen);
-            Assert.DoesNotContain("Exception:", screen);
 
-            screen = Play(null, "click Button1\nwait 1\nclick Refill Stamina\nclick BuyButton\nwait 2\n");
+            screen = StartTests.Play(null, "click Button1\nwait 1\nclick Refill Stamina\nclick BuyButton\nwait 2\n");
             Assert.Contains("MessageLabel: " + ResultCode.StaminaFulled.ToLocaleString(), screen);
             Assert.Equal(35, G.Uc.User.Stamina);
             Assert.Equal(20, G.Uc.User.GetRuby());
-            Assert.DoesNotContain("Exception:", screen);
         }
 
         [Fact]
@@ -119,12 +93,11 @@ namespace Game.Tests
                 uc.User.DayChangeTime = uc.User.DayChangeTime.AddDays(-1);
             };
 
-            var screen = Play("LoginScene", ToMainScene + "wait 2\n");
+            var screen = StartTests.Play("LoginScene", ToMainScene + "wait 2\n");
 
             Assert.Contains("StatBar_Stamina_Label: 7/30", screen);
             Assert.Contains("StatBar_RaidStamina_Label: 7/10", screen);
             Assert.Equal(Clock.ServiceNow.Date, G.Uc.User.DayChangeTime.Date);
-            Assert.DoesNotContain("Exception:", screen);
         }
 
         [Fact]
@@ -137,52 +110,47 @@ namespace Game.Tests
                 uc.User.UserFlag |= UserFlag.FirstFreeStaminaRefill;
             };
 
-            var screen = Play("LoginScene", ToMainScene + Refill);
+            var screen = StartTests.Play("LoginScene", ToMainScene + Refill);
 
             Assert.Contains("MessageLabel: " + Nls.Str("루비가 부족합니다."), screen);
             Assert.Equal(5, G.Uc.User.Stamina);
-            Assert.DoesNotContain("Exception:", screen);
         }
 
         // The Player has no keyboard: the comment is typed into the profile bar's input and submitted (its Enter).
         [Fact]
         public void CommentEditIsSentAndAStaffWordIsRefused()
         {
-            Play("LoginScene", ToMainScene);
+            StartTests.Play("LoginScene", ToMainScene);
             var input = GameObject.Find("ProfileBar_CommentInput").GetComponent<UIInput>();
 
             input.value = "Hello";
             input.Submit();
-            var screen = Play(null, "wait 2\n");
+            var screen = StartTests.Play(null, "wait 2\n");
             Assert.Equal("Hello", G.Uc.User.Comment);
             Assert.Contains("ProfileBar_CommentInput/label: Hello", screen);
 
             input.value = "I am an admin";
             input.Submit();
-            screen = Play(null, "wait 1\n");
+            screen = StartTests.Play(null, "wait 1\n");
             Assert.Contains("MessageLabel: " + ResultCode.NotProperWord.ToLocaleString(), screen);
             Assert.Equal("Hello", input.value);
-            Assert.DoesNotContain("Exception:", screen);
         }
 
         [Fact]
         public void LobbyNoticeButtonsShowTheEventNoticeAndTheFestivals() // J13
         {
-            var screen = Play("LoginScene", ToMainScene + "click EventNoticeButton\nwait 3\n");
+            var screen = StartTests.Play("LoginScene", ToMainScene + "click EventNoticeButton\nwait 3\n");
 
             Assert.Contains("DialogRoot/NoticeDialog/CloseButton [button]", screen);
-            Assert.DoesNotContain("Exception:", screen);
 
-            screen = Play(null, "click CloseButton\nclick EventButton\nwait 2\n");
+            screen = StartTests.Play(null, "click CloseButton\nclick EventButton\nwait 2\n");
             var slot = GameObject.Find("SlotTemplate(Clone)");
             Assert.Equal("festival/refill_banner_" + LocalizationManager.GetLangKey() + ".png", slot.GetComponent<WebTexture>().Url);
             Assert.DoesNotContain("DialogRoot/NoticeDialog/", screen);
-            Assert.DoesNotContain("Exception:", screen);
 
-            screen = Play(null, "click SlotTemplate(Clone)\nwait 1\n");
+            screen = StartTests.Play(null, "click SlotTemplate(Clone)\nwait 1\n");
             Assert.Equal("festival/refill_popup_" + LocalizationManager.GetLangKey() + ".png", UnityEngine.Object.FindObjectOfType<FestivalNoticePopupDialog>().Image.Url);
             Assert.Contains("FestivalNoticePopupDialog/GoShopButton [button]", screen);
-            Assert.DoesNotContain("Exception:", screen);
         }
     }
 }
