@@ -815,6 +815,8 @@ namespace UnityEngine
                         {
                             Fill(child, new HashSet<Type>(child.components.Select(o => o.GetType())), 1);
                             AddButtons(child);
+                            // A dialog in the content starts hidden too, until UiManager.ShowModal shows it.
+                            child.SetActive(!child.components.Any(o => IsDialog(o.GetType())));
                         }
                     }
                     continue;
