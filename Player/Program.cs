@@ -69,10 +69,16 @@ namespace Player
         }
 
         // The active object with that name or path (a/b/c), else the button whose label shows that text (the items of a
-        // list share one name), clicked the way NGUI delivers it.
+        // list share one name), clicked the way NGUI delivers it. NAME#N is the N-th active object of that name or path.
         static void Click(string name, TextWriter output)
         {
-            var target = Active().FirstOrDefault(go => go.name == name || PathOf(go) == name || PathOf(go).EndsWith("/" + name))
+            var hash = name.LastIndexOf('#');
+            int nth;
+            if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out nth))
+                nth = 1;
+            else
+                name = name.Substring(0, hash);
+            var target = Active().Where(go => go.name == name || PathOf(go) == name || PathOf(go).EndsWith("/" + name)).Skip(nth - 1).FirstOrDefault()
                 ?? Active().Where(go => go.GetComponents<UILabel>().Any(l => l.text == name)).Select(Clickable).FirstOrDefault(go => go != null);
             if (target == null)
             {

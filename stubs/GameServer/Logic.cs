@@ -3,8 +3,9 @@
 // the client waits for (LoginTaskProcessor, MultiAuthProcessor, CreateScene, CreateNameDialog, LogoutTaskProcessor):
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
 // the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a due stamina
-// refill, a comment and a day change change the user and send that change (PcUserContextChange); the festivals
-// (DynData) come from Festival.json. Accounts and users live in memory for the server's life.
+// refill, a comment, a day change, a character's flag (lock) and a sale (by the table's sell prices) change the user
+// and send that change (PcUserContextChange); the festivals (DynData) come from Festival.json. Accounts and users live
+// in memory for the server's life.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -96,6 +97,12 @@ namespace GameServer
                 return Change(connection.Account.User, uc => uc.User.Comment = comment.Comment);
             if (request is PqRefillStamina || request is PqRefillRaidStamina)
                 return Refill(connection.Account.User, request is PqRefillRaidStamina);
+            var flag = request as PqSetItemFlag;
+            if (flag != null)
+                return Change(connection.Account.User, uc => uc.Items[flag.TargetItemId] = uc.Items[flag.TargetItemId] with { Flag = flag.Flag });
+            var sell = request as PqSellItem;
+            if (sell != null)
+                return SellItems(connection.Account.User, sell);
             if (request is PqProcessDayChange)
                 return Change(connection.Account.User, uc => uc.User.DayChangeTime = Clock.ServiceNow);
             var dynData = request as PqGetDynData;
@@ -139,6 +146,21 @@ namespace GameServer
                     u.SpendRuby(price);
                 u.GainShopProduct(product, request.Parameter);
             });
+        }
+
+        // The characters sold: out of the user, with the gold and medals of their table rows (Character.SellGold, SellMedal).
+        private Answer SellItems(TrackableUserContext uc, PqSellItem request)
+        {
+            var sold = request.TargetItemIds.Where(uc.Items.ContainsKey).ToList();
+            var reply = new PrSellItem { Gold = sold.Sum(id => uc.Items[id].Character.SellGold), Medal = sold.Sum(id => uc.Items[id].Character.SellMedal) };
+            var answer = new Answer(Ok, reply);
+            answer.Extras.AddRange(Change(uc, u =>
+            {
+                sold.ForEach(id => u.RemoveItem(id));
+                u.GainGoods(Goods.Gold(reply.Gold));
+                u.GainGoods(Goods.Medal(reply.Medal));
+            }).Extras);
+            return answer;
         }
 
         // The refill the client asks for when one is due: a point for each refill period (GameRule) passed since the user's

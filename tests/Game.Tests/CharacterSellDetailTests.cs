@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using GameCommon.Data;
+using GameCommon.Model;
 using UnityEngine;
 using Xunit;
 
@@ -8,6 +11,10 @@ namespace Game.Tests
     // Issue 12: the Character page's detail dialog and card book (J21), sell tab (J19), dev tab (J22), as a user runs them.
     public class CharacterSellDetailTests
     {
+        // Guest login and a new player, as LoginTests runs them, to MainScene.
+        const string ToMainScene = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
+            + "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
+
         // Runs the Player on the commands (from scene, or the scene running when null); the screen and the exceptions logged.
         static string Play(string scene, string commands, List<string> exceptions)
         {
@@ -29,6 +36,52 @@ namespace Game.Tests
                 Application.logMessageReceived -= log;
             }
             return output.ToString();
+        }
+
+        // Sell tab: the inventory's slots by their order among the list's slot objects (the list's empty rows come first).
+        const string SellSlot = "click Sell/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#";
+
+        [Fact]
+        public void SellGivesTheGoldAndRefusesInTeamAndLockedCharacters() // J19, with J21's lock
+        {
+            var server = Player.Program.StartServer();
+            try
+            {
+                PlayerPrefs.SetInt("PermissionDialog", 1);
+                PlayerPrefs.SetInt("AgreementSigned", 1);
+                PlayerPrefs.SetInt("PushSignedExt", 1);
+                foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
+                    PlayerPrefs.DeleteKey(key);
+                // Past the stage that opens selling, with two characters besides the starter in team 1: Flame Bruno, Leaf Fern.
+                server.NewUserSetup = uc =>
+                {
+                    uc.User.MaxStage = GameRule.Data.SellRequiredStageId;
+                    uc.GainItem(10000521);
+                    uc.GainItem(10001641);
+                };
+                var exceptions = new List<string>();
+
+                // The Team tab's inventory: Flame Bruno's detail dialog, locked (the Favorite button).
+                var screen = Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\nclick Team/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#2\n"
+                    + "click Favorite\nwait 1\nshow\nclick CharacterDetailDialog/DialogCloseButton\nclick SellTabButton\nclick SellButton\nshow\nclick Button1\n"
+                    + SellSlot + "9\nshow\nclick Button1\n" + SellSlot + "10\nshow\nclick Button1\n" + SellSlot + "11\nshow\nclick SellButton\nwait 2\n", exceptions);
+
+                Assert.Empty(exceptions);
+                Assert.Contains("CharacterDetailDialog/Accessor/Base_Name: Flame Bruno", screen);
+                Assert.Contains("MessageLabel: 판매할 캐릭터를 선택해 주세요!", screen);
+                Assert.Contains("MessageLabel: 사용중인 캐릭터는 판매할 수 없습니다.", screen);
+                Assert.Contains("MessageLabel: 좋아요 표시된 캐릭터는 판매할 수 없습니다.", screen);
+                Assert.Contains("Sell/GoldLabel: 골드 400", screen);
+                Assert.Contains("MessageLabel: 400 골드를 획득했습니다.", screen);
+                Assert.Contains("TopBar/StatBar_Gold_Label: 1,400", screen);
+                Assert.Equal(new[] { 10003341, 10000521 }, G.Uc.Items.Values.Select(i => i.CharacterId).OrderByDescending(id => id));
+                Assert.True(G.Uc.Items.Values.Single(i => i.CharacterId == 10000521).IsProtected);
+            }
+            finally
+            {
+                StartTests.FreshStart();
+                server.Stop();
+            }
         }
 
         [Fact]
