@@ -64,7 +64,8 @@ namespace Game.Tests
                 // The Team tab's inventory: Flame Bruno's detail dialog, locked (the Favorite button).
                 var screen = Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\nclick Team/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#2\n"
                     + "click Favorite\nwait 1\nshow\nclick CharacterDetailDialog/DialogCloseButton\nclick SellTabButton\nclick SellButton\nshow\nclick Button1\n"
-                    + SellSlot + "9\nshow\nclick Button1\n" + SellSlot + "10\nshow\nclick Button1\n" + SellSlot + "11\nshow\nclick SellButton\nwait 2\n", exceptions);
+                    + SellSlot + "9\nshow\nclick Button1\n" + SellSlot + "10\nshow\nclick Button1\n" + SellSlot + "11\nshow\nclick SellButton\nwait 2\nshow\nclick Button1\n"
+                    + "click CharacterSellPriceInfoButton\n", exceptions);
 
                 Assert.Empty(exceptions);
                 Assert.Contains("CharacterDetailDialog/Accessor/Base_Name: Flame Bruno", screen);
@@ -74,6 +75,7 @@ namespace Game.Tests
                 Assert.Contains("Sell/GoldLabel: 골드 400", screen);
                 Assert.Contains("MessageLabel: 400 골드를 획득했습니다.", screen);
                 Assert.Contains("TopBar/StatBar_Gold_Label: 1,400", screen);
+                Assert.Contains("CharacterSellPricesInfoDialog/Slots/SlotTemplate(Clone)/GachaOnly_CountLabel: x4", screen);
                 Assert.Equal(new[] { 10003341, 10000521 }, G.Uc.Items.Values.Select(i => i.CharacterId).OrderByDescending(id => id));
                 Assert.True(G.Uc.Items.Values.Single(i => i.CharacterId == 10000521).IsProtected);
             }
