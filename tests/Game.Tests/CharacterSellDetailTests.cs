@@ -15,6 +15,17 @@ namespace Game.Tests
         const string ToMainScene = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
             + "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
 
+        // The game-server stand-in for a new guest on this device, who answered the intro's dialogs before.
+        static GameServer.Server StartServer()
+        {
+            PlayerPrefs.SetInt("PermissionDialog", 1);
+            PlayerPrefs.SetInt("AgreementSigned", 1);
+            PlayerPrefs.SetInt("PushSignedExt", 1);
+            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
+                PlayerPrefs.DeleteKey(key);
+            return Player.Program.StartServer();
+        }
+
         // Runs the Player on the commands (from scene, or the scene running when null); the screen and the exceptions logged.
         static string Play(string scene, string commands, List<string> exceptions)
         {
@@ -38,20 +49,17 @@ namespace Game.Tests
             return output.ToString();
         }
 
+        // The page opens on the tab it was left on (the page's static last tab, kept for the process): left on Team.
+        const string BackToTeamTab = "show\nclick TeamTabButton\n";
         // Sell tab: the inventory's slots by their order among the list's slot objects (the list's empty rows come first).
         const string SellSlot = "click Sell/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#";
 
         [Fact]
         public void SellGivesTheGoldAndRefusesInTeamAndLockedCharacters() // J19, with J21's lock
         {
-            var server = Player.Program.StartServer();
+            var server = StartServer();
             try
             {
-                PlayerPrefs.SetInt("PermissionDialog", 1);
-                PlayerPrefs.SetInt("AgreementSigned", 1);
-                PlayerPrefs.SetInt("PushSignedExt", 1);
-                foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
-                    PlayerPrefs.DeleteKey(key);
                 // Past the stage that opens selling, with two characters besides the starter in team 1: Flame Bruno, Leaf Fern.
                 server.NewUserSetup = uc =>
                 {
@@ -65,7 +73,7 @@ namespace Game.Tests
                 var screen = Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\nclick Team/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#2\n"
                     + "click Favorite\nwait 1\nshow\nclick CharacterDetailDialog/DialogCloseButton\nclick SellTabButton\nclick SellButton\nshow\nclick Button1\n"
                     + SellSlot + "9\nshow\nclick Button1\n" + SellSlot + "10\nshow\nclick Button1\n" + SellSlot + "11\nshow\nclick SellButton\nwait 2\nshow\nclick Button1\n"
-                    + "click CharacterSellPriceInfoButton\n", exceptions);
+                    + "click CharacterSellPriceInfoButton\n" + BackToTeamTab, exceptions);
 
                 Assert.Empty(exceptions);
                 Assert.Contains("CharacterDetailDialog/Accessor/Base_Name: Flame Bruno", screen);
@@ -81,6 +89,37 @@ namespace Game.Tests
             }
             finally
             {
+                StartTests.FreshStart();
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void DevTabShowsInDeveloperModeAndPicksACharacter() // J22
+        {
+            var server = StartServer();
+            try
+            {
+                server.NewUserSetup = uc => uc.User.Permission = UserPermission.Developer;
+                var exceptions = new List<string>();
+
+                var screen = Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\n", exceptions);
+                Assert.DoesNotContain("DevTabButton", screen);
+
+                // The top bar's developer button turns developer mode on; the page shown again has the Dev tab.
+                screen = Play(null, "key Escape\nclick ControlBar_DevButton\nshow\nclick Button1\nclick CharacterButton\nwait 2\nclick DevTabButton\n"
+                    + "click DeleteButton\nshow\nclick Button1\nclick Dev/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#9\n" + BackToTeamTab, exceptions);
+
+                Assert.Empty(exceptions);
+                Assert.Contains("MessageLabel: Developer mode ON", screen);
+                Assert.Contains("TabController/DevTabButton [button]", screen);
+                Assert.Contains("MessageLabel: 아이템이 선택되지 않았습니다.", screen);
+                Assert.Contains("Dev/EvolveMaterialLabel: Leaf Robin(1)", screen);
+            }
+            finally
+            {
+                G.DeveloperMode = false;
+                PlayerPrefs.DeleteKey("DeveloperMode");
                 StartTests.FreshStart();
                 server.Stop();
             }
