@@ -3,9 +3,9 @@
 // the client waits for (LoginTaskProcessor, MultiAuthProcessor, CreateScene, CreateNameDialog, LogoutTaskProcessor):
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
 // the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a due stamina
-// refill, a comment, a day change, a character's flag (lock) and a sale (by the table's sell prices) change the user
-// and send that change (PcUserContextChange); the festivals (DynData) come from Festival.json. Accounts and users live
-// in memory for the server's life.
+// refill, a comment, a day change, a character's flag (lock), a sale (by the table's sell prices) and a craft from
+// soul stones (by the table's stone count) change the user and send that change (PcUserContextChange); the festivals
+// (DynData) come from Festival.json. Accounts and users live in memory for the server's life.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -103,6 +103,9 @@ namespace GameServer
             var sell = request as PqSellItem;
             if (sell != null)
                 return SellItems(connection.Account.User, sell);
+            var craft = request as PqCraftingSoulStone;
+            if (craft != null)
+                return Craft(connection.Account.User, craft);
             if (request is PqProcessDayChange)
                 return Change(connection.Account.User, uc => uc.User.DayChangeTime = Clock.ServiceNow);
             var dynData = request as PqGetDynData;
@@ -159,6 +162,23 @@ namespace GameServer
                 sold.ForEach(id => u.RemoveItem(id));
                 u.GainGoods(Goods.Gold(reply.Gold));
                 u.GainGoods(Goods.Medal(reply.Medal));
+            }).Extras);
+            return answer;
+        }
+
+        // The character of the soul stones asked for, made from the stones its row requires (SoulStone.Required).
+        private Answer Craft(TrackableUserContext uc, PqCraftingSoulStone request)
+        {
+            var row = SoulStone.Table.TryGet(request.SoulStoneId);
+            var stone = uc.GetSoulStone(request.SoulStoneId);
+            if (row == null || stone == null || stone.Count < row.Required)
+                return new Answer((int)ResultCode.NotEnoughSoulStone);
+            var characterId = EidHelper.GetCharacterIdFromSoulStoneId(row.Id);
+            var answer = new Answer(Ok, new PrCraftingSoulStone { Character = characterId });
+            answer.Extras.AddRange(Change(uc, u =>
+            {
+                u.GainSoulStone(row.Id, (short)-row.Required);
+                u.GainItem(characterId);
             }).Extras);
             return answer;
         }

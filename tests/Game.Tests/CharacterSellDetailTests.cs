@@ -126,6 +126,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SoulStonesMakeTheirCharacter() // J20
+        {
+            var server = StartServer();
+            try
+            {
+                // Leaf Sage's 90 soul stones, as many as its row requires.
+                server.NewUserSetup = uc => uc.GainSoulStone(50005241, 90);
+                var exceptions = new List<string>();
+
+                var screen = Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\nclick SoulStoneTabButton\nclick SoulStoneInventory/Slots/New Game Object/SlotTemplate(Clone)/SoulStoneSlot#1\nshow\n"
+                    + "click CraftButton\nshow\nclick Button1\nwait 5\n" + BackToTeamTab, exceptions);
+
+                Assert.Empty(exceptions);
+                Assert.Contains("SoulStone/Accessor/Name: Leaf Sage", screen);
+                Assert.Contains("SoulStone/Accessor/CountLabel: [9F470A]보유한 소환석 개수 : [9F470A]90[9F470A]/90", screen);
+                Assert.Contains("UiMessageBox/CaptionLabel: 소환석 합성 경고", screen);
+                Assert.Contains("Team/Inventory/CountLabel: [633a39]내 캐릭터 [633a39]2", screen);
+                Assert.Contains(G.Uc.Items.Values, i => i.CharacterId == 10005241);
+                Assert.Equal(0, G.Uc.GetSoulStone(50005241).Count);
+            }
+            finally
+            {
+                StartTests.FreshStart();
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void DetailDialogShowsEvolveAndMaterialInfoAndTheCardBookItsElements() // J21
         {
             var exceptions = new List<string>();
