@@ -8,7 +8,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue 12: the Character page's detail dialog and card book (J21), sell tab (J19), dev tab (J22), as a user runs them.
+    // Issue 12: the Character page's detail dialog and card book (J21), sell (J19), soul stone (J20) and dev (J22) tabs, as a
+    // user runs them: offline from MainScene, or against the game-server stand-in after a guest login.
     public class CharacterSellDetailTests
     {
         // Guest login and a new player, as LoginTests runs them, to MainScene.
