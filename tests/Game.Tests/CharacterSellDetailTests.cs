@@ -1,0 +1,174 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GameCommon.Data;
+using GameCommon.Model;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Issue 12: the Character page's detail dialog and card book (J21), sell (J19), soul stone (J20) and dev (J22) tabs, as a
+    // user runs them: offline from MainScene, or against the game-server stand-in after a guest login.
+    public class CharacterSellDetailTests
+    {
+        // Guest login and a new player, as LoginTests runs them, to MainScene.
+        const string ToMainScene = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
+            + "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
+
+        // The game-server stand-in for a new guest on this device, who answered the intro's dialogs before.
+        static GameServer.Server StartServer()
+        {
+            PlayerPrefs.SetInt("PermissionDialog", 1);
+            PlayerPrefs.SetInt("AgreementSigned", 1);
+            PlayerPrefs.SetInt("PushSignedExt", 1);
+            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
+                PlayerPrefs.DeleteKey(key);
+            return Player.Program.StartServer();
+        }
+
+        // Runs the Player on the commands (from scene, or the scene running when null); the screen and the exceptions logged.
+        static string Play(string scene, string commands, List<string> exceptions)
+        {
+            if (scene != null)
+                StartTests.FreshStart();
+            Application.LogCallback log = (message, stack, type) =>
+            {
+                if (type == LogType.Exception)
+                    exceptions.Add(message + "\n" + stack);
+            };
+            var output = new StringWriter();
+            Application.logMessageReceived += log;
+            try
+            {
+                Player.Program.Run(scene, new StringReader(commands + "show\nquit\n"), output);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            return output.ToString();
+        }
+
+        // The page opens on the tab it was left on (the page's static last tab, kept for the process): left on Team.
+        const string BackToTeamTab = "show\nclick TeamTabButton\n";
+        // Sell tab: the inventory's slots by their order among the list's slot objects (the list's empty rows come first).
+        const string SellSlot = "click Sell/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#";
+
+        [Fact]
+        public void SellGivesTheGoldAndRefusesInTeamAndLockedCharacters() // J19, with J21's lock
+        {
+            var server = StartServer();
+            try
+            {
+                // Past the stage that opens selling, with two characters besides the starter in team 1: Flame Bruno, Leaf Fern.
+                server.NewUserSetup = uc =>
+                {
+                    uc.User.MaxStage = GameRule.Data.SellRequiredStageId;
+                    uc.GainItem(10000521);
+                    uc.GainItem(10001641);
+                };
+                var exceptions = new List<string>();
+
+                // The Team tab's inventory: Flame Bruno's detail dialog, locked (the Favorite button).
+                var screen = Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\nclick Team/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#2\n"
+                    + "click Favorite\nwait 1\nshow\nclick CharacterDetailDialog/DialogCloseButton\nclick SellTabButton\nclick SellButton\nshow\nclick Button1\n"
+                    + SellSlot + "9\nshow\nclick Button1\n" + SellSlot + "10\nshow\nclick Button1\n" + SellSlot + "11\nshow\nclick SellButton\nwait 2\nshow\nclick Button1\n"
+                    + "click CharacterSellPriceInfoButton\n" + BackToTeamTab, exceptions);
+
+                Assert.Empty(exceptions);
+                Assert.Contains("CharacterDetailDialog/Accessor/Base_Name: Flame Bruno", screen);
+                Assert.Contains("MessageLabel: 판매할 캐릭터를 선택해 주세요!", screen);
+                Assert.Contains("MessageLabel: 사용중인 캐릭터는 판매할 수 없습니다.", screen);
+                Assert.Contains("MessageLabel: 좋아요 표시된 캐릭터는 판매할 수 없습니다.", screen);
+                Assert.Contains("Sell/GoldLabel: 골드 400", screen);
+                Assert.Contains("MessageLabel: 400 골드를 획득했습니다.", screen);
+                Assert.Contains("TopBar/StatBar_Gold_Label: 1,400", screen);
+                Assert.Contains("CharacterSellPricesInfoDialog/Slots/SlotTemplate(Clone)/GachaOnly_CountLabel: x4", screen);
+                Assert.Equal(new[] { 10003341, 10000521 }, G.Uc.Items.Values.Select(i => i.CharacterId).OrderByDescending(id => id));
+                Assert.True(G.Uc.Items.Values.Single(i => i.CharacterId == 10000521).IsProtected);
+            }
+            finally
+            {
+                StartTests.FreshStart();
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void DevTabShowsInDeveloperModeAndPicksACharacter() // J22
+        {
+            var server = StartServer();
+            try
+            {
+                server.NewUserSetup = uc => uc.User.Permission = UserPermission.Developer;
+                var exceptions = new List<string>();
+
+                var screen = Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\n", exceptions);
+                Assert.DoesNotContain("DevTabButton", screen);
+
+                // The top bar's developer button turns developer mode on; the page shown again has the Dev tab.
+                screen = Play(null, "key Escape\nclick ControlBar_DevButton\nshow\nclick Button1\nclick CharacterButton\nwait 2\nclick DevTabButton\n"
+                    + "click DeleteButton\nshow\nclick Button1\nclick Dev/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#9\n" + BackToTeamTab, exceptions);
+
+                Assert.Empty(exceptions);
+                Assert.Contains("MessageLabel: Developer mode ON", screen);
+                Assert.Contains("TabController/DevTabButton [button]", screen);
+                Assert.Contains("MessageLabel: 아이템이 선택되지 않았습니다.", screen);
+                Assert.Contains("Dev/EvolveMaterialLabel: Leaf Robin(1)", screen);
+            }
+            finally
+            {
+                G.DeveloperMode = false;
+                PlayerPrefs.DeleteKey("DeveloperMode");
+                StartTests.FreshStart();
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void SoulStonesMakeTheirCharacter() // J20
+        {
+            var server = StartServer();
+            try
+            {
+                // Leaf Sage's 90 soul stones, as many as its row requires.
+                server.NewUserSetup = uc => uc.GainSoulStone(50005241, 90);
+                var exceptions = new List<string>();
+
+                var screen = Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\nclick SoulStoneTabButton\nclick SoulStoneInventory/Slots/New Game Object/SlotTemplate(Clone)/SoulStoneSlot#1\nshow\n"
+                    + "click CraftButton\nshow\nclick Button1\nwait 5\n" + BackToTeamTab, exceptions);
+
+                Assert.Empty(exceptions);
+                Assert.Contains("SoulStone/Accessor/Name: Leaf Sage", screen);
+                Assert.Contains("SoulStone/Accessor/CountLabel: [9F470A]보유한 소환석 개수 : [9F470A]90[9F470A]/90", screen);
+                Assert.Contains("UiMessageBox/CaptionLabel: 소환석 합성 경고", screen);
+                Assert.Contains("Team/Inventory/CountLabel: [633a39]내 캐릭터 [633a39]2", screen);
+                Assert.Contains(G.Uc.Items.Values, i => i.CharacterId == 10005241);
+                Assert.Equal(0, G.Uc.GetSoulStone(50005241).Count);
+            }
+            finally
+            {
+                StartTests.FreshStart();
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void DetailDialogShowsEvolveAndMaterialInfoAndTheCardBookItsElements() // J21
+        {
+            var exceptions = new List<string>();
+            var screen = Play("MainScene", "click CharacterStandeeTemplate(Clone)\nshow\nclick EvolveInfo\nshow\nclick EvolveInfoDialog/DialogCloseButton\n"
+                + "click RewardStage\nshow\nclick MaterialInfoDialog/DialogCloseButton\nclick CharacterDetailDialog/DialogCloseButton\n"
+                + "click CharacterButton\nwait 2\nclick CardBookButton\nshow\nclick Water\n", exceptions);
+
+            Assert.Empty(exceptions);
+            Assert.Contains("CharacterDetailDialog/Accessor/Base_Name: Legendary Flame Pyra", screen);
+            Assert.Contains("CharacterDetailDialog/Accessor/Item_Level_Label: Lv. 70", screen);
+            Assert.Contains("EvolveInfoSlotTemplate(Clone)/CharacterStandee/CharacterStandeeTemplate(Clone)/Accessor/NameLabel: Veteran Flame Pyra", screen);
+            Assert.Contains("MaterialInfoDialog/Grid/SlotTemplate(Clone)/Accessor/Label: Veteran Flame Pyra 진화", screen);
+            Assert.Contains("CardBookDialog/CountLabel: 전체 캐릭터  15/ 47", screen);
+            Assert.Contains("CardBookDialog/CountLabel: Water 캐릭터  5/ 14", screen);
+        }
+    }
+}
