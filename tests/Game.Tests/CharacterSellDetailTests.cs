@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using GameCommon.Data;
 using GameCommon.Model;
@@ -27,29 +25,6 @@ namespace Game.Tests
             return Player.Program.StartServer();
         }
 
-        // Runs the Player on the commands (from scene, or the scene running when null); the screen and the exceptions logged.
-        static string Play(string scene, string commands, List<string> exceptions)
-        {
-            if (scene != null)
-                StartTests.FreshStart();
-            Application.LogCallback log = (message, stack, type) =>
-            {
-                if (type == LogType.Exception)
-                    exceptions.Add(message + "\n" + stack);
-            };
-            var output = new StringWriter();
-            Application.logMessageReceived += log;
-            try
-            {
-                Player.Program.Run(scene, new StringReader(commands + "show\nquit\n"), output);
-            }
-            finally
-            {
-                Application.logMessageReceived -= log;
-            }
-            return output.ToString();
-        }
-
         // The page opens on the tab it was left on (the page's static last tab, kept for the process): left on Team.
         const string BackToTeamTab = "show\nclick TeamTabButton\n";
         // Sell tab: the inventory's slots by their order among the list's slot objects (the list's empty rows come first).
@@ -68,15 +43,13 @@ namespace Game.Tests
                     uc.GainItem(10000521);
                     uc.GainItem(10001641);
                 };
-                var exceptions = new List<string>();
 
                 // The Team tab's inventory: Flame Bruno's detail dialog, locked (the Favorite button).
-                var screen = Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\nclick Team/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#2\n"
+                var screen = StartTests.Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\nclick Team/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#2\n"
                     + "click Favorite\nwait 1\nshow\nclick CharacterDetailDialog/DialogCloseButton\nclick SellTabButton\nclick SellButton\nshow\nclick Button1\n"
                     + SellSlot + "9\nshow\nclick Button1\n" + SellSlot + "10\nshow\nclick Button1\n" + SellSlot + "11\nshow\nclick SellButton\nwait 2\nshow\nclick Button1\n"
-                    + "click CharacterSellPriceInfoButton\n" + BackToTeamTab, exceptions);
+                    + "click CharacterSellPriceInfoButton\n" + BackToTeamTab);
 
-                Assert.Empty(exceptions);
                 Assert.Contains("CharacterDetailDialog/Accessor/Base_Name: Flame Bruno", screen);
                 Assert.Contains("MessageLabel: 판매할 캐릭터를 선택해 주세요!", screen);
                 Assert.Contains("MessageLabel: 사용중인 캐릭터는 판매할 수 없습니다.", screen);
@@ -102,16 +75,14 @@ namespace Game.Tests
             try
             {
                 server.NewUserSetup = uc => uc.User.Permission = UserPermission.Developer;
-                var exceptions = new List<string>();
 
-                var screen = Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\n", exceptions);
+                var screen = StartTests.Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\n");
                 Assert.DoesNotContain("DevTabButton", screen);
 
                 // The top bar's developer button turns developer mode on; the page shown again has the Dev tab.
-                screen = Play(null, "key Escape\nclick ControlBar_DevButton\nshow\nclick Button1\nclick CharacterButton\nwait 2\nclick DevTabButton\n"
-                    + "click DeleteButton\nshow\nclick Button1\nclick Dev/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#9\n" + BackToTeamTab, exceptions);
+                screen = StartTests.Play(null, "key Escape\nclick ControlBar_DevButton\nshow\nclick Button1\nclick CharacterButton\nwait 2\nclick DevTabButton\n"
+                    + "click DeleteButton\nshow\nclick Button1\nclick Dev/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#9\n" + BackToTeamTab);
 
-                Assert.Empty(exceptions);
                 Assert.Contains("MessageLabel: Developer mode ON", screen);
                 Assert.Contains("TabController/DevTabButton [button]", screen);
                 Assert.Contains("MessageLabel: 아이템이 선택되지 않았습니다.", screen);
@@ -134,12 +105,10 @@ namespace Game.Tests
             {
                 // Leaf Sage's 90 soul stones, as many as its row requires.
                 server.NewUserSetup = uc => uc.GainSoulStone(50005241, 90);
-                var exceptions = new List<string>();
 
-                var screen = Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\nclick SoulStoneTabButton\nclick SoulStoneInventory/Slots/New Game Object/SlotTemplate(Clone)/SoulStoneSlot#1\nshow\n"
-                    + "click CraftButton\nshow\nclick Button1\nwait 5\n" + BackToTeamTab, exceptions);
+                var screen = StartTests.Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\nclick SoulStoneTabButton\nclick SoulStoneInventory/Slots/New Game Object/SlotTemplate(Clone)/SoulStoneSlot#1\nshow\n"
+                    + "click CraftButton\nshow\nclick Button1\nwait 5\n" + BackToTeamTab);
 
-                Assert.Empty(exceptions);
                 Assert.Contains("SoulStone/Accessor/Name: Leaf Sage", screen);
                 Assert.Contains("SoulStone/Accessor/CountLabel: [9F470A]보유한 소환석 개수 : [9F470A]90[9F470A]/90", screen);
                 Assert.Contains("UiMessageBox/CaptionLabel: 소환석 합성 경고", screen);
@@ -157,12 +126,10 @@ namespace Game.Tests
         [Fact]
         public void DetailDialogShowsEvolveAndMaterialInfoAndTheCardBookItsElements() // J21
         {
-            var exceptions = new List<string>();
-            var screen = Play("MainScene", "click CharacterStandeeTemplate(Clone)\nshow\nclick EvolveInfo\nshow\nclick EvolveInfoDialog/DialogCloseButton\n"
+            var screen = StartTests.Play("MainScene", "click CharacterStandeeTemplate(Clone)\nshow\nclick EvolveInfo\nshow\nclick EvolveInfoDialog/DialogCloseButton\n"
                 + "click RewardStage\nshow\nclick MaterialInfoDialog/DialogCloseButton\nclick CharacterDetailDialog/DialogCloseButton\n"
-                + "click CharacterButton\nwait 2\nclick CardBookButton\nshow\nclick Water\n", exceptions);
+                + "click CharacterButton\nwait 2\nclick CardBookButton\nshow\nclick Water\n");
 
-            Assert.Empty(exceptions);
             Assert.Contains("CharacterDetailDialog/Accessor/Base_Name: Legendary Flame Pyra", screen);
             Assert.Contains("CharacterDetailDialog/Accessor/Item_Level_Label: Lv. 70", screen);
             Assert.Contains("EvolveInfoSlotTemplate(Clone)/CharacterStandee/CharacterStandeeTemplate(Clone)/Accessor/NameLabel: Veteran Flame Pyra", screen);
