@@ -7,7 +7,7 @@ using UnityEngine;
 namespace Player
 {
     // The Unity player's part: loads the first scene, runs frames and feeds input read from a text stream,
-    // one command a line: click NAME, key KEYCODE (released: Escape is the device's back key), wait SECONDS, show, quit. With --server it starts the game-server stand-in
+    // one command a line: click NAME (or NAME #N), key KEYCODE (released: Escape is the device's back key), wait SECONDS, show, quit. With --server it starts the game-server stand-in
     // in this process and points the client at it.
     public static class Program
     {
@@ -68,11 +68,14 @@ namespace Player
             }
         }
 
-        // The active object with that name or path (a/b/c), else the button whose label shows that text (the items of a
-        // list share one name), clicked the way NGUI delivers it.
+        // The active object with that name or path (a/b/c), its Nth with "NAME #N" (the items of a list share one name),
+        // else the button whose label shows that text, clicked the way NGUI delivers it.
         static void Click(string name, TextWriter output)
         {
-            var target = Active().FirstOrDefault(go => go.name == name || PathOf(go) == name || PathOf(go).EndsWith("/" + name))
+            var nth = System.Text.RegularExpressions.Regex.Match(name, @"^(.+) #(\d+)$");
+            var path = nth.Success ? nth.Groups[1].Value : name;
+            var target = Active().Where(go => go.name == path || PathOf(go) == path || PathOf(go).EndsWith("/" + path))
+                .Skip(nth.Success ? int.Parse(nth.Groups[2].Value) - 1 : 0).FirstOrDefault()
                 ?? Active().Where(go => go.GetComponents<UILabel>().Any(l => l.text == name)).Select(Clickable).FirstOrDefault(go => go != null);
             if (target == null)
             {
