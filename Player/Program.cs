@@ -68,14 +68,14 @@ namespace Player
             }
         }
 
-        // The active object with that name or path (a/b/c), its Nth with "NAME #N" (the items of a list share one name),
-        // else the button whose label shows that text, clicked the way NGUI delivers it.
+        // The active object with that name or path (a/b/c), its Nth on the screen with "NAME #N" (the items of a list
+        // share one name), else the button whose label shows that text, clicked the way NGUI delivers it.
         static void Click(string name, TextWriter output)
         {
             var nth = System.Text.RegularExpressions.Regex.Match(name, @"^(.+) #(\d+)$");
             var path = nth.Success ? nth.Groups[1].Value : name;
-            var target = Active().Where(go => go.name == path || PathOf(go) == path || PathOf(go).EndsWith("/" + path))
-                .Skip(nth.Success ? int.Parse(nth.Groups[2].Value) - 1 : 0).FirstOrDefault()
+            var found = Active().Where(go => go.name == path || PathOf(go) == path || PathOf(go).EndsWith("/" + path));
+            var target = (nth.Success ? ByPlace(found).Skip(int.Parse(nth.Groups[2].Value) - 1) : found).FirstOrDefault()
                 ?? Active().Where(go => go.GetComponents<UILabel>().Any(l => l.text == name)).Select(Clickable).FirstOrDefault(go => go != null);
             if (target == null)
             {
@@ -84,6 +84,12 @@ namespace Player
             }
             UICamera.Notify(target, "OnClick", null);
             Engine.Run(0.5f);
+        }
+
+        // As a user sees them: rows top to bottom, each left to right.
+        static IOrderedEnumerable<GameObject> ByPlace(System.Collections.Generic.IEnumerable<GameObject> objects)
+        {
+            return objects.OrderByDescending(go => Math.Round(go.transform.position.y, 3)).ThenBy(go => Math.Round(go.transform.position.x, 3));
         }
 
         static GameObject Clickable(GameObject go)

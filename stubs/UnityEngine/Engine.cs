@@ -1010,8 +1010,9 @@ namespace UnityEngine
                         continue;
                     }
                     // Filled inactive, so that its components wake with their own fields in place; where the content made a
-                    // child of the field's name (and no components), that child is the field's.
-                    var child = go.transform.children.Select(t => t.gameObject).FirstOrDefault(o => o.name == f.Name && o.components.Count == 1);
+                    // child of the field's name (with no components, or none of the field's type), that child is the field's.
+                    var child = go.transform.children.Select(t => t.gameObject).FirstOrDefault(o => o.name == f.Name
+                        && (o.components.Count == 1 || ft != typeof(GameObject) && ft != typeof(Transform) && !o.components.Any(ft.IsInstanceOfType)));
                     if (child == null)
                     {
                         child = new GameObject(f.Name, true) { placeholder = true };

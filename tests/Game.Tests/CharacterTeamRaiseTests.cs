@@ -11,6 +11,9 @@ namespace Game.Tests
     {
         const string Member = "Members/MemberTemplate(Clone)/CharacterSlot #";
         const string Item = "Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot #";
+        // The Raise tab with a base chosen (#12: an in-team level-1 Legendary Flame Pyra); in-team characters come first (#1-#14),
+        // #19 and #20 are free Aqua Lumi.
+        static readonly string[] RaiseBase = { "click CharacterButton", "wait 2", "click RaiseTabButton", "wait 1", "click Raise/" + Item + "12" };
 
         // Runs the Player from MainScene with these commands; returns what it printed, asserting no exception.
         static string Play(params string[] commands)
@@ -39,7 +42,8 @@ namespace Game.Tests
         [Fact]
         public void TeamMembersAndLeaderChosenByClicksShowOnTheLobby()
         {
-            var shown = Play("click CharacterButton", "wait 2", "click " + Member + "1", "click " + Item + "7", "wait 1",
+            // The page opens on the tab last shown in this process.
+            var shown = Play("click CharacterButton", "wait 2", "click TeamTabButton", "click " + Member + "1", "click " + Item + "5", "wait 1",
                 "click " + Member + "4", "click " + Item + "6", "wait 1", "key Escape", "wait 1", "show");
 
             var team = G.Uc.Teams[1];
@@ -47,6 +51,38 @@ namespace Game.Tests
             Assert.Equal(10007532, G.Uc.Items[team.Member3].CharacterId);
             Assert.NotEqual(team.Member0, team.Member3);
             Assert.Equal(2, shown.Split('\n').Count(l => l.EndsWith("CharacterStandeeTemplate(Clone)/Accessor/NameLabel: Coral")));
+        }
+
+        [Fact]
+        public void RaiseWithTwoMaterialsShowsTheComputedResult()
+        {
+            var shown = Play(RaiseBase.Concat(new[] { "click Raise/" + Item + "19", "click Raise/" + Item + "20", "click RaiseButton",
+                "click ButtonOk", "wait 12", "show", "click CloseButton", "wait 1" }).ToArray());
+
+            Assert.Contains("Raise/RaiseButtonPriceLabel: 6,400", shown);
+            Assert.Contains("Raise/ResultDialog/Accessor/Character_NameLabel: Legendary Flame Pyra", shown);
+            Assert.Contains("Raise/ResultDialog/Accessor/StatsBefore/AttackPowerValue: 600", shown);
+            Assert.Contains("Raise/ResultDialog/Accessor/StatsBefore/LevelLabel: Lv.1", shown);
+            Assert.Contains("Raise/ResultDialog/Accessor/StatsAfter/AttackPowerValue: 616", shown);
+            Assert.Contains("Raise/ResultDialog/Accessor/StatsAfter/LevelLabel: Lv.2", shown);
+        }
+
+        [Fact]
+        public void InTeamCharacterIsRefusedAsMaterial()
+        {
+            var shown = Play(RaiseBase.Concat(new[] { "click Raise/" + Item + "1", "show" }).ToArray());
+
+            Assert.Contains("Raise/BaseSlot/LevelLabel: 1", shown);
+            Assert.DoesNotContain("Raise/MaterialSlots/MaterialSlotTemplate(Clone)/CharacterSlot/LevelLabel", shown);
+        }
+
+        [Fact]
+        public void RaiseWithoutMaterialDoesNothing()
+        {
+            var shown = Play(RaiseBase.Concat(new[] { "click RaiseButton", "wait 1", "show" }).ToArray());
+
+            Assert.DoesNotContain("CharacterMessageDialog", shown);
+            Assert.DoesNotContain("ResultDialog/Accessor", shown);
         }
     }
 }
