@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using GameCommon.Data;
+using GameCommon.Model;
 using UnityEngine;
 using Xunit;
 
@@ -15,8 +17,8 @@ namespace Game.Tests
         // #19 and #20 are free Aqua Lumi.
         static readonly string[] RaiseBase = { "click CharacterButton", "wait 2", "click RaiseTabButton", "wait 1", "click Raise/" + Item + "12" };
 
-        // Runs the Player from MainScene with these commands; returns what it printed, asserting no exception.
-        static string Play(params string[] commands)
+        // Runs the Player from the scene with these commands; returns what it printed, asserting no exception.
+        static string Play(string[] commands, string scene = "MainScene")
         {
             StartTests.FreshStart();
             var exceptions = new List<string>();
@@ -29,7 +31,7 @@ namespace Game.Tests
             Application.logMessageReceived += log;
             try
             {
-                Player.Program.Run("MainScene", new StringReader(string.Join("\n", commands) + "\nquit\n"), output);
+                Player.Program.Run(scene, new StringReader(string.Join("\n", commands) + "\nquit\n"), output);
             }
             finally
             {
@@ -43,8 +45,8 @@ namespace Game.Tests
         public void TeamMembersAndLeaderChosenByClicksShowOnTheLobby()
         {
             // The page opens on the tab last shown in this process.
-            var shown = Play("click CharacterButton", "wait 2", "click TeamTabButton", "click " + Member + "1", "click " + Item + "5", "wait 1",
-                "click " + Member + "4", "click " + Item + "6", "wait 1", "key Escape", "wait 1", "show");
+            var shown = Play(new[] { "click CharacterButton", "wait 2", "click TeamTabButton", "click " + Member + "1", "click " + Item + "5", "wait 1",
+                "click " + Member + "4", "click " + Item + "6", "wait 1", "key Escape", "wait 1", "show" });
 
             var team = G.Uc.Teams[1];
             Assert.Equal(10007532, G.Uc.Items[team.Member0].CharacterId);
@@ -83,6 +85,40 @@ namespace Game.Tests
 
             Assert.DoesNotContain("CharacterMessageDialog", shown);
             Assert.DoesNotContain("ResultDialog/Accessor", shown);
+        }
+
+        [Fact]
+        public void RaiseIsRefusedWithoutEnoughGold()
+        {
+            // Against the game-server stand-in: a guest's new player who may raise, with 50 gold and a free character (#2)
+            // beside the starter in team 1 (#1). The client checks the gold when it has a server.
+            PlayerPrefs.SetInt("PermissionDialog", 1);
+            PlayerPrefs.SetInt("AgreementSigned", 1);
+            PlayerPrefs.SetInt("PushSignedExt", 1);
+            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
+                PlayerPrefs.DeleteKey(key);
+            var server = Player.Program.StartServer();
+            server.NewUserSetup = uc =>
+            {
+                uc.User.Gold = 50;
+                uc.User.MaxStage = GameRule.Data.RaiseRequiredStageId;
+                uc.GainItem(10003231);
+            };
+            try
+            {
+                var shown = Play(new[] { "wait 10", "click LoginButton_Guest", "click Button1", "wait 2", "click Button1", "wait 2",
+                    "click TouchHere_Accessor", "wait 5", "click RightButton", "click CreateButton", "click ButtonOk", "click Button1", "wait 5",
+                    "click CharacterButton", "wait 2", "click RaiseTabButton", "wait 1", "click Raise/" + Item + "1", "click Raise/" + Item + "2",
+                    "click RaiseButton", "wait 1", "show" }, "LoginScene");
+
+                Assert.Contains("MessageLabel: 골드가 부족합니다.\n지금 바로 충전 하시겠습니까?", shown);
+                Assert.Equal(50, G.Uc.User.Gold);
+            }
+            finally
+            {
+                StartTests.FreshStart();
+                server.Stop();
+            }
         }
     }
 }
