@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using GameCommon.Data;
 using GameCommon.Model;
 using UnityEngine;
@@ -36,6 +37,10 @@ namespace Game.Tests
             finally
             {
                 Application.logMessageReceived -= log;
+                // The scene ends (its user stays for the asserts): the page keeps its last tab for the program's run; one
+                // started anew opens it on Team.
+                Engine.Start("Empty");
+                typeof(MainScene_Character).GetField("_lastTabIndex", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
             }
             Assert.Empty(exceptions);
             return output.ToString();
@@ -44,8 +49,7 @@ namespace Game.Tests
         [Fact]
         public void TeamMembersAndLeaderChosenByClicksShowOnTheLobby()
         {
-            // The page opens on the tab last shown in this process.
-            var shown = Play(new[] { "click CharacterButton", "wait 2", "click TeamTabButton", "click " + Member + "1", "click " + Item + "5", "wait 1",
+            var shown = Play(new[] { "click CharacterButton", "wait 2", "click " + Member + "1", "click " + Item + "5", "wait 1",
                 "click " + Member + "4", "click " + Item + "6", "wait 1", "key Escape", "wait 1", "show" });
 
             var team = G.Uc.Teams[1];
