@@ -3,7 +3,7 @@
 // the client waits for (LoginTaskProcessor, MultiAuthProcessor, CreateScene, CreateNameDialog, LogoutTaskProcessor):
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
 // the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a due stamina
-// refill, a comment and a day change change the user and send that change (PcUserContextChange); the festivals
+// refill, a comment, a day change, a team set and a raise (by GameRule's cost and exp) change the user and send that change (PcUserContextChange); the festivals
 // (DynData) come from Festival.json. Accounts and users live in memory for the server's life.
 using System;
 using System.Collections.Generic;
@@ -96,6 +96,12 @@ namespace GameServer
                 return Change(connection.Account.User, uc => uc.User.Comment = comment.Comment);
             if (request is PqRefillStamina || request is PqRefillRaidStamina)
                 return Refill(connection.Account.User, request is PqRefillRaidStamina);
+            var setTeam = request as PqSetTeam;
+            if (setTeam != null)
+                return Change(connection.Account.User, uc => uc.Teams[setTeam.TeamId] = new UserTeam(setTeam.Name, setTeam.Members));
+            var raise = request as PqRaiseItem;
+            if (raise != null)
+                return RaiseItem(connection.Account.User, raise);
             if (request is PqProcessDayChange)
                 return Change(connection.Account.User, uc => uc.User.DayChangeTime = Clock.ServiceNow);
             var dynData = request as PqGetDynData;
@@ -141,6 +147,36 @@ namespace GameServer
             });
         }
 
+        // The raise asked for by the game's own rules (GameRule's cost and gained exp, as the client foresees them), no luck
+        // bonus: the gold spent, the materials gone, the target's exp and power level gained.
+        private Answer RaiseItem(TrackableUserContext uc, PqRaiseItem request)
+        {
+            var ids = request.MaterialItemIds ?? new List<int>();
+            UserItem item;
+            if (!uc.Items.TryGetValue(request.TargetItemId, out item) || ids.Count == 0 || ids.Contains(request.TargetItemId)
+                || ids.Any(id => !uc.Items.ContainsKey(id) || uc.IsItemInTeam(id) || uc.Items[id].IsProtected))
+                return new Answer((int)ResultCode.ParameterFail);
+            var rule = GameRule.Data;
+            var desc = item.GetDescriptor();
+            var cost = 0;
+            foreach (var material in ids.Select(id => uc.Items[id]))
+            {
+                var materialDesc = material.GetDescriptor();
+                cost += rule.GetCharacterRaiseCost(desc, uc.Items[request.TargetItemId].Level) + rule.CharacterRaisePowerLevelCost * material.PowerLevel;
+                var exp = rule.GetCharacterRaiseGainExp(desc, materialDesc, rule.GetCharacterLevelAccumExp(materialDesc.ExpTableId, material.Level) + material.Exp);
+                item = exp > 0 ? item.GainExp(exp) : item;
+                item = material.PowerLevel > 0 ? item.GainPowerLevel(material.PowerLevel) : item;
+            }
+            if (uc.User.Gold < cost)
+                return new Answer((int)ResultCode.NotEnoughGold);
+            return Change(uc, u =>
+            {
+                u.User.Gold -= cost;
+                ids.ForEach(id => u.RemoveItem(id));
+                u.Items[request.TargetItemId] = item;
+            }, new PrRaiseItem());
+        }
+
         // The refill the client asks for when one is due: a point for each refill period (GameRule) passed since the user's
         // refill time, up to the max (as the client counts them for its refill notice, NotificationManager).
         private Answer Refill(TrackableUserContext uc, bool raid)
@@ -170,8 +206,8 @@ namespace GameServer
             });
         }
 
-        // A change of the user, sent before the reply as its PcUserContextChange (the tracker of that change).
-        private Answer Change(TrackableUserContext uc, Action<TrackableUserContext> change)
+        // A change of the user, sent before the reply (if any) as its PcUserContextChange (the tracker of that change).
+        private Answer Change(TrackableUserContext uc, Action<TrackableUserContext> change, MessageBase reply = null)
         {
             var tracker = new TrackableUserContextTracker();
             uc.Tracker = tracker;
@@ -183,7 +219,7 @@ namespace GameServer
             {
                 uc.Tracker = null;
             }
-            var answer = new Answer(Ok);
+            var answer = new Answer(Ok, reply);
             answer.Extras.Add(new PcUserContextChange { UserContextChange = _server.Serialize(tracker) });
             return answer;
         }

@@ -91,11 +91,10 @@ namespace Game.Tests
             Assert.DoesNotContain("ResultDialog/Accessor", shown);
         }
 
-        [Fact]
-        public void RaiseIsRefusedWithoutEnoughGold()
+        // Against the game-server stand-in: a guest's new player who may raise, with the starter in team 1 (#1 on the Raise
+        // tab) and a free Aqua Lumi (#2), raises #1 with #2 (the client checks the gold when it has a server).
+        static string RaiseOnServer(int gold, params string[] commands)
         {
-            // Against the game-server stand-in: a guest's new player who may raise, with 50 gold and a free character (#2)
-            // beside the starter in team 1 (#1). The client checks the gold when it has a server.
             PlayerPrefs.SetInt("PermissionDialog", 1);
             PlayerPrefs.SetInt("AgreementSigned", 1);
             PlayerPrefs.SetInt("PushSignedExt", 1);
@@ -104,25 +103,41 @@ namespace Game.Tests
             var server = Player.Program.StartServer();
             server.NewUserSetup = uc =>
             {
-                uc.User.Gold = 50;
+                uc.User.Gold = gold;
                 uc.User.MaxStage = GameRule.Data.RaiseRequiredStageId;
                 uc.GainItem(10003231);
             };
             try
             {
-                var shown = Play(new[] { "wait 10", "click LoginButton_Guest", "click Button1", "wait 2", "click Button1", "wait 2",
+                return Play(new[] { "wait 10", "click LoginButton_Guest", "click Button1", "wait 2", "click Button1", "wait 2",
                     "click TouchHere_Accessor", "wait 5", "click RightButton", "click CreateButton", "click ButtonOk", "click Button1", "wait 5",
                     "click CharacterButton", "wait 2", "click RaiseTabButton", "wait 1", "click Raise/" + Item + "1", "click Raise/" + Item + "2",
-                    "click RaiseButton", "wait 1", "show" }, "LoginScene");
-
-                Assert.Contains("MessageLabel: 골드가 부족합니다.\n지금 바로 충전 하시겠습니까?", shown);
-                Assert.Equal(50, G.Uc.User.Gold);
+                    "click RaiseButton", "wait 1" }.Concat(commands).ToArray(), "LoginScene");
             }
             finally
             {
-                StartTests.FreshStart();
                 server.Stop();
             }
+        }
+
+        [Fact]
+        public void RaiseOnTheServerSpendsGoldAndMaterials()
+        {
+            var shown = RaiseOnServer(1000, "click ButtonOk", "wait 12", "show");
+
+            Assert.Contains("Raise/ResultDialog/Accessor/StatsAfter/LevelLabel: Lv.3", shown);
+            Assert.Contains("StatBar_Gold_Label: 900", shown);
+            Assert.Equal(900, G.Uc.User.Gold);
+            Assert.Equal(3, G.Uc.Items.Values.Single().Level);
+        }
+
+        [Fact]
+        public void RaiseIsRefusedWithoutEnoughGold()
+        {
+            var shown = RaiseOnServer(50, "show");
+
+            Assert.Contains("MessageLabel: 골드가 부족합니다.\n지금 바로 충전 하시겠습니까?", shown);
+            Assert.Equal(50, G.Uc.User.Gold);
         }
     }
 }
