@@ -367,7 +367,8 @@ namespace GameServer
             return new Answer(Ok, new PrCreateUser { UserContext = _server.Serialize(account.User) });
         }
 
-        // A new user with the starter values of GameRule: gold, ruby, stamina, comment, tank, the chosen starter characters in team 1.
+        // A new user with the starter values of GameRule: gold, ruby, stamina, comment, tank, the chosen starter characters in team 1
+        // and the other teams of the rank's team count (GameRule) empty.
         private TrackableUserContext NewUser(Account account, string name, int[] characterIds, UserConfigFlag configFlag)
         {
             var rule = GameRule.Data;
@@ -405,6 +406,8 @@ namespace GameServer
             }
             user.MainItemId = members[0];
             uc.Teams.Add(1, new UserTeam(string.Empty, members));
+            for (byte teamId = 2; teamId <= user.GetTeamMaxCount(); ++teamId)
+                uc.Teams.Add(teamId, new UserTeam(string.Empty, new int[4]));
             user.MainTeamId = 1;
             return uc;
         }
