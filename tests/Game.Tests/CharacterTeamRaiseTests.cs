@@ -92,8 +92,8 @@ namespace Game.Tests
         }
 
         // Against the game-server stand-in: a guest's new player who may raise, with the starter in team 1 (#1 on the Raise
-        // tab) and a free Aqua Lumi (#2), raises #1 with #2 (the client checks the gold when it has a server).
-        static string RaiseOnServer(int gold, params string[] commands)
+        // tab) and an Aqua Lumi (#2, free or locked), raises #1 with #2 (the client checks the gold when it has a server).
+        static string RaiseOnServer(int gold, bool locked, params string[] commands)
         {
             PlayerPrefs.SetInt("PermissionDialog", 1);
             PlayerPrefs.SetInt("AgreementSigned", 1);
@@ -105,7 +105,8 @@ namespace Game.Tests
             {
                 uc.User.Gold = gold;
                 uc.User.MaxStage = GameRule.Data.RaiseRequiredStageId;
-                uc.GainItem(10003231);
+                var item = uc.GainItem(10003231);
+                uc.Items[item.Key] = item.Value.SetProtected(locked);
             };
             try
             {
@@ -123,7 +124,7 @@ namespace Game.Tests
         [Fact]
         public void RaiseOnTheServerSpendsGoldAndMaterials()
         {
-            var shown = RaiseOnServer(1000, "click ButtonOk", "wait 12", "show");
+            var shown = RaiseOnServer(1000, false, "click ButtonOk", "wait 12", "show");
 
             Assert.Contains("Raise/ResultDialog/Accessor/StatsAfter/LevelLabel: Lv.3", shown);
             Assert.Contains("StatBar_Gold_Label: 900", shown);
@@ -134,10 +135,20 @@ namespace Game.Tests
         [Fact]
         public void RaiseIsRefusedWithoutEnoughGold()
         {
-            var shown = RaiseOnServer(50, "show");
+            var shown = RaiseOnServer(50, false, "show");
 
             Assert.Contains("MessageLabel: 골드가 부족합니다.\n지금 바로 충전 하시겠습니까?", shown);
             Assert.Equal(50, G.Uc.User.Gold);
+        }
+
+        [Fact]
+        public void LockedCharacterIsRefusedAsMaterial()
+        {
+            var shown = RaiseOnServer(1000, true, "show");
+
+            Assert.Contains("Raise/BaseSlot/LevelLabel: 1", shown);
+            Assert.DoesNotContain("Raise/MaterialSlots/MaterialSlotTemplate(Clone)/CharacterSlot/LevelLabel", shown);
+            Assert.DoesNotContain("CharacterMessageDialog", shown);
         }
     }
 }
