@@ -7,7 +7,7 @@ using UnityEngine;
 namespace Player
 {
     // The Unity player's part: loads the first scene, runs frames and feeds input read from a text stream,
-    // one command a line: click NAME, key KEYCODE (released: Escape is the device's back key), wait SECONDS, show, quit. With --server it starts the game-server stand-in
+    // one command a line: click NAME (or NAME#N, NAME #N), key KEYCODE (released: Escape is the device's back key), wait SECONDS, show, quit. With --server it starts the game-server stand-in
     // in this process and points the client at it.
     public static class Program
     {
@@ -68,17 +68,15 @@ namespace Player
             }
         }
 
-        // The active object with that name or path (a/b/c), else the button whose label shows that text (the items of a
-        // list share one name), clicked the way NGUI delivers it. NAME#N is the N-th active object of that name or path.
+        // The active object with that name or path (a/b/c), else the button whose label shows that text, clicked the way NGUI
+        // delivers it. As a list's slots share one name, NAME#N is the N-th active object of that name or path in the
+        // hierarchy, NAME #N the N-th on the screen (rows top to bottom, each left to right).
         static void Click(string name, TextWriter output)
         {
-            var hash = name.LastIndexOf('#');
-            int nth;
-            if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out nth))
-                nth = 1;
-            else
-                name = name.Substring(0, hash);
-            var target = Active().Where(go => go.name == name || PathOf(go) == name || PathOf(go).EndsWith("/" + name)).Skip(nth - 1).FirstOrDefault()
+            var nth = System.Text.RegularExpressions.Regex.Match(name, @"^(.+?)( ?)#(\d+)$");
+            var path = nth.Success ? nth.Groups[1].Value : name;
+            var found = Active().Where(go => go.name == path || PathOf(go) == path || PathOf(go).EndsWith("/" + path));
+            var target = (nth.Success ? (nth.Groups[2].Length > 0 ? ByPlace(found) : found).Skip(int.Parse(nth.Groups[3].Value) - 1) : found).FirstOrDefault()
                 ?? Active().Where(go => go.GetComponents<UILabel>().Any(l => l.text == name)).Select(Clickable).FirstOrDefault(go => go != null);
             if (target == null)
             {
@@ -87,6 +85,12 @@ namespace Player
             }
             UICamera.Notify(target, "OnClick", null);
             Engine.Run(0.5f);
+        }
+
+        // As a user sees them: rows top to bottom, each left to right.
+        static IOrderedEnumerable<GameObject> ByPlace(System.Collections.Generic.IEnumerable<GameObject> objects)
+        {
+            return objects.OrderByDescending(go => Math.Round(go.transform.position.y, 3)).ThenBy(go => Math.Round(go.transform.position.x, 3));
         }
 
         static GameObject Clickable(GameObject go)

@@ -25,8 +25,6 @@ namespace Game.Tests
             return Player.Program.StartServer();
         }
 
-        // The page opens on the tab it was left on (the page's static last tab, kept for the process): left on Team.
-        const string BackToTeamTab = "show\nclick TeamTabButton\n";
         // Sell tab: the inventory's slots by their order among the list's slot objects (the list's empty rows come first).
         const string SellSlot = "click Sell/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#";
 
@@ -48,7 +46,7 @@ namespace Game.Tests
                 var screen = StartTests.Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\nclick Team/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#2\n"
                     + "click Favorite\nwait 1\nshow\nclick CharacterDetailDialog/DialogCloseButton\nclick SellTabButton\nclick SellButton\nshow\nclick Button1\n"
                     + SellSlot + "9\nshow\nclick Button1\n" + SellSlot + "10\nshow\nclick Button1\n" + SellSlot + "11\nshow\nclick SellButton\nwait 2\nshow\nclick Button1\n"
-                    + "click CharacterSellPriceInfoButton\n" + BackToTeamTab);
+                    + "click CharacterSellPriceInfoButton\n");
 
                 Assert.Contains("CharacterDetailDialog/Accessor/Base_Name: Flame Bruno", screen);
                 Assert.Contains("MessageLabel: 판매할 캐릭터를 선택해 주세요!", screen);
@@ -81,7 +79,7 @@ namespace Game.Tests
 
                 // The top bar's developer button turns developer mode on; the page shown again has the Dev tab.
                 screen = StartTests.Play(null, "key Escape\nclick ControlBar_DevButton\nshow\nclick Button1\nclick CharacterButton\nwait 2\nclick DevTabButton\n"
-                    + "click DeleteButton\nshow\nclick Button1\nclick Dev/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#9\n" + BackToTeamTab);
+                    + "click DeleteButton\nshow\nclick Button1\nclick Dev/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#9\n");
 
                 Assert.Contains("MessageLabel: Developer mode ON", screen);
                 Assert.Contains("TabController/DevTabButton [button]", screen);
@@ -107,7 +105,7 @@ namespace Game.Tests
                 server.NewUserSetup = uc => uc.GainSoulStone(50005241, 90);
 
                 var screen = StartTests.Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\nclick SoulStoneTabButton\nclick SoulStoneInventory/Slots/New Game Object/SlotTemplate(Clone)/SoulStoneSlot#1\nshow\n"
-                    + "click CraftButton\nshow\nclick Button1\nwait 5\n" + BackToTeamTab);
+                    + "click CraftButton\nshow\nclick Button1\nwait 5\nclick TeamTabButton\n");
 
                 Assert.Contains("SoulStone/Accessor/Name: Leaf Sage", screen);
                 Assert.Contains("SoulStone/Accessor/CountLabel: [9F470A]보유한 소환석 개수 : [9F470A]90[9F470A]/90", screen);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +22,9 @@ namespace Game.Tests
                 G.Comm = null;
             }
             G.Uc = null;
+            // The statics of a new program: the Character page opens on its first tab, no item is marked new.
+            typeof(MainScene_Character).GetField("_lastTabIndex", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+            typeof(G).GetField("_itemUpdateTimeMap", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         // The Player's commands from a new start of the scene (null: go on with the scene that runs), with a last show: the
