@@ -3,8 +3,8 @@
 // the client waits for (LoginTaskProcessor, MultiAuthProcessor, CreateScene, CreateNameDialog, LogoutTaskProcessor):
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
 // the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a due stamina
-// refill, a comment and a day change change the user and send that change (PcUserContextChange); the festivals
-// (DynData) come from Festival.json. Accounts and users live in memory for the server's life.
+// refill, a comment, a day change and the takes and uses that TakeOrUse names change the user and send that change
+// (PcUserContextChange); the festivals (DynData) come from Festival.json. Accounts and users live in memory for the server's life.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -101,6 +101,9 @@ namespace GameServer
             var dynData = request as PqGetDynData;
             if (dynData != null && dynData.DataId == DynDataId.Festival)
                 return new Answer(Ok, new PrGetDynData { DataId = DynDataId.Festival, Hash = Djb2Hash.GetPositiveHash(GameData.Festivals), Data = GameData.Festivals });
+            var taken = TakeOrUse(connection.Account, request);
+            if (taken != null)
+                return taken;
             return Plain(request);
         }
 
@@ -141,6 +144,53 @@ namespace GameServer
             });
         }
 
+        // What a take or use request names, put in the user: the ruby maker's rubies (GetRubyMakeCount) and the grow package
+        // reward of RewardIndex (GameRule) as posts, the ticket post used for the name or character, a jackpot box of the
+        // festival (Festival.json) with all its items left, bought for the product's keys with its first normal item.
+        private Answer TakeOrUse(Account account, MessageBase request)
+        {
+            var grow = request as PqTakeGrowPackageReward;
+            var name = request as PqUseNameTicket;
+            var pick = request as PqUseCharacterPickTicket;
+            var jackpot = request as PqBuyJackpotBox;
+            if (request is PqTakeRubyMakerResult)
+                return Change(account.User, uc =>
+                {
+                    uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.Ruby(uc.User.GetRubyMakeCount())));
+                    uc.User.LastRubyMadeTime = Clock.ServiceNow;
+                });
+            if (grow != null)
+                return Change(account.User, uc =>
+                {
+                    var rule = GameRule.Data;
+                    uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), grow.RewardIndex > 0 ? rule.GrowPackageRewards[grow.RewardIndex - 1] : rule.GrowPackageBuyReward));
+                    uc.User.GrowPackageRewardProgress |= (short)(1 << (grow.RewardIndex + 1));
+                });
+            if (name != null)
+                return Change(account.User, uc =>
+                {
+                    uc.User.Name = name.NewName;
+                    uc.Posts.Remove(name.PostId);
+                });
+            if (pick != null)
+                return Change(account.User, uc =>
+                {
+                    uc.GainItem(pick.CharacterId);
+                    uc.Posts.Remove(pick.PostId);
+                });
+            var box = GameData.JackpotBox;
+            if (request is PqGetJackpotBoxInfo && box != null)
+                return new Answer(Ok, new PrGetJackpotBoxInfo { JackpotBoxInfos = new List<JackpotBoxInfo> { new JackpotBoxInfo { DisplayOrder = 1, JackpotBoxId = 1, RemainingCount = box.TotalItemCount } } });
+            if (jackpot == null || box == null)
+                return null;
+            var item = box.NormalItems[0].Goods;
+            return Change(account.User, uc =>
+            {
+                uc.SpendJackpotKey(ShopProduct.Table[jackpot.ProductId].Price);
+                uc.GainGoodsOrPost(item);
+            }, new PrBuyJackpotBox { Item = item });
+        }
+
         // The refill the client asks for when one is due: a point for each refill period (GameRule) passed since the user's
         // refill time, up to the max (as the client counts them for its refill notice, NotificationManager).
         private Answer Refill(TrackableUserContext uc, bool raid)
@@ -171,7 +221,7 @@ namespace GameServer
         }
 
         // A change of the user, sent before the reply as its PcUserContextChange (the tracker of that change).
-        private Answer Change(TrackableUserContext uc, Action<TrackableUserContext> change)
+        private Answer Change(TrackableUserContext uc, Action<TrackableUserContext> change, MessageBase reply = null)
         {
             var tracker = new TrackableUserContextTracker();
             uc.Tracker = tracker;
@@ -183,7 +233,7 @@ namespace GameServer
             {
                 uc.Tracker = null;
             }
-            var answer = new Answer(Ok);
+            var answer = new Answer(Ok, reply);
             answer.Extras.Add(new PcUserContextChange { UserContextChange = _server.Serialize(tracker) });
             return answer;
         }
@@ -396,6 +446,9 @@ namespace GameServer
         // The festivals (DynData "Festival"): Festival.json, BSON and deflated as DynDataManager reads it.
         public static byte[] Festivals { get; private set; }
 
+        // The first jackpot box festival of Festival.json, or null.
+        public static FestivalJackpotBox JackpotBox { get; private set; }
+
         public static void EnsureLoaded(string resourcesPath)
         {
             lock (Gate)
@@ -404,7 +457,13 @@ namespace GameServer
                 if (root == null)
                     throw new DirectoryNotFoundException("001_Assets/Resources not found");
                 if (Festivals == null)
-                    Festivals = Pack(JArray.Parse(File.ReadAllText(Path.Combine(root, "Festival.json"))));
+                {
+                    var festivals = JArray.Parse(File.ReadAllText(Path.Combine(root, "Festival.json")));
+                    Festivals = Pack(festivals);
+                    var manager = new FestivalManager();
+                    manager.SetData(festivals);
+                    JackpotBox = manager.Festivals.OfType<FestivalJackpotBox>().FirstOrDefault();
+                }
                 if (GameRule.Data != null && Character.Table != null)
                     return;
                 var loader = new DataLoader

@@ -1,0 +1,53 @@
+using System;
+using Core.Utility;
+using GameCommon.Data;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The Lobby's package and gift dialogs (J26-J29) as a user runs them: the Player's frame loop and clicks, offline from
+    // MainScene or against the game-server stand-in after a guest login.
+    public class PackageCouponTests : IDisposable
+    {
+        // Guest login and a new player, as LoginTests runs them, to MainScene.
+        const string ToMainScene = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
+            + "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
+
+        readonly GameServer.Server _server;
+
+        public PackageCouponTests()
+        {
+            _server = Player.Program.StartServer();
+            PlayerPrefs.SetInt("PermissionDialog", 1);
+            PlayerPrefs.SetInt("AgreementSigned", 1);
+            PlayerPrefs.SetInt("PushSignedExt", 1);
+            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
+                PlayerPrefs.DeleteKey(key);
+        }
+
+        public void Dispose()
+        {
+            StartTests.FreshStart();
+            _server.Stop();
+        }
+
+        [Fact]
+        public void CouponDialogRefusesAnEmptyCode()
+        {
+            var screen = StartTests.Play("MainScene", "click CouponButton\nwait 1\nclick ButtonOk\n");
+
+            Assert.Contains("MessageLabel: " + Nls.Str("쿠폰 번호를 입력해 주세요."), screen);
+        }
+
+        [Fact]
+        public void FreeRubyDialogTakesTheStoredRubiesToThePostBox()
+        {
+            var screen = StartTests.Play("LoginScene", ToMainScene + "click FreeRubyButton\nwait 1\nclick TakeButton\nwait 2\n");
+
+            Assert.Contains("MessageLabel: " + Nls.Format("루비 {0}개가 우편함으로 지급 되었습니다.", 5), screen);
+            Assert.Contains("Frame_RubyCountLabel: " + Nls.Format("생산된 루비: {0}개", 0), screen);
+            Assert.Contains(G.Uc.Posts.Values, p => p.Goods.Type == GoodsType.Ruby && p.Goods.Value == 5);
+        }
+    }
+}
