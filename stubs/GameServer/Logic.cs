@@ -4,7 +4,8 @@
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
 // the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a due stamina
 // refill, a comment, a day change and the takes and uses that TakeOrUse names change the user and send that change
-// (PcUserContextChange); the festivals (DynData) come from Festival.json. Accounts and users live in memory for the server's life.
+// (PcUserContextChange); the festivals (DynData) come from Festival.json. Accounts and users live in memory for the
+// server's life.
 using System;
 using System.Collections.Generic;
 using System.IO;
