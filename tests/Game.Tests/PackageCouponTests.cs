@@ -49,5 +49,32 @@ namespace Game.Tests
             Assert.Contains("Frame_RubyCountLabel: " + Nls.Format("생산된 루비: {0}개", 0), screen);
             Assert.Contains(G.Uc.Posts.Values, p => p.Goods.Type == GoodsType.Ruby && p.Goods.Value == 5);
         }
+
+        [Fact]
+        public void GrowPackageBuyIsNotPaidByTheStore()
+        {
+            // The guest's purchase warning: Yes.
+            var screen = StartTests.Play("LoginScene", ToMainScene + "click GrowPackageButton\nwait 1\nclick Accessor/BuyButton\nclick Button1\nwait 2\n");
+
+            Assert.Contains("MessageLabel: " + Nls.Str("결제에 실패하였습니다.") + "\nnot paid(-1)", screen);
+            Assert.Equal(0, G.Uc.User.GrowPackageRewardProgress);
+        }
+
+        [Fact]
+        public void GrowPackageRewardOfAReachedLevelIsTaken()
+        {
+            // A buyer at level 5: the purchase reward and the level 5 reward can be taken.
+            _server.NewUserSetup = uc =>
+            {
+                uc.User.GrowPackageRewardProgress = 1;
+                uc.User.Level = 5;
+            };
+
+            var screen = StartTests.Play("LoginScene", ToMainScene + "click GrowPackageButton\nwait 1\nclick SlotTemplate(Clone)/TakeButton#2\nwait 2\n");
+
+            Assert.Contains("ProductMessageBox/MessageLabel: " + Nls.Str("성장 패키지 보상이 우편함으로 지급되었습니다."), screen);
+            Assert.Equal(1 | 1 << 2, G.Uc.User.GrowPackageRewardProgress);
+            Assert.Contains(G.Uc.Posts.Values, p => p.Goods.Type == GoodsType.Ruby && p.Goods.Value == 50);
+        }
     }
 }
