@@ -1,6 +1,7 @@
 using System;
 using Core.Utility;
 using GameCommon.Data;
+using GameCommon.Model;
 using UnityEngine;
 using Xunit;
 
@@ -75,6 +76,23 @@ namespace Game.Tests
             Assert.Contains("ProductMessageBox/MessageLabel: " + Nls.Str("성장 패키지 보상이 우편함으로 지급되었습니다."), screen);
             Assert.Equal(1 | 1 << 2, G.Uc.User.GrowPackageRewardProgress);
             Assert.Contains(G.Uc.Posts.Values, p => p.Goods.Type == GoodsType.Ruby && p.Goods.Value == 50);
+        }
+
+        [Fact]
+        public void JackpotBoxIsOpenedWithAKeyAndRefusedWithoutOne()
+        {
+            const string OpenBox = "click JackpotBoxButton\nwait 1\nclick JackpotBox_BoxTemplate(Clone)/BuyButton\nwait 5\n";
+            _server.NewUserSetup = uc => uc.User.JackpotKey = 1;
+
+            var screen = StartTests.Play("LoginScene", ToMainScene + OpenBox);
+
+            Assert.Contains("JackpotResultDialog/Accessor/LastUI_Label: 10 " + GoodsType.Ruby.ToLocaleString(), screen);
+            Assert.Equal(0, G.Uc.User.JackpotKey);
+            Assert.Equal(GameRule.Data.RubyInitial + 10, G.Uc.User.GetRuby());
+
+            screen = StartTests.Play(null, "click JackpotResultDialog/DialogCloseButton\nwait 1\nclick JackpotBox_BoxTemplate(Clone)/BuyButton\n");
+            Assert.Contains("JackpotKeyInfo_Label: " + Nls.Format("{0}개", 0), screen);
+            Assert.Contains("MessageLabel: " + Nls.Str("열쇠가 필요합니다."), screen);
         }
     }
 }
