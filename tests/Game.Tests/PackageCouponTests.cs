@@ -42,6 +42,49 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CouponIsUsedThroughTheServer()
+        {
+            StartTests.Play("LoginScene", ToMainScene + "click CouponButton\nwait 1\n");
+            UnityEngine.Object.FindObjectOfType<CouponDialog>().CouponTextInput.value = " GIFT2026 ";
+
+            var screen = StartTests.Play(null, "click ButtonOk\nwait 2\n");
+
+            Assert.Contains("MessageLabel: " + Nls.Str("쿠폰이 정상적으로 등록되었습니다.") + "\n" + Nls.Str("우편함을 확인해 주세요."), screen);
+        }
+
+        [Fact]
+        public void NameTicketRefusesAnEmptyNameAndRenames()
+        {
+            _server.NewUserSetup = uc => uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.NameTicket()));
+            StartTests.Play("LoginScene", ToMainScene + "click PostButton\nwait 2\nclick TakeButton\nwait 1\n");
+            var input = UnityEngine.Object.FindObjectOfType<UseNameTicketDialog>().NameInput;
+            input.value = string.Empty;
+
+            var screen = StartTests.Play(null, "click ButtonOk\n");
+            Assert.Contains("MessageLabel: " + Nls.Format("최소 {0}글자 이상 입력해야 하며, 입력창 크기 이상 입력 할 수 없습니다.", GameRule.Data.UserNameMinLength), screen);
+
+            input.value = "Renamed";
+            screen = StartTests.Play(null, "click Button1\nclick ButtonOk\nclick Button1\nwait 5\n");
+            Assert.Contains("ProfileBar_Name: Renamed", screen);
+            Assert.Empty(G.Uc.Posts);
+        }
+
+        [Fact]
+        public void CharacterPickTicketRefusesNoChoiceAndGivesTheChosen()
+        {
+            _server.NewUserSetup = uc => uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.CharacterPickTicket(320001)));
+            var screen = StartTests.Play("LoginScene", ToMainScene + "click PostButton\nwait 2\nclick TakeButton\nwait 1\nclick PickButton\n");
+            Assert.Contains("MessageLabel: " + Nls.Str("캐릭터를 선택해 주세요."), screen);
+
+            var count = G.Uc.Items.Count;
+            screen = StartTests.Play(null, "click Button1\nclick CharacterPickSlotTemplate(Clone)/Accessor/CharacterSlot\nclick PickButton\nwait 1\nclick ConfirmButton\nwait 3\n");
+            Assert.Equal(count + 1, G.Uc.Items.Count);
+            Assert.Contains(G.Uc.Items.Values, i => i.CharacterId == 10000321);
+            Assert.Empty(G.Uc.Posts);
+            Assert.DoesNotContain("CharacterPickTicketDialog", screen);
+        }
+
+        [Fact]
         public void FreeRubyDialogTakesTheStoredRubiesToThePostBox()
         {
             var screen = StartTests.Play("LoginScene", ToMainScene + "click FreeRubyButton\nwait 1\nclick TakeButton\nwait 2\n");

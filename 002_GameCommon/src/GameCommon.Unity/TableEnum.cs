@@ -66,7 +66,7 @@ namespace GameCommon.Data
         Kakao = 14,
         KakaoJp = 15,
         TencentWeiyun = 16,
-        Fg = 17,
+        Fg = Guest,
         Garage = 18,
     }
 
