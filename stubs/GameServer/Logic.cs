@@ -164,7 +164,8 @@ namespace GameServer
                 return Change(account.User, uc =>
                 {
                     var rule = GameRule.Data;
-                    uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), grow.RewardIndex > 0 ? rule.GrowPackageRewards[grow.RewardIndex - 1] : rule.GrowPackageBuyReward));
+                    var reward = grow.RewardIndex > 0 ? rule.GrowPackageRewards[grow.RewardIndex - 1] : rule.GrowPackageBuyReward;
+                    uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), reward));
                     uc.User.GrowPackageRewardProgress |= (short)(1 << (grow.RewardIndex + 1));
                 });
             if (name != null)
