@@ -4,9 +4,9 @@
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
 // the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a due stamina
 // refill, a comment, a day change, a team set, a raise (by GameRule's cost and exp), a character's flag (lock), a sale (by
-// the table's sell prices) and a craft from soul stones (by the table's stone count) change the user and send that
-// change (PcUserContextChange); the festivals
-// (DynData) come from Festival.json. Accounts and users live in memory for the server's life.
+// the table's sell prices), a craft from soul stones (by the table's stone count) and the takes and uses that TakeOrUse
+// names change the user and send that change (PcUserContextChange); the festivals (DynData) come from Festival.json.
+// Accounts and users live in memory for the server's life.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -118,6 +118,9 @@ namespace GameServer
             var dynData = request as PqGetDynData;
             if (dynData != null && dynData.DataId == DynDataId.Festival)
                 return new Answer(Ok, new PrGetDynData { DataId = DynDataId.Festival, Hash = Djb2Hash.GetPositiveHash(GameData.Festivals), Data = GameData.Festivals });
+            var taken = TakeOrUse(connection.Account, request);
+            if (taken != null)
+                return taken;
             return Plain(request);
         }
 
@@ -218,6 +221,54 @@ namespace GameServer
                 ids.ForEach(id => u.RemoveItem(id));
                 u.Items[request.TargetItemId] = item;
             }, new PrRaiseItem());
+        }
+
+        // What a take or use request names, put in the user: the ruby maker's rubies (GetRubyMakeCount) and the grow package
+        // reward of RewardIndex (GameRule) as posts, the ticket post used for the name or character, a jackpot box of the
+        // festival (Festival.json) with all its items left, bought for the product's keys with its first normal item.
+        private Answer TakeOrUse(Account account, MessageBase request)
+        {
+            var grow = request as PqTakeGrowPackageReward;
+            var name = request as PqUseNameTicket;
+            var pick = request as PqUseCharacterPickTicket;
+            var jackpot = request as PqBuyJackpotBox;
+            if (request is PqTakeRubyMakerResult)
+                return Change(account.User, uc =>
+                {
+                    uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.Ruby(uc.User.GetRubyMakeCount())));
+                    uc.User.LastRubyMadeTime = Clock.ServiceNow;
+                });
+            if (grow != null)
+                return Change(account.User, uc =>
+                {
+                    var rule = GameRule.Data;
+                    var reward = grow.RewardIndex > 0 ? rule.GrowPackageRewards[grow.RewardIndex - 1] : rule.GrowPackageBuyReward;
+                    uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), reward));
+                    uc.User.GrowPackageRewardProgress |= (short)(1 << (grow.RewardIndex + 1));
+                });
+            if (name != null)
+                return Change(account.User, uc =>
+                {
+                    uc.User.Name = name.NewName;
+                    uc.Posts.Remove(name.PostId);
+                });
+            if (pick != null)
+                return Change(account.User, uc =>
+                {
+                    uc.GainItem(pick.CharacterId);
+                    uc.Posts.Remove(pick.PostId);
+                });
+            var box = GameData.JackpotBox;
+            if (request is PqGetJackpotBoxInfo && box != null)
+                return new Answer(Ok, new PrGetJackpotBoxInfo { JackpotBoxInfos = new List<JackpotBoxInfo> { new JackpotBoxInfo { DisplayOrder = 1, JackpotBoxId = 1, RemainingCount = box.TotalItemCount } } });
+            if (jackpot == null || box == null)
+                return null;
+            var item = box.NormalItems[0].Goods;
+            return Change(account.User, uc =>
+            {
+                uc.SpendJackpotKey(ShopProduct.Table[jackpot.ProductId].Price);
+                uc.GainGoodsOrPost(item);
+            }, new PrBuyJackpotBox { Item = item });
         }
 
         // The refill the client asks for when one is due: a point for each refill period (GameRule) passed since the user's
@@ -478,6 +529,9 @@ namespace GameServer
         // The festivals (DynData "Festival"): Festival.json, BSON and deflated as DynDataManager reads it.
         public static byte[] Festivals { get; private set; }
 
+        // The first jackpot box festival of Festival.json, or null.
+        public static FestivalJackpotBox JackpotBox { get; private set; }
+
         public static void EnsureLoaded(string resourcesPath)
         {
             lock (Gate)
@@ -486,7 +540,13 @@ namespace GameServer
                 if (root == null)
                     throw new DirectoryNotFoundException("001_Assets/Resources not found");
                 if (Festivals == null)
-                    Festivals = Pack(JArray.Parse(File.ReadAllText(Path.Combine(root, "Festival.json"))));
+                {
+                    var festivals = JArray.Parse(File.ReadAllText(Path.Combine(root, "Festival.json")));
+                    Festivals = Pack(festivals);
+                    var manager = new FestivalManager();
+                    manager.SetData(festivals);
+                    JackpotBox = manager.Festivals.OfType<FestivalJackpotBox>().FirstOrDefault();
+                }
                 if (GameRule.Data != null && Character.Table != null)
                     return;
                 var loader = new DataLoader
