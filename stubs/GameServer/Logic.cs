@@ -2,8 +2,9 @@
 // instance, fields left default; a request with no Pr type gets an empty success reply). The login flow gets what
 // the client waits for (LoginTaskProcessor, MultiAuthProcessor, CreateScene, CreateNameDialog, LogoutTaskProcessor):
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
-// the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a due stamina
-// refill, a comment and a day change change the user and send that change (PcUserContextChange); the festivals
+// the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a gacha buy
+// (the goods its product row lists, paid in rubies or fame), a due stamina refill, a comment and a day change change
+// the user and send that change (PcUserContextChange); the festivals
 // (DynData) come from Festival.json. Accounts and users live in memory for the server's life.
 using System;
 using System.Collections.Generic;
@@ -91,6 +92,9 @@ namespace GameServer
             var buy = request as PqBuyShopProduct;
             if (buy != null)
                 return BuyShopProduct(connection.Account.User, buy);
+            var gacha = request as PqBuyGacha;
+            if (gacha != null)
+                return BuyGacha(connection.Account.User, gacha);
             var comment = request as PqSetComment;
             if (comment != null)
                 return Change(connection.Account.User, uc => uc.User.Comment = comment.Comment);
@@ -141,6 +145,35 @@ namespace GameServer
             });
         }
 
+        // A gacha product asked for, by the same buy rules, paid in rubies or fame for each draw: it gives for each draw the
+        // goods its row lists (PackageItems), no draw chances of its own.
+        private Answer BuyGacha(TrackableUserContext uc, PqBuyGacha request)
+        {
+            var product = ShopProduct.Table.TryGet(request.ProductId);
+            if (product == null || !product.IsGacha() || request.Count <= 0)
+                return new Answer((int)ResultCode.ParameterFail);
+            var code = uc.CheckBuyCondition(product, 0, request.Count);
+            var price = uc.GetProductPrice(product) * request.Count;
+            if (code == ResultCode.Ok && product.PaymentOption == ShopProductPaymentOption.Ruby && uc.User.GetRuby() < price)
+                code = ResultCode.NotEnoughRuby;
+            if (code == ResultCode.Ok && product.PaymentOption == ShopProductPaymentOption.Fame && uc.User.Fame < price)
+                code = ResultCode.NotEnoughFame;
+            if (code != ResultCode.Ok)
+                return new Answer((int)code);
+            var goods = Enumerable.Repeat(product.GetPackageItems(uc), request.Count).SelectMany(g => g).ToList();
+            return Change(uc, u =>
+            {
+                if (u.HasFirstFreeProduct(product))
+                    u.UseFirstFreeProduct(product);
+                else if (product.PaymentOption == ShopProductPaymentOption.Ruby)
+                    u.SpendRuby(price);
+                else
+                    u.User.Fame -= price;
+                u.GainShopProduct(product);
+                goods.ForEach(u.GainGoods);
+            }, new PrBuyGacha { GoodsList = goods });
+        }
+
         // The refill the client asks for when one is due: a point for each refill period (GameRule) passed since the user's
         // refill time, up to the max (as the client counts them for its refill notice, NotificationManager).
         private Answer Refill(TrackableUserContext uc, bool raid)
@@ -171,7 +204,7 @@ namespace GameServer
         }
 
         // A change of the user, sent before the reply as its PcUserContextChange (the tracker of that change).
-        private Answer Change(TrackableUserContext uc, Action<TrackableUserContext> change)
+        private Answer Change(TrackableUserContext uc, Action<TrackableUserContext> change, MessageBase reply = null)
         {
             var tracker = new TrackableUserContextTracker();
             uc.Tracker = tracker;
@@ -183,7 +216,7 @@ namespace GameServer
             {
                 uc.Tracker = null;
             }
-            var answer = new Answer(Ok);
+            var answer = new Answer(Ok, reply);
             answer.Extras.Add(new PcUserContextChange { UserContextChange = _server.Serialize(tracker) });
             return answer;
         }

@@ -1,19 +1,56 @@
+using System;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
     // The gacha (J23), the shop's products (J24) and the ruby shop (J25) as a user runs them: the Player's frame loop and
     // clicks, offline from MainScene or against the game-server stand-in after a guest login.
-    public class ShopGachaTests
+    public class ShopGachaTests : IDisposable
     {
+        // Guest login and a new player, as LoginTests runs them, to MainScene.
+        const string ToMainScene = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
+            + "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
+        const string RubyGacha = "click GachaButton\nwait 2\nclick SingleGachaButton\nwait 5\n";
+
+        readonly GameServer.Server _server;
+
+        // A new game-server stand-in for each test (a fresh guest account); the offline tests leave it unused.
+        public ShopGachaTests()
+        {
+            _server = Player.Program.StartServer();
+            PlayerPrefs.SetInt("PermissionDialog", 1);
+            PlayerPrefs.SetInt("AgreementSigned", 1);
+            PlayerPrefs.SetInt("PushSignedExt", 1);
+            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
+                PlayerPrefs.DeleteKey(key);
+        }
+
+        public void Dispose()
+        {
+            StartTests.FreshStart();
+            _server.Stop();
+        }
+
         [Fact]
         public void OfflineRubyGachaShowsTheCharacterGained() // J23
         {
-            var screen = StartTests.Play("MainScene", "click GachaButton\nwait 2\nclick SingleGachaButton\nwait 5\n");
+            var screen = StartTests.Play("MainScene", RubyGacha);
 
             Assert.Contains("CutScene_Gacha(Clone)/Accessor/CharacterInfo/NameLabel: Veteran Aqua Marina", screen);
             screen = StartTests.Play(null, "click CharacterInfoButtonOk\nwait 2\n");
             Assert.DoesNotContain("CutScene_Gacha", screen);
+        }
+
+        [Fact]
+        public void RubyGachaGivesTheGachaGoodsForItsPriceThenRefusesWithoutRubies() // J23
+        {
+            var screen = StartTests.Play("LoginScene", ToMainScene + RubyGacha + "show\nclick CharacterInfoButtonOk\nwait 2\nclick SingleGachaButton\nwait 2\n");
+
+            Assert.Contains("CharacterInfo/NameLabel: Veteran Aqua Marina", screen);
+            Assert.Contains("StatBar_Ruby_Label: 0", screen);
+            Assert.Contains(G.Uc.Items.Values, item => item.CharacterId == 10006632);
+            Assert.Contains("UiMessageBox/MessageLabel: 루비가 부족합니다.\n구매를 위해 이동하시겠습니까?", screen);
         }
     }
 }
