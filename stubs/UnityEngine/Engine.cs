@@ -838,7 +838,13 @@ namespace UnityEngine
                 {
                     f = t.GetField(p.Name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 }
-                f.SetValue(target, ContentValue(f.FieldType, p.Value, root));
+                var value = ContentValue(f.FieldType, p.Value, root);
+                f.SetValue(target, value);
+                // A prefab keeps the dialogs it holds in a field hidden until they are shown (UiManager.ShowModal).
+                if (value is Component held && held.gameObject != root && IsDialog(held.GetType()))
+                {
+                    held.gameObject.SetActive(false);
+                }
             }
         }
 

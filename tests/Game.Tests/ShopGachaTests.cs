@@ -52,5 +52,29 @@ namespace Game.Tests
             Assert.Contains(G.Uc.Items.Values, item => item.CharacterId == 10006632);
             Assert.Contains("UiMessageBox/MessageLabel: 루비가 부족합니다.\n구매를 위해 이동하시겠습니까?", screen);
         }
+
+        [Fact]
+        public void ShopGachaProductRunsTheGachaForItsPrice() // J23, the shop's gacha
+        {
+            var screen = StartTests.Play("LoginScene", ToMainScene + "click ShopButton\nwait 2\nclick Ruby Summon\nwait 1\nshow\nclick ButtonConfirm\nwait 5\n");
+
+            Assert.Contains("BuyShopProductConfirmDialog/Accessor/Cost_Message: 30개의 루비가 소모됩니다.", screen);
+            Assert.Contains("CharacterInfo/NameLabel: Veteran Aqua Marina", screen);
+            Assert.Contains("StatBar_Ruby_Label: 0", screen);
+        }
+
+        [Fact]
+        public void ShopProductAddsItsGoodsForItsPriceThenRefusesWithoutRubies() // J24
+        {
+            const string BuyGoldPouch = "click Gold Pouch\nwait 1\nclick BuyButton\nwait 2\n";
+            var screen = StartTests.Play("LoginScene", ToMainScene + "click ShopButton\nwait 2\nclick FunctionalTabButton\nwait 1\n" + BuyGoldPouch
+                + "show\nclick Button1\nwait 1\n" + BuyGoldPouch);
+
+            Assert.Contains("UiMessageBox/MessageLabel: 골드가 충전되었습니다.", screen);
+            Assert.Contains("StatBar_Gold_Label: 11,000", screen);
+            Assert.Contains("StatBar_Ruby_Label: 10", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 루비가 부족합니다.", screen);
+            Assert.Equal(11000, G.Uc.User.Gold);
+        }
     }
 }
