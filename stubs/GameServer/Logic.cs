@@ -3,9 +3,10 @@
 // the client waits for (LoginTaskProcessor, MultiAuthProcessor, CreateScene, CreateNameDialog, LogoutTaskProcessor):
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
 // the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a gacha buy
-// (the goods its product row lists, paid in rubies or fame), a due stamina refill, a comment and a day change change
-// the user and send that change (PcUserContextChange); the festivals
-// (DynData) come from Festival.json. Accounts and users live in memory for the server's life.
+// (the goods its product row lists, paid in rubies or fame), a cash product the store reported paid (for a payment
+// prepared here), a due stamina refill, a comment and a day change change the user and send that change
+// (PcUserContextChange); the festivals (DynData) come from Festival.json. Accounts and users live in memory for the
+// server's life.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -48,6 +49,7 @@ namespace GameServer
         private readonly Dictionary<string, Account> _accountsByToken = new Dictionary<string, Account>();
         private readonly Dictionary<long, Account> _sessions = new Dictionary<long, Account>();
         private readonly Random _random = new Random();
+        private readonly Dictionary<long, int> _preparedPayments = new Dictionary<long, int>();
         private int _lastUid;
         private int _lastGuest;
 
@@ -95,6 +97,12 @@ namespace GameServer
             var gacha = request as PqBuyGacha;
             if (gacha != null)
                 return BuyGacha(connection.Account.User, gacha);
+            var prepare = request as PqBuyCashProductPrepare;
+            if (prepare != null)
+                return PrepareCashProduct(prepare);
+            var cash = request as PqBuyCashProduct;
+            if (cash != null)
+                return BuyCashProduct(connection.Account.User, cash);
             var comment = request as PqSetComment;
             if (comment != null)
                 return Change(connection.Account.User, uc => uc.User.Comment = comment.Comment);
@@ -172,6 +180,41 @@ namespace GameServer
                 u.GainShopProduct(product);
                 goods.ForEach(u.GainGoods);
             }, new PrBuyGacha { GoodsList = goods });
+        }
+
+        // A store payment about to start for a cash product: its transaction id.
+        private Answer PrepareCashProduct(PqBuyCashProductPrepare request)
+        {
+            lock (_preparedPayments)
+            {
+                var tid = _preparedPayments.Count + 1L;
+                _preparedPayments[tid] = request.ProductId;
+                return new Answer(Ok, new PrBuyCashProductPrepare { Tid = tid });
+            }
+        }
+
+        // A cash product that the store reported paid, for a transaction prepared here for that product (once): the product by
+        // the game's rules (GainShopProduct), its VIP points and the VIP levels they reach (GameRule, VipLevelUp).
+        private Answer BuyCashProduct(TrackableUserContext uc, PqBuyCashProduct request)
+        {
+            int productId;
+            lock (_preparedPayments)
+            {
+                if (!_preparedPayments.TryGetValue(request.Tid, out productId) || productId != request.ProductId || string.IsNullOrEmpty(request.ReceiptKey))
+                    return new Answer((int)ResultCode.ParameterFail);
+                _preparedPayments[request.Tid] = 0;
+            }
+            var product = ShopProduct.Table[productId];
+            var reply = new PrBuyCashProduct();
+            return Change(uc, u =>
+            {
+                u.GainShopProduct(product);
+                u.User.VipPoint += product.VipPoint;
+                var level = GameRule.Data.CalcVipLevel(u.User.VipPoint);
+                reply.VipLevelUpCount = Math.Max(0, level - u.User.VipLevel);
+                if (reply.VipLevelUpCount > 0)
+                    reply.VipLevelUpRewards = u.VipLevelUp(level);
+            }, reply);
         }
 
         // The refill the client asks for when one is due: a point for each refill period (GameRule) passed since the user's

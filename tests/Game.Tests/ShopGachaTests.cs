@@ -28,6 +28,7 @@ namespace Game.Tests
 
         public void Dispose()
         {
+            IapStoreGooglePlay.PaymentSucceeds = false;
             StartTests.FreshStart();
             _server.Stop();
         }
@@ -75,6 +76,33 @@ namespace Game.Tests
             Assert.Contains("StatBar_Ruby_Label: 10", screen);
             Assert.Contains("UiMessageBox/MessageLabel: 루비가 부족합니다.", screen);
             Assert.Equal(11000, G.Uc.User.Gold);
+        }
+
+        [Fact]
+        public void RubyShopPurchaseTheStoreDidNotPayIsRefused() // J25
+        {
+            // No rubies for the gacha: its question leads to the ruby shop; the first ruby product, yes to the guest warning.
+            var screen = StartTests.Play("LoginScene", ToMainScene + RubyGacha + "click CharacterInfoButtonOk\nwait 2\nclick SingleGachaButton\nwait 2\n"
+                + "click Button1\nwait 2\nclick RubyButtonTemplate(Clone)\nwait 2\nclick Button1\nwait 3\n");
+
+            Assert.Contains("DialogRoot/RubyShopDialog/RubyButtons/RubyButtonTemplate(Clone)/CountLabel: 60", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 결제에 실패하였습니다.\nnot paid(-1)", screen);
+            Assert.Equal(0, G.Uc.User.RubyCash);
+        }
+
+        [Fact]
+        public void PackageTheStoreReportsPaidGivesItsGoods() // J25
+        {
+            IapStoreGooglePlay.PaymentSucceeds = true;
+
+            var screen = StartTests.Play("LoginScene", ToMainScene + "click ShopButton\nwait 2\nclick Starter Package\nwait 1\nclick BuyButton\nwait 2\n"
+                + "click Button1\nwait 3\n");
+
+            Assert.Contains("PackageBuyResultDialog/TitleLabel: Starter Package 구매 완료!", screen);
+            Assert.Contains("PackageBuyResultDialog/Items/ProductSlotTemplate(Clone)/CountLabel: 5,000", screen);
+            Assert.Contains("StatBar_Ruby_Label: 80", screen);
+            Assert.Equal(6000, G.Uc.User.Gold);
+            Assert.Equal(5, G.Uc.User.VipPoint);
         }
     }
 }
