@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -34,12 +35,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OfflineRubyGachaShowsTheCharacterGained() // J23
+        public void OfflineRubyGachasShowTheCharactersGained() // J23
         {
             var screen = StartTests.Play("MainScene", RubyGacha);
 
             Assert.Contains("CutScene_Gacha(Clone)/Accessor/CharacterInfo/NameLabel: Veteran Aqua Marina", screen);
-            screen = StartTests.Play(null, "click CharacterInfoButtonOk\nwait 2\n");
+            // The eleven-draw: the result slots of the characters gained, until the result's OK.
+            screen = StartTests.Play(null, "click CharacterInfoButtonOk\nwait 2\nclick MultipleGachaButton\nwait 8\n");
+            Assert.Equal(10, screen.Split('\n').Count(l => l.EndsWith("GachaSlotTemplate(Clone)/CharacterSlotPrefab/CharacterSlot(Clone)/LevelLabel: 1")));
+            screen = StartTests.Play(null, "click GachaResultButtonOk\nwait 2\n");
             Assert.DoesNotContain("CutScene_Gacha", screen);
         }
 
