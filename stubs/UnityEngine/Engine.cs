@@ -1016,8 +1016,9 @@ namespace UnityEngine
                         continue;
                     }
                     // Filled inactive, so that its components wake with their own fields in place; where the content made a
-                    // child of the field's name (and no components), that child is the field's.
-                    var child = go.transform.children.Select(t => t.gameObject).FirstOrDefault(o => o.name == f.Name && o.components.Count == 1);
+                    // child of the field's name (and no components, or only one of the field's type), that child is the field's.
+                    var child = go.transform.children.Select(t => t.gameObject)
+                        .FirstOrDefault(o => o.name == f.Name && (o.components.Count == 1 || (o.components.Count == 2 && o.GetComponent(ft) != null)));
                     if (child == null)
                     {
                         child = new GameObject(f.Name, true) { placeholder = true };
@@ -1041,7 +1042,7 @@ namespace UnityEngine
                     }
                     else if (ft != typeof(GameObject))
                     {
-                        value = AddComponent(child, ft);
+                        value = child.GetComponent(ft) ?? AddComponent(child, ft);
                         chain.Add(ft);
                         Fill(child, chain, depth + 1);
                         AddTabs((Component)value, c.GetType(), chain, depth + 1);

@@ -73,13 +73,15 @@ namespace Game.Tests
         {
             const string BuyGoldPouch = "click Gold Pouch\nwait 1\nclick BuyButton\nwait 2\n";
             var screen = StartTests.Play("LoginScene", ToMainScene + "click ShopButton\nwait 2\nclick FunctionalTabButton\nwait 1\n" + BuyGoldPouch
-                + "show\nclick Button1\nwait 1\n" + BuyGoldPouch);
+                + "show\nclick Button1\nwait 1\n" + BuyGoldPouch + "show\nclick Button1\nwait 2\n");
 
             Assert.Contains("UiMessageBox/MessageLabel: 골드가 충전되었습니다.", screen);
             Assert.Contains("StatBar_Gold_Label: 11,000", screen);
             Assert.Contains("StatBar_Ruby_Label: 10", screen);
             Assert.Contains("UiMessageBox/MessageLabel: 루비가 부족합니다.", screen);
             Assert.Equal(11000, G.Uc.User.Gold);
+            // The question's ruby button goes to the Ruby tab.
+            Assert.Contains("Shop/TabController/Ruby/RubyProducts/RubyProductTemplate(Clone)/Count: 60", screen);
         }
 
         [Fact]
