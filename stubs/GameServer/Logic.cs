@@ -185,6 +185,9 @@ namespace GameServer
         // A store payment about to start for a cash product: its transaction id.
         private Answer PrepareCashProduct(PqBuyCashProductPrepare request)
         {
+            var product = ShopProduct.Table.TryGet(request.ProductId);
+            if (product == null || product.PaymentOption != ShopProductPaymentOption.Cash)
+                return new Answer((int)ResultCode.ParameterFail);
             lock (_preparedPayments)
             {
                 var tid = _preparedPayments.Count + 1L;
