@@ -2,11 +2,12 @@
 // instance, fields left default; a request with no Pr type gets an empty success reply). The login flow gets what
 // the client waits for (LoginTaskProcessor, MultiAuthProcessor, CreateScene, CreateNameDialog, LogoutTaskProcessor):
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
-// the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a due stamina
-// refill, a comment, a day change, a team set, a raise (by GameRule's cost and exp), a character's flag (lock), a sale (by
-// the table's sell prices), a craft from soul stones (by the table's stone count) and the takes and uses that TakeOrUse
-// names change the user and send that change (PcUserContextChange); the festivals (DynData) come from Festival.json.
-// Accounts and users live in memory for the server's life.
+// the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a gacha buy
+// (the goods its product row lists, paid in rubies or fame), a cash product the store reported paid (for a payment
+// prepared here), a due stamina refill, a comment, a day change, a team set, a raise (by GameRule's cost and exp), a
+// character's flag (lock), a sale (by the table's sell prices), a craft from soul stones (by the table's stone count)
+// and the takes and uses that TakeOrUse names change the user and send that change (PcUserContextChange); the
+// festivals (DynData) come from Festival.json. Accounts and users live in memory for the server's life.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,6 +50,7 @@ namespace GameServer
         private readonly Dictionary<string, Account> _accountsByToken = new Dictionary<string, Account>();
         private readonly Dictionary<long, Account> _sessions = new Dictionary<long, Account>();
         private readonly Random _random = new Random();
+        private readonly Dictionary<long, int> _preparedPayments = new Dictionary<long, int>();
         private int _lastUid;
         private int _lastGuest;
 
@@ -93,6 +95,15 @@ namespace GameServer
             var buy = request as PqBuyShopProduct;
             if (buy != null)
                 return BuyShopProduct(connection.Account.User, buy);
+            var gacha = request as PqBuyGacha;
+            if (gacha != null)
+                return BuyGacha(connection.Account.User, gacha);
+            var prepare = request as PqBuyCashProductPrepare;
+            if (prepare != null)
+                return PrepareCashProduct(prepare);
+            var cash = request as PqBuyCashProduct;
+            if (cash != null)
+                return BuyCashProduct(connection.Account.User, cash);
             var comment = request as PqSetComment;
             if (comment != null)
                 return Change(connection.Account.User, uc => uc.User.Comment = comment.Comment);
@@ -269,6 +280,73 @@ namespace GameServer
                 uc.SpendJackpotKey(ShopProduct.Table[jackpot.ProductId].Price);
                 uc.GainGoodsOrPost(item);
             }, new PrBuyJackpotBox { Item = item });
+        }
+
+        // A gacha product asked for, by the same buy rules, paid in rubies or fame for each draw: it gives for each draw the
+        // goods its row lists (PackageItems), no draw chances of its own.
+        private Answer BuyGacha(TrackableUserContext uc, PqBuyGacha request)
+        {
+            var product = ShopProduct.Table.TryGet(request.ProductId);
+            if (product == null || !product.IsGacha() || request.Count <= 0)
+                return new Answer((int)ResultCode.ParameterFail);
+            var code = uc.CheckBuyCondition(product, 0, request.Count);
+            var price = uc.GetProductPrice(product) * request.Count;
+            if (code == ResultCode.Ok && product.PaymentOption == ShopProductPaymentOption.Ruby && uc.User.GetRuby() < price)
+                code = ResultCode.NotEnoughRuby;
+            if (code == ResultCode.Ok && product.PaymentOption == ShopProductPaymentOption.Fame && uc.User.Fame < price)
+                code = ResultCode.NotEnoughFame;
+            if (code != ResultCode.Ok)
+                return new Answer((int)code);
+            var goods = Enumerable.Repeat(product.GetPackageItems(uc), request.Count).SelectMany(g => g).ToList();
+            return Change(uc, u =>
+            {
+                if (u.HasFirstFreeProduct(product))
+                    u.UseFirstFreeProduct(product);
+                else if (product.PaymentOption == ShopProductPaymentOption.Ruby)
+                    u.SpendRuby(price);
+                else
+                    u.User.Fame -= price;
+                u.GainShopProduct(product);
+                goods.ForEach(u.GainGoods);
+            }, new PrBuyGacha { GoodsList = goods });
+        }
+
+        // A store payment about to start for a cash product: its transaction id.
+        private Answer PrepareCashProduct(PqBuyCashProductPrepare request)
+        {
+            var product = ShopProduct.Table.TryGet(request.ProductId);
+            if (product == null || product.PaymentOption != ShopProductPaymentOption.Cash)
+                return new Answer((int)ResultCode.ParameterFail);
+            lock (_preparedPayments)
+            {
+                var tid = _preparedPayments.Count + 1L;
+                _preparedPayments[tid] = request.ProductId;
+                return new Answer(Ok, new PrBuyCashProductPrepare { Tid = tid });
+            }
+        }
+
+        // A cash product that the store reported paid, for a transaction prepared here for that product (once): the product by
+        // the game's rules (GainShopProduct), its VIP points and the VIP levels they reach (GameRule, VipLevelUp).
+        private Answer BuyCashProduct(TrackableUserContext uc, PqBuyCashProduct request)
+        {
+            int productId;
+            lock (_preparedPayments)
+            {
+                if (!_preparedPayments.TryGetValue(request.Tid, out productId) || productId != request.ProductId || string.IsNullOrEmpty(request.ReceiptKey))
+                    return new Answer((int)ResultCode.ParameterFail);
+                _preparedPayments[request.Tid] = 0;
+            }
+            var product = ShopProduct.Table[productId];
+            var reply = new PrBuyCashProduct();
+            return Change(uc, u =>
+            {
+                u.GainShopProduct(product);
+                u.User.VipPoint += product.VipPoint;
+                var level = GameRule.Data.CalcVipLevel(u.User.VipPoint);
+                reply.VipLevelUpCount = Math.Max(0, level - u.User.VipLevel);
+                if (reply.VipLevelUpCount > 0)
+                    reply.VipLevelUpRewards = u.VipLevelUp(level);
+            }, reply);
         }
 
         // The refill the client asks for when one is due: a point for each refill period (GameRule) passed since the user's

@@ -840,7 +840,13 @@ namespace UnityEngine
                 {
                     f = t.GetField(p.Name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 }
-                f.SetValue(target, ContentValue(f.FieldType, p.Value, root));
+                var value = ContentValue(f.FieldType, p.Value, root);
+                f.SetValue(target, value);
+                // A prefab keeps the dialogs it holds in a field hidden until they are shown (UiManager.ShowModal).
+                if (value is Component held && held.gameObject != root && IsDialog(held.GetType()))
+                {
+                    held.gameObject.SetActive(false);
+                }
             }
         }
 
@@ -1012,9 +1018,9 @@ namespace UnityEngine
                         continue;
                     }
                     // Filled inactive, so that its components wake with their own fields in place; where the content made a
-                    // child of the field's name (with no components, or none of the field's type), that child is the field's.
-                    var child = go.transform.children.Select(t => t.gameObject).FirstOrDefault(o => o.name == f.Name
-                        && (o.components.Count == 1 || ft != typeof(GameObject) && ft != typeof(Transform) && !o.components.Any(ft.IsInstanceOfType)));
+                    // child of the field's name (with no components, none of the field's type, or only that one), that child is the field's.
+                    var child = go.transform.children.Select(t => t.gameObject).FirstOrDefault(o => o.name == f.Name && (o.components.Count == 1
+                        || ft != typeof(GameObject) && ft != typeof(Transform) && (!o.components.Any(ft.IsInstanceOfType) || o.components.Count == 2)));
                     if (child == null)
                     {
                         child = new GameObject(f.Name, true) { placeholder = true };
@@ -1038,7 +1044,7 @@ namespace UnityEngine
                     }
                     else if (ft != typeof(GameObject))
                     {
-                        value = AddComponent(child, ft);
+                        value = child.GetComponent(ft) ?? AddComponent(child, ft);
                         chain.Add(ft);
                         Fill(child, chain, depth + 1);
                         AddTabs((Component)value, c.GetType(), chain, depth + 1);

@@ -1,0 +1,114 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The gacha (J23), the shop's products (J24) and the ruby shop (J25) as a user runs them: the Player's frame loop and
+    // clicks, offline from MainScene or against the game-server stand-in after a guest login.
+    public class ShopGachaTests : IDisposable
+    {
+        // Guest login and a new player, as LoginTests runs them, to MainScene.
+        const string ToMainScene = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
+            + "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
+        const string RubyGacha = "click GachaButton\nwait 2\nclick SingleGachaButton\nwait 5\n";
+
+        readonly GameServer.Server _server;
+
+        // A new game-server stand-in for each test (a fresh guest account); the offline tests leave it unused.
+        public ShopGachaTests()
+        {
+            _server = Player.Program.StartServer();
+            PlayerPrefs.SetInt("PermissionDialog", 1);
+            PlayerPrefs.SetInt("AgreementSigned", 1);
+            PlayerPrefs.SetInt("PushSignedExt", 1);
+            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
+                PlayerPrefs.DeleteKey(key);
+        }
+
+        public void Dispose()
+        {
+            IapStoreGooglePlay.PaymentSucceeds = false;
+            StartTests.FreshStart();
+            _server.Stop();
+        }
+
+        [Fact]
+        public void OfflineRubyGachasShowTheCharactersGained() // J23
+        {
+            var screen = StartTests.Play("MainScene", RubyGacha);
+
+            Assert.Contains("CutScene_Gacha(Clone)/Accessor/CharacterInfo/NameLabel: Veteran Aqua Marina", screen);
+            // The eleven-draw: the result slots of the characters gained, until the result's OK.
+            screen = StartTests.Play(null, "click CharacterInfoButtonOk\nwait 2\nclick MultipleGachaButton\nwait 8\n");
+            Assert.Equal(10, screen.Split('\n').Count(l => l.EndsWith("GachaSlotTemplate(Clone)/CharacterSlotPrefab/CharacterSlot(Clone)/LevelLabel: 1")));
+            screen = StartTests.Play(null, "click GachaResultButtonOk\nwait 2\n");
+            Assert.DoesNotContain("CutScene_Gacha", screen);
+        }
+
+        [Fact]
+        public void RubyGachaGivesTheGachaGoodsForItsPriceThenRefusesWithoutRubies() // J23
+        {
+            var screen = StartTests.Play("LoginScene", ToMainScene + RubyGacha + "show\nclick CharacterInfoButtonOk\nwait 2\nclick SingleGachaButton\nwait 2\n");
+
+            Assert.Contains("CharacterInfo/NameLabel: Veteran Aqua Marina", screen);
+            Assert.Contains("StatBar_Ruby_Label: 0", screen);
+            Assert.Contains(G.Uc.Items.Values, item => item.CharacterId == 10006632);
+            Assert.Contains("UiMessageBox/MessageLabel: 루비가 부족합니다.\n구매를 위해 이동하시겠습니까?", screen);
+        }
+
+        [Fact]
+        public void ShopGachaProductRunsTheGachaForItsPrice() // J23, the shop's gacha
+        {
+            var screen = StartTests.Play("LoginScene", ToMainScene + "click ShopButton\nwait 2\nclick Ruby Summon\nwait 1\nshow\nclick ButtonConfirm\nwait 5\n");
+
+            Assert.Contains("BuyShopProductConfirmDialog/Accessor/Cost_Message: 30개의 루비가 소모됩니다.", screen);
+            Assert.Contains("CharacterInfo/NameLabel: Veteran Aqua Marina", screen);
+            Assert.Contains("StatBar_Ruby_Label: 0", screen);
+        }
+
+        [Fact]
+        public void ShopProductAddsItsGoodsForItsPriceThenRefusesWithoutRubies() // J24
+        {
+            const string BuyGoldPouch = "click Gold Pouch\nwait 1\nclick BuyButton\nwait 2\n";
+            var screen = StartTests.Play("LoginScene", ToMainScene + "click ShopButton\nwait 2\nclick FunctionalTabButton\nwait 1\n" + BuyGoldPouch
+                + "show\nclick Button1\nwait 1\n" + BuyGoldPouch + "show\nclick Button1\nwait 2\n");
+
+            Assert.Contains("UiMessageBox/MessageLabel: 골드가 충전되었습니다.", screen);
+            Assert.Contains("StatBar_Gold_Label: 11,000", screen);
+            Assert.Contains("StatBar_Ruby_Label: 10", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 루비가 부족합니다.", screen);
+            Assert.Equal(11000, G.Uc.User.Gold);
+            // The question's ruby button goes to the Ruby tab.
+            Assert.Contains("Shop/TabController/Ruby/RubyProducts/RubyProductTemplate(Clone)/Count: 60", screen);
+        }
+
+        [Fact]
+        public void RubyShopPurchaseTheStoreDidNotPayIsRefused() // J25
+        {
+            // No rubies for the gacha: its question leads to the ruby shop; the first ruby product, yes to the guest warning.
+            var screen = StartTests.Play("LoginScene", ToMainScene + RubyGacha + "click CharacterInfoButtonOk\nwait 2\nclick SingleGachaButton\nwait 2\n"
+                + "click Button1\nwait 2\nclick RubyButtonTemplate(Clone)\nwait 2\nclick Button1\nwait 3\n");
+
+            Assert.Contains("DialogRoot/RubyShopDialog/RubyButtons/RubyButtonTemplate(Clone)/CountLabel: 60", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 결제에 실패하였습니다.\nnot paid(-1)", screen);
+            Assert.Equal(0, G.Uc.User.RubyCash);
+        }
+
+        [Fact]
+        public void PackageTheStoreReportsPaidGivesItsGoods() // J25
+        {
+            IapStoreGooglePlay.PaymentSucceeds = true;
+
+            var screen = StartTests.Play("LoginScene", ToMainScene + "click ShopButton\nwait 2\nclick Starter Package\nwait 1\nclick BuyButton\nwait 2\n"
+                + "click Button1\nwait 3\n");
+
+            Assert.Contains("PackageBuyResultDialog/TitleLabel: Starter Package 구매 완료!", screen);
+            Assert.Contains("PackageBuyResultDialog/Items/ProductSlotTemplate(Clone)/CountLabel: 5,000", screen);
+            Assert.Contains("StatBar_Ruby_Label: 80", screen);
+            Assert.Equal(6000, G.Uc.User.Gold);
+            Assert.Equal(5, G.Uc.User.VipPoint);
+        }
+    }
+}
