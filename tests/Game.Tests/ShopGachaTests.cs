@@ -102,7 +102,7 @@ namespace Game.Tests
             IapStoreGooglePlay.PaymentSucceeds = true;
 
             var screen = StartTests.Play("LoginScene", ToMainScene + "click ShopButton\nwait 2\nclick Starter Package\nwait 1\nclick BuyButton\nwait 2\n"
-                + "click Button1\nwait 3\n");
+                + "click Button1\nwait 3\nshow\nclick PackageBuyResultDialog/DialogCloseButton\nwait 1\n");
 
             Assert.Contains("PackageBuyResultDialog/TitleLabel: Starter Package 구매 완료!", screen);
             Assert.Contains("PackageBuyResultDialog/Items/ProductSlotTemplate(Clone)/CountLabel: 5,000", screen);
