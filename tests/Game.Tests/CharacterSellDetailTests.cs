@@ -10,20 +10,6 @@ namespace Game.Tests
     // user runs them: offline from MainScene, or against the game-server stand-in after a guest login.
     public class CharacterSellDetailTests
     {
-        // Guest login and a new player, as LoginTests runs them, to MainScene.
-        const string ToMainScene = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
-            + "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
-
-        // The game-server stand-in for a new guest on this device, who answered the intro's dialogs before.
-        static GameServer.Server StartServer()
-        {
-            PlayerPrefs.SetInt("PermissionDialog", 1);
-            PlayerPrefs.SetInt("AgreementSigned", 1);
-            PlayerPrefs.SetInt("PushSignedExt", 1);
-            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
-                PlayerPrefs.DeleteKey(key);
-            return Player.Program.StartServer();
-        }
 
         // Sell tab: the inventory's slots by their order among the list's slot objects (the list's empty rows come first).
         const string SellSlot = "click Sell/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#";
@@ -31,7 +17,7 @@ namespace Game.Tests
         [Fact]
         public void SellGivesTheGoldAndRefusesInTeamAndLockedCharacters() // J19, with J21's lock
         {
-            var server = StartServer();
+            var server = StartTests.StartServer();
             try
             {
                 // Past the stage that opens selling, with two characters besides the starter in team 1: Flame Bruno, Leaf Fern.
@@ -43,7 +29,7 @@ namespace Game.Tests
                 };
 
                 // The Team tab's inventory: Flame Bruno's detail dialog, locked (the Favorite button).
-                var screen = StartTests.Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\nclick Team/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#2\n"
+                var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click CharacterButton\nwait 2\nclick Team/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#2\n"
                     + "click Favorite\nwait 1\nshow\nclick CharacterDetailDialog/DialogCloseButton\nclick SellTabButton\nclick SellButton\nshow\nclick Button1\n"
                     + SellSlot + "9\nshow\nclick Button1\n" + SellSlot + "10\nshow\nclick Button1\n" + SellSlot + "11\nshow\nclick SellButton\nwait 2\nshow\nclick Button1\n"
                     + "click CharacterSellPriceInfoButton\n");
@@ -69,12 +55,12 @@ namespace Game.Tests
         [Fact]
         public void DevTabShowsInDeveloperModeAndPicksACharacter() // J22
         {
-            var server = StartServer();
+            var server = StartTests.StartServer();
             try
             {
                 server.NewUserSetup = uc => uc.User.Permission = UserPermission.Developer;
 
-                var screen = StartTests.Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\n");
+                var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click CharacterButton\nwait 2\n");
                 Assert.DoesNotContain("DevTabButton", screen);
 
                 // The top bar's developer button turns developer mode on; the page shown again has the Dev tab.
@@ -98,13 +84,13 @@ namespace Game.Tests
         [Fact]
         public void SoulStonesMakeTheirCharacter() // J20
         {
-            var server = StartServer();
+            var server = StartTests.StartServer();
             try
             {
                 // Leaf Sage's 90 soul stones, as many as its row requires.
                 server.NewUserSetup = uc => uc.GainSoulStone(50005241, 90);
 
-                var screen = StartTests.Play("LoginScene", ToMainScene + "click CharacterButton\nwait 2\nclick SoulStoneTabButton\nclick SoulStoneInventory/Slots/New Game Object/SlotTemplate(Clone)/SoulStoneSlot#1\nshow\n"
+                var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click CharacterButton\nwait 2\nclick SoulStoneTabButton\nclick SoulStoneInventory/Slots/New Game Object/SlotTemplate(Clone)/SoulStoneSlot#1\nshow\n"
                     + "click CraftButton\nshow\nclick Button1\nwait 5\nclick TeamTabButton\n");
 
                 Assert.Contains("SoulStone/Accessor/Name: Leaf Sage", screen);

@@ -70,12 +70,7 @@ namespace Game.Tests
         // tab) and an Aqua Lumi (#2, free or locked), raises #1 with #2 (the client checks the gold when it has a server).
         static string RaiseOnServer(int gold, bool locked, params string[] commands)
         {
-            PlayerPrefs.SetInt("PermissionDialog", 1);
-            PlayerPrefs.SetInt("AgreementSigned", 1);
-            PlayerPrefs.SetInt("PushSignedExt", 1);
-            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
-                PlayerPrefs.DeleteKey(key);
-            var server = Player.Program.StartServer();
+            var server = StartTests.StartServer();
             server.NewUserSetup = uc =>
             {
                 uc.User.Gold = gold;

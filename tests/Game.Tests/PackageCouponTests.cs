@@ -11,20 +11,12 @@ namespace Game.Tests
     // MainScene or against the game-server stand-in after a guest login.
     public class PackageCouponTests : IDisposable
     {
-        // Guest login and a new player, as LoginTests runs them, to MainScene.
-        const string ToMainScene = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
-            + "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
 
         readonly GameServer.Server _server;
 
         public PackageCouponTests()
         {
-            _server = Player.Program.StartServer();
-            PlayerPrefs.SetInt("PermissionDialog", 1);
-            PlayerPrefs.SetInt("AgreementSigned", 1);
-            PlayerPrefs.SetInt("PushSignedExt", 1);
-            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
-                PlayerPrefs.DeleteKey(key);
+            _server = StartTests.StartServer();
         }
 
         public void Dispose()
@@ -44,7 +36,7 @@ namespace Game.Tests
         [Fact]
         public void CouponIsUsedThroughTheServer()
         {
-            StartTests.Play("LoginScene", ToMainScene + "click CouponButton\nwait 1\n");
+            StartTests.Play("LoginScene", StartTests.ToMainScene + "click CouponButton\nwait 1\n");
             UnityEngine.Object.FindObjectOfType<CouponDialog>().CouponTextInput.value = " GIFT2026 ";
 
             var screen = StartTests.Play(null, "click ButtonOk\nwait 2\n");
@@ -56,7 +48,7 @@ namespace Game.Tests
         public void NameTicketRefusesAnEmptyNameAndRenames()
         {
             _server.NewUserSetup = uc => uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.NameTicket()));
-            StartTests.Play("LoginScene", ToMainScene + "click PostButton\nwait 2\nclick TakeButton\nwait 1\n");
+            StartTests.Play("LoginScene", StartTests.ToMainScene + "click PostButton\nwait 2\nclick TakeButton\nwait 1\n");
             var input = UnityEngine.Object.FindObjectOfType<UseNameTicketDialog>().NameInput;
             input.value = string.Empty;
 
@@ -73,7 +65,7 @@ namespace Game.Tests
         public void CharacterPickTicketRefusesNoChoiceAndGivesTheChosen()
         {
             _server.NewUserSetup = uc => uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.CharacterPickTicket(320001)));
-            var screen = StartTests.Play("LoginScene", ToMainScene + "click PostButton\nwait 2\nclick TakeButton\nwait 1\nclick PickButton\n");
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click PostButton\nwait 2\nclick TakeButton\nwait 1\nclick PickButton\n");
             Assert.Contains("MessageLabel: " + Nls.Str("캐릭터를 선택해 주세요."), screen);
 
             var count = G.Uc.Items.Count;
@@ -87,7 +79,7 @@ namespace Game.Tests
         [Fact]
         public void FreeRubyDialogTakesTheStoredRubiesToThePostBox()
         {
-            var screen = StartTests.Play("LoginScene", ToMainScene + "click FreeRubyButton\nwait 1\nclick TakeButton\nwait 2\n");
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click FreeRubyButton\nwait 1\nclick TakeButton\nwait 2\n");
 
             Assert.Contains("MessageLabel: " + Nls.Format("루비 {0}개가 우편함으로 지급 되었습니다.", 5), screen);
             Assert.Contains("Frame_RubyCountLabel: " + Nls.Format("생산된 루비: {0}개", 0), screen);
@@ -98,7 +90,7 @@ namespace Game.Tests
         public void GrowPackageBuyIsNotPaidByTheStore()
         {
             // The guest's purchase warning: Yes.
-            var screen = StartTests.Play("LoginScene", ToMainScene + "click GrowPackageButton\nwait 1\nclick Accessor/BuyButton\nclick Button1\nwait 2\n");
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click GrowPackageButton\nwait 1\nclick Accessor/BuyButton\nclick Button1\nwait 2\n");
 
             Assert.Contains("MessageLabel: " + Nls.Str("결제에 실패하였습니다.") + "\nnot paid(-1)", screen);
             Assert.Equal(0, G.Uc.User.GrowPackageRewardProgress);
@@ -114,7 +106,7 @@ namespace Game.Tests
                 uc.User.Level = 5;
             };
 
-            var screen = StartTests.Play("LoginScene", ToMainScene + "click GrowPackageButton\nwait 1\nclick SlotTemplate(Clone)/TakeButton#2\nwait 2\n");
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click GrowPackageButton\nwait 1\nclick SlotTemplate(Clone)/TakeButton#2\nwait 2\n");
 
             Assert.Contains("ProductMessageBox/MessageLabel: " + Nls.Str("성장 패키지 보상이 우편함으로 지급되었습니다."), screen);
             Assert.Equal(1 | 1 << 2, G.Uc.User.GrowPackageRewardProgress);
@@ -127,7 +119,7 @@ namespace Game.Tests
             const string OpenBox = "click JackpotBoxButton\nwait 1\nclick JackpotBox_BoxTemplate(Clone)/BuyButton\nwait 5\n";
             _server.NewUserSetup = uc => uc.User.JackpotKey = 1;
 
-            var screen = StartTests.Play("LoginScene", ToMainScene + OpenBox);
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + OpenBox);
 
             Assert.Contains("JackpotResultDialog/Accessor/LastUI_Label: 10 " + GoodsType.Ruby.ToLocaleString(), screen);
             Assert.Equal(0, G.Uc.User.JackpotKey);

@@ -9,9 +9,6 @@ namespace Game.Tests
     // clicks, offline from MainScene or against the game-server stand-in after a guest login.
     public class ShopGachaTests : IDisposable
     {
-        // Guest login and a new player, as LoginTests runs them, to MainScene.
-        const string ToMainScene = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
-            + "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
         const string RubyGacha = "click GachaButton\nwait 2\nclick SingleGachaButton\nwait 5\n";
 
         readonly GameServer.Server _server;
@@ -19,12 +16,7 @@ namespace Game.Tests
         // A new game-server stand-in for each test (a fresh guest account); the offline tests leave it unused.
         public ShopGachaTests()
         {
-            _server = Player.Program.StartServer();
-            PlayerPrefs.SetInt("PermissionDialog", 1);
-            PlayerPrefs.SetInt("AgreementSigned", 1);
-            PlayerPrefs.SetInt("PushSignedExt", 1);
-            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
-                PlayerPrefs.DeleteKey(key);
+            _server = StartTests.StartServer();
         }
 
         public void Dispose()
@@ -50,7 +42,7 @@ namespace Game.Tests
         [Fact]
         public void RubyGachaGivesTheGachaGoodsForItsPriceThenRefusesWithoutRubies() // J23
         {
-            var screen = StartTests.Play("LoginScene", ToMainScene + RubyGacha + "show\nclick CharacterInfoButtonOk\nwait 2\nclick SingleGachaButton\nwait 2\n");
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + RubyGacha + "show\nclick CharacterInfoButtonOk\nwait 2\nclick SingleGachaButton\nwait 2\n");
 
             Assert.Contains("CharacterInfo/NameLabel: Veteran Aqua Marina", screen);
             Assert.Contains("StatBar_Ruby_Label: 0", screen);
@@ -61,7 +53,7 @@ namespace Game.Tests
         [Fact]
         public void ShopGachaProductRunsTheGachaForItsPrice() // J23, the shop's gacha
         {
-            var screen = StartTests.Play("LoginScene", ToMainScene + "click ShopButton\nwait 2\nclick Ruby Summon\nwait 1\nshow\nclick ButtonConfirm\nwait 5\n");
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click ShopButton\nwait 2\nclick Ruby Summon\nwait 1\nshow\nclick ButtonConfirm\nwait 5\n");
 
             Assert.Contains("BuyShopProductConfirmDialog/Accessor/Cost_Message: 30개의 루비가 소모됩니다.", screen);
             Assert.Contains("CharacterInfo/NameLabel: Veteran Aqua Marina", screen);
@@ -72,7 +64,7 @@ namespace Game.Tests
         public void ShopProductAddsItsGoodsForItsPriceThenRefusesWithoutRubies() // J24
         {
             const string BuyGoldPouch = "click Gold Pouch\nwait 1\nclick BuyButton\nwait 2\n";
-            var screen = StartTests.Play("LoginScene", ToMainScene + "click ShopButton\nwait 2\nclick FunctionalTabButton\nwait 1\n" + BuyGoldPouch
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click ShopButton\nwait 2\nclick FunctionalTabButton\nwait 1\n" + BuyGoldPouch
                 + "show\nclick Button1\nwait 1\n" + BuyGoldPouch + "show\nclick Button1\nwait 2\n");
 
             Assert.Contains("UiMessageBox/MessageLabel: 골드가 충전되었습니다.", screen);
@@ -88,7 +80,7 @@ namespace Game.Tests
         public void RubyShopPurchaseTheStoreDidNotPayIsRefused() // J25
         {
             // No rubies for the gacha: its question leads to the ruby shop; the first ruby product, yes to the guest warning.
-            var screen = StartTests.Play("LoginScene", ToMainScene + RubyGacha + "click CharacterInfoButtonOk\nwait 2\nclick SingleGachaButton\nwait 2\n"
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + RubyGacha + "click CharacterInfoButtonOk\nwait 2\nclick SingleGachaButton\nwait 2\n"
                 + "click Button1\nwait 2\nclick RubyButtonTemplate(Clone)\nwait 2\nclick Button1\nwait 3\n");
 
             Assert.Contains("DialogRoot/RubyShopDialog/RubyButtons/RubyButtonTemplate(Clone)/CountLabel: 60", screen);
@@ -101,7 +93,7 @@ namespace Game.Tests
         {
             IapStoreGooglePlay.PaymentSucceeds = true;
 
-            var screen = StartTests.Play("LoginScene", ToMainScene + "click ShopButton\nwait 2\nclick Starter Package\nwait 1\nclick BuyButton\nwait 2\n"
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click ShopButton\nwait 2\nclick Starter Package\nwait 1\nclick BuyButton\nwait 2\n"
                 + "click Button1\nwait 3\nshow\nclick PackageBuyResultDialog/DialogCloseButton\nwait 1\n");
 
             Assert.Contains("PackageBuyResultDialog/TitleLabel: Starter Package 구매 완료!", screen);

@@ -27,6 +27,21 @@ namespace Game.Tests
             typeof(G).GetField("_itemUpdateTimeMap", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
+        // A new guest's login and new player, as LoginTests runs them, to MainScene.
+        internal const string ToMainScene = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
+            + "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
+
+        // The game-server stand-in for a new guest on this device, who answered the intro's dialogs before.
+        internal static GameServer.Server StartServer()
+        {
+            PlayerPrefs.SetInt("PermissionDialog", 1);
+            PlayerPrefs.SetInt("AgreementSigned", 1);
+            PlayerPrefs.SetInt("PushSignedExt", 1);
+            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
+                PlayerPrefs.DeleteKey(key);
+            return Player.Program.StartServer();
+        }
+
         // The Player's commands from a new start of the scene (null: go on with the scene that runs), with a last show: the
         // screens shown. The frame loop logs no exception.
         internal static string Play(string scene, string commands)

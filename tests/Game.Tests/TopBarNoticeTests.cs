@@ -11,9 +11,6 @@ namespace Game.Tests
     // clicks, offline from MainScene or against the game-server stand-in after a guest login.
     public class TopBarNoticeTests : IDisposable
     {
-        // Guest login and a new player, as LoginTests runs them, to MainScene.
-        const string ToMainScene = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
-            + "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
         // The top bar's stamina button opens the shop at the refill; its buy dialog's buy button.
         const string Refill = "click StaminaButton\nwait 2\nclick Refill Stamina\nclick BuyButton\nwait 2\n";
 
@@ -21,12 +18,7 @@ namespace Game.Tests
 
         public TopBarNoticeTests()
         {
-            _server = Player.Program.StartServer();
-            PlayerPrefs.SetInt("PermissionDialog", 1);
-            PlayerPrefs.SetInt("AgreementSigned", 1);
-            PlayerPrefs.SetInt("PushSignedExt", 1);
-            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
-                PlayerPrefs.DeleteKey(key);
+            _server = StartTests.StartServer();
         }
 
         public void Dispose()
@@ -68,7 +60,7 @@ namespace Game.Tests
                 uc.User.UserFlag |= UserFlag.FirstFreeStaminaRefill;
             };
 
-            var screen = StartTests.Play("LoginScene", ToMainScene + "click StaminaButton\nwait 2\nclick Refill Stamina\nshow\nclick BuyButton\nwait 2\n");
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click StaminaButton\nwait 2\nclick Refill Stamina\nshow\nclick BuyButton\nwait 2\n");
 
             Assert.Contains("BuyShopProductDialog/Accessor/BuyButton_PriceLabel: 10", screen);
             Assert.Equal(35, G.Uc.User.Stamina);
@@ -93,7 +85,7 @@ namespace Game.Tests
                 uc.User.DayChangeTime = uc.User.DayChangeTime.AddDays(-1);
             };
 
-            var screen = StartTests.Play("LoginScene", ToMainScene + "wait 2\n");
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "wait 2\n");
 
             Assert.Contains("StatBar_Stamina_Label: 7/30", screen);
             Assert.Contains("StatBar_RaidStamina_Label: 7/10", screen);
@@ -110,7 +102,7 @@ namespace Game.Tests
                 uc.User.UserFlag |= UserFlag.FirstFreeStaminaRefill;
             };
 
-            var screen = StartTests.Play("LoginScene", ToMainScene + Refill);
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Refill);
 
             Assert.Contains("MessageLabel: " + Nls.Str("루비가 부족합니다."), screen);
             Assert.Equal(5, G.Uc.User.Stamina);
@@ -120,7 +112,7 @@ namespace Game.Tests
         [Fact]
         public void CommentEditIsSentAndAStaffWordIsRefused()
         {
-            StartTests.Play("LoginScene", ToMainScene);
+            StartTests.Play("LoginScene", StartTests.ToMainScene);
             var input = GameObject.Find("ProfileBar_CommentInput").GetComponent<UIInput>();
 
             input.value = "Hello";
@@ -139,7 +131,7 @@ namespace Game.Tests
         [Fact]
         public void LobbyNoticeButtonsShowTheEventNoticeAndTheFestivals() // J13
         {
-            var screen = StartTests.Play("LoginScene", ToMainScene + "click EventNoticeButton\nwait 3\n");
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click EventNoticeButton\nwait 3\n");
 
             Assert.Contains("DialogRoot/NoticeDialog/CloseButton [button]", screen);
 
