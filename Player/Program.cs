@@ -69,10 +69,13 @@ namespace Player
         }
 
         // The active object with that name or path (a/b/c), else the button whose label shows that text (the items of a
-        // list share one name), clicked the way NGUI delivers it.
+        // list share one name; NAME#N is the N-th active object of that name), clicked the way NGUI delivers it.
         static void Click(string name, TextWriter output)
         {
-            var target = Active().FirstOrDefault(go => go.name == name || PathOf(go) == name || PathOf(go).EndsWith("/" + name))
+            var hash = name.LastIndexOf('#');
+            var index = hash > 0 ? int.Parse(name.Substring(hash + 1)) - 1 : 0;
+            name = hash > 0 ? name.Substring(0, hash) : name;
+            var target = Active().Where(go => go.name == name || PathOf(go) == name || PathOf(go).EndsWith("/" + name)).Skip(index).FirstOrDefault()
                 ?? Active().Where(go => go.GetComponents<UILabel>().Any(l => l.text == name)).Select(Clickable).FirstOrDefault(go => go != null);
             if (target == null)
             {
