@@ -69,13 +69,16 @@ namespace Player
         }
 
         // The active object with that name or path (a/b/c), else the button whose label shows that text (the items of a
-        // list share one name; NAME#N is the N-th active object of that name), clicked the way NGUI delivers it.
+        // list share one name; NAME#N is the N-th of them on the screen), clicked the way NGUI delivers it.
         static void Click(string name, TextWriter output)
         {
             var hash = name.LastIndexOf('#');
             var index = hash > 0 ? int.Parse(name.Substring(hash + 1)) - 1 : 0;
             name = hash > 0 ? name.Substring(0, hash) : name;
-            var target = Active().Where(go => go.name == name || PathOf(go) == name || PathOf(go).EndsWith("/" + name)).Skip(index).FirstOrDefault()
+            var named = Active().Where(go => go.name == name || PathOf(go) == name || PathOf(go).EndsWith("/" + name));
+            // The N-th as the screen shows them: top to bottom, left to right.
+            named = hash > 0 ? named.OrderByDescending(go => go.transform.position.y).ThenBy(go => go.transform.position.x) : named;
+            var target = named.Skip(index).FirstOrDefault()
                 ?? Active().Where(go => go.GetComponents<UILabel>().Any(l => l.text == name)).Select(Clickable).FirstOrDefault(go => go != null);
             if (target == null)
             {

@@ -3,7 +3,7 @@
 // the client waits for (LoginTaskProcessor, MultiAuthProcessor, CreateScene, CreateNameDialog, LogoutTaskProcessor):
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
 // the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a due stamina
-// refill, a comment and a day change change the user and send that change (PcUserContextChange); the festivals
+// refill, a comment, a day change and a character's evolution (by its Character row) change the user and send that change (PcUserContextChange); the festivals
 // (DynData) come from Festival.json. Accounts and users live in memory for the server's life.
 using System;
 using System.Collections.Generic;
@@ -91,6 +91,9 @@ namespace GameServer
             var buy = request as PqBuyShopProduct;
             if (buy != null)
                 return BuyShopProduct(connection.Account.User, buy);
+            var evolve = request as PqEvolveItem;
+            if (evolve != null)
+                return Evolve(connection.Account.User, evolve);
             var comment = request as PqSetComment;
             if (comment != null)
                 return Change(connection.Account.User, uc => uc.User.Comment = comment.Comment);
@@ -138,6 +141,22 @@ namespace GameServer
                 else if (product.PaymentOption == ShopProductPaymentOption.Ruby)
                     u.SpendRuby(price);
                 u.GainShopProduct(product, request.Parameter);
+            });
+        }
+
+        // The evolution asked for: the item becomes its Character row's evolution target, for the row's cost, and the
+        // materials named go.
+        private Answer Evolve(TrackableUserContext uc, PqEvolveItem request)
+        {
+            UserItem item;
+            if (!uc.Items.TryGetValue(request.TargetItemId, out item) || item.Character.EvolutionTarget == null)
+                return new Answer((int)ResultCode.ParameterFail);
+            return Change(uc, u =>
+            {
+                u.User.Gold -= item.Character.EvolutionCost;
+                foreach (var id in request.MaterialItemIds)
+                    u.RemoveItem(id);
+                u.Items[request.TargetItemId] = item with { CharacterId = item.Character.EvolutionTarget.Id };
             });
         }
 
