@@ -3,7 +3,7 @@
 // the client waits for (LoginTaskProcessor, MultiAuthProcessor, CreateScene, CreateNameDialog, LogoutTaskProcessor):
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
 // the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a due stamina
-// refill, a comment, a day change and a character's evolution (by its Character row) change the user and send that change (PcUserContextChange); the festivals
+// refill, a comment, a day change, a character's evolution (by its Character row) and transcendence (by GameRule) change the user and send that change (PcUserContextChange); the festivals
 // (DynData) come from Festival.json. Accounts and users live in memory for the server's life.
 using System;
 using System.Collections.Generic;
@@ -94,6 +94,9 @@ namespace GameServer
             var evolve = request as PqEvolveItem;
             if (evolve != null)
                 return Evolve(connection.Account.User, evolve);
+            var transcend = request as PqTranscendItem;
+            if (transcend != null)
+                return Transcend(connection.Account.User, transcend);
             var comment = request as PqSetComment;
             if (comment != null)
                 return Change(connection.Account.User, uc => uc.User.Comment = comment.Comment);
@@ -160,6 +163,30 @@ namespace GameServer
             });
         }
 
+        // The transcendence asked for: the materials named go for their GameRule price, and their experience (as the client
+        // expects it, GameRule's without the great-success chance) and power level go to the item.
+        private Answer Transcend(TrackableUserContext uc, PqTranscendItem request)
+        {
+            UserItem target;
+            if (!uc.Items.TryGetValue(request.TargetItemId, out target))
+                return new Answer((int)ResultCode.ParameterFail);
+            var rule = GameRule.Data;
+            var reply = new PrTranscendItem();
+            return Change(uc, u =>
+            {
+                var item = target;
+                foreach (var id in request.MaterialItemIds)
+                {
+                    var material = u.Items[id];
+                    reply.GainedExp += rule.CanBeTranscendenceSuperSuccess(target, material) ? rule.TranscendenceLevelExp * (material.Transcendence + 1) : rule.TranscendenceExp[0];
+                    u.User.Gold -= rule.GetTranscendencePrice(target, material);
+                    item = item.GainPowerLevel(material.PowerLevel);
+                    u.RemoveItem(id);
+                }
+                u.Items[request.TargetItemId] = item.GainTranscendenceExp(reply.GainedExp);
+            }, reply);
+        }
+
         // The refill the client asks for when one is due: a point for each refill period (GameRule) passed since the user's
         // refill time, up to the max (as the client counts them for its refill notice, NotificationManager).
         private Answer Refill(TrackableUserContext uc, bool raid)
@@ -190,7 +217,7 @@ namespace GameServer
         }
 
         // A change of the user, sent before the reply as its PcUserContextChange (the tracker of that change).
-        private Answer Change(TrackableUserContext uc, Action<TrackableUserContext> change)
+        private Answer Change(TrackableUserContext uc, Action<TrackableUserContext> change, MessageBase reply = null)
         {
             var tracker = new TrackableUserContextTracker();
             uc.Tracker = tracker;
@@ -202,7 +229,7 @@ namespace GameServer
             {
                 uc.Tracker = null;
             }
-            var answer = new Answer(Ok);
+            var answer = new Answer(Ok, reply);
             answer.Extras.Add(new PcUserContextChange { UserContextChange = _server.Serialize(tracker) });
             return answer;
         }

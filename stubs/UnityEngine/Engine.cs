@@ -819,7 +819,8 @@ namespace UnityEngine
                     }
                     continue;
                 }
-                var type = FindBehaviourType(p.Name);
+                // A game or plugin behaviour, else an engine component (ParticleSystem, Camera).
+                var type = FindBehaviourType(p.Name) ?? typeof(Component).Assembly.GetType("UnityEngine." + p.Name);
                 var component = go.components.FirstOrDefault(c => c.GetType() == type) ?? AddComponent(go, type);
                 if (fields)
                 {

@@ -112,5 +112,50 @@ namespace Game.Tests
             Assert.Equal(10000321, G.Uc.Items[1].CharacterId);
             Assert.Equal(2, G.Uc.Items.Count);
         }
+
+        // The Transcend tab: the first character on the screen and the second as its material, the transcendence asked and
+        // confirmed, its effect played.
+        const string Transcend = "click TranscendTabButton\nwait 1\nclick SlotTemplate(Clone)/CharacterSlot#1\nwait 1\nclick SlotTemplate(Clone)/CharacterSlot#2\nwait 1\n"
+            + "click TranscendButton\nwait 1\nclick ButtonOk\nwait 20\n";
+
+        [Fact]
+        public void OfflineTranscendShowsTheRaisedMaxLevel() // J17
+        {
+            var exceptions = new List<string>();
+            var screen = Play("click CharacterButton\nwait 2\n" + Transcend + "show\nclick TranscendDialog/DialogCloseButton\nwait 1\n", exceptions);
+
+            Assert.Empty(exceptions);
+            Assert.Contains("TranscendDialog/Accessor/DescLabel: [dac077]Veteran Leaf Ivy의 초월이 성공하였습니다.\n최대 레벨이 [+up]65[-]로 상승 하였습니다.", screen);
+            Assert.DoesNotContain("TranscendDialog/", screen.Substring(screen.LastIndexOf("scene MainScene")));
+        }
+
+        [Fact]
+        public void TranscendOnTheServerTakesTheMaterialAndGold() // J17
+        {
+            var exceptions = new List<string>();
+            var screen = PlayOnServer(uc => uc.GainItem(10000321), Transcend, exceptions);
+
+            Assert.Empty(exceptions);
+            Assert.Contains("TranscendDialog/Accessor/StatsAfter_LevelLabel: [ffeb00]25", screen);
+            Assert.Equal(1, G.Uc.Items[1].Transcendence);
+            Assert.Single(G.Uc.Items);
+            Assert.Equal(0, G.Uc.User.Gold);
+        }
+
+        [Fact]
+        public void TranscendRefusesTooLittleGold() // J17
+        {
+            var exceptions = new List<string>();
+            var screen = PlayOnServer(uc =>
+            {
+                uc.User.Gold = 999;
+                uc.GainItem(10000321);
+            }, Transcend, exceptions);
+
+            Assert.Empty(exceptions);
+            Assert.Contains("MessageLabel: 골드가 부족합니다.", screen);
+            Assert.Equal(0, G.Uc.Items[1].Transcendence);
+            Assert.Equal(2, G.Uc.Items.Count);
+        }
     }
 }
