@@ -3,8 +3,9 @@
 // the client waits for (LoginTaskProcessor, MultiAuthProcessor, CreateScene, CreateNameDialog, LogoutTaskProcessor):
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
 // the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a due stamina
-// refill, a comment, a day change, a character's evolution (by its Character row) and transcendence (by GameRule) change the user and send that change (PcUserContextChange); the festivals
-// (DynData) come from Festival.json. Accounts and users live in memory for the server's life.
+// refill, a comment, a day change, a character's evolution (by its Character row), transcendence and awakening (by
+// GameRule) change the user and send that change (PcUserContextChange); the festivals (DynData) come from Festival.json.
+// Accounts and users live in memory for the server's life.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -97,6 +98,9 @@ namespace GameServer
             var transcend = request as PqTranscendItem;
             if (transcend != null)
                 return Transcend(connection.Account.User, transcend);
+            var awaken = request as PqAwakenItem;
+            if (awaken != null)
+                return Awaken(connection.Account.User, awaken);
             var comment = request as PqSetComment;
             if (comment != null)
                 return Change(connection.Account.User, uc => uc.User.Comment = comment.Comment);
@@ -184,6 +188,23 @@ namespace GameServer
                     u.RemoveItem(id);
                 }
                 u.Items[request.TargetItemId] = item.GainTranscendenceExp(reply.GainedExp);
+            }, reply);
+        }
+
+        // The awakening asked for, in the slot named: the Awakening table's first (the stand-in draws none), for the
+        // GameRule cost; the materials named go.
+        private Answer Awaken(TrackableUserContext uc, PqAwakenItem request)
+        {
+            UserItem item;
+            if (!uc.Items.TryGetValue(request.TargetItemId, out item))
+                return new Answer((int)ResultCode.ParameterFail);
+            var reply = new PrAwakenItem { AwakeningId = Awakening.Table.Keys.Min() };
+            return Change(uc, u =>
+            {
+                u.User.Gold -= GameRule.Data.GetCharacterAwakeningCost(item.CharacterId);
+                foreach (var id in request.MaterialItemIds)
+                    u.RemoveItem(id);
+                u.Items[request.TargetItemId] = item.SetAwakeningId(request.SlotId, reply.AwakeningId);
             }, reply);
         }
 

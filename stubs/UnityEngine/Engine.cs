@@ -819,8 +819,7 @@ namespace UnityEngine
                     }
                     continue;
                 }
-                // A game or plugin behaviour, else an engine component (ParticleSystem, Camera).
-                var type = FindBehaviourType(p.Name) ?? typeof(Component).Assembly.GetType("UnityEngine." + p.Name);
+                var type = FindBehaviourType(p.Name);
                 var component = go.components.FirstOrDefault(c => c.GetType() == type) ?? AddComponent(go, type);
                 if (fields)
                 {

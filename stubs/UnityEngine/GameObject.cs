@@ -115,10 +115,11 @@ namespace UnityEngine
                 }
             }
             // What a placeholder's prefab held: an engine component (AudioSource, Renderer, ...), an NGUI widget (UIWidget,
-            // UISprite, UILabel, ...), a list's UIScrollView or a web view template's UniWebView (no caller tests for them) or the
-            // game's view holder (*Accessor); other types stay absent, as callers test for them.
+            // UISprite, UILabel, ...), a list's UIScrollView, a web view template's UniWebView or an effect's RenderQueueModifier (no
+            // caller tests for them) or the game's view holder (*Accessor); other types stay absent, as callers test for them.
             var type = typeof(T);
-            var held = type.Assembly == typeof(GameObject).Assembly || type.Name.EndsWith("Accessor") || type.Name == "UIScrollView" || type.Name == "UniWebView";
+            var held = type.Assembly == typeof(GameObject).Assembly || type.Name.EndsWith("Accessor") || type.Name == "UIScrollView" || type.Name == "UniWebView"
+                || type.Name == "RenderQueueModifier";
             for (var t = type; t != null && !held; t = t.BaseType)
             {
                 held = t.Name == "UIWidget";

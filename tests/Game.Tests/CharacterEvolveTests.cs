@@ -157,5 +157,30 @@ namespace Game.Tests
             Assert.Equal(0, G.Uc.Items[1].Transcendence);
             Assert.Equal(2, G.Uc.Items.Count);
         }
+
+        [Fact]
+        public void AwakenOnTheServerFillsTheSlotForTheMaterialAndGold() // J18
+        {
+            var exceptions = new List<string>();
+            var screen = PlayOnServer(uc => uc.GainItem(10003221), "click AwakenTabButton\nwait 1\nclick SlotTemplate(Clone)/CharacterSlot#1\nwait 1\n"
+                + "click SlotTemplate(Clone)/CharacterSlot#2\nwait 1\nclick AwakenButton\nwait 20\nshow\n", exceptions);
+
+            Assert.Empty(exceptions);
+            Assert.Contains("Awaken/ResultDialog/Accessor/AcquiredAwakening_NameLabel: Power I", screen);
+            Assert.Equal(130001, G.Uc.Items[1].GetAwakeningId(1));
+            Assert.Single(G.Uc.Items);
+            Assert.Equal(0, G.Uc.User.Gold);
+        }
+
+        [Fact]
+        public void AwakenRefusesWithoutItsMaterials() // J18
+        {
+            var exceptions = new List<string>();
+            var screen = Play("click CharacterButton\nwait 2\nclick AwakenTabButton\nwait 1\nclick SlotTemplate(Clone)/CharacterSlot#2\nwait 1\nclick AwakenButton\nwait 1\n", exceptions);
+
+            Assert.Empty(exceptions);
+            Assert.Contains("Awaken/AwakenButtonPriceLabel: 1000", screen);
+            Assert.Contains("MessageLabel: 각성 재료가 부족합니다.", screen);
+        }
     }
 }
