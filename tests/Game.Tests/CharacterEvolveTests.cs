@@ -12,10 +12,10 @@ namespace Game.Tests
     // clicks from MainScene's offline start, or against the game-server stand-in after a guest login.
     public class CharacterEvolveTests : IDisposable
     {
-        // Guest login and a new player with the first starter character (Flame Rosa), as LoginTests runs them, to MainScene.
-        const string ToMainScene = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
+        // Guest login and a new player with the first starter character (Flame Rosa), as LoginTests runs them, to the Character page.
+        const string ToCharacterPage = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
             + "click CreateButton\nclick ButtonOk\nclick Button1\nwait 5\nclick CharacterButton\nwait 2\n";
-        // The offline user's inventory as the Evolve tab lists it: the 3rd slot is item 9, Veteran Flame Pyra Mage.
+        // The offline user's inventory as the Evolve tab lists it: the 3rd slot is item 9, Veteran Flame Pyra.
         const string Evolve = "click CharacterButton\nwait 2\nclick EvolveTabButton\nwait 1\nclick SlotTemplate(Clone)/CharacterSlot#3\nwait 1\n";
 
         readonly GameServer.Server _server = Player.Program.StartServer();
@@ -62,7 +62,7 @@ namespace Game.Tests
             PlayerPrefs.SetInt("PushSignedExt", 1);
             foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
                 PlayerPrefs.DeleteKey(key);
-            return Play(ToMainScene + commands, exceptions, "LoginScene");
+            return Play(ToCharacterPage + commands, exceptions, "LoginScene");
         }
 
         [Fact]
