@@ -3,9 +3,10 @@
 // the client waits for (LoginTaskProcessor, MultiAuthProcessor, CreateScene, CreateNameDialog, LogoutTaskProcessor):
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
 // the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a due stamina
-// refill, a comment, a day change, a character's evolution (by its Character row), transcendence and awakening (by
-// GameRule) change the user and send that change (PcUserContextChange); the festivals (DynData) come from Festival.json.
-// Accounts and users live in memory for the server's life.
+// refill, a comment, a day change, a character's flag (lock), evolution (by its Character row), transcendence and
+// awakening (by GameRule), a sale (by the table's sell prices) and a craft from soul stones (by the table's stone count)
+// change the user and send that change (PcUserContextChange); the festivals (DynData) come from Festival.json. Accounts
+// and users live in memory for the server's life.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -106,6 +107,15 @@ namespace GameServer
                 return Change(connection.Account.User, uc => uc.User.Comment = comment.Comment);
             if (request is PqRefillStamina || request is PqRefillRaidStamina)
                 return Refill(connection.Account.User, request is PqRefillRaidStamina);
+            var flag = request as PqSetItemFlag;
+            if (flag != null)
+                return Change(connection.Account.User, uc => uc.Items[flag.TargetItemId] = uc.Items[flag.TargetItemId] with { Flag = flag.Flag });
+            var sell = request as PqSellItem;
+            if (sell != null)
+                return SellItems(connection.Account.User, sell);
+            var craft = request as PqCraftingSoulStone;
+            if (craft != null)
+                return Craft(connection.Account.User, craft);
             if (request is PqProcessDayChange)
                 return Change(connection.Account.User, uc => uc.User.DayChangeTime = Clock.ServiceNow);
             var dynData = request as PqGetDynData;
@@ -176,7 +186,8 @@ namespace GameServer
                 return new Answer((int)ResultCode.ParameterFail);
             var rule = GameRule.Data;
             var reply = new PrTranscendItem();
-            return Change(uc, u =>
+            var answer = new Answer(Ok, reply);
+            answer.Extras.AddRange(Change(uc, u =>
             {
                 var item = target;
                 foreach (var id in request.MaterialItemIds)
@@ -188,7 +199,8 @@ namespace GameServer
                     u.RemoveItem(id);
                 }
                 u.Items[request.TargetItemId] = item.GainTranscendenceExp(reply.GainedExp);
-            }, reply);
+            }).Extras);
+            return answer;
         }
 
         // The awakening asked for, in the slot named: the Awakening table's first (the stand-in draws none), for the
@@ -199,13 +211,47 @@ namespace GameServer
             if (!uc.Items.TryGetValue(request.TargetItemId, out item))
                 return new Answer((int)ResultCode.ParameterFail);
             var reply = new PrAwakenItem { AwakeningId = Awakening.Table.Keys.Min() };
-            return Change(uc, u =>
+            var answer = new Answer(Ok, reply);
+            answer.Extras.AddRange(Change(uc, u =>
             {
                 u.User.Gold -= GameRule.Data.GetCharacterAwakeningCost(item.CharacterId);
                 foreach (var id in request.MaterialItemIds)
                     u.RemoveItem(id);
                 u.Items[request.TargetItemId] = item.SetAwakeningId(request.SlotId, reply.AwakeningId);
-            }, reply);
+            }).Extras);
+            return answer;
+        }
+
+        // The characters sold: out of the user, with the gold and medals of their table rows (Character.SellGold, SellMedal).
+        private Answer SellItems(TrackableUserContext uc, PqSellItem request)
+        {
+            var sold = request.TargetItemIds.Where(uc.Items.ContainsKey).ToList();
+            var reply = new PrSellItem { Gold = sold.Sum(id => uc.Items[id].Character.SellGold), Medal = sold.Sum(id => uc.Items[id].Character.SellMedal) };
+            var answer = new Answer(Ok, reply);
+            answer.Extras.AddRange(Change(uc, u =>
+            {
+                sold.ForEach(id => u.RemoveItem(id));
+                u.GainGoods(Goods.Gold(reply.Gold));
+                u.GainGoods(Goods.Medal(reply.Medal));
+            }).Extras);
+            return answer;
+        }
+
+        // The character of the soul stones asked for, made from the stones its row requires (SoulStone.Required).
+        private Answer Craft(TrackableUserContext uc, PqCraftingSoulStone request)
+        {
+            var row = SoulStone.Table.TryGet(request.SoulStoneId);
+            var stone = uc.GetSoulStone(request.SoulStoneId);
+            if (row == null || stone == null || stone.Count < row.Required)
+                return new Answer((int)ResultCode.NotEnoughSoulStone);
+            var characterId = EidHelper.GetCharacterIdFromSoulStoneId(row.Id);
+            var answer = new Answer(Ok, new PrCraftingSoulStone { Character = characterId });
+            answer.Extras.AddRange(Change(uc, u =>
+            {
+                u.GainSoulStone(row.Id, (short)-row.Required);
+                u.GainItem(characterId);
+            }).Extras);
+            return answer;
         }
 
         // The refill the client asks for when one is due: a point for each refill period (GameRule) passed since the user's
@@ -238,7 +284,7 @@ namespace GameServer
         }
 
         // A change of the user, sent before the reply as its PcUserContextChange (the tracker of that change).
-        private Answer Change(TrackableUserContext uc, Action<TrackableUserContext> change, MessageBase reply = null)
+        private Answer Change(TrackableUserContext uc, Action<TrackableUserContext> change)
         {
             var tracker = new TrackableUserContextTracker();
             uc.Tracker = tracker;
@@ -250,7 +296,7 @@ namespace GameServer
             {
                 uc.Tracker = null;
             }
-            var answer = new Answer(Ok, reply);
+            var answer = new Answer(Ok);
             answer.Extras.Add(new PcUserContextChange { UserContextChange = _server.Serialize(tracker) });
             return answer;
         }

@@ -1,22 +1,21 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using GameCommon.Model;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    // J16-J18: the Character page's Evolve, Transcend and Awaken tabs as a user runs them: the Player's frame loop and
-    // clicks from MainScene's offline start, or against the game-server stand-in after a guest login.
+    // Issue 12: the Character page's Evolve (J16), Transcend (J17) and Awaken (J18) tabs as a user runs them: offline from
+    // MainScene, or against the game-server stand-in after a guest login.
     public class CharacterEvolveTests : IDisposable
     {
-        // Guest login and a new player with the first starter character (Flame Rosa), as LoginTests runs them, to the Character page.
+        // Guest login and a new player with the first starter character (Flame Rosa, item 1), to the Character page.
         const string ToCharacterPage = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
             + "click CreateButton\nclick ButtonOk\nclick Button1\nwait 5\nclick CharacterButton\nwait 2\n";
-        // The offline user's inventory as the Evolve tab lists it: the 3rd slot is item 9, Veteran Flame Pyra.
-        const string Evolve = "click CharacterButton\nwait 2\nclick EvolveTabButton\nwait 1\nclick SlotTemplate(Clone)/CharacterSlot#3\nwait 1\n";
+        // The page opens on the tab it was left on (the page's static last tab, kept for the process): left on Team.
+        const string BackToTeamTab = "show\nclick TeamTabButton\n";
+        // A tab's inventory slot by its order among the list's slot objects (its empty rows come first).
+        const string Slot = "/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#";
 
         readonly GameServer.Server _server = Player.Program.StartServer();
 
@@ -24,33 +23,11 @@ namespace Game.Tests
         {
             StartTests.FreshStart();
             _server.Stop();
-            // A program started anew opens the Character page on its first tab, not on the tab this test left it at.
-            typeof(MainScene_Character).GetField("_lastTabIndex", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
         }
 
-        static string Play(string commands, List<string> exceptions, string scene = "MainScene")
-        {
-            StartTests.FreshStart();
-            Application.LogCallback log = (message, stack, type) =>
-            {
-                if (type == LogType.Exception)
-                    exceptions.Add(message + "\n" + stack);
-            };
-            var output = new StringWriter();
-            Application.logMessageReceived += log;
-            try
-            {
-                Player.Program.Run(scene, new StringReader(commands + "show\nquit\n"), output);
-            }
-            finally
-            {
-                Application.logMessageReceived -= log;
-            }
-            return output.ToString();
-        }
-
-        // The same against the game-server stand-in, whose new user the setup changes (the stages cleared, the items owned).
-        string PlayOnServer(Action<TrackableUserContext> setup, string commands, List<string> exceptions)
+        // A new guest on this device (who answered the intro's dialogs before) whose new user the setup changes (the stages
+        // cleared, the items owned), on the Character page.
+        string PlayOnServer(Action<TrackableUserContext> setup, string commands)
         {
             _server.NewUserSetup = uc =>
             {
@@ -62,32 +39,35 @@ namespace Game.Tests
             PlayerPrefs.SetInt("PushSignedExt", 1);
             foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
                 PlayerPrefs.DeleteKey(key);
-            return Play(ToCharacterPage + commands, exceptions, "LoginScene");
+            return StartTests.Play("LoginScene", ToCharacterPage + commands + BackToTeamTab);
+        }
+
+        // The n-th screen that the Player showed.
+        static string Shown(string screens, int n)
+        {
+            return screens.Split("scene MainScene")[n];
         }
 
         [Fact]
         public void OfflineEvolvePlaysTheCutSceneOfTheEvolvedCharacter() // J16
         {
-            var exceptions = new List<string>();
-            var screen = Play(Evolve + "show\nclick EvolveButton\nwait 5\nshow\nclick ButtonOk\nwait 3\n", exceptions);
+            // The offline user's Veteran Flame Pyra (item 9).
+            var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\nclick EvolveTabButton\nwait 1\nclick Evolve" + Slot + "10\nwait 1\n"
+                + "show\nclick EvolveButton\nwait 5\nshow\nclick ButtonOk\nwait 3\n" + BackToTeamTab);
 
-            Assert.Empty(exceptions);
-            Assert.Contains("Evolve/EvolveButtonPriceLabel: 5,000", screen);
-            Assert.Contains("CutScene_Evolve(Clone)/CharacterInfo/NameLabel: Legendary Flame Pyra", screen);
-            var last = screen.Substring(screen.LastIndexOf("scene MainScene"));
-            Assert.DoesNotContain("CutScene_Evolve", last);
-            Assert.DoesNotContain("EvolveButtonPriceLabel", last);
+            Assert.Contains("Evolve/EvolveButtonPriceLabel: 5,000", Shown(screens, 1));
+            Assert.Contains("CutScene_Evolve(Clone)/CharacterInfo/NameLabel: Legendary Flame Pyra", Shown(screens, 2));
+            Assert.DoesNotContain("CutScene_Evolve", Shown(screens, 3));
+            Assert.DoesNotContain("EvolveButtonPriceLabel", Shown(screens, 3));
         }
 
         [Fact]
         public void EvolveOnTheServerTurnsTheCharacterIntoItsTargetForTheMaterialAndGold() // J16
         {
-            var exceptions = new List<string>();
-            var screen = PlayOnServer(uc => uc.GainItem(10008921), "click EvolveTabButton\nwait 1\nclick SlotTemplate(Clone)/CharacterSlot#1\nwait 1\n"
-                + "click EvolveButton\nwait 5\nshow\nclick ButtonOk\nwait 3\n", exceptions);
+            var screens = PlayOnServer(uc => uc.GainItem(10008921), "click EvolveTabButton\nwait 1\nclick Evolve" + Slot + "9\nwait 1\n"
+                + "click EvolveButton\nwait 5\nshow\nclick ButtonOk\nwait 3\n");
 
-            Assert.Empty(exceptions);
-            Assert.Contains("CutScene_Evolve(Clone)/CharacterInfo/NameLabel: Veteran Flame Rosa", screen);
+            Assert.Contains("CutScene_Evolve(Clone)/CharacterInfo/NameLabel: Veteran Flame Rosa", Shown(screens, 1));
             Assert.Equal(10000322, G.Uc.Items[1].CharacterId);
             Assert.Single(G.Uc.Items);
             Assert.Equal(0, G.Uc.User.Gold);
@@ -98,45 +78,44 @@ namespace Game.Tests
         [InlineData(1000, true, "MessageLabel: 팀에 참가중인 상태의 캐릭터는 진화재료로 사용될 수 없습니다.")]
         public void EvolveRefusesTooLittleGoldAndAMaterialInATeam(int gold, bool materialInTeam, string message) // J16
         {
-            var exceptions = new List<string>();
-            var screen = PlayOnServer(uc =>
+            var screens = PlayOnServer(uc =>
             {
                 uc.User.Gold = gold;
                 var material = uc.GainItem(10008921).Key;
                 if (materialInTeam)
                     uc.Teams.Add(2, new UserTeam(string.Empty, new[] { material, 0, 0, 0 }));
-            }, "click EvolveTabButton\nwait 1\nclick SlotTemplate(Clone)/CharacterSlot#1\nwait 1\nclick EvolveButton\nwait 2\n", exceptions);
+            }, "click EvolveTabButton\nwait 1\nclick Evolve" + Slot + "9\nwait 1\nclick EvolveButton\nwait 2\n");
 
-            Assert.Empty(exceptions);
-            Assert.Contains(message, screen);
+            Assert.Contains(message, Shown(screens, 1));
             Assert.Equal(10000321, G.Uc.Items[1].CharacterId);
             Assert.Equal(2, G.Uc.Items.Count);
         }
 
-        // The Transcend tab: the first character on the screen and the second as its material, the transcendence asked and
-        // confirmed, its effect played.
-        const string Transcend = "click TranscendTabButton\nwait 1\nclick SlotTemplate(Clone)/CharacterSlot#1\nwait 1\nclick SlotTemplate(Clone)/CharacterSlot#2\nwait 1\n"
-            + "click TranscendButton\nwait 1\nclick ButtonOk\nwait 20\n";
+        // The Transcend tab: a character and a material (the list sorted anew for it), the transcendence asked and confirmed,
+        // its effect played.
+        static string Transcend(int slot, int materialSlot)
+        {
+            return "click TranscendTabButton\nwait 1\nclick Transcend" + Slot + slot + "\nwait 1\nclick Transcend" + Slot + materialSlot + "\nwait 1\n"
+                + "click TranscendButton\nwait 1\nclick ButtonOk\nwait 20\n";
+        }
 
         [Fact]
         public void OfflineTranscendShowsTheRaisedMaxLevel() // J17
         {
-            var exceptions = new List<string>();
-            var screen = Play("click CharacterButton\nwait 2\n" + Transcend + "show\nclick TranscendDialog/DialogCloseButton\nwait 1\n", exceptions);
+            // Two of the offline user's Aqua Lumi.
+            var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\n" + Transcend(2, 3) + "show\nclick TranscendDialog/DialogCloseButton\nwait 1\n"
+                + BackToTeamTab);
 
-            Assert.Empty(exceptions);
-            Assert.Contains("TranscendDialog/Accessor/DescLabel: [dac077]Veteran Leaf Ivy의 초월이 성공하였습니다.\n최대 레벨이 [+up]65[-]로 상승 하였습니다.", screen);
-            Assert.DoesNotContain("TranscendDialog/", screen.Substring(screen.LastIndexOf("scene MainScene")));
+            Assert.Contains("TranscendDialog/Accessor/DescLabel: [dac077]Aqua Lumi의 초월이 성공하였습니다.\n최대 레벨이 [+up]25[-]로 상승 하였습니다.", Shown(screens, 1));
+            Assert.DoesNotContain("TranscendDialog/", Shown(screens, 2));
         }
 
         [Fact]
         public void TranscendOnTheServerTakesTheMaterialAndGold() // J17
         {
-            var exceptions = new List<string>();
-            var screen = PlayOnServer(uc => uc.GainItem(10000321), Transcend, exceptions);
+            var screens = PlayOnServer(uc => uc.GainItem(10000321), Transcend(9, 2));
 
-            Assert.Empty(exceptions);
-            Assert.Contains("TranscendDialog/Accessor/StatsAfter_LevelLabel: [ffeb00]25", screen);
+            Assert.Contains("TranscendDialog/Accessor/StatsAfter_LevelLabel: [ffeb00]25", Shown(screens, 1));
             Assert.Equal(1, G.Uc.Items[1].Transcendence);
             Assert.Single(G.Uc.Items);
             Assert.Equal(0, G.Uc.User.Gold);
@@ -145,15 +124,13 @@ namespace Game.Tests
         [Fact]
         public void TranscendRefusesTooLittleGold() // J17
         {
-            var exceptions = new List<string>();
-            var screen = PlayOnServer(uc =>
+            var screens = PlayOnServer(uc =>
             {
                 uc.User.Gold = 999;
                 uc.GainItem(10000321);
-            }, Transcend, exceptions);
+            }, Transcend(9, 2));
 
-            Assert.Empty(exceptions);
-            Assert.Contains("MessageLabel: 골드가 부족합니다.", screen);
+            Assert.Contains("MessageLabel: 골드가 부족합니다.", Shown(screens, 1));
             Assert.Equal(0, G.Uc.Items[1].Transcendence);
             Assert.Equal(2, G.Uc.Items.Count);
         }
@@ -161,12 +138,10 @@ namespace Game.Tests
         [Fact]
         public void AwakenOnTheServerFillsTheSlotForTheMaterialAndGold() // J18
         {
-            var exceptions = new List<string>();
-            var screen = PlayOnServer(uc => uc.GainItem(10003221), "click AwakenTabButton\nwait 1\nclick SlotTemplate(Clone)/CharacterSlot#1\nwait 1\n"
-                + "click SlotTemplate(Clone)/CharacterSlot#2\nwait 1\nclick AwakenButton\nwait 20\nshow\n", exceptions);
+            var screens = PlayOnServer(uc => uc.GainItem(10003221), "click AwakenTabButton\nwait 1\nclick Awaken" + Slot + "9\nwait 1\n"
+                + "click Awaken" + Slot + "2\nwait 1\nclick AwakenButton\nwait 20\n");
 
-            Assert.Empty(exceptions);
-            Assert.Contains("Awaken/ResultDialog/Accessor/AcquiredAwakening_NameLabel: Power I", screen);
+            Assert.Contains("Awaken/ResultDialog/Accessor/AcquiredAwakening_NameLabel: Power I", Shown(screens, 1));
             Assert.Equal(130001, G.Uc.Items[1].GetAwakeningId(1));
             Assert.Single(G.Uc.Items);
             Assert.Equal(0, G.Uc.User.Gold);
@@ -175,12 +150,11 @@ namespace Game.Tests
         [Fact]
         public void AwakenRefusesWithoutItsMaterials() // J18
         {
-            var exceptions = new List<string>();
-            var screen = Play("click CharacterButton\nwait 2\nclick AwakenTabButton\nwait 1\nclick SlotTemplate(Clone)/CharacterSlot#2\nwait 1\nclick AwakenButton\nwait 1\n", exceptions);
+            var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\nclick AwakenTabButton\nwait 1\nclick Awaken" + Slot + "1\nwait 1\n"
+                + "click AwakenButton\nwait 1\n" + BackToTeamTab);
 
-            Assert.Empty(exceptions);
-            Assert.Contains("Awaken/AwakenButtonPriceLabel: 1000", screen);
-            Assert.Contains("MessageLabel: 각성 재료가 부족합니다.", screen);
+            Assert.Contains("Awaken/AwakenButtonPriceLabel: 2000", Shown(screens, 1));
+            Assert.Contains("MessageLabel: 각성 재료가 부족합니다.", Shown(screens, 1));
         }
     }
 }
