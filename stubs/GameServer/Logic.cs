@@ -3,10 +3,11 @@
 // the client waits for (LoginTaskProcessor, MultiAuthProcessor, CreateScene, CreateNameDialog, LogoutTaskProcessor):
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
 // the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a due stamina
-// refill, a comment, a day change, a character's flag (lock), evolution (by its Character row), transcendence and
-// awakening (by GameRule), a sale (by the table's sell prices) and a craft from soul stones (by the table's stone count)
-// change the user and send that change (PcUserContextChange); the festivals (DynData) come from Festival.json. Accounts
-// and users live in memory for the server's life.
+// refill, a comment, a day change, a team set, a raise (by GameRule's cost and exp), a character's flag (lock), evolution
+// (by its Character row), transcendence and awakening (by GameRule), a sale (by the table's sell prices), a craft from
+// soul stones (by the table's stone count) and the takes and uses that TakeOrUse names change the user and send that
+// change (PcUserContextChange); the festivals (DynData) come from Festival.json. Accounts and users live in memory for
+// the server's life.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -116,11 +117,20 @@ namespace GameServer
             var craft = request as PqCraftingSoulStone;
             if (craft != null)
                 return Craft(connection.Account.User, craft);
+            var setTeam = request as PqSetTeam;
+            if (setTeam != null)
+                return Change(connection.Account.User, uc => uc.Teams[setTeam.TeamId] = new UserTeam(setTeam.Name, setTeam.Members));
+            var raise = request as PqRaiseItem;
+            if (raise != null)
+                return RaiseItem(connection.Account.User, raise);
             if (request is PqProcessDayChange)
                 return Change(connection.Account.User, uc => uc.User.DayChangeTime = Clock.ServiceNow);
             var dynData = request as PqGetDynData;
             if (dynData != null && dynData.DataId == DynDataId.Festival)
                 return new Answer(Ok, new PrGetDynData { DataId = DynDataId.Festival, Hash = Djb2Hash.GetPositiveHash(GameData.Festivals), Data = GameData.Festivals });
+            var taken = TakeOrUse(connection.Account, request);
+            if (taken != null)
+                return taken;
             return Plain(request);
         }
 
@@ -254,6 +264,84 @@ namespace GameServer
             return answer;
         }
 
+        // The raise asked for by the game's own rules (GameRule's cost and gained exp, as the client foresees them), no luck
+        // bonus: the gold spent, the materials gone, the target's exp and power level gained.
+        private Answer RaiseItem(TrackableUserContext uc, PqRaiseItem request)
+        {
+            var ids = request.MaterialItemIds ?? new List<int>();
+            UserItem item;
+            if (!uc.Items.TryGetValue(request.TargetItemId, out item) || ids.Count == 0 || ids.Contains(request.TargetItemId)
+                || ids.Any(id => !uc.Items.ContainsKey(id) || uc.IsItemInTeam(id) || uc.Items[id].IsProtected))
+                return new Answer((int)ResultCode.ParameterFail);
+            var rule = GameRule.Data;
+            var desc = item.GetDescriptor();
+            var cost = 0;
+            foreach (var material in ids.Select(id => uc.Items[id]))
+            {
+                var materialDesc = material.GetDescriptor();
+                cost += rule.GetCharacterRaiseCost(desc, uc.Items[request.TargetItemId].Level) + rule.CharacterRaisePowerLevelCost * material.PowerLevel;
+                var exp = rule.GetCharacterRaiseGainExp(desc, materialDesc, rule.GetCharacterLevelAccumExp(materialDesc.ExpTableId, material.Level) + material.Exp);
+                item = exp > 0 ? item.GainExp(exp) : item;
+                item = material.PowerLevel > 0 ? item.GainPowerLevel(material.PowerLevel) : item;
+            }
+            if (uc.User.Gold < cost)
+                return new Answer((int)ResultCode.NotEnoughGold);
+            return Change(uc, u =>
+            {
+                u.User.Gold -= cost;
+                ids.ForEach(id => u.RemoveItem(id));
+                u.Items[request.TargetItemId] = item;
+            }, new PrRaiseItem());
+        }
+
+        // What a take or use request names, put in the user: the ruby maker's rubies (GetRubyMakeCount) and the grow package
+        // reward of RewardIndex (GameRule) as posts, the ticket post used for the name or character, a jackpot box of the
+        // festival (Festival.json) with all its items left, bought for the product's keys with its first normal item.
+        private Answer TakeOrUse(Account account, MessageBase request)
+        {
+            var grow = request as PqTakeGrowPackageReward;
+            var name = request as PqUseNameTicket;
+            var pick = request as PqUseCharacterPickTicket;
+            var jackpot = request as PqBuyJackpotBox;
+            if (request is PqTakeRubyMakerResult)
+                return Change(account.User, uc =>
+                {
+                    uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.Ruby(uc.User.GetRubyMakeCount())));
+                    uc.User.LastRubyMadeTime = Clock.ServiceNow;
+                });
+            if (grow != null)
+                return Change(account.User, uc =>
+                {
+                    var rule = GameRule.Data;
+                    var reward = grow.RewardIndex > 0 ? rule.GrowPackageRewards[grow.RewardIndex - 1] : rule.GrowPackageBuyReward;
+                    uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), reward));
+                    uc.User.GrowPackageRewardProgress |= (short)(1 << (grow.RewardIndex + 1));
+                });
+            if (name != null)
+                return Change(account.User, uc =>
+                {
+                    uc.User.Name = name.NewName;
+                    uc.Posts.Remove(name.PostId);
+                });
+            if (pick != null)
+                return Change(account.User, uc =>
+                {
+                    uc.GainItem(pick.CharacterId);
+                    uc.Posts.Remove(pick.PostId);
+                });
+            var box = GameData.JackpotBox;
+            if (request is PqGetJackpotBoxInfo && box != null)
+                return new Answer(Ok, new PrGetJackpotBoxInfo { JackpotBoxInfos = new List<JackpotBoxInfo> { new JackpotBoxInfo { DisplayOrder = 1, JackpotBoxId = 1, RemainingCount = box.TotalItemCount } } });
+            if (jackpot == null || box == null)
+                return null;
+            var item = box.NormalItems[0].Goods;
+            return Change(account.User, uc =>
+            {
+                uc.SpendJackpotKey(ShopProduct.Table[jackpot.ProductId].Price);
+                uc.GainGoodsOrPost(item);
+            }, new PrBuyJackpotBox { Item = item });
+        }
+
         // The refill the client asks for when one is due: a point for each refill period (GameRule) passed since the user's
         // refill time, up to the max (as the client counts them for its refill notice, NotificationManager).
         private Answer Refill(TrackableUserContext uc, bool raid)
@@ -283,8 +371,8 @@ namespace GameServer
             });
         }
 
-        // A change of the user, sent before the reply as its PcUserContextChange (the tracker of that change).
-        private Answer Change(TrackableUserContext uc, Action<TrackableUserContext> change)
+        // A change of the user, sent before the reply (if any) as its PcUserContextChange (the tracker of that change).
+        private Answer Change(TrackableUserContext uc, Action<TrackableUserContext> change, MessageBase reply = null)
         {
             var tracker = new TrackableUserContextTracker();
             uc.Tracker = tracker;
@@ -296,7 +384,7 @@ namespace GameServer
             {
                 uc.Tracker = null;
             }
-            var answer = new Answer(Ok);
+            var answer = new Answer(Ok, reply);
             answer.Extras.Add(new PcUserContextChange { UserContextChange = _server.Serialize(tracker) });
             return answer;
         }
@@ -444,7 +532,8 @@ namespace GameServer
             return new Answer(Ok, new PrCreateUser { UserContext = _server.Serialize(account.User) });
         }
 
-        // A new user with the starter values of GameRule: gold, ruby, stamina, comment, tank, the chosen starter characters in team 1.
+        // A new user with the starter values of GameRule: gold, ruby, stamina, comment, tank, the chosen starter characters in team 1
+        // and the other teams of the rank's team count (GameRule) empty.
         private TrackableUserContext NewUser(Account account, string name, int[] characterIds, UserConfigFlag configFlag)
         {
             var rule = GameRule.Data;
@@ -482,6 +571,8 @@ namespace GameServer
             }
             user.MainItemId = members[0];
             uc.Teams.Add(1, new UserTeam(string.Empty, members));
+            for (byte teamId = 2; teamId <= user.GetTeamMaxCount(); ++teamId)
+                uc.Teams.Add(teamId, new UserTeam(string.Empty, new int[4]));
             user.MainTeamId = 1;
             return uc;
         }
@@ -509,6 +600,9 @@ namespace GameServer
         // The festivals (DynData "Festival"): Festival.json, BSON and deflated as DynDataManager reads it.
         public static byte[] Festivals { get; private set; }
 
+        // The first jackpot box festival of Festival.json, or null.
+        public static FestivalJackpotBox JackpotBox { get; private set; }
+
         public static void EnsureLoaded(string resourcesPath)
         {
             lock (Gate)
@@ -517,7 +611,13 @@ namespace GameServer
                 if (root == null)
                     throw new DirectoryNotFoundException("001_Assets/Resources not found");
                 if (Festivals == null)
-                    Festivals = Pack(JArray.Parse(File.ReadAllText(Path.Combine(root, "Festival.json"))));
+                {
+                    var festivals = JArray.Parse(File.ReadAllText(Path.Combine(root, "Festival.json")));
+                    Festivals = Pack(festivals);
+                    var manager = new FestivalManager();
+                    manager.SetData(festivals);
+                    JackpotBox = manager.Festivals.OfType<FestivalJackpotBox>().FirstOrDefault();
+                }
                 if (GameRule.Data != null && Character.Table != null)
                     return;
                 var loader = new DataLoader

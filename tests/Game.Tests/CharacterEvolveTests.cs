@@ -83,7 +83,7 @@ namespace Game.Tests
                 uc.User.Gold = gold;
                 var material = uc.GainItem(10008921).Key;
                 if (materialInTeam)
-                    uc.Teams.Add(2, new UserTeam(string.Empty, new[] { material, 0, 0, 0 }));
+                    uc.Teams[2] = new UserTeam(string.Empty, new[] { material, 0, 0, 0 });
             }, "click EvolveTabButton\nwait 1\nclick Evolve" + Slot + "9\nwait 1\nclick EvolveButton\nwait 2\n");
 
             Assert.Contains(message, Shown(screens, 1));
