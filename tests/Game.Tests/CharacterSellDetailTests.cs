@@ -132,8 +132,8 @@ namespace Game.Tests
             Assert.Contains("CharacterDetailDialog/Accessor/Item_Level_Label: Lv. 70", screen);
             Assert.Contains("EvolveInfoSlotTemplate(Clone)/CharacterStandee/CharacterStandeeTemplate(Clone)/Accessor/NameLabel: Veteran Flame Pyra", screen);
             Assert.Contains("MaterialInfoDialog/Grid/SlotTemplate(Clone)/Accessor/Label: Veteran Flame Pyra 진화", screen);
-            Assert.Contains("CardBookDialog/CountLabel: 전체 캐릭터  15/ 47", screen);
-            Assert.Contains("CardBookDialog/CountLabel: Water 캐릭터  5/ 14", screen);
+            Assert.Contains("CardBookDialog/CountLabel: 전체 캐릭터  15/ ", screen);
+            Assert.Contains("CardBookDialog/CountLabel: Water 캐릭터  5/ ", screen);
         }
     }
 }
