@@ -5,9 +5,10 @@
 // the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a gacha buy
 // (the goods its product row lists, paid in rubies or fame), a cash product the store reported paid (for a payment
 // prepared here), a due stamina refill, a comment, a day change, a team set, a raise (by GameRule's cost and exp), a
-// character's flag (lock), a sale (by the table's sell prices), a craft from soul stones (by the table's stone count)
-// and the takes and uses that TakeOrUse names change the user and send that change (PcUserContextChange); the
-// festivals (DynData) come from Festival.json. Accounts and users live in memory for the server's life.
+// character's flag (lock), evolution (by its Character row), transcendence and awakening (by GameRule), a sale (by the
+// table's sell prices), a craft from soul stones (by the table's stone count) and the takes and uses that TakeOrUse
+// names change the user and send that change (PcUserContextChange); the festivals (DynData) come from Festival.json.
+// Accounts and users live in memory for the server's life.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -104,6 +105,15 @@ namespace GameServer
             var cash = request as PqBuyCashProduct;
             if (cash != null)
                 return BuyCashProduct(connection.Account.User, cash);
+            var evolve = request as PqEvolveItem;
+            if (evolve != null)
+                return Evolve(connection.Account.User, evolve);
+            var transcend = request as PqTranscendItem;
+            if (transcend != null)
+                return Transcend(connection.Account.User, transcend);
+            var awaken = request as PqAwakenItem;
+            if (awaken != null)
+                return Awaken(connection.Account.User, awaken);
             var comment = request as PqSetComment;
             if (comment != null)
                 return Change(connection.Account.User, uc => uc.User.Comment = comment.Comment);
@@ -170,6 +180,67 @@ namespace GameServer
                     u.SpendRuby(price);
                 u.GainShopProduct(product, request.Parameter);
             });
+        }
+
+        // The evolution asked for: the item becomes its Character row's evolution target, for the row's cost, and the
+        // materials named go.
+        private Answer Evolve(TrackableUserContext uc, PqEvolveItem request)
+        {
+            UserItem item;
+            if (!uc.Items.TryGetValue(request.TargetItemId, out item) || item.Character.EvolutionTarget == null)
+                return new Answer((int)ResultCode.ParameterFail);
+            return Change(uc, u =>
+            {
+                u.User.Gold -= item.Character.EvolutionCost;
+                foreach (var id in request.MaterialItemIds)
+                    u.RemoveItem(id);
+                u.Items[request.TargetItemId] = item with { CharacterId = item.Character.EvolutionTarget.Id };
+            });
+        }
+
+        // The transcendence asked for: the materials named go for their GameRule price, and their experience (as the client
+        // expects it, GameRule's without the great-success chance) and power level go to the item.
+        private Answer Transcend(TrackableUserContext uc, PqTranscendItem request)
+        {
+            UserItem target;
+            if (!uc.Items.TryGetValue(request.TargetItemId, out target))
+                return new Answer((int)ResultCode.ParameterFail);
+            var rule = GameRule.Data;
+            var reply = new PrTranscendItem();
+            var answer = new Answer(Ok, reply);
+            answer.Extras.AddRange(Change(uc, u =>
+            {
+                var item = target;
+                foreach (var id in request.MaterialItemIds)
+                {
+                    var material = u.Items[id];
+                    reply.GainedExp += rule.CanBeTranscendenceSuperSuccess(target, material) ? rule.TranscendenceLevelExp * (material.Transcendence + 1) : rule.TranscendenceExp[0];
+                    u.User.Gold -= rule.GetTranscendencePrice(target, material);
+                    item = item.GainPowerLevel(material.PowerLevel);
+                    u.RemoveItem(id);
+                }
+                u.Items[request.TargetItemId] = item.GainTranscendenceExp(reply.GainedExp);
+            }).Extras);
+            return answer;
+        }
+
+        // The awakening asked for, in the slot named: the Awakening table's first (the stand-in draws none), for the
+        // GameRule cost; the materials named go.
+        private Answer Awaken(TrackableUserContext uc, PqAwakenItem request)
+        {
+            UserItem item;
+            if (!uc.Items.TryGetValue(request.TargetItemId, out item))
+                return new Answer((int)ResultCode.ParameterFail);
+            var reply = new PrAwakenItem { AwakeningId = Awakening.Table.Keys.Min() };
+            var answer = new Answer(Ok, reply);
+            answer.Extras.AddRange(Change(uc, u =>
+            {
+                u.User.Gold -= GameRule.Data.GetCharacterAwakeningCost(item.CharacterId);
+                foreach (var id in request.MaterialItemIds)
+                    u.RemoveItem(id);
+                u.Items[request.TargetItemId] = item.SetAwakeningId(request.SlotId, reply.AwakeningId);
+            }).Extras);
+            return answer;
         }
 
         // The characters sold: out of the user, with the gold and medals of their table rows (Character.SellGold, SellMedal).

@@ -1,0 +1,160 @@
+using System;
+using GameCommon.Model;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Issue 12: the Character page's Evolve (J16), Transcend (J17) and Awaken (J18) tabs as a user runs them: offline from
+    // MainScene, or against the game-server stand-in after a guest login.
+    public class CharacterEvolveTests : IDisposable
+    {
+        // Guest login and a new player with the first starter character (Flame Rosa, item 1), to the Character page.
+        const string ToCharacterPage = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
+            + "click CreateButton\nclick ButtonOk\nclick Button1\nwait 5\nclick CharacterButton\nwait 2\n";
+        // The page opens on the tab it was left on (the page's static last tab, kept for the process): left on Team.
+        const string BackToTeamTab = "show\nclick TeamTabButton\n";
+        // A tab's inventory slot by its order among the list's slot objects (its empty rows come first).
+        const string Slot = "/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#";
+
+        readonly GameServer.Server _server = Player.Program.StartServer();
+
+        public void Dispose()
+        {
+            StartTests.FreshStart();
+            _server.Stop();
+        }
+
+        // A new guest on this device (who answered the intro's dialogs before) whose new user the setup changes (the stages
+        // cleared, the items owned), on the Character page.
+        string PlayOnServer(Action<TrackableUserContext> setup, string commands)
+        {
+            _server.NewUserSetup = uc =>
+            {
+                uc.User.MaxStage = 999999;
+                setup(uc);
+            };
+            PlayerPrefs.SetInt("PermissionDialog", 1);
+            PlayerPrefs.SetInt("AgreementSigned", 1);
+            PlayerPrefs.SetInt("PushSignedExt", 1);
+            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
+                PlayerPrefs.DeleteKey(key);
+            return StartTests.Play("LoginScene", ToCharacterPage + commands + BackToTeamTab);
+        }
+
+        // The n-th screen that the Player showed.
+        static string Shown(string screens, int n)
+        {
+            return screens.Split("scene MainScene")[n];
+        }
+
+        [Fact]
+        public void OfflineEvolvePlaysTheCutSceneOfTheEvolvedCharacter() // J16
+        {
+            // The offline user's Veteran Flame Pyra (item 9).
+            var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\nclick EvolveTabButton\nwait 1\nclick Evolve" + Slot + "10\nwait 1\n"
+                + "show\nclick EvolveButton\nwait 5\nshow\nclick ButtonOk\nwait 3\n" + BackToTeamTab);
+
+            Assert.Contains("Evolve/EvolveButtonPriceLabel: 5,000", Shown(screens, 1));
+            Assert.Contains("CutScene_Evolve(Clone)/CharacterInfo/NameLabel: Legendary Flame Pyra", Shown(screens, 2));
+            Assert.DoesNotContain("CutScene_Evolve", Shown(screens, 3));
+            Assert.DoesNotContain("EvolveButtonPriceLabel", Shown(screens, 3));
+        }
+
+        [Fact]
+        public void EvolveOnTheServerTurnsTheCharacterIntoItsTargetForTheMaterialAndGold() // J16
+        {
+            var screens = PlayOnServer(uc => uc.GainItem(10008921), "click EvolveTabButton\nwait 1\nclick Evolve" + Slot + "9\nwait 1\n"
+                + "click EvolveButton\nwait 5\nshow\nclick ButtonOk\nwait 3\n");
+
+            Assert.Contains("CutScene_Evolve(Clone)/CharacterInfo/NameLabel: Veteran Flame Rosa", Shown(screens, 1));
+            Assert.Equal(10000322, G.Uc.Items[1].CharacterId);
+            Assert.Single(G.Uc.Items);
+            Assert.Equal(0, G.Uc.User.Gold);
+        }
+
+        [Theory]
+        [InlineData(999, false, "MessageLabel: 골드가 부족합니다.")]
+        [InlineData(1000, true, "MessageLabel: 팀에 참가중인 상태의 캐릭터는 진화재료로 사용될 수 없습니다.")]
+        public void EvolveRefusesTooLittleGoldAndAMaterialInATeam(int gold, bool materialInTeam, string message) // J16
+        {
+            var screens = PlayOnServer(uc =>
+            {
+                uc.User.Gold = gold;
+                var material = uc.GainItem(10008921).Key;
+                if (materialInTeam)
+                    uc.Teams[2] = new UserTeam(string.Empty, new[] { material, 0, 0, 0 });
+            }, "click EvolveTabButton\nwait 1\nclick Evolve" + Slot + "9\nwait 1\nclick EvolveButton\nwait 2\n");
+
+            Assert.Contains(message, Shown(screens, 1));
+            Assert.Equal(10000321, G.Uc.Items[1].CharacterId);
+            Assert.Equal(2, G.Uc.Items.Count);
+        }
+
+        // The Transcend tab: a character and a material (the list sorted anew for it), the transcendence asked and confirmed,
+        // its effect played.
+        static string Transcend(int slot, int materialSlot)
+        {
+            return "click TranscendTabButton\nwait 1\nclick Transcend" + Slot + slot + "\nwait 1\nclick Transcend" + Slot + materialSlot + "\nwait 1\n"
+                + "click TranscendButton\nwait 1\nclick ButtonOk\nwait 20\n";
+        }
+
+        [Fact]
+        public void OfflineTranscendShowsTheRaisedMaxLevel() // J17
+        {
+            // Two of the offline user's Aqua Lumi.
+            var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\n" + Transcend(2, 3) + "show\nclick TranscendDialog/DialogCloseButton\nwait 1\n"
+                + BackToTeamTab);
+
+            Assert.Contains("TranscendDialog/Accessor/DescLabel: [dac077]Aqua Lumi의 초월이 성공하였습니다.\n최대 레벨이 [+up]25[-]로 상승 하였습니다.", Shown(screens, 1));
+            Assert.DoesNotContain("TranscendDialog/", Shown(screens, 2));
+        }
+
+        [Fact]
+        public void TranscendOnTheServerTakesTheMaterialAndGold() // J17
+        {
+            var screens = PlayOnServer(uc => uc.GainItem(10000321), Transcend(9, 2));
+
+            Assert.Contains("TranscendDialog/Accessor/StatsAfter_LevelLabel: [ffeb00]25", Shown(screens, 1));
+            Assert.Equal(1, G.Uc.Items[1].Transcendence);
+            Assert.Single(G.Uc.Items);
+            Assert.Equal(0, G.Uc.User.Gold);
+        }
+
+        [Fact]
+        public void TranscendRefusesTooLittleGold() // J17
+        {
+            var screens = PlayOnServer(uc =>
+            {
+                uc.User.Gold = 999;
+                uc.GainItem(10000321);
+            }, Transcend(9, 2));
+
+            Assert.Contains("MessageLabel: 골드가 부족합니다.", Shown(screens, 1));
+            Assert.Equal(0, G.Uc.Items[1].Transcendence);
+            Assert.Equal(2, G.Uc.Items.Count);
+        }
+
+        [Fact]
+        public void AwakenOnTheServerFillsTheSlotForTheMaterialAndGold() // J18
+        {
+            var screens = PlayOnServer(uc => uc.GainItem(10003221), "click AwakenTabButton\nwait 1\nclick Awaken" + Slot + "9\nwait 1\n"
+                + "click Awaken" + Slot + "2\nwait 1\nclick AwakenButton\nwait 20\n");
+
+            Assert.Contains("Awaken/ResultDialog/Accessor/AcquiredAwakening_NameLabel: Power I", Shown(screens, 1));
+            Assert.Equal(130001, G.Uc.Items[1].GetAwakeningId(1));
+            Assert.Single(G.Uc.Items);
+            Assert.Equal(0, G.Uc.User.Gold);
+        }
+
+        [Fact]
+        public void AwakenRefusesWithoutItsMaterials() // J18
+        {
+            var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\nclick AwakenTabButton\nwait 1\nclick Awaken" + Slot + "1\nwait 1\n"
+                + "click AwakenButton\nwait 1\n" + BackToTeamTab);
+
+            Assert.Contains("Awaken/AwakenButtonPriceLabel: 2000", Shown(screens, 1));
+            Assert.Contains("MessageLabel: 각성 재료가 부족합니다.", Shown(screens, 1));
+        }
+    }
+}
