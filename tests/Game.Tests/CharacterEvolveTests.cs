@@ -1,6 +1,5 @@
 using System;
 using GameCommon.Model;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -12,12 +11,10 @@ namespace Game.Tests
         // Guest login and a new player with the first starter character (Flame Rosa, item 1), to the Character page.
         const string ToCharacterPage = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
             + "click CreateButton\nclick ButtonOk\nclick Button1\nwait 5\nclick CharacterButton\nwait 2\n";
-        // The page opens on the tab it was left on (the page's static last tab, kept for the process): left on Team.
-        const string BackToTeamTab = "show\nclick TeamTabButton\n";
         // A tab's inventory slot by its order among the list's slot objects (its empty rows come first).
         const string Slot = "/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#";
 
-        readonly GameServer.Server _server = Player.Program.StartServer();
+        readonly GameServer.Server _server = StartTests.StartServer();
 
         public void Dispose()
         {
@@ -25,7 +22,7 @@ namespace Game.Tests
             _server.Stop();
         }
 
-        // A new guest on this device (who answered the intro's dialogs before) whose new user the setup changes (the stages
+        // A new guest on this device whose new user the setup changes (the stages
         // cleared, the items owned), on the Character page.
         string PlayOnServer(Action<TrackableUserContext> setup, string commands)
         {
@@ -34,12 +31,7 @@ namespace Game.Tests
                 uc.User.MaxStage = 999999;
                 setup(uc);
             };
-            PlayerPrefs.SetInt("PermissionDialog", 1);
-            PlayerPrefs.SetInt("AgreementSigned", 1);
-            PlayerPrefs.SetInt("PushSignedExt", 1);
-            foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
-                PlayerPrefs.DeleteKey(key);
-            return StartTests.Play("LoginScene", ToCharacterPage + commands + BackToTeamTab);
+            return StartTests.Play("LoginScene", ToCharacterPage + commands);
         }
 
         // The n-th screen that the Player showed.
@@ -53,7 +45,7 @@ namespace Game.Tests
         {
             // The offline user's Veteran Flame Pyra (item 9).
             var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\nclick EvolveTabButton\nwait 1\nclick Evolve" + Slot + "10\nwait 1\n"
-                + "show\nclick EvolveButton\nwait 5\nshow\nclick ButtonOk\nwait 3\n" + BackToTeamTab);
+                + "show\nclick EvolveButton\nwait 5\nshow\nclick ButtonOk\nwait 3\n");
 
             Assert.Contains("Evolve/EvolveButtonPriceLabel: 5,000", Shown(screens, 1));
             Assert.Contains("CutScene_Evolve(Clone)/CharacterInfo/NameLabel: Legendary Flame Pyra", Shown(screens, 2));
@@ -103,8 +95,7 @@ namespace Game.Tests
         public void OfflineTranscendShowsTheRaisedMaxLevel() // J17
         {
             // Two of the offline user's Aqua Lumi.
-            var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\n" + Transcend(2, 3) + "show\nclick TranscendDialog/DialogCloseButton\nwait 1\n"
-                + BackToTeamTab);
+            var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\n" + Transcend(2, 3) + "show\nclick TranscendDialog/DialogCloseButton\nwait 1\n");
 
             Assert.Contains("TranscendDialog/Accessor/DescLabel: [dac077]Aqua Lumi의 초월이 성공하였습니다.\n최대 레벨이 [+up]25[-]로 상승 하였습니다.", Shown(screens, 1));
             Assert.DoesNotContain("TranscendDialog/", Shown(screens, 2));
@@ -151,7 +142,7 @@ namespace Game.Tests
         public void AwakenRefusesWithoutItsMaterials() // J18
         {
             var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\nclick AwakenTabButton\nwait 1\nclick Awaken" + Slot + "1\nwait 1\n"
-                + "click AwakenButton\nwait 1\n" + BackToTeamTab);
+                + "click AwakenButton\nwait 1\n");
 
             Assert.Contains("Awaken/AwakenButtonPriceLabel: 2000", Shown(screens, 1));
             Assert.Contains("MessageLabel: 각성 재료가 부족합니다.", Shown(screens, 1));
