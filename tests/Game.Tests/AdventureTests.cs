@@ -1,0 +1,32 @@
+using Xunit;
+
+namespace Game.Tests
+{
+    // J30: the world map's regions open their stage lists; a locked stage and a locked region are refused.
+    public class AdventureTests
+    {
+        const string ToSkyFortress = "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\n";
+
+        [Fact]
+        public void RegionOpensItsStageList()
+        {
+            var screen = StartTests.Play("MainScene", ToSkyFortress);
+
+            Assert.Contains("NormalRegionDialog/TitleLabel: Sky Fortress", screen);
+            Assert.Contains("SlotTemplate(Clone)/NameLabel: Entrance", screen);
+            Assert.Contains("SlotTemplate(Clone)/NameLabel: Boss Lair", screen);
+        }
+
+        [Fact]
+        public void LockedStageAndRegionAreRefused()
+        {
+            // Sky Fortress' last stage is past the offline user's MaxStage 200701: its start button stays shut.
+            var screen = StartTests.Play("MainScene", ToSkyFortress + "click SlotTemplate(Clone)/StartButton#8\nwait 2\n");
+            Assert.Equal("Adventure_World", G.ActivePageNavigator.CurrentPageName);
+            Assert.Contains("NormalRegionDialog/TitleLabel: Sky Fortress", screen);
+
+            screen = StartTests.Play("MainScene", "click AdventureButton\nwait 2\nclick RegionButton#9\nwait 2\n");
+            Assert.Contains("UiMessageBox/MessageLabel: 잠겨 있는 지역입니다.", screen);
+        }
+    }
+}
