@@ -3,6 +3,7 @@ using Xunit;
 namespace Game.Tests
 {
     // J30: the world map's regions open their stage lists; a locked stage and a locked region are refused.
+    // J36: the challenge selector's entries open their pages.
     public class AdventureTests
     {
         const string ToSkyFortress = "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\n";
@@ -27,6 +28,19 @@ namespace Game.Tests
 
             screen = StartTests.Play("MainScene", "click AdventureButton\nwait 2\nclick RegionButton#9\nwait 2\n");
             Assert.Contains("UiMessageBox/MessageLabel: 잠겨 있는 지역입니다.", screen);
+        }
+
+        [Theory]
+        [InlineData(1, "FriendRaid_List", "Unparticipated/Pane/Slots/SlotTemplate(Clone)/Finder_Label: UserA")]
+        [InlineData(2, "Adventure_Horde", "StagesRoot/StageButtonTemplate(Clone)/StageName: Horde 1")]
+        [InlineData(3, "Adventure_Endless", "WeeklyRewardInfoTemplate(Clone)/Ranking: 2-3")]
+        public void ChallengeEntryOpensItsPage(int entry, string page, string shown)
+        {
+            var screen = StartTests.Play("MainScene", "click ChallengingRegionButton\nwait 2\nclick Buttons/ButtonTemplate(Clone)#" + entry + "\nwait 3\n");
+
+            Assert.Equal(page, G.ActivePageNavigator.CurrentPageName);
+            Assert.Contains(shown, screen);
+            Assert.DoesNotContain("SelectChallengingRegionDialog/Buttons", screen);
         }
     }
 }
