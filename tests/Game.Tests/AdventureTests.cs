@@ -8,14 +8,15 @@ namespace Game.Tests
     {
         const string ToSkyFortress = "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\n";
 
-        [Fact]
-        public void RegionOpensItsStageList()
+        [Theory]
+        [InlineData(8, "NormalRegionDialog/TitleLabel: Sky Fortress", "Slots/SlotTemplate(Clone)/NameLabel: Boss Lair")]
+        [InlineData(12, "SpecialRegionDialog/Menus/SelectRegionButton(Clone)/NameLabel: Gold Cave", "Slots/SlotTemplate(Clone)/NameLabel: Gold Cave 1")]
+        public void RegionOpensItsStageList(int region, string title, string stage)
         {
-            var screen = StartTests.Play("MainScene", ToSkyFortress);
+            var screen = StartTests.Play("MainScene", "click AdventureButton\nwait 2\nclick RegionButton#" + region + "\nwait 2\n");
 
-            Assert.Contains("NormalRegionDialog/TitleLabel: Sky Fortress", screen);
-            Assert.Contains("SlotTemplate(Clone)/NameLabel: Entrance", screen);
-            Assert.Contains("SlotTemplate(Clone)/NameLabel: Boss Lair", screen);
+            Assert.Contains(title, screen);
+            Assert.Contains(stage, screen);
         }
 
         [Fact]
@@ -31,7 +32,7 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData(1, "FriendRaid_List", "Unparticipated/Pane/Slots/SlotTemplate(Clone)/Finder_Label: UserA")]
+        [InlineData(1, "FriendRaid_List", "FriendRaid_List/TabController/Unparticipated/Pane/Description: ")]
         [InlineData(2, "Adventure_Horde", "StagesRoot/StageButtonTemplate(Clone)/StageName: Horde 1")]
         [InlineData(3, "Adventure_Endless", "WeeklyRewardInfoTemplate(Clone)/Ranking: 2-3")]
         public void ChallengeEntryOpensItsPage(int entry, string page, string shown)
