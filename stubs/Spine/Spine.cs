@@ -1,19 +1,33 @@
 // Stand-in for the Spine runtime (spine-csharp, namespace Spine) and spine-unity's SkeletonDataAsset/AtlasAsset:
 // skeletons, slots, bones, timelines and animation tracks keep their state and timing; nothing is drawn.
 // No skeleton files ship, so every SkeletonDataAsset holds blank data that answers each animation asked
-// for by name with an empty animation (missing art is a blank placeholder).
+// for by name with an empty animation (missing art is a blank placeholder); a skeleton JSON beside it in Resources
+// (skeletonJSON) gives its slots by name, as the subtitles of a TextSpine need them.
 using System.Collections.Generic;
+using System.Text.Json;
 using Spine;
 using UnityEngine;
 
 public class SkeletonDataAsset : ScriptableObject
 {
     public AtlasAsset atlasAsset = new AtlasAsset();
+    public TextAsset skeletonJSON;
     SkeletonData _data;
 
     public SkeletonData GetSkeletonData(bool quiet)
     {
-        return _data ?? (_data = new SkeletonData { placeholder = true });
+        if (_data == null)
+        {
+            _data = new SkeletonData { placeholder = true };
+            if (skeletonJSON != null && JsonDocument.Parse(skeletonJSON.text).RootElement.TryGetProperty("slots", out var slots))
+            {
+                foreach (var slot in slots.EnumerateArray())
+                {
+                    _data.Slots.Add(new SlotData { Name = slot.GetProperty("name").GetString() });
+                }
+            }
+        }
+        return _data;
     }
 
     public AnimationStateData GetAnimationStateData()

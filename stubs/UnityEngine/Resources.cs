@@ -70,6 +70,9 @@ namespace UnityEngine
             {
                 var asset = (Object)Activator.CreateInstance(type, true);
                 asset.name = name;
+                // A file behind the path is the asset's source (a Spine skeleton's JSON): its TextAsset field takes it.
+                var source = file == null ? null : type.GetFields().FirstOrDefault(f => f.FieldType == typeof(TextAsset));
+                source?.SetValue(asset, new TextAsset(File.ReadAllBytes(file)) { name = name });
                 return asset;
             }
             catch (Exception e)
