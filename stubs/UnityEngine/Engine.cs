@@ -821,7 +821,8 @@ namespace UnityEngine
                     }
                     continue;
                 }
-                var type = FindBehaviourType(p.Name);
+                // A behaviour by its class name, or an engine component (ParticleSystem, ...).
+                var type = FindBehaviourType(p.Name) ?? typeof(Object).Assembly.GetType("UnityEngine." + p.Name);
                 var component = go.components.FirstOrDefault(c => c.GetType() == type) ?? AddComponent(go, type);
                 if (fields)
                 {

@@ -1,4 +1,5 @@
 using System.Linq;
+using GameCommon.Message;
 using UnityEngine;
 using Xunit;
 
@@ -7,13 +8,19 @@ namespace Game.Tests
     // The battle (J33): the offline game that LoginScene's dev panel starts runs the test stage in GameScene.
     public class BattleTests
     {
-        [Fact]
-        public void OfflineGameRunsTheTestStageBattle()
+        const string ToBattle = "wait 8\nclick DevPanelWidget\nclick OfflineGameButton\nwait 1\nclick StartButton\nwait 6\n";
+
+        static string Play(string commands)
         {
             foreach (var key in new[] { "PermissionDialog", "AgreementSigned", "PushSignedExt" })
                 PlayerPrefs.SetInt(key, 1);
+            return StartTests.Play("LoginScene", ToBattle + commands);
+        }
 
-            var screen = StartTests.Play("LoginScene", "wait 8\nclick DevPanelWidget\nclick OfflineGameButton\nwait 1\nclick StartButton\nwait 6\n");
+        [Fact]
+        public void OfflineGameRunsTheTestStageBattle()
+        {
+            var screen = Play("");
 
             var scene = Object.FindObjectOfType<GameScene>();
             Assert.Contains("WaveInfo/CurrentWaveLabel: 1", screen);
@@ -21,6 +28,16 @@ namespace Game.Tests
             Assert.Contains("SkillButtonTemplate(Clone)/Name: Bullet Storm", screen);
             Assert.Equal(5, scene.Controller.Party.GetCharacters().Count());
             Assert.Single(scene.Controller.WaveManager.GetSpawnedMonsters());
+        }
+
+        [Fact]
+        public void SkillKillsTheWaveAndTheClearedGameGoesBackToLogin()
+        {
+            var screen = Play("click UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 2\nshow\nwait 4\n");
+
+            Assert.Contains("WaveInfo/MonsterCountLabel: 0", screen);
+            Assert.Equal(GameResult.Win, G.GameContext.Result);
+            Assert.Equal("LoginScene", Application.loadedLevelName);
         }
     }
 }
