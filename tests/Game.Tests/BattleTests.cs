@@ -39,5 +39,15 @@ namespace Game.Tests
             Assert.Equal(GameResult.Win, G.GameContext.Result);
             Assert.Equal("LoginScene", Application.loadedLevelName);
         }
+
+        [Fact]
+        public void MonsterDestroysTheTankAndTheLostGameGoesBackToLogin()
+        {
+            var screen = Play("wait 15\nshow\nwait 10\n");
+
+            Assert.Contains("CoreInfo/HpCount: 0", screen);
+            Assert.Equal(GameResult.Defeat, G.GameContext.Result);
+            Assert.Equal("LoginScene", Application.loadedLevelName);
+        }
     }
 }

@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using Newtonsoft.Json;
 
 namespace GameCommon.Data
 {
+    [JsonConverter(typeof(KindJsonConverter), "Behaviour", "Behaviour")]
     public interface IMonsterBehaviour : IMonsterResource
     {
         string GetComponentName();
