@@ -49,5 +49,16 @@ namespace Game.Tests
             Assert.Equal(GameResult.Defeat, G.GameContext.Result);
             Assert.Equal("LoginScene", Application.loadedLevelName);
         }
+
+        [Fact]
+        public void BackKeyPausesTheBattleUntilContinue()
+        {
+            var screen = Play("key Escape\nwait 20\nshow\nclick ContinueGameButton\nwait 1\n");
+
+            Assert.Contains("DialogRoot/GamePauseDialog/ContinueGameButton [button]", screen);
+            Assert.Contains("CoreInfo/HpCount: 1000", screen);
+            Assert.Null(G.UiManager.GetModalHandle<GamePauseDialog>());
+            Assert.Equal(1f, Time.timeScale);
+        }
     }
 }
