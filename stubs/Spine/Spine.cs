@@ -1,8 +1,8 @@
 // Stand-in for the Spine runtime (spine-csharp, namespace Spine) and spine-unity's SkeletonDataAsset/AtlasAsset:
 // skeletons, slots, bones, timelines and animation tracks keep their state and timing; nothing is drawn.
-// No skeleton files ship, so every SkeletonDataAsset holds blank data that answers each animation asked
-// for by name with an empty animation (missing art is a blank placeholder); a skeleton JSON beside it in Resources
-// (skeletonJSON) gives its slots by name, as the subtitles of a TextSpine need them.
+// No skeleton art ships, so every SkeletonDataAsset holds blank data that answers each animation asked
+// for by name with an empty animation (missing art is a blank placeholder); where a skeleton JSON stands at its
+// path in Resources (skeletonJSON), it has that skeleton's slots by name, as the subtitles of a TextSpine need them.
 using System.Collections.Generic;
 using System.Text.Json;
 using Spine;
