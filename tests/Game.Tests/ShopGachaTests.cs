@@ -89,6 +89,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RubiesTheStoreReportsPaidRaiseTheVipLevel() // J25
+        {
+            IapStoreGooglePlay.PaymentSucceeds = true;
+
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click RubyButton\nwait 2\nclick RubyProductTemplate(Clone)\nwait 1\nclick Button1\nwait 3\n"
+                + "click Button1\nwait 3\nshow\nclick VipLevelUpDialog/DialogCloseButton\nwait 1\n");
+
+            Assert.Contains("VipLevelUpDialog/Title: VIP1 특별 혜택", screen);
+            Assert.Equal(1, G.Uc.User.VipLevel);
+            Assert.Equal(60, G.Uc.User.RubyCash);
+        }
+
+        [Fact]
         public void PackageTheStoreReportsPaidGivesItsGoods() // J25
         {
             IapStoreGooglePlay.PaymentSucceeds = true;

@@ -64,7 +64,7 @@ namespace Game.Tests
             {
                 Application.logMessageReceived -= log;
             }
-            Assert.Empty(exceptions);
+            Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
             return output.ToString();
         }
 
