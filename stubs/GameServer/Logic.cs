@@ -38,7 +38,7 @@ namespace GameServer
         public TrackableUserContext User;
     }
 
-    internal sealed class Logic
+    internal sealed partial class Logic
     {
         private const int Ok = (int)ResultCode.Ok;
 
