@@ -8,13 +8,15 @@ namespace Player
 {
     // The Unity player's part: loads the first scene, runs frames and feeds input read from a text stream,
     // one command a line: click NAME (or NAME#N, NAME #N), key KEYCODE (released: Escape is the device's back key), wait SECONDS, show, quit. With --server it starts the game-server stand-in
-    // in this process and points the client at it.
+    // in this process and points the client and its patch step at it.
     public static class Program
     {
         public static int Main(string[] args)
         {
             Common.Logging.LogManager.Adapter = new ConsoleLoggerFactoryAdapter();
             var server = args.Contains("--server") ? StartServer() : null;
+            if (server != null)
+                UsePatchService(server.PatchAddress);
             try
             {
                 Run(args.FirstOrDefault(a => !a.StartsWith("--")) ?? "LoginScene", Console.In, Console.Out);
@@ -33,6 +35,15 @@ namespace Player
             var server = GameServer.Server.Start(port, Engine.ResourcesPath);
             PlayerPrefs.SetString("GameServiceAddrs_" + BuildSetting.ServerName, server.Address);
             return server;
+        }
+
+        // The patch step on (asset bundles, as the game ships), against the stand-in's patch service: the patch hosts that the
+        // code names are looked up at this machine.
+        public static void UsePatchService(string address)
+        {
+            BuildSetting.UseAssetBundle = true;
+            WWW.Hosts["patch-test.example:10030"] = address;
+            WWW.Hosts["ts-udw-v2.patch-service.example:10030"] = address;
         }
 
         // scene null: go on with the scene that runs.

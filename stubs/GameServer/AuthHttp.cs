@@ -2,10 +2,11 @@
 // address: simple auth (port - 1: GET /user/ID, /friend/TOKEN; and a dev build's notice service: GET
 // /API/GetTermsInfo.aspx gives the URLs of the terms and privacy pages, served there too; /API/GetEndingInfo.aspx the
 // notice lists NoticeDialog reads, with one event), guest auth (port + 1: POST /signup gives a new account's token and
-// name) and the client error report (port + 2: accepts anything). Plain HTTP/1.1, one request a connection, JSON
+// name), the client error report (port + 2: accepts anything) and the patch service (port + 3: PatchHttp.cs). Plain HTTP/1.1, one request a connection, JSON
 // answers as SocialAuthManager, SocialPlatformManager, AgreementDialog and NoticeDialog read them.
 using System;
 using System.IO;
+using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -40,9 +41,10 @@ namespace GameServer
                 read += n;
             }
 
-            var answer = Route(offset, method, path, logic, "http://" + client.Client.LocalEndPoint);
+            var local = (IPEndPoint)client.Client.LocalEndPoint;
+            var answer = offset == 3 ? PatchHttp.Route(path, "http://" + local, "127.0.0.1:" + (local.Port - 3)) : Route(offset, method, path, logic, "http://" + local);
             Server.Logger.InfoFormat("HTTP {0} {1} (port {2:+0;-0}) -> {3}", method, path, offset, answer == null ? "404" : "200");
-            var content = Encoding.UTF8.GetBytes(answer == null ? string.Empty : answer.ToString(Newtonsoft.Json.Formatting.None));
+            var content = answer as byte[] ?? Encoding.UTF8.GetBytes(answer == null ? string.Empty : ((JObject)answer).ToString(Newtonsoft.Json.Formatting.None));
             var status = answer == null ? "404 Not Found" : "200 OK";
             var header = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Type: application/json\r\nContent-Length: " + content.Length + "\r\nConnection: close\r\n\r\n");
             stream.Write(header, 0, header.Length);

@@ -3,7 +3,7 @@
 // messages named by their TypeAlias and serialized with GameCommonSerializer. Each request gets its reply (Logic.cs);
 // a ping gets a pong; a PcLogout closes the connection. Beside the game port it serves the small HTTP auth
 // services that the client derives from the game address (AuthHttp.cs): simple auth on port - 1, guest auth on
-// port + 1, client error reports on port + 2.
+// port + 1, client error reports on port + 2, the patch service on port + 3 (PatchHttp.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,7 +41,7 @@ namespace GameServer
             Logic = new Logic(this, resourcesPath);
         }
 
-        // port 0: any free port (with port - 1, port + 1 and port + 2 free too for the HTTP services).
+        // port 0: any free port (with port - 1, port + 1, port + 2 and port + 3 free too for the HTTP services).
         public static Server Start(int port, string resourcesPath = null)
         {
             var server = new Server(resourcesPath);
@@ -53,6 +53,9 @@ namespace GameServer
 
         // The address the client connects to ("127.0.0.1:port"): what ServerEndPointData's list holds for this server.
         public string Address { get { return "127.0.0.1:" + Port; } }
+
+        // The patch service's address, at which the client looks up the patch hosts its code names.
+        public string PatchAddress { get { return "127.0.0.1:" + (Port + 3); } }
 
         internal Logic Logic { get; private set; }
 
@@ -98,7 +101,7 @@ namespace GameServer
                 _gameListener.Start();
                 Port = ((IPEndPoint)_gameListener.LocalEndpoint).Port;
                 var http = new List<TcpListener>();
-                foreach (var httpPort in new[] { Port - 1, Port + 1, Port + 2 })
+                foreach (var httpPort in new[] { Port - 1, Port + 1, Port + 2, Port + 3 })
                 {
                     try
                     {
@@ -113,7 +116,7 @@ namespace GameServer
                         Logger.WarnFormat("HTTP port {0} not served: {1}", httpPort, e.Message);
                     }
                 }
-                if (port == 0 && attempt < 20 && http.Count < 3)
+                if (port == 0 && attempt < 20 && http.Count < 4)
                 {
                     _gameListener.Stop();
                     foreach (var listener in http)

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.WWW, WWWForm and AssetBundle: a plain HTTP GET/POST (or a file:// read) on a background task;
 // isDone turns true when it ends and a failure sets error. No asset bundle can be decoded here, so assetBundle is null.
+// Hosts is the device's name lookup: a request to a host:port named there goes to the address it gives instead.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +19,8 @@ namespace UnityEngine
         volatile bool _done;
         byte[] _bytes = new byte[0];
         string _error;
+
+        public static readonly Dictionary<string, string> Hosts = new Dictionary<string, string>();
 
         public WWW(string url)
         {
@@ -71,7 +74,13 @@ namespace UnityEngine
                     _bytes = File.ReadAllBytes(new Uri(url).LocalPath);
                     return;
                 }
-                using (var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url))
+                var uri = new Uri(url);
+                string address;
+                if (Hosts.TryGetValue(uri.Authority, out address))
+                {
+                    uri = new Uri(uri.Scheme + "://" + address + uri.PathAndQuery);
+                }
+                using (var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, uri))
                 {
                     if (postData != null)
                     {
