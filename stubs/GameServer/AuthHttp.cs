@@ -2,8 +2,9 @@
 // address: simple auth (port - 1: GET /user/ID, /friend/TOKEN; and a dev build's notice service: GET
 // /API/GetTermsInfo.aspx gives the URLs of the terms and privacy pages, served there too; /API/GetEndingInfo.aspx the
 // notice lists NoticeDialog reads, with one event), guest auth (port + 1: POST /signup gives a new account's token and
-// name), the client error report (port + 2: accepts anything) and the patch service (port + 3: PatchHttp.cs). Plain HTTP/1.1, one request a connection, JSON
-// answers as SocialAuthManager, SocialPlatformManager, AgreementDialog and NoticeDialog read them.
+// name), the client error report (port + 2: accepts anything) and the patch service (port + 3: PatchHttp.cs). Plain
+// HTTP/1.1, one request a connection, JSON answers as SocialAuthManager, SocialPlatformManager, AgreementDialog and
+// NoticeDialog read them (and the patch's zips).
 using System;
 using System.IO;
 using System.Net;
@@ -46,7 +47,7 @@ namespace GameServer
             Server.Logger.InfoFormat("HTTP {0} {1} (port {2:+0;-0}) -> {3}", method, path, offset, answer == null ? "404" : "200");
             var content = answer as byte[] ?? Encoding.UTF8.GetBytes(answer == null ? string.Empty : ((JObject)answer).ToString(Newtonsoft.Json.Formatting.None));
             var status = answer == null ? "404 Not Found" : "200 OK";
-            var header = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Type: application/json\r\nContent-Length: " + content.Length + "\r\nConnection: close\r\n\r\n");
+            var header = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Type: " + (answer is byte[] ? "application/zip" : "application/json") + "\r\nContent-Length: " + content.Length + "\r\nConnection: close\r\n\r\n");
             stream.Write(header, 0, header.Length);
             stream.Write(content, 0, content.Length);
             stream.Flush();
