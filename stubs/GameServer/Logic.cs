@@ -7,7 +7,7 @@
 // prepared here), a due stamina refill, a comment, a day change, a team set, a raise (by GameRule's cost and exp), a
 // character's flag (lock), evolution (by its Character row), transcendence and awakening (by GameRule), a sale (by the
 // table's sell prices), a craft from soul stones (by the table's stone count) and the takes and uses that TakeOrUse
-// names change the user and send that change (PcUserContextChange); the festivals (DynData) come from Festival.json.
+// names change the user and send that change (PcUserContextChange); friends and posts in Logic.Friend.cs; the festivals (DynData) come from Festival.json.
 // Accounts and users live in memory for the server's life.
 using System;
 using System.Collections.Generic;
@@ -91,8 +91,6 @@ namespace GameServer
             var registerAuth = request as PqRegisterAuth;
             if (registerAuth != null)
                 return new Answer(Ok, new PrRegisterAuth { AuthType = registerAuth.AuthType, CurrentUid = connection.Account == null ? 0 : connection.Account.Uid });
-            if (request is PqReloadFriendData)
-                return new Answer(Ok, new PrReloadFriendData { FriendRequestData = new FriendRequestData() });
             var buy = request as PqBuyShopProduct;
             if (buy != null)
                 return BuyShopProduct(connection.Account.User, buy);
@@ -139,6 +137,8 @@ namespace GameServer
             var dynData = request as PqGetDynData;
             if (dynData != null && dynData.DataId == DynDataId.Festival)
                 return new Answer(Ok, new PrGetDynData { DataId = DynDataId.Festival, Hash = Djb2Hash.GetPositiveHash(GameData.Festivals), Data = GameData.Festivals });
+            var friend = HandleFriend(connection, request);
+            if (friend != null) return friend;
             var taken = TakeOrUse(connection.Account, request);
             if (taken != null)
                 return taken;
