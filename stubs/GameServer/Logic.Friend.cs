@@ -13,7 +13,7 @@ namespace GameServer
 {
     internal sealed partial class Logic
     {
-        // A friend request from one user to another.
+        // A friend request from one user to another (received, it is the other side's GroupRequested).
         private sealed class FriendRequest
         {
             public int From;
@@ -42,7 +42,7 @@ namespace GameServer
                     {
                         SentRequests = _friendRequests.Where(r => r.From == account.Uid).Select(r => r.Data).ToList(),
                         ReceivedRequests = _friendRequests.Where(r => r.Data.Uid == account.Uid)
-                            .Select(r => new FriendRequestData.FriendRequest { RequestId = r.Data.RequestId, FriendRequestId = r.Data.FriendRequestId, Uid = r.From, Type = r.Data.Type }).ToList(),
+                            .Select(r => new FriendRequestData.FriendRequest { RequestId = r.Data.RequestId, FriendRequestId = r.Data.FriendRequestId, Uid = r.From, Type = FriendRequestType.GroupRequested }).ToList(),
                     } });
             var add = request as PqAddFriendRequest;
             if (add != null)

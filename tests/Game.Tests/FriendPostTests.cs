@@ -1,0 +1,79 @@
+using System;
+using System.Linq;
+using GameCommon.Data;
+using GameCommon.Model;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Friends (J43), a visit (J44), the plaza's gifts (J45) and posts (J46) as a user runs them: the Player's frame loop and
+    // clicks, against the game-server stand-in, where a second guest on the same server finds the first.
+    public class FriendPostTests : IDisposable
+    {
+        const string FriendPage = "click CommunityButton\nwait 1\nclick FriendButton\nwait 2\nclick GroupFriendMateTabButton\nwait 2\n";
+        static readonly string[] TokenKeys = { "AuthToken", "GuestAuthToken:Localhost" };
+        static readonly string Login = StartTests.ToMainScene.Substring(0, StartTests.ToMainScene.IndexOf("click RightButton"));
+
+        readonly GameServer.Server _server;
+
+        // A new server; its users have passed the stage that opens the Community and Plaza buttons.
+        public FriendPostTests()
+        {
+            _server = StartTests.StartServer();
+            _server.NewUserSetup = uc => uc.User.MaxStage = GameRule.Data.CommunityButtonRequiredStageId;
+        }
+
+        public void Dispose()
+        {
+            StartTests.FreshStart();
+            _server.Stop();
+        }
+
+        // The first guest made; then a second guest on this device (the first one's tokens kept and returned), to MainScene.
+        static string[] TwoGuests(Action<TrackableUserContext> secondSetup, GameServer.Server server)
+        {
+            StartTests.Play("LoginScene", StartTests.ToMainScene);
+            var first = TokenKeys.Select(k => PlayerPrefs.GetString(k)).ToArray();
+            Array.ForEach(TokenKeys, k => PlayerPrefs.DeleteKey(k));
+            if (secondSetup != null)
+                server.NewUserSetup += secondSetup;
+            return first;
+        }
+
+        // The user types in the Friend page's search box.
+        static void Type(string text)
+        {
+            UnityEngine.Object.FindObjectOfType<MainScene_Friend_GroupFriendMate_Request>().SearchInput.value = text;
+        }
+
+        [Fact]
+        public void SecondGuestFindsAndAsksTheFirstWhoAcceptsThenDeletes() // J43
+        {
+            var first = TwoGuests(null, _server);
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + FriendPage);
+            Assert.Contains("RequestPane/Slots/SlotTemplate(Clone)/NameLabel: Guest1", screen);
+            // An empty search asks nothing; a name nobody has finds no one; the first's name finds the first.
+            Type("");
+            Assert.Contains("RequestPane/Slots/SlotTemplate(Clone)/NameLabel: Guest1", StartTests.Play(null, "click SearchButton\nwait 1\n"));
+            Type("Nobody");
+            Assert.DoesNotContain("RequestPane/Slots/SlotTemplate(Clone)", StartTests.Play(null, "click SearchButton\nwait 1\n"));
+            Assert.True(UnityEngine.Object.FindObjectOfType<MainScene_Friend_GroupFriendMate_Request>().SearchNoResult.gameObject.activeSelf);
+            Type("Guest1");
+            screen = StartTests.Play(null, "click SearchButton\nwait 1\nclick RequestButton\nclick Button1\nwait 1\n");
+            Assert.Contains("UiMessageBox/MessageLabel: 절친 신청을 했습니다.", screen);
+            var second = G.Uid;
+
+            // The first accepts on the Friend page, then deletes the friend from the Plaza.
+            for (int i = 0; i < TokenKeys.Length; ++i)
+                PlayerPrefs.SetString(TokenKeys[i], first[i]);
+            screen = StartTests.Play("LoginScene", Login + FriendPage + "show\nclick ConfirmOkButton\nwait 1\n");
+            Assert.Contains("ConfirmPane/Slots/SlotTemplate(Clone)/NameLabel: Guest2", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 절친 신청을 수락했습니다.", screen);
+            Assert.True(G.Uc.Friends.ContainsKey(second));
+            screen = StartTests.Play(null, "click Button1\nclick TopBar/BackButton\nwait 1\nclick PlazaButton\nwait 2\nclick FriendTemplate(Clone)\nwait 1\nclick GroupRemove\nclick Button1\nwait 2\n");
+            Assert.Contains("UiMessageBox/MessageLabel: 절친을 삭제했습니다.", screen);
+            Assert.Empty(G.Uc.Friends);
+        }
+    }
+}
