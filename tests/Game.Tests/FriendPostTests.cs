@@ -75,5 +75,61 @@ namespace Game.Tests
             Assert.Contains("UiMessageBox/MessageLabel: 절친을 삭제했습니다.", screen);
             Assert.Empty(G.Uc.Friends);
         }
+
+        [Fact]
+        public void SecondGuestVisitsTheFirstFoundOnTheFriendPage() // J44
+        {
+            TwoGuests(null, _server);
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + FriendPage + "click RequestPane/Slots/SlotTemplate(Clone)/VisitButton\nwait 3\n");
+
+            Assert.Contains("Visit/Visit/Accessor/ProfileCard/UserNameLabel: Guest1", screen);
+            Assert.Contains("PageTemplate(Clone)/Characters/CharacterStandeeTemplate(Clone)/Accessor/LevelLabel: Lv.1", screen);
+        }
+
+        [Fact]
+        public void OfflineVisitOfAPlazaFriendShowsTheOfflineUsersTeam() // J44, offline
+        {
+            var screen = StartTests.Play("MainScene", "click PlazaButton\nwait 2\nclick FriendTemplate(Clone)\nwait 2\nclick CharacterDetailDialog/VisitButton\nwait 3\n");
+
+            Assert.Contains("Visit/Visit/Accessor/ProfileCard/UserNameLabel: Offline", screen);
+            Assert.Contains("PageTemplate(Clone)/Characters/CharacterStandeeTemplate(Clone)/Accessor/NameLabel: Pyra", screen);
+        }
+
+        [Fact]
+        public void PlazaGiftFromAFriendIsTakenThenNoGiftIsLeft() // J45
+        {
+            TwoGuests(uc =>
+            {
+                uc.Friends[1] = new UserFriend();
+                uc.GainPost(new UserPost(1, PostSendReason.ByGood, default(DateTime), default(DateTime), Goods.Gold(100)));
+            }, _server);
+            // Made with the friend and the gift, the second comes again.
+            StartTests.Play("LoginScene", StartTests.ToMainScene);
+            var screen = StartTests.Play("LoginScene", Login + "click PlazaButton\nwait 2\nshow\nclick TakeAllPostButton\nwait 1\nshow\nclick DialogCloseButton\nwait 2\n");
+
+            Assert.Contains("Plaza/Plaza/Friends/FriendTemplate(Clone)/Name: Guest1", screen);
+            Assert.Contains("StatBar_Gold_Label: 1,100", screen);
+            Assert.Empty(G.Uc.Posts);
+            screen = StartTests.Play(null, "click TakeAllPostButton\nwait 1\n");
+            Assert.Contains("UiMessageBox/MessageLabel: 선물이 없습니다.", screen);
+        }
+
+        [Fact]
+        public void PostsTakenOneThenAllAddTheirGoods() // J46
+        {
+            _server.NewUserSetup += uc =>
+            {
+                uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.Gold(500)));
+                uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.Ruby(20)));
+                uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.Ruby(5)));
+            };
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click PostButton\nwait 2\nclick TakeButton\nwait 2\nshow\nclick TakeAllButton\nwait 2\n");
+
+            Assert.Contains("StatBar_Gold_Label: 1,500", screen);
+            Assert.Contains("PostInboxDialog/CaptionCountLabel: 2 / [ccaa88]100[-]", screen);
+            Assert.Contains("StatBar_Ruby_Label: 55", screen);
+            Assert.Contains("PostInboxDialog/CaptionCountLabel: 0 / [ccaa88]100[-]", screen);
+            Assert.Empty(G.Uc.Posts);
+        }
     }
 }

@@ -40,9 +40,14 @@ public static class Utility
         UIEventListener.Get(go).parameter = parameter;
     }
 
-    // The first object named so below go (breadth first), or null.
+    // The first object named so below go (breadth first), or the one at that path below go, or null.
     public static GameObject FindChild(GameObject go, string name)
     {
+        if (name.Contains("/"))
+        {
+            var found = go.transform.Find(name);
+            return found != null ? found.gameObject : null;
+        }
         var queue = new Queue<Transform>();
         queue.Enqueue(go.transform);
         while (queue.Count > 0)
