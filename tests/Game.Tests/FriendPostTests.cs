@@ -115,6 +115,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PlazaGiftSettingKeepsTheGiftsChosenButNotFewerThanTwo() // J45
+        {
+            const string Slot = "click GiftSettingDialog/Slots/SlotTemplate(Clone)#";
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click PlazaButton\nwait 2\nclick GiftSettingButton\nwait 1\n"
+                + Slot + "1\n" + Slot + "2\n" + Slot + "3\nshow\nclick Button1\nclick ConfirmButton\nwait 2\n");
+
+            Assert.Contains("UiMessageBox/MessageLabel: 받고 싶은 선물을\n1개 이하로 설정할 수 없습니다.", screen);
+            Assert.Equal(12, G.Uc.User.DesiredFriendRewardSetting);
+        }
+
+        [Fact]
+        public void OfflineFacebookSignInFailsAndTheListStaysEmpty() // J43, Facebook
+        {
+            var screen = StartTests.Play("MainScene", "click CommunityButton\nwait 1\nclick FriendButton\nwait 2\nclick FacebookInviteTabButton\nwait 1\nclick FacebookLoginButton\nwait 3\n"
+                + "show\nclick FacebookListTabButton\nwait 2\n");
+
+            Assert.Contains("FacebookInvite/FacebookLoginButton [button]", screen);
+            Assert.False(G.SocialPlatformManager.IsAuthenticated(AuthType.AUTH_FACEBOOK__LEGACY));
+            Assert.Contains("FacebookList/CountLabel: 페북 친구 0명", screen);
+        }
+
+        [Fact]
         public void PostsTakenOneThenAllAddTheirGoods() // J46
         {
             _server.NewUserSetup += uc =>
