@@ -153,5 +153,15 @@ namespace Game.Tests
             Assert.Contains("PostInboxDialog/CaptionCountLabel: 0 / [ccaa88]100[-]", screen);
             Assert.Empty(G.Uc.Posts);
         }
+
+        [Fact]
+        public void PostThatWouldOverfillStaminaIsRefusedAndKept() // J46, the server's refusal
+        {
+            _server.NewUserSetup += uc => uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.Stamina(GameRule.Data.StaminaMax)));
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click PostButton\nwait 2\nclick TakeButton\nwait 2\n");
+
+            Assert.Contains("UiMessageBox/MessageLabel: Other\nGainFailedMaxStamina", screen);
+            Assert.Single(G.Uc.Posts);
+        }
     }
 }
