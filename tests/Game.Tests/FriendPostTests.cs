@@ -80,10 +80,14 @@ namespace Game.Tests
         public void SecondGuestVisitsTheFirstFoundOnTheFriendPage() // J44
         {
             TwoGuests(null, _server);
-            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + FriendPage + "click RequestPane/Slots/SlotTemplate(Clone)/VisitButton\nwait 3\n");
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + FriendPage + "click RequestPane/Slots/SlotTemplate(Clone)/VisitButton\nwait 3\n"
+                + "show\nclick GroupRequestButton\nclick Button1\nwait 1\nshow\nclick Button1\nwait 1\n");
 
             Assert.Contains("Visit/Visit/Accessor/ProfileCard/UserNameLabel: Guest1", screen);
             Assert.Contains("PageTemplate(Clone)/Characters/CharacterStandeeTemplate(Clone)/Accessor/LevelLabel: Lv.1", screen);
+            // The visit's own request button asks the first.
+            Assert.Contains("UiMessageBox/MessageLabel: 절친 신청을 했습니다.", screen);
+            Assert.DoesNotContain("Visit/Visit/Accessor/GroupFriendRequestButton", screen.Substring(screen.LastIndexOf("scene MainScene")));
         }
 
         [Fact]
