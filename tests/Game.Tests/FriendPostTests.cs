@@ -159,6 +159,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OfflinePostTakenGoesToTheLocalUser() // J46, offline
+        {
+            var screen = StartTests.Play("MainScene", "click PostButton\nwait 2\nclick TakeButton #2\nwait 2\n");
+
+            Assert.Contains("PostInboxDialog/CaptionCountLabel: 3 / [ccaa88]100[-]", screen);
+            Assert.Equal(1000 + 12345, G.Uc.User.Gold);
+        }
+
+        [Fact]
         public void PostThatWouldOverfillStaminaIsRefusedAndKept() // J46, the server's refusal
         {
             _server.NewUserSetup += uc => uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.Stamina(GameRule.Data.StaminaMax)));
