@@ -1,0 +1,180 @@
+using System;
+using System.Linq;
+using GameCommon.Data;
+using GameCommon.Model;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Friends (J43), a visit (J44), the plaza's gifts (J45) and posts (J46) as a user runs them: the Player's frame loop and
+    // clicks, against the game-server stand-in, where a second guest on the same server finds the first.
+    public class FriendPostTests : IDisposable
+    {
+        const string FriendPage = "click CommunityButton\nwait 1\nclick FriendButton\nwait 2\nclick GroupFriendMateTabButton\nwait 2\n";
+        static readonly string[] TokenKeys = { "AuthToken", "GuestAuthToken:Localhost" };
+        static readonly string Login = StartTests.ToMainScene.Substring(0, StartTests.ToMainScene.IndexOf("click RightButton"));
+
+        readonly GameServer.Server _server;
+
+        // A new server; its users have passed the stage that opens the Community and Plaza buttons.
+        public FriendPostTests()
+        {
+            _server = StartTests.StartServer();
+            _server.NewUserSetup = uc => uc.User.MaxStage = GameRule.Data.CommunityButtonRequiredStageId;
+        }
+
+        public void Dispose()
+        {
+            StartTests.FreshStart();
+            _server.Stop();
+        }
+
+        // The first guest made; then a second guest on this device (the first one's tokens kept and returned), to MainScene.
+        static string[] TwoGuests(Action<TrackableUserContext> secondSetup, GameServer.Server server)
+        {
+            StartTests.Play("LoginScene", StartTests.ToMainScene);
+            var first = TokenKeys.Select(k => PlayerPrefs.GetString(k)).ToArray();
+            Array.ForEach(TokenKeys, k => PlayerPrefs.DeleteKey(k));
+            if (secondSetup != null)
+                server.NewUserSetup += secondSetup;
+            return first;
+        }
+
+        // The user types in the Friend page's search box.
+        static void Type(string text)
+        {
+            UnityEngine.Object.FindObjectOfType<MainScene_Friend_GroupFriendMate_Request>().SearchInput.value = text;
+        }
+
+        [Fact]
+        public void SecondGuestFindsAndAsksTheFirstWhoAcceptsThenDeletes() // J43
+        {
+            var first = TwoGuests(null, _server);
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + FriendPage);
+            Assert.Contains("RequestPane/Slots/SlotTemplate(Clone)/NameLabel: Guest1", screen);
+            // An empty search asks nothing; a name nobody has finds no one; the first's name finds the first.
+            Type("");
+            Assert.Contains("RequestPane/Slots/SlotTemplate(Clone)/NameLabel: Guest1", StartTests.Play(null, "click SearchButton\nwait 1\n"));
+            Type("Nobody");
+            Assert.DoesNotContain("RequestPane/Slots/SlotTemplate(Clone)", StartTests.Play(null, "click SearchButton\nwait 1\n"));
+            Assert.True(UnityEngine.Object.FindObjectOfType<MainScene_Friend_GroupFriendMate_Request>().SearchNoResult.gameObject.activeSelf);
+            Type("Guest1");
+            screen = StartTests.Play(null, "click SearchButton\nwait 1\nclick RequestButton\nclick Button1\nwait 1\n");
+            Assert.Contains("UiMessageBox/MessageLabel: 절친 신청을 했습니다.", screen);
+            var second = G.Uid;
+
+            // The first accepts on the Friend page, then deletes the friend from the Plaza.
+            for (int i = 0; i < TokenKeys.Length; ++i)
+                PlayerPrefs.SetString(TokenKeys[i], first[i]);
+            screen = StartTests.Play("LoginScene", Login + FriendPage + "show\nclick ConfirmOkButton\nwait 1\n");
+            Assert.Contains("ConfirmPane/Slots/SlotTemplate(Clone)/NameLabel: Guest2", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 절친 신청을 수락했습니다.", screen);
+            Assert.True(G.Uc.Friends.ContainsKey(second));
+            screen = StartTests.Play(null, "click Button1\nclick TopBar/BackButton\nwait 1\nclick PlazaButton\nwait 2\nclick FriendTemplate(Clone)\nwait 1\nclick GroupRemove\nclick Button1\nwait 2\n");
+            Assert.Contains("UiMessageBox/MessageLabel: 절친을 삭제했습니다.", screen);
+            Assert.Empty(G.Uc.Friends);
+        }
+
+        [Fact]
+        public void SecondGuestVisitsTheFirstFoundOnTheFriendPage() // J44
+        {
+            TwoGuests(null, _server);
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + FriendPage + "click RequestPane/Slots/SlotTemplate(Clone)/VisitButton\nwait 3\n"
+                + "show\nclick GroupRequestButton\nclick Button1\nwait 1\nshow\nclick Button1\nwait 1\n");
+
+            Assert.Contains("Visit/Visit/Accessor/ProfileCard/UserNameLabel: Guest1", screen);
+            Assert.Contains("PageTemplate(Clone)/Characters/CharacterStandeeTemplate(Clone)/Accessor/LevelLabel: Lv.1", screen);
+            // The visit's own request button asks the first.
+            Assert.Contains("UiMessageBox/MessageLabel: 절친 신청을 했습니다.", screen);
+            Assert.DoesNotContain("Visit/Visit/Accessor/GroupFriendRequestButton", screen.Substring(screen.LastIndexOf("scene MainScene")));
+        }
+
+        [Fact]
+        public void OfflineVisitOfAPlazaFriendShowsTheOfflineUsersTeam() // J44, offline
+        {
+            var screen = StartTests.Play("MainScene", "click PlazaButton\nwait 2\nclick FriendTemplate(Clone)\nwait 2\nclick CharacterDetailDialog/VisitButton\nwait 3\n");
+
+            Assert.Contains("Visit/Visit/Accessor/ProfileCard/UserNameLabel: Offline", screen);
+            Assert.Contains("PageTemplate(Clone)/Characters/CharacterStandeeTemplate(Clone)/Accessor/NameLabel: Pyra", screen);
+        }
+
+        [Fact]
+        public void PlazaGiftFromAFriendIsTakenThenNoGiftIsLeft() // J45
+        {
+            TwoGuests(uc =>
+            {
+                uc.Friends[1] = new UserFriend();
+                uc.GainPost(new UserPost(1, PostSendReason.ByGood, default(DateTime), default(DateTime), Goods.Gold(100)));
+            }, _server);
+            // Made with the friend and the gift, the second comes again.
+            StartTests.Play("LoginScene", StartTests.ToMainScene);
+            var screen = StartTests.Play("LoginScene", Login + "click PlazaButton\nwait 2\nshow\nclick TakeAllPostButton\nwait 1\nshow\nclick DialogCloseButton\nwait 2\n");
+
+            Assert.Contains("Plaza/Plaza/Friends/FriendTemplate(Clone)/Name: Guest1", screen);
+            Assert.Contains("StatBar_Gold_Label: 1,100", screen);
+            Assert.Empty(G.Uc.Posts);
+            screen = StartTests.Play(null, "click TakeAllPostButton\nwait 1\n");
+            Assert.Contains("UiMessageBox/MessageLabel: 선물이 없습니다.", screen);
+        }
+
+        [Fact]
+        public void PlazaGiftSettingKeepsTheGiftsChosenButNotFewerThanTwo() // J45
+        {
+            const string Slot = "click GiftSettingDialog/Slots/SlotTemplate(Clone)#";
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click PlazaButton\nwait 2\nclick GiftSettingButton\nwait 1\n"
+                + Slot + "1\n" + Slot + "2\n" + Slot + "3\nshow\nclick Button1\nclick ConfirmButton\nwait 2\n");
+
+            Assert.Contains("UiMessageBox/MessageLabel: 받고 싶은 선물을\n1개 이하로 설정할 수 없습니다.", screen);
+            Assert.Equal(12, G.Uc.User.DesiredFriendRewardSetting);
+        }
+
+        [Fact]
+        public void OfflineFacebookSignInFailsAndTheListStaysEmpty() // J43, Facebook
+        {
+            var screen = StartTests.Play("MainScene", "click CommunityButton\nwait 1\nclick FriendButton\nwait 2\nclick FacebookInviteTabButton\nwait 1\nclick FacebookLoginButton\nwait 3\n"
+                + "show\nclick FacebookListTabButton\nwait 2\n");
+
+            Assert.Contains("FacebookInvite/FacebookLoginButton [button]", screen);
+            Assert.False(G.SocialPlatformManager.IsAuthenticated(AuthType.AUTH_FACEBOOK__LEGACY));
+            Assert.Contains("FacebookList/CountLabel: 페북 친구 0명", screen);
+        }
+
+        [Fact]
+        public void PostsTakenOneThenAllAddTheirGoods() // J46
+        {
+            _server.NewUserSetup += uc =>
+            {
+                uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.Gold(500)));
+                uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.Ruby(20)));
+                uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.Ruby(5)));
+            };
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click PostButton\nwait 2\nclick TakeButton\nwait 2\nshow\nclick TakeAllButton\nwait 2\n");
+
+            Assert.Contains("StatBar_Gold_Label: 1,500", screen);
+            Assert.Contains("PostInboxDialog/CaptionCountLabel: 2 / [ccaa88]100[-]", screen);
+            Assert.Contains("StatBar_Ruby_Label: 55", screen);
+            Assert.Contains("PostInboxDialog/CaptionCountLabel: 0 / [ccaa88]100[-]", screen);
+            Assert.Empty(G.Uc.Posts);
+        }
+
+        [Fact]
+        public void OfflinePostTakenGoesToTheLocalUser() // J46, offline
+        {
+            var screen = StartTests.Play("MainScene", "click PostButton\nwait 2\nclick TakeButton #2\nwait 2\n");
+
+            Assert.Contains("PostInboxDialog/CaptionCountLabel: 3 / [ccaa88]100[-]", screen);
+            Assert.Equal(1000 + 12345, G.Uc.User.Gold);
+        }
+
+        [Fact]
+        public void PostThatWouldOverfillStaminaIsRefusedAndKept() // J46, the server's refusal
+        {
+            _server.NewUserSetup += uc => uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.Stamina(GameRule.Data.StaminaMax)));
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click PostButton\nwait 2\nclick TakeButton\nwait 2\n");
+
+            Assert.Contains("UiMessageBox/MessageLabel: Other\nGainFailedMaxStamina", screen);
+            Assert.Single(G.Uc.Posts);
+        }
+    }
+}
