@@ -1,0 +1,52 @@
+// Stand-in for the game server's content answers (TankPage): a tank bought (free from its Tank row's user level, else
+// for its medal price) and a tank raised (for its row's raise price in medals), each changing the user.
+using Core.Message;
+using GameCommon.Data;
+using GameCommon.Message;
+using GameCommon.Model;
+
+namespace GameServer
+{
+    internal sealed partial class Logic
+    {
+        private Answer HandleContent(Connection connection, MessageBase request)
+        {
+            var buyTank = request as PqBuyTank;
+            if (buyTank != null)
+                return BuyTank(connection.Account.User, Tank.Table.TryGet(buyTank.TankId));
+            var raiseTank = request as PqRaiseTank;
+            if (raiseTank != null)
+                return RaiseTank(connection.Account.User, Tank.Table.TryGet(raiseTank.TankId));
+            return null;
+        }
+
+        private Answer BuyTank(TrackableUserContext uc, Tank tank)
+        {
+            if (tank == null || uc.Tanks.ContainsKey(tank.Id))
+                return new Answer((int)ResultCode.ParameterFail);
+            var price = uc.User.Level >= tank.FreeRequiredUserLevel ? 0 : tank.Price;
+            if (uc.User.Medal < price)
+                return new Answer((int)ResultCode.NotEnoughMedal);
+            return Change(uc, u =>
+            {
+                u.User.Medal -= price;
+                u.Tanks.Add(tank.Id, new UserTank(0, 0));
+            });
+        }
+
+        private Answer RaiseTank(TrackableUserContext uc, Tank tank)
+        {
+            UserTank userTank;
+            if (tank == null || !uc.Tanks.TryGetValue(tank.Id, out userTank) || userTank.Level >= tank.RaisePrice.Length)
+                return new Answer((int)ResultCode.ParameterFail);
+            var price = tank.RaisePrice[userTank.Level];
+            if (uc.User.Medal < price || uc.User.Level < tank.RaiseRequiredUserLevel[userTank.Level])
+                return new Answer((int)(uc.User.Medal < price ? ResultCode.NotEnoughMedal : ResultCode.ParameterFail));
+            return Change(uc, u =>
+            {
+                u.User.Medal -= price;
+                u.Tanks[tank.Id] = userTank.AddLevel(1);
+            });
+        }
+    }
+}

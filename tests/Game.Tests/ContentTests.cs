@@ -1,0 +1,55 @@
+using System;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The contents as a user runs them, by clicks from MainScene (offline) or after a guest login to the game-server
+    // stand-in: tanks (J42), the hall of fame (J41), event dungeons (J35), horde (J37), endless league (J38), friend raid (J39).
+    public class ContentTests : IDisposable
+    {
+        const string Tanks = "click TankButton\nwait 2\n";
+        const string BuyBulwark = "click TabButtonTemplate(Clone)#2\nwait 1\nclick InfoPanel_Button\nwait 1\nclick ButtonConfirm\nwait 2\n";
+
+        readonly GameServer.Server _server = StartTests.StartServer();
+
+        public void Dispose()
+        {
+            StartTests.FreshStart();
+            _server.Stop();
+        }
+
+        [Fact]
+        public void OfflineTankIsFreeFromItsLevelAndItsRaiseWantsMedals() // J42
+        {
+            var screen = StartTests.Play("MainScene", Tanks + BuyBulwark + "click InfoPanel_Button\nwait 1\n");
+
+            Assert.True(G.Uc.Tanks.ContainsKey(180002));
+            Assert.Contains("TankPage/Accessor/InfoPanel_Button_ButtonLabel: 강화", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 메달이 부족합니다.", screen);
+        }
+
+        [Fact]
+        public void TankBoughtAndRaisedForMedalsOrRefused() // J42
+        {
+            _server.NewUserSetup = uc => uc.User.Medal = 3600;
+            _server.NewUserSetup += uc => uc.User.MaxStage = 200701;
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Tanks + "click TabButtonTemplate(Clone)#3\nwait 1\n"
+                + "click InfoPanel_Button\nwait 1\nshow\nclick Button2\n" + BuyBulwark + "show\nclick Button1\n"
+                + "click TabButtonTemplate(Clone)#1\nwait 1\nclick InfoPanel_Button\nwait 1\nclick ButtonConfirm\nwait 2\n");
+
+            Assert.Contains("UiMessageBox/MessageLabel: 메달이 부족합니다.", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: Bulwark 구매에 성공하였습니다.", screen);
+            Assert.Contains("TankRaiseResultDialog/Accessor/CaptionLabel: 강화 성공", screen);
+            Assert.Equal(100, G.Uc.User.Medal);
+            Assert.Equal(1, G.Uc.Tanks[180001].Level);
+        }
+
+        [Fact]
+        public void HallOfFameOpensWithItsTabs() // J41
+        {
+            var screen = StartTests.Play("MainScene", "click HallOfFameButton\nwait 2\nclick GuildTabButton\nwait 1\nclick HordeDailyTabButton\nwait 1\nclick HordeWeeklyTabButton\nwait 1\n");
+
+            Assert.Contains("HallOfFameDialog/HallOfFameTabController/HordeWeeklyTabButton/Label: HordeWeekly", screen);
+        }
+    }
+}
