@@ -51,5 +51,21 @@ namespace Game.Tests
 
             Assert.Contains("HallOfFameDialog/HallOfFameTabController/HordeWeeklyTabButton/Label: HordeWeekly", screen);
         }
+
+        [Fact]
+        public void HordePageShowsItsStagesAndRankingTabs() // J37
+        {
+            _server.NewUserSetup = uc => uc.User.MaxStage = 200701;
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(2) + "click WeeklyTabButton\nwait 1\nclick AllTabButton\nwait 1\n");
+
+            Assert.Contains("StagesRoot/StageButtonTemplate(Clone)/StageName: Horde 1 도전", screen);
+            Assert.Contains("Adventure_Horde/MyRankLabel: [3C3A39]내 주간 순위:[-] -", screen);
+            Assert.Contains("Adventure_Horde/PlayCountLabel: 5", screen);
+        }
+
+        static string Challenge(int entry)
+        {
+            return "click ChallengingRegionButton\nwait 2\nclick Buttons/ButtonTemplate(Clone)#" + entry + "\nwait 3\n";
+        }
     }
 }
