@@ -1,5 +1,6 @@
 // Stand-in for the game server's content answers (TankPage): a tank bought (free from its Tank row's user level, else
-// for its medal price) and a tank raised (for its row's raise price in medals), each changing the user.
+// for its medal price) and a tank raised (for its row's raise price in medals), each changing the user; the endless
+// league's group and last week put the user in the first league (Newbie), as a new player who has run no week yet.
 using Core.Message;
 using GameCommon.Data;
 using GameCommon.Message;
@@ -17,6 +18,10 @@ namespace GameServer
             var raiseTank = request as PqRaiseTank;
             if (raiseTank != null)
                 return RaiseTank(connection.Account.User, Tank.Table.TryGet(raiseTank.TankId));
+            if (request is PqGetEndlessGroupInfo)
+                return new Answer(Ok, new PrGetEndlessGroupInfo { LeagueId = (int)EndlessLeagueType.Newbie });
+            if (request is PqGetLastWeekEndlessInfo)
+                return new Answer(Ok, new PrGetLastWeekEndlessInfo { CurrentWeekLeague = EndlessLeagueType.Newbie });
             return null;
         }
 

@@ -63,6 +63,19 @@ namespace Game.Tests
             Assert.Contains("Adventure_Horde/PlayCountLabel: 5", screen);
         }
 
+        [Fact]
+        public void EndlessLeagueShowsItsPlacementAndDivision() // J38
+        {
+            _server.NewUserSetup = uc => uc.User.MaxStage = 200708;
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(3) + "show\nclick DialogCloseButton\nwait 1\nclick LeagueCondition\nwait 1\n");
+
+            Assert.Contains("LeaguePlacementDialog/A/LeaguePlacementLabel: Newbie에 배치되었습니다", screen);
+            Assert.Contains("IndividualDivision/EndlessLeagueConditionDialog/DialogCloseButton", screen);
+            Assert.Contains("IndividualDivision/MyRecord_Record: 0m", screen);
+            // The guild division wants a guild.
+            Assert.Contains("GroupUnlockToolTip/Label: 길드에 소속되어 있어야 참여 가능합니다.", screen);
+        }
+
         static string Challenge(int entry)
         {
             return "click ChallengingRegionButton\nwait 2\nclick Buttons/ButtonTemplate(Clone)#" + entry + "\nwait 3\n";
