@@ -76,6 +76,20 @@ namespace Game.Tests
             Assert.Contains("GroupUnlockToolTip/Label: 길드에 소속되어 있어야 참여 가능합니다.", screen);
         }
 
+        [Fact]
+        public void FriendRaidEntranceShowsTheRaidItsRewardsAndRefusesWithoutRaidStamina() // J39
+        {
+            var screen = StartTests.Play("MainScene", Challenge(1) + "click EnterButton\nwait 3\nclick ClearReward\nwait 1\n");
+
+            Assert.Contains("FriendRaid_Entrance/FriendRaidInfo/HpBar_Label: 2000/5000(40%)", screen);
+            Assert.Contains("FriendRaid_Entrance/Slots/SlotTemplate(Clone)/NameLabel: UserA", screen);
+            Assert.Contains("FriendRaidRewardDialog/Accessor/ParticipantReward/ValueLabel: 500", screen);
+            // A user whose raid stamina is spent.
+            G.Uc.User.RaidStamina = 0;
+            screen = StartTests.Play(null, "click DialogCloseButton\nwait 1\nclick EnterButton\nwait 1\n");
+            Assert.Contains("UiMessageBox/MessageLabel: 레이드 행동력이 부족합니다.", screen);
+        }
+
         static string Challenge(int entry)
         {
             return "click ChallengingRegionButton\nwait 2\nclick Buttons/ButtonTemplate(Clone)#" + entry + "\nwait 3\n";

@@ -422,7 +422,7 @@ public static class OfflineHelper
 
         var fuid = G.Uc.Friends.Min(x => x.Key);
 
-        G.FriendRaidInstances.Add(1, new FriendRaidData
+        G.FriendRaidInstances.Add(2, new FriendRaidData
         {
             FinderUid = G.Uid,
             FinisherUid = 0,
@@ -450,7 +450,7 @@ public static class OfflineHelper
                 }
         });
 
-        G.FriendRaidInstances.Add(2, new FriendRaidData
+        G.FriendRaidInstances.Add(1, new FriendRaidData
         {
             FinderUid = fuid,
             FinisherUid = 0,
