@@ -10,6 +10,8 @@ namespace Game.Tests
         const string Tanks = "click TankButton\nwait 2\n";
         const string BuyBulwark = "click TabButtonTemplate(Clone)#2\nwait 1\nclick InfoPanel_Button\nwait 1\nclick ButtonConfirm\nwait 2\n";
 
+        const string ToEventRegion = "click AdventureButton\nwait 2\nclick RegionButton#10\nwait 2\n";
+
         readonly GameServer.Server _server = StartTests.StartServer();
 
         public void Dispose()
@@ -79,6 +81,7 @@ namespace Game.Tests
         [Fact]
         public void FriendRaidEntranceShowsTheRaidItsRewardsAndRefusesWithoutRaidStamina() // J39
         {
+            G.Uid = 0; // a new program's offline player, not an earlier test's login
             var screen = StartTests.Play("MainScene", Challenge(1) + "click EnterButton\nwait 3\nclick ClearReward\nwait 1\n");
 
             Assert.Contains("FriendRaid_Entrance/FriendRaidInfo/HpBar_Label: 2000/5000(40%)", screen);
@@ -88,6 +91,20 @@ namespace Game.Tests
             G.Uc.User.RaidStamina = 0;
             screen = StartTests.Play(null, "click DialogCloseButton\nwait 1\nclick EnterButton\nwait 1\n");
             Assert.Contains("UiMessageBox/MessageLabel: 레이드 행동력이 부족합니다.", screen);
+        }
+
+        // Offline no festival opens an event region (the festivals come from the server); with the server Festival.json's does.
+        [Fact]
+        public void EventRegionShowsItsStagesRankingsAndRewards() // J35
+        {
+            GameCommon.Data.FestivalManager.Instance.SetData(new GameCommon.Data.Festival[0]); // a new program's, before any server's
+            Assert.Contains("UiMessageBox/MessageLabel: 열려 있는 강림 던전이 없습니다.", StartTests.Play("MainScene", ToEventRegion));
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + ToEventRegion + "show\nclick RewardInfoButton\nwait 1\n");
+
+            Assert.Contains("EventRegionDialog/Menus/SelectRegionButton(Clone)/NameLabel: Flame Rosa 강림!", screen);
+            Assert.Contains("EventRegionDialog/RegionScrollView/Slots/SlotTemplate(Clone)/NameLabel: Rosa Descent 1", screen);
+            Assert.Contains("EventRegionDialog/MyRankLabel: -", screen);
+            Assert.Contains("EventRewardInfoDialog/Rewards/RewardSlotTemplate(Clone)/Title: 2-10위", screen);
         }
 
         static string Challenge(int entry)
