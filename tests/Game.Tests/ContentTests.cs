@@ -55,14 +55,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HordePageShowsItsStagesAndRankingTabs() // J37
+        public void HordePageShowsItsStagesAndRankingsAndRefusesWhenNoPlayIsLeft() // J37
         {
             _server.NewUserSetup = uc => uc.User.MaxStage = 200701;
-            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(2) + "click WeeklyTabButton\nwait 1\nclick AllTabButton\nwait 1\n");
+            _server.NewUserSetup += uc => uc.RegionPlayCounts.Add(208000, 5);
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(2) + "click WeeklyTabButton\nwait 1\nclick AllTabButton\nwait 1\nclick StartButton\nwait 1\n");
 
             Assert.Contains("StagesRoot/StageButtonTemplate(Clone)/StageName: Horde 1 도전", screen);
             Assert.Contains("Adventure_Horde/MyRankLabel: [3C3A39]내 주간 순위:[-] -", screen);
-            Assert.Contains("Adventure_Horde/PlayCountLabel: 5", screen);
+            Assert.Contains("Adventure_Horde/PlayCountLabel: 0", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 남은 도전 횟수가 없습니다.\n도전 횟수는 매일 밤 12시에 초기화됩니다.", screen);
         }
 
         [Fact]
