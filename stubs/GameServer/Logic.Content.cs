@@ -1,6 +1,9 @@
 // Stand-in for the game server's content answers (TankPage): a tank bought (free from its Tank row's user level, else
 // for its medal price) and a tank raised (for its row's raise price in medals), each changing the user; the endless
-// league's group and last week put the user in the first league (Newbie), as a new player who has run no week yet.
+// league's group and last week put the user in the first league (Newbie), as a new player who has run no week yet; the
+// horde halls of fame list their days and weeks (GameRule's counts), with no ranker as nobody has played.
+using System.Collections.Generic;
+using System.Linq;
 using Core.Message;
 using GameCommon.Data;
 using GameCommon.Message;
@@ -22,7 +25,16 @@ namespace GameServer
                 return new Answer(Ok, new PrGetEndlessGroupInfo { LeagueId = (int)EndlessLeagueType.Newbie });
             if (request is PqGetLastWeekEndlessInfo)
                 return new Answer(Ok, new PrGetLastWeekEndlessInfo { CurrentWeekLeague = EndlessLeagueType.Newbie });
+            if (request is PqHordeDailyHallOfFame)
+                return new Answer(Ok, new PrHordeDailyHallOfFame { DailyList = NoRankers(GameRule.Data.HordeDailyHallOfFameDays) });
+            if (request is PqHordeWeeklyHallOfFame)
+                return new Answer(Ok, new PrHordeWeeklyHallOfFame { WeeklyList = NoRankers(GameRule.Data.HordeWeeklyHallOfFameWeeks) });
             return null;
+        }
+
+        private static List<HallOfFameList> NoRankers(int count)
+        {
+            return Enumerable.Range(0, count).Select(_ => new HallOfFameList { Rankers = new Dictionary<int, HallOfFameData>() }).ToList();
         }
 
         private Answer BuyTank(TrackableUserContext uc, Tank tank)

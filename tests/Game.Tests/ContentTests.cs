@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -47,11 +48,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HallOfFameOpensWithItsTabs() // J41
+        public void HallOfFameShowsTheHordeDaysAndWeeks() // J41
         {
-            var screen = StartTests.Play("MainScene", "click HallOfFameButton\nwait 2\nclick GuildTabButton\nwait 1\nclick HordeDailyTabButton\nwait 1\nclick HordeWeeklyTabButton\nwait 1\n");
+            _server.NewUserSetup = uc => uc.User.MaxStage = 200701;
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click HallOfFameButton\nwait 2\nclick EventTabButton\nwait 1\nclick GuildTabButton\nwait 1\nclick HordeDailyTabButton\nwait 1\n"
+                + "show\nclick HordeWeeklyTabButton\nwait 1\n");
 
-            Assert.Contains("HallOfFameDialog/HallOfFameTabController/HordeWeeklyTabButton/Label: HordeWeekly", screen);
+            // The horde tabs come first; the daily one has a category for each of GameRule's 7 days, the weekly one for 4 weeks.
+            Assert.Equal(7, screen.Split('\n').Count(l => l.Contains("HordeDaily/Slots/CategoryTemplate(Clone)/Title: ") && l.EndsWith(" 속성")));
+            Assert.Contains("HallOfFameTabController/HordeWeekly/Slots/CategoryTemplate(Clone)/Title: 지난 주", screen);
+            Assert.Contains("HallOfFameTabController/HordeWeekly/Slots/CategoryTemplate(Clone)/Title: 4주 전", screen);
         }
 
         [Fact]
