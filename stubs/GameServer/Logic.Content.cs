@@ -1,7 +1,8 @@
-// Stand-in for the game server's content answers (TankPage): a tank bought (free from its Tank row's user level, else
-// for its medal price) and a tank raised (for its row's raise price in medals), each changing the user; the endless
-// league's group and last week put the user in the first league (Newbie), as a new player who has run no week yet; the
-// horde halls of fame list their days and weeks (GameRule's counts), with no ranker as nobody has played.
+// Stand-in for the game server's answers to the contents (TankPage, the endless league, HallOfFameDialog): a tank
+// bought (free from its Tank row's user level, else for its medal price) and a tank raised (for its row's raise price
+// in medals), each changing the user; the endless league's group and last week put the user in the first league
+// (Newbie), as a new player who has run no week yet; the horde halls of fame list their days and weeks (GameRule's
+// counts), with no ranker as nobody has played.
 using System.Collections.Generic;
 using System.Linq;
 using Core.Message;
@@ -54,11 +55,12 @@ namespace GameServer
         private Answer RaiseTank(TrackableUserContext uc, Tank tank)
         {
             UserTank userTank;
-            if (tank == null || !uc.Tanks.TryGetValue(tank.Id, out userTank) || userTank.Level >= tank.RaisePrice.Length)
+            if (tank == null || !uc.Tanks.TryGetValue(tank.Id, out userTank) || userTank.Level >= tank.RaisePrice.Length
+                || uc.User.Level < tank.RaiseRequiredUserLevel[userTank.Level])
                 return new Answer((int)ResultCode.ParameterFail);
             var price = tank.RaisePrice[userTank.Level];
-            if (uc.User.Medal < price || uc.User.Level < tank.RaiseRequiredUserLevel[userTank.Level])
-                return new Answer((int)(uc.User.Medal < price ? ResultCode.NotEnoughMedal : ResultCode.ParameterFail));
+            if (uc.User.Medal < price)
+                return new Answer((int)ResultCode.NotEnoughMedal);
             return Change(uc, u =>
             {
                 u.User.Medal -= price;
