@@ -138,7 +138,11 @@ namespace GameServer
             if (dynData != null && dynData.DataId == DynDataId.Festival)
                 return new Answer(Ok, new PrGetDynData { DataId = DynDataId.Festival, Hash = Djb2Hash.GetPositiveHash(GameData.Festivals), Data = GameData.Festivals });
             var friend = HandleFriend(connection, request);
-            if (friend != null) return friend;
+            if (friend != null)
+                return friend;
+            var content = HandleContent(connection, request);
+            if (content != null)
+                return content;
             var taken = TakeOrUse(connection.Account, request);
             if (taken != null)
                 return taken;

@@ -22,6 +22,8 @@ namespace Game.Tests
                 G.Comm = null;
             }
             G.Uc = null;
+            G.Uid = 0;
+            GameCommon.Data.FestivalManager.Instance.SetData(new GameCommon.Data.Festival[0]);
             // The statics of a new program: the Character page opens on its first tab, no item is marked new.
             typeof(MainScene_Character).GetField("_lastTabIndex", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
             typeof(G).GetField("_itemUpdateTimeMap", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
