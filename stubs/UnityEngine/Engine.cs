@@ -743,8 +743,8 @@ namespace UnityEngine
             {
                 return null;
             }
-            // An object is one of a kind of the game's (a tab page, a dialog): asked for another of that kind, it has none.
-            if (type.BaseType.Assembly.GetName().Name == "Assembly-CSharp" && go.components.Any(o => o.GetType().BaseType == type.BaseType))
+            // An object is one of a kind of the game's (a tab page, a dialog, an item drop): asked for another of that kind, it has none.
+            if (go.components.Any(o => GameBases(o.GetType()).Intersect(GameBases(type)).Any()))
             {
                 return null;
             }
@@ -760,6 +760,14 @@ namespace UnityEngine
                 AwakeAndEnable(b);
             }
             return c;
+        }
+
+        static IEnumerable<Type> GameBases(Type type)
+        {
+            for (var t = type.BaseType; t != null && t.Assembly.GetName().Name == "Assembly-CSharp"; t = t.BaseType)
+            {
+                yield return t;
+            }
         }
 
         internal static GameObject NewPlaceholder(string name, Type type, string content = null)

@@ -1,0 +1,73 @@
+// Stand-in for the game server's stage play (MainScene_Adventure_Team, GameScene, ResultScene): a stage's start spends
+// the stamina its Stage row requires (Stage.GetRequiredStamina, UserExtensions.SpendStamina; refused with NotEnoughStamina);
+// a win (finish or quick play) gives the stage's sure rewards (its Rewards of probability 1; the stand-in draws none), its
+// ClearRewards on the first clear, the grade of the play time (Stage.GetRequiredPlayTime; a quick play's the grade held),
+// and the cleared stage as MaxStage.
+using System.Collections.Generic;
+using System.Linq;
+using Core.Message;
+using GameCommon.Data;
+using GameCommon.Message;
+using GameCommon.Model;
+
+namespace GameServer
+{
+    internal sealed partial class Logic
+    {
+        private readonly Dictionary<Account, Stage> _playing = new Dictionary<Account, Stage>();
+
+        private Answer HandleAdventure(Connection connection, MessageBase request)
+        {
+            var start = request as PqStartGame;
+            var finish = request as PqFinishGame;
+            var quick = request as PqQuickPlayGame;
+            var account = connection.Account;
+            if (start != null || quick != null)
+            {
+                var stage = Stage.Table.TryGet(start != null ? start.StageId : quick.StageId);
+                var uc = account.User;
+                var stamina = stage.GetRequiredStamina(start != null ? start.CoplayQuickBonus : quick.CoplayQuickBonus, stage.IsDiscountable(uc));
+                if (uc.User.Stamina < stamina || (quick != null && uc.User.RemainingQuickPlayCount <= 0))
+                    return new Answer((int)(uc.User.Stamina < stamina ? ResultCode.NotEnoughStamina : ResultCode.ParameterFail));
+                _playing[account] = stage;
+                if (start != null)
+                    return Change(uc, u => u.SpendStamina(stamina), new PrStartGame { RewardMaxCount = stage.Rewards.Length });
+                var reply = new PrQuickPlayGame();
+                return Change(uc, u =>
+                {
+                    u.SpendStamina(stamina);
+                    u.User.RemainingQuickPlayCount -= 1;
+                    reply.ResultStat = Win(u, stage, u.GetStageGrade(stage.GradeId), out reply.Rewards, out _);
+                    reply.RewardMores = new List<Goods>();
+                }, reply);
+            }
+            if (finish != null)
+            {
+                Stage stage;
+                var reply = new PrFinishGame { RewardMores = new List<Goods>(), RegionMaxScoreRewards = new List<Goods>() };
+                if (!_playing.Remove(account, out stage) || finish.Result != GameResult.Victory)
+                    return new Answer(Ok, reply);
+                var grade = new[] { UserStageGrade.S, UserStageGrade.A, UserStageGrade.B }
+                    .FirstOrDefault(g => stage.GetRequiredPlayTime(g)?.TotalSeconds >= finish.PlayTime);
+                return Change(account.User, u => reply.ResultStat = Win(u, stage, grade == UserStageGrade.None ? UserStageGrade.D : grade, out reply.Rewards, out reply.RewardExtras), reply);
+            }
+            return null;
+        }
+
+        // The win's rewards and grade put in the user, as its result.
+        private static GameResultStat Win(TrackableUserContext uc, Stage stage, UserStageGrade grade, out List<Goods> rewards, out List<Goods> clearRewards)
+        {
+            rewards = stage.Rewards.Where(r => r.Probability >= 1f).Select(r => r.Goods).ToList();
+            clearRewards = uc.User.MaxStage < stage.Id ? (stage.ClearRewards ?? new Goods[0]).ToList() : new List<Goods>();
+            var stat = new GameResultStat { StageGrade = grade, NewStageGradeRecorded = grade > uc.GetStageGrade(stage.GradeId), UserOldLevel = uc.User.Level, UserOldExp = uc.User.Exp };
+            foreach (var goods in rewards.Concat(clearRewards))
+                uc.GainGoods(goods);
+            stat.Gold = rewards.Where(g => g.Type == GoodsType.Gold).Sum(g => g.Value);
+            if (stat.NewStageGradeRecorded)
+                uc.SetStageGrade(stage.GradeId, grade);
+            if (uc.User.MaxStage < stage.Id)
+                uc.User.MaxStage = stage.Id;
+            return stat;
+        }
+    }
+}
