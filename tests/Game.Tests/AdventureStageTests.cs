@@ -38,5 +38,65 @@ namespace Game.Tests
             Assert.Equal("Adventure_World", G.ActivePageNavigator.CurrentPageName);
             Assert.Contains("NormalRegionDialog/TitleLabel: Sky Fortress", screen);
         }
+    
+        // A new guest with Sky Fortress open (200608 cleared; or its first stage cleared with grade A) and a Legendary Flame
+        // Pyra leading team 1.
+        static string PlayOnServer(bool cleared, int stamina, string commands)
+        {
+            var server = StartTests.StartServer();
+            server.NewUserSetup = uc =>
+            {
+                uc.User.MaxStage = cleared ? 200701 : 200608;
+                uc.SetStageGrade(1, cleared ? UserStageGrade.A : UserStageGrade.None);
+                uc.User.Stamina = (short)stamina;
+                uc.User.RemainingQuickPlayCount = cleared ? 3 : 0;
+                uc.User.StaminaRefillTime = Core.Utility.Clock.ServiceNow;
+                uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
+            };
+            try
+            {
+                return StartTests.Play("LoginScene", StartTests.ToMainScene + ToTeam + commands);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ServerStartSpendsStaminaAndTheWinGivesTheStageRewards()
+        {
+            var screen = PlayOnServer(false, 30, StartAndWin + "wait 10\nclick RewardBoxTemplate(Clone)\nwait 2\nshow\nclick DoneButton\nwait 6\n");
+
+            Assert.Contains("GameSelectRewardDialog/RewardBoxes/RewardBoxTemplate(Clone)/ProductSlot/ProductSlot(Clone)/CountLabel: 1,080", screen);
+            Assert.Contains("TopBar/StatBar_Stamina_Label: 24/30", screen);
+            Assert.Equal(1000 + 1080 + 2160, G.Uc.User.Gold);
+            Assert.Equal(200701, G.Uc.User.MaxStage);
+            Assert.Equal("Adventure_World", G.ActivePageNavigator.CurrentPageName);
+            Assert.Contains("NormalRegionDialog/TitleLabel: Sky Fortress", screen);
+        }
+
+        [Fact]
+        public void StartWithoutEnoughStaminaIsRefused()
+        {
+            var screen = PlayOnServer(false, 2, "click StartButton\nwait 1\n");
+
+            Assert.Contains("PurchaseInductionDialog/DescriptionLabel1: 행동력이 부족해서 입장할 수 없습니다.", screen);
+            Assert.Equal("MainScene", Application.loadedLevelName);
+            Assert.Equal(2, G.Uc.User.Stamina);
+        }
+
+        [Fact]
+        public void QuickPlayOfAClearedStageShowsItsRewardsAndResult()
+        {
+            var screen = PlayOnServer(true, 30, "click QuickPlayButton\nwait 1\nshow\nclick ButtonQuickPlay\nwait 10\nclick RewardBoxTemplate(Clone)\nwait 2\nshow\n"
+                + "click DoneButton\nwait 5\nshow\nclick ReturnButtons_OkButton\nwait 5\n");
+
+            Assert.Contains("QuickPlayDialog/MessageLabel: 빠른 전투로 바로 클리어하시겠습니까?", screen);
+            Assert.Contains("GameSelectRewardDialog/RewardBoxes/RewardBoxTemplate(Clone)/ProductSlot/ProductSlot(Clone)/CountLabel: 1,080", screen);
+            Assert.Contains("UI Root/ResultScene/Accessor/Stage_NameLabel: Entrance", screen);
+            Assert.Equal((24, 1000 + 1080, 2), (G.Uc.User.Stamina, G.Uc.User.Gold, G.Uc.User.RemainingQuickPlayCount));
+            Assert.Equal("Adventure_World", G.ActivePageNavigator.CurrentPageName);
+        }
     }
 }
