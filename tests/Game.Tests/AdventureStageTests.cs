@@ -18,13 +18,16 @@ namespace Game.Tests
         public void OfflineStartLoadsTheStageWithTheChosenTeamAndTank()
         {
             var screen = StartTests.Play("MainScene", ToTeam + "click TeamRightArrow\nwait 1\nclick TankRightArrow\nwait 1\nshow\nclick StartButton\nwait 1\nclick Button1\nwait 3\n");
+            var (stage, tank, members) = (G.GameContext.StageId, G.GameContext.TankId, G.GameContext.Members.Take(4).Select(m => m.InventoryItemId).ToArray());
+            // The choices are kept for the offline user (PlayerPrefs): the next test's starts with the first team and tank again.
+            G.MainContext.TeamId = 1;
+            TankManager.SetTankId(GameCommon.Data.RegionType.Normal, G.Uc.User.MainTankId);
 
             Assert.Contains("Adventure_Team/StageCaption: 7-1 Entrance", screen);
             Assert.Contains("NormalView/TeamNameLabel: 기타 등등", screen);
             Assert.Equal("GameScene", Application.loadedLevelName);
-            Assert.Equal(200701, G.GameContext.StageId);
-            Assert.Equal(180003, G.GameContext.TankId);
-            Assert.Equal(new[] { 5, 6, 0, 0 }, G.GameContext.Members.Take(4).Select(m => m.InventoryItemId));
+            Assert.Equal((200701, 180003), (stage, tank));
+            Assert.Equal(new[] { 5, 6, 0, 0 }, members);
             Assert.Contains("WaveInfo/MonsterCountLabel: 1", screen);
         }
 
