@@ -41,7 +41,7 @@ namespace Game.Tests
             Assert.Equal("Adventure_World", G.ActivePageNavigator.CurrentPageName);
             Assert.Contains("NormalRegionDialog/TitleLabel: Sky Fortress", screen);
         }
-    
+
         // A new guest with Sky Fortress open (200608 cleared; or its first stage cleared with grade A) and a Legendary Flame
         // Pyra leading team 1.
         static string PlayOnServer(bool cleared, int stamina, string commands)
