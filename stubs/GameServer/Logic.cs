@@ -143,6 +143,9 @@ namespace GameServer
             var content = HandleContent(connection, request);
             if (content != null)
                 return content;
+            var adventure = HandleAdventure(connection, request);
+            if (adventure != null)
+                return adventure;
             var taken = TakeOrUse(connection.Account, request);
             if (taken != null)
                 return taken;

@@ -1,0 +1,105 @@
+using System.Linq;
+using GameCommon.Model;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // J31: the party page starts Sky Fortress' first stage (200701) with the team and tank chosen; J34: the won battle
+    // finishes back on MainScene; J32: a cleared stage's quick play.
+    public class AdventureStageTests
+    {
+        const string ToTeam = "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\nclick SlotTemplate(Clone)/StartButton\nwait 2\n";
+
+        // Started without a friend (asked: yes); the leader's skill kills the stage's slime at once.
+        const string StartAndWin = "click StartButton\nwait 1\nclick Button1\nwait 3\nclick UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\n";
+
+        [Fact]
+        public void OfflineStartLoadsTheStageWithTheChosenTeamAndTank()
+        {
+            var screen = StartTests.Play("MainScene", ToTeam + "click TeamRightArrow\nwait 1\nclick TankRightArrow\nwait 1\nshow\nclick StartButton\nwait 1\nclick Button1\nwait 3\n");
+            var (stage, tank, members) = (G.GameContext.StageId, G.GameContext.TankId, G.GameContext.Members.Take(4).Select(m => m.InventoryItemId).ToArray());
+            // The choices are kept for the offline user (PlayerPrefs): the next test's starts with the first team and tank again.
+            G.MainContext.TeamId = 1;
+            TankManager.SetTankId(GameCommon.Data.RegionType.Normal, G.Uc.User.MainTankId);
+
+            Assert.Contains("Adventure_Team/StageCaption: 7-1 Entrance", screen);
+            Assert.Contains("NormalView/TeamNameLabel: 기타 등등", screen);
+            Assert.Equal("GameScene", Application.loadedLevelName);
+            Assert.Equal((200701, 180003), (stage, tank));
+            Assert.Equal(new[] { 5, 6, 0, 0 }, members);
+            Assert.Contains("WaveInfo/MonsterCountLabel: 1", screen);
+        }
+
+        [Fact]
+        public void OfflineWonBattleReturnsToTheStageList()
+        {
+            var screen = StartTests.Play("MainScene", ToTeam + StartAndWin + "wait 10\n");
+
+            Assert.Equal(GameCommon.Message.GameResult.Win, G.GameContext.Result);
+            Assert.Equal("MainScene", Application.loadedLevelName);
+            Assert.Equal("Adventure_World", G.ActivePageNavigator.CurrentPageName);
+            Assert.Contains("NormalRegionDialog/TitleLabel: Sky Fortress", screen);
+        }
+
+        // A new guest with Sky Fortress open (200608 cleared; or its first stage cleared with grade A) and a Legendary Flame
+        // Pyra leading team 1.
+        static string PlayOnServer(bool cleared, int stamina, string commands)
+        {
+            var server = StartTests.StartServer();
+            server.NewUserSetup = uc =>
+            {
+                uc.User.MaxStage = cleared ? 200701 : 200608;
+                uc.SetStageGrade(1, cleared ? UserStageGrade.A : UserStageGrade.None);
+                uc.User.Stamina = (short)stamina;
+                uc.User.RemainingQuickPlayCount = cleared ? 3 : 0;
+                uc.User.StaminaRefillTime = Core.Utility.Clock.ServiceNow;
+                uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
+            };
+            try
+            {
+                return StartTests.Play("LoginScene", StartTests.ToMainScene + ToTeam + commands);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void ServerStartSpendsStaminaAndTheWinGivesTheStageRewards()
+        {
+            var screen = PlayOnServer(false, 30, StartAndWin + "wait 10\nclick RewardBoxTemplate(Clone)\nwait 2\nshow\nclick DoneButton\nwait 6\n");
+
+            Assert.Contains("GameSelectRewardDialog/RewardBoxes/RewardBoxTemplate(Clone)/ProductSlot/ProductSlot(Clone)/CountLabel: 1,080", screen);
+            Assert.Contains("TopBar/StatBar_Stamina_Label: 24/30", screen);
+            Assert.Equal(1000 + 1080 + 2160, G.Uc.User.Gold);
+            Assert.Equal(200701, G.Uc.User.MaxStage);
+            Assert.Equal("Adventure_World", G.ActivePageNavigator.CurrentPageName);
+            Assert.Contains("NormalRegionDialog/TitleLabel: Sky Fortress", screen);
+        }
+
+        [Fact]
+        public void StartWithoutEnoughStaminaIsRefused()
+        {
+            var screen = PlayOnServer(false, 2, "click StartButton\nwait 1\n");
+
+            Assert.Contains("PurchaseInductionDialog/DescriptionLabel1: 행동력이 부족해서 입장할 수 없습니다.", screen);
+            Assert.Equal("MainScene", Application.loadedLevelName);
+            Assert.Equal(2, G.Uc.User.Stamina);
+        }
+
+        [Fact]
+        public void QuickPlayOfAClearedStageShowsItsRewardsAndResult()
+        {
+            var screen = PlayOnServer(true, 30, "click QuickPlayButton\nwait 1\nshow\nclick ButtonQuickPlay\nwait 10\nclick RewardBoxTemplate(Clone)\nwait 2\nshow\n"
+                + "click DoneButton\nwait 5\nshow\nclick ReturnButtons_OkButton\nwait 5\n");
+
+            Assert.Contains("QuickPlayDialog/MessageLabel: 빠른 전투로 바로 클리어하시겠습니까?", screen);
+            Assert.Contains("GameSelectRewardDialog/RewardBoxes/RewardBoxTemplate(Clone)/ProductSlot/ProductSlot(Clone)/CountLabel: 1,080", screen);
+            Assert.Contains("UI Root/ResultScene/Accessor/Stage_NameLabel: Entrance", screen);
+            Assert.Equal((24, 1000 + 1080, 2), (G.Uc.User.Stamina, G.Uc.User.Gold, G.Uc.User.RemainingQuickPlayCount));
+            Assert.Equal("Adventure_World", G.ActivePageNavigator.CurrentPageName);
+        }
+    }
+}
