@@ -139,6 +139,8 @@ namespace GameServer
             var dynData = request as PqGetDynData;
             if (dynData != null && dynData.DataId == DynDataId.Festival)
                 return new Answer(Ok, new PrGetDynData { DataId = DynDataId.Festival, Hash = Djb2Hash.GetPositiveHash(GameData.Festivals), Data = GameData.Festivals });
+            var tutorial = HandleTutorial(connection, request);
+            if (tutorial != null) return tutorial;
             var taken = TakeOrUse(connection.Account, request);
             if (taken != null)
                 return taken;

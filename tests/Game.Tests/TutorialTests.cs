@@ -1,0 +1,74 @@
+using GameCommon.Data;
+using GameCommon.Model;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The tutorial (J51) and the cut scenes and movies (J52), run by clicks through the Player.
+    public class TutorialTests
+    {
+        // A new guest up to CreateScene, then the tutorial on (GameRule is loaded at login), then the player's creation.
+        static string CreateWithTutorial(string commands)
+        {
+            var create = StartTests.ToMainScene.IndexOf("click RightButton");
+            StartTests.Play("LoginScene", StartTests.ToMainScene.Substring(0, create));
+            GameRule.Data.EnableTutorial = true;
+            try
+            {
+                return StartTests.Play(null, StartTests.ToMainScene.Substring(create) + commands);
+            }
+            finally
+            {
+                GameRule.Data.EnableTutorial = false;
+            }
+        }
+
+        [Fact]
+        public void TeamStepIsAnsweredByClicksAndRecordedInTheUsersFlags()
+        {
+            var server = StartTests.StartServer();
+            // The user cleared the first stage and got its reward character; the team step is still to come.
+            server.NewUserSetup = uc =>
+            {
+                uc.User.Tutorial &= ~UserTutorial.Team;
+                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[TutorialSequenceId.Team];
+                uc.GainItem(GameRule.Data.TutorialStage1Rewards[0][0]);
+            };
+            try
+            {
+                var screen = CreateWithTutorial("wait 5\nshow\nclick Message/Button\nwait 1\nshow\nclick ButtonOk\nwait 2\nclick ButtonOk\nwait 2\n");
+
+                Assert.Contains("Toolkit/Message/TextLabel: 실력이 대단한걸요!", screen);
+                Assert.Contains("CharacterMessageDialog/WarningMessageLabel: 캐릭터를 팀에 배치합니다.", screen);
+                Assert.Contains("CharacterStandeeTemplate(Clone)/Accessor/NameLabel: Rosa", screen);
+                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
+                Assert.True((G.Uc.User.Tutorial & UserTutorial.Team) != 0);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void DevCutScenePlaysTheGachaCutSceneToItsEnd()
+        {
+            var screen = StartTests.Play("DevCutScene", "wait 3\nshow\nclick CharacterInfoButtonOk\nwait 2\n");
+
+            Assert.Contains("CutScene_Gacha(Clone)/Accessor/CharacterInfo/NameLabel: Flame Rosa", screen);
+            Assert.DoesNotContain("CutScene_Gacha", screen.Substring(screen.LastIndexOf("scene DevCutScene")));
+            Assert.False(G.CutSceneManager.IsPlayingCutScene);
+        }
+
+        [Fact]
+        public void IntroMovieIsSkippedByItsSkipButton()
+        {
+            var screen = StartTests.Play("CreateScene", "wait 0.3\nclick SkipButton\nshow\nclick Button1\nwait 0.2\n");
+
+            Assert.Contains("UiMessageBox/MessageLabel: 영상을 그만 보겠습니까?", screen);
+            var last = screen.Substring(screen.LastIndexOf("scene CreateScene"));
+            Assert.DoesNotContain("MoviePlayer/SkipButton", last);
+            Assert.Contains("ChacracterTemplate(Clone)/Name: Gunner", last);
+        }
+    }
+}
