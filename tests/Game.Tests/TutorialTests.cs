@@ -51,6 +51,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void NewAccountsStartStepLeadsByClicksFromTheLobbyToTheFirstStage()
+        {
+            var server = StartTests.StartServer();
+            server.NewUserTutorialPending = true;
+            try
+            {
+                var screen = CreateWithTutorial("wait 5\nclick Message/Button\nwait 3\nshow\nclick AdventureButton\nwait 6\nclick Message/Button\nwait 5\n"
+                    + "click Atlas_RegionTemplate(Clone)/Accessor/RegionButton\nwait 3\nclick Message/Button\nwait 5\n");
+
+                Assert.Contains("Toolkit/Message/TextLabel: 먼저 [+tk]모험 준비[-] 버튼을 터치해 볼까요?", screen);
+                var last = screen.Substring(screen.LastIndexOf("scene MainScene"));
+                Assert.Contains("Toolkit/Message/TextLabel: 그럼 첫 번째 스테이지부터 시작해 볼까요?", last);
+                Assert.Contains("NormalRegionDialog/TitleLabel: Green Meadow", last);
+                Assert.Equal(TutorialSequenceId.Start, G.MainContext.TutorialSequenceId);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void DevCutScenePlaysTheGachaCutSceneToItsEnd()
         {
             var screen = StartTests.Play("DevCutScene", "wait 3\nshow\nclick CharacterInfoButtonOk\nwait 2\n");
