@@ -73,6 +73,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void NewGuestMeetsTheIntroGameAndItsSkipLeadsThroughCreationToTheStartStep()
+        {
+            var server = StartTests.StartServer();
+            server.NewUserTutorialPending = true;
+            var touch = StartTests.ToMainScene.IndexOf("click TouchHere_Accessor");
+            var create = StartTests.ToMainScene.IndexOf("click RightButton");
+            StartTests.Play("LoginScene", StartTests.ToMainScene.Substring(0, touch));
+            GameRule.Data.EnableTutorial = true;
+            try
+            {
+                var screen = StartTests.Play(null, "click TouchHere_Accessor\nwait 9\nshow\nclick Next\nwait 3\nshow\nclick TutorialSkipButton\nwait 5\n"
+                    + StartTests.ToMainScene.Substring(create) + "wait 5\n");
+
+                Assert.Contains("TalkBox(Clone)/LeftText: Monsters ahead! Let's clear the way.", screen);
+                Assert.Contains("Toolkit/Message/TextLabel: [+tk]터치[-]를 해서 [+tk]이동[-]해 보세요", screen);
+                Assert.Contains("Toolkit/Message/TextLabel: [+tk]Guest1[-] 님, 반가워요!", screen);
+                Assert.Equal(TutorialSequenceId.Start, G.MainContext.TutorialSequenceId);
+            }
+            finally
+            {
+                GameRule.Data.EnableTutorial = false;
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void DevCutScenePlaysTheGachaCutSceneToItsEnd()
         {
             var screen = StartTests.Play("DevCutScene", "wait 3\nshow\nclick CharacterInfoButtonOk\nwait 2\n");
