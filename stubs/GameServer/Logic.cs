@@ -61,7 +61,7 @@ namespace GameServer
             GameData.EnsureLoaded(resourcesPath);
         }
 
-        public bool NewUserTutorialPending { get; set; }
+        public bool NewUserTutorialPending { get; set; } = true;
 
         public Action<TrackableUserContext> NewUserSetup { get; set; }
 

@@ -56,7 +56,7 @@ namespace GameServer
 
         internal Logic Logic { get; private set; }
 
-        // A new user starts with every tutorial done unless this is set.
+        // A new user starts with no tutorial step done, as the game server gives it, unless this is cleared (every step done).
         public bool NewUserTutorialPending
         {
             get { return Logic.NewUserTutorialPending; }

@@ -31,7 +31,8 @@ namespace Game.Tests
         internal const string ToMainScene = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
             + "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
 
-        // The game-server stand-in for a new guest on this device, who answered the intro's dialogs before.
+        // The game-server stand-in for a new guest on this device, who answered the intro's dialogs before and whose user
+        // has done the tutorial.
         internal static GameServer.Server StartServer()
         {
             PlayerPrefs.SetInt("PermissionDialog", 1);
@@ -39,7 +40,9 @@ namespace Game.Tests
             PlayerPrefs.SetInt("PushSignedExt", 1);
             foreach (var key in new[] { "AuthToken", "LastSelectedServer", "GuestAuthToken:Localhost", "GuestAuthToken:" + BuildSetting.ServerName })
                 PlayerPrefs.DeleteKey(key);
-            return Player.Program.StartServer();
+            var server = Player.Program.StartServer();
+            server.NewUserTutorialPending = false;
+            return server;
         }
 
         // The Player's commands from a new start of the scene (null: go on with the scene that runs), with a last show: the
