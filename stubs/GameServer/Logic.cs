@@ -61,7 +61,7 @@ namespace GameServer
             GameData.EnsureLoaded(resourcesPath);
         }
 
-        public bool NewUserTutorialPending { get; set; }
+        public bool NewUserTutorialPending { get; set; } = true;
 
         public Action<TrackableUserContext> NewUserSetup { get; set; }
 
@@ -146,6 +146,9 @@ namespace GameServer
             var adventure = HandleAdventure(connection, request);
             if (adventure != null)
                 return adventure;
+            var tutorial = HandleTutorial(connection, request);
+            if (tutorial != null)
+                return tutorial;
             var taken = TakeOrUse(connection.Account, request);
             if (taken != null)
                 return taken;
