@@ -139,6 +139,9 @@ namespace GameServer
             var dynData = request as PqGetDynData;
             if (dynData != null && dynData.DataId == DynDataId.Festival)
                 return new Answer(Ok, new PrGetDynData { DataId = DynDataId.Festival, Hash = Djb2Hash.GetPositiveHash(GameData.Festivals), Data = GameData.Festivals });
+            var guild = HandleGuild(connection, request);
+            if (guild != null)
+                return guild;
             var taken = TakeOrUse(connection.Account, request);
             if (taken != null)
                 return taken;
@@ -652,6 +655,7 @@ namespace GameServer
             for (byte teamId = 2; teamId <= user.GetTeamMaxCount(); ++teamId)
                 uc.Teams.Add(teamId, new UserTeam(string.Empty, new int[4]));
             user.MainTeamId = 1;
+            uc.ReplaceAllMissions();
             return uc;
         }
 
