@@ -1,21 +1,112 @@
-// Stand-in for the game server's answers to the social contents of issue 17's second half: a mission's reward taken
-// (the goods its Mission row lists).
+// Stand-in for the game server's answers to the social contents of issue 17's second half: the guilds it holds (create
+// by GameRule's name rule and gold cost, search by name, recommend, join, leave, a contribution of one of GameRule's
+// contribution products for its reputation) and a mission's reward taken (the goods its Mission row lists).
+using System.Collections.Generic;
 using System.Linq;
+using Core.Message;
 using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
-using Core.Message;
+using GameCommon.Utility;
 
 namespace GameServer
 {
     internal sealed partial class Logic
     {
+        private readonly Dictionary<int, GuildDigestData> _guilds = new Dictionary<int, GuildDigestData>();
+        private readonly Dictionary<int, List<GuildMemberDigest>> _guildMembers = new Dictionary<int, List<GuildMemberDigest>>();
+
         private Answer HandleGuild(Connection connection, MessageBase request)
         {
+            var account = connection.Account;
+            if (account == null || account.User == null)
+                return null;
             var mission = request as PqTakeMissionReward;
             if (mission != null)
-                return TakeMissionReward(connection.Account.User, mission.TargetMissionId);
+                return TakeMissionReward(account.User, mission.TargetMissionId);
+            var create = request as PqCreateGuild;
+            var join = request as PqJoinGuild;
+            var search = request as PqSearchGuild;
+            var members = request as PqGetGuildMembers;
+            var contribute = request as PqContributeToGuild;
+            lock (_guilds)
+            {
+                if (create != null)
+                    return CreateGuild(account, create.Name);
+                if (join != null)
+                    return JoinGuild(account, join.GuildId);
+                if (search != null)
+                    return new Answer(Ok, new PrSearchGuild { GuildList = _guilds.Values.Where(g => g.Name.Contains(search.Name)).ToList() });
+                if (request is PqGetRecommendedGuild)
+                    return new Answer(Ok, new PrGetRecommendedGuild { GuildDigestDatas = _guilds.Values.Where(g => g.GuildId != account.User.User.GuildId).ToList() });
+                if (members != null && _guilds.ContainsKey(members.GuildId))
+                    return new Answer(Ok, new PrGetGuildMembers { GuildMembers = _guildMembers[members.GuildId] });
+                if (request is PqGetGuildData && _guilds.ContainsKey(account.User.User.GuildId))
+                    return new Answer(Ok, new PrGetGuildData { Guild = _guilds[account.User.User.GuildId], GuildMembers = _guildMembers[account.User.User.GuildId] });
+                if (request is PqLeaveGuild && _guilds.ContainsKey(account.User.User.GuildId))
+                {
+                    var guild = _guilds[account.User.User.GuildId];
+                    _guildMembers[guild.GuildId].RemoveAll(m => m.Uid == account.Uid);
+                    guild.MemberCount--;
+                    return Change(account.User, uc => uc.User.GuildId = 0);
+                }
+                if (contribute != null)
+                    return Contribute(account, contribute.Goods);
+            }
             return null;
+        }
+
+        private Answer CreateGuild(Account account, string name)
+        {
+            var rule = GameRule.Data;
+            if (NameChecker.Check(name, rule.GuildNameMinLength, rule.GuildNameMaxLength) != NameChecker.Result.Ok)
+                return new Answer((int)ResultCode.GuildNameInvalid);
+            if (_guilds.Values.Any(g => g.Name == name))
+                return new Answer((int)ResultCode.GuildNameDuplicate);
+            if (account.User.User.Gold < rule.CreateGuildGoldCost)
+                return new Answer((int)ResultCode.NotEnoughGold);
+            var guild = new GuildDigestData { GuildId = _guilds.Count + 1, Name = name, LeaderUid = account.Uid, Notice = string.Empty, Level = 1 };
+            _guilds.Add(guild.GuildId, guild);
+            _guildMembers.Add(guild.GuildId, new List<GuildMemberDigest> { new GuildMemberDigest { Uid = account.Uid, RegisterTime = System.DateTime.UtcNow } });
+            guild.MemberCount = 1;
+            return Change(account.User, uc =>
+            {
+                uc.User.Gold -= rule.CreateGuildGoldCost;
+                uc.User.GuildId = guild.GuildId;
+            }, new PrCreateGuild { GuildDigestData = guild, GuildMembers = _guildMembers[guild.GuildId] });
+        }
+
+        private Answer JoinGuild(Account account, int guildId)
+        {
+            GuildDigestData guild;
+            if (account.User.User.GuildId != 0)
+                return new Answer((int)ResultCode.GuildAlreadyJoined);
+            if (!_guilds.TryGetValue(guildId, out guild))
+                return new Answer((int)ResultCode.ParameterFail);
+            _guildMembers[guildId].Add(new GuildMemberDigest { Uid = account.Uid, RegisterTime = System.DateTime.UtcNow });
+            guild.MemberCount++;
+            return Change(account.User, uc => uc.User.GuildId = guildId, new PrJoinGuild { GuildDigestData = guild, GuildMembers = _guildMembers[guildId] });
+        }
+
+        // One of GameRule's contribution products (the free one once a day): its goods are spent and its reputation added
+        // to the guild and to the member's contribution.
+        private Answer Contribute(Account account, Goods goods)
+        {
+            var product = GameRule.Data.GuildContributionProducts.FirstOrDefault(p => p.Goods.Type == goods.Type && p.Goods.Value == goods.Value);
+            GuildDigestData guild;
+            if (product == null || !_guilds.TryGetValue(account.User.User.GuildId, out guild))
+                return new Answer((int)ResultCode.GuildContributionInvalidGoods);
+            guild.Reputation += product.Reputation;
+            _guildMembers[guild.GuildId].First(m => m.Uid == account.Uid).Contribution += product.Reputation;
+            return Change(account.User, uc =>
+            {
+                if (goods.Type == GoodsType.Invalid)
+                    uc.IncreaseGuildFreeContributionCount();
+                else if (goods.Type == GoodsType.Gold)
+                    uc.User.Gold -= goods.Value;
+                else
+                    uc.SpendRuby(goods.Value);
+            });
         }
 
         // An open mission that reached its goal gives its row's rewards and is completed.

@@ -1,4 +1,5 @@
 using System;
+using Core.Utility;
 using GameCommon.Data;
 using GameCommon.Model;
 using Xunit;
@@ -40,6 +41,42 @@ namespace Game.Tests
             Assert.Equal(gold + 500, G.Uc.User.Gold);
             Assert.Equal(MissionState.Completed, G.Uc.Missions[230001].State);
             Assert.Contains("StatBar_Gold_Label: " + (gold + 500).ToString("N0"), screen);
+        }
+
+        [Fact]
+        public void GuildRefusesAnEmptyOrLongNameAndIsCreatedContributedLeftFoundAndJoined() // J48
+        {
+            _server.NewUserSetup = uc =>
+            {
+                uc.User.MaxStage = 200105;
+                uc.User.Gold = 70000;
+            };
+            StartTests.Play("LoginScene", StartTests.ToMainScene + "click CommunityButton\nwait 1\nclick GuildButton\nwait 2\nclick CreateButton\nwait 1\n");
+            var input = UnityEngine.Object.FindObjectOfType<CreateGuildDialog>().NameInput;
+            foreach (var name in new[] { "", "ThirteenChars" })
+            {
+                input.value = name;
+                var refused = StartTests.Play(null, "click ButtonOk\n");
+                Assert.Contains("MessageLabel: " + Nls.Format("최소 {0}글자 이상 입력해야 하며, 입력창 크기 이상 입력 할 수 없습니다.", 2), refused);
+                StartTests.Play(null, "click Button1\n");
+            }
+
+            input.value = "Alpha";
+            var screen = StartTests.Play(null, "click ButtonOk\nclick Button1\nwait 3\n");
+            Assert.Contains("Tab_MyGuild/InfoFrame/Accessor/GuildName: Alpha", screen);
+            Assert.Equal(20000, G.Uc.User.Gold);
+
+            screen = StartTests.Play(null, "click Tab_MyGuild/ContributionButton\nwait 1\nclick SlotTemplate(Clone)\nclick Button1\nwait 2\n");
+            Assert.Contains("MessageLabel: " + Nls.Format("길드명성이 {0} 올랐습니다.", 10), screen);
+            Assert.Equal(10000, G.Uc.User.Gold);
+
+            screen = StartTests.Play(null, "click Button1\nclick DialogCloseButton\nclick GuildLeaveButton\nclick Button1\nwait 2\n");
+            Assert.Equal(0, G.Uc.User.GuildId);
+            UnityEngine.Object.FindObjectOfType<MainScene_Guild_SearchFrame>().Accessor.Search_Input.value = "Alp";
+            screen = StartTests.Play(null, "click GuildSearchButton\nwait 2\nclick JoinButton\nwait 2\n");
+            Assert.Contains("SlotTemplate(Clone)/Name: Lv. 1 Alpha", screen);
+            Assert.Contains("MessageLabel: " + Nls.Str("길드에 가입되었습니다."), screen);
+            Assert.Equal(1, G.Uc.User.GuildId);
         }
     }
 }

@@ -546,7 +546,7 @@ namespace GameCommon.Message {
 	[TypeAlias]
 	public class PqContributeToGuild : Core.Message.MessageBase 
 	{
-		public enum ErrorCode { Success = 0 }
+		public enum ErrorCode { Success = 1 }
 		[ProtoMember(1)] 
 		public GameCommon.Data.Goods Goods;
 
