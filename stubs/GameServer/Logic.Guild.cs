@@ -1,6 +1,6 @@
 // Stand-in for the game server's answers to the social contents of issue 17's second half: the guilds it holds (create
 // by GameRule's name rule and gold cost, search by name, recommend, join, leave, a contribution of one of GameRule's
-// contribution products for its reputation) and a mission's reward taken (the goods its Mission row lists).
+// contribution products for its reputation), a chat channel and its messages and a mission's reward taken (the goods its Mission row lists).
 using System.Collections.Generic;
 using System.Linq;
 using Core.Message;
@@ -8,6 +8,7 @@ using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
 using GameCommon.Utility;
+using Newtonsoft.Json;
 
 namespace GameServer
 {
@@ -24,6 +25,11 @@ namespace GameServer
             var mission = request as PqTakeMissionReward;
             if (mission != null)
                 return TakeMissionReward(account.User, mission.TargetMissionId);
+            var chat = request as PqSendChatMessage;
+            if (request is PqJoinChatChannel)
+                return new Answer(Ok, new PrJoinChatChannel { Channel = 1, GuildChannel = account.User.User.GuildId });
+            if (chat != null)
+                return SendChatMessage(account, chat);
             var create = request as PqCreateGuild;
             var join = request as PqJoinGuild;
             var search = request as PqSearchGuild;
@@ -107,6 +113,15 @@ namespace GameServer
                 else
                     uc.SpendRuby(goods.Value);
             });
+        }
+
+        // A chat message comes back to its sender in its channel (the stand-in holds no other connection of that channel).
+        private Answer SendChatMessage(Account account, PqSendChatMessage request)
+        {
+            var info = new ChatMessageInfo { Type = ChatMessageType.UserChat, Uid = account.Uid, Name = account.User.User.Name, Message = request.Message };
+            var answer = new Answer(Ok);
+            answer.Pushes.Add(new PcRecvChatMessage { Channel = request.Channel, ChatMessageInfo = JsonConvert.SerializeObject(info) });
+            return answer;
         }
 
         // An open mission that reached its goal gives its row's rewards and is completed.

@@ -213,6 +213,8 @@ namespace GameServer
                             foreach (var extra in reply.Extras)
                                 Write(stream, kExtra, requestId, 0, extra);
                             Write(stream, kReply, requestId, reply.Code, reply.Message);
+                            foreach (var push in reply.Pushes)
+                                Write(stream, kSimple, 0, 0, push);
                         }
                         break;
 
@@ -282,6 +284,7 @@ namespace GameServer
             Code = code;
             Message = message;
             Extras = new List<MessageBase>();
+            Pushes = new List<MessageBase>();
         }
 
         public int Code { get; private set; }
@@ -289,5 +292,8 @@ namespace GameServer
         public MessageBase Message { get; private set; }
 
         public List<MessageBase> Extras { get; private set; }
+
+        // One-way messages (Pc*) sent after the reply, as the server pushes them.
+        public List<MessageBase> Pushes { get; private set; }
     }
 }

@@ -78,5 +78,18 @@ namespace Game.Tests
             Assert.Contains("MessageLabel: " + Nls.Str("길드에 가입되었습니다."), screen);
             Assert.Equal(1, G.Uc.User.GuildId);
         }
+
+        [Fact]
+        public void ChatMessageIsSentAndShownBackInItsChannel() // J47
+        {
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click ChatButton\nwait 2\n");
+            Assert.Contains("ChatDialog/Accessor/MessageSlots/ChatMessage(Clone)(Clone)/Accessor/MessageLabel: [f0ac54]", screen);
+            var input = UnityEngine.Object.FindObjectOfType<ChatDialog>().Accessor.MessageInput;
+
+            input.value = "Hello all";
+            input.Submit();
+            screen = StartTests.Play(null, "wait 2\n");
+            Assert.Contains("ChatDialog/Accessor/MessageSlots/ChatMessage(Clone)(Clone)/Accessor/NoColorMessageLabel: Hello all", screen);
+        }
     }
 }
