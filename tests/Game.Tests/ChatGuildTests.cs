@@ -91,5 +91,18 @@ namespace Game.Tests
             screen = StartTests.Play(null, "wait 2\n");
             Assert.Contains("ChatDialog/Accessor/MessageSlots/ChatMessage(Clone)(Clone)/Accessor/NoColorMessageLabel: Hello all", screen);
         }
+
+        [Fact]
+        public void FestivalVisitShowsTheAttendanceDaysWithTheirRewards() // J50
+        {
+            _server.NewUserSetup = uc => uc.User.FestivalVisitProgress = 3;
+
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click FestivalVisitButton\nwait 2\n");
+            Assert.Contains("FestivalVisitDialog/Slots/SlotTemplate(Clone)/DayLabel: 3", screen);
+            Assert.Contains("FestivalVisitDialog/Slots/BigSlotTemplate(Clone)/BonusRequiredRankLabel: [fff89a]V1[-]     [dd]x2", screen);
+
+            screen = StartTests.Play(null, "click CloseButton\nwait 1\n");
+            Assert.DoesNotContain("FestivalVisitDialog/", screen);
+        }
     }
 }
