@@ -1,6 +1,7 @@
 // Stand-in for the game server's answers to the social contents of issue 17's second half: the guilds it holds (create
 // by GameRule's name rule and gold cost, search by name, recommend, join, leave, a contribution of one of GameRule's
-// contribution products for its reputation), a chat channel and its messages and a mission's reward taken (the goods its Mission row lists).
+// contribution products for its reputation), a chat channel and its messages, a new private channel, and a mission's
+// reward taken (the goods its Mission row lists).
 using System.Collections.Generic;
 using System.Linq;
 using Core.Message;
@@ -14,6 +15,7 @@ namespace GameServer
 {
     internal sealed partial class Logic
     {
+        private long _lastPrivateChatChannel;
         private readonly Dictionary<int, GuildDigestData> _guilds = new Dictionary<int, GuildDigestData>();
         private readonly Dictionary<int, List<GuildMemberDigest>> _guildMembers = new Dictionary<int, List<GuildMemberDigest>>();
 
@@ -30,6 +32,8 @@ namespace GameServer
                 return new Answer(Ok, new PrJoinChatChannel { Channel = 1, GuildChannel = account.User.User.GuildId });
             if (chat != null)
                 return SendChatMessage(account, chat);
+            if (request is PqCreatePrivateChatChannel)
+                return new Answer(Ok, new PrCreatePrivateChatChannel { Channel = System.Threading.Interlocked.Increment(ref _lastPrivateChatChannel) });
             var create = request as PqCreateGuild;
             var join = request as PqJoinGuild;
             var search = request as PqSearchGuild;

@@ -51,7 +51,9 @@ namespace Game.Tests
                 uc.User.MaxStage = 200105;
                 uc.User.Gold = 70000;
             };
-            StartTests.Play("LoginScene", StartTests.ToMainScene + "click CommunityButton\nwait 1\nclick GuildButton\nwait 2\nclick CreateButton\nwait 1\n");
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click CommunityButton\nwait 1\nclick GuildButton\nwait 2\nclick BenefitButton\nwait 1\n");
+            Assert.Contains("BenefitDialog/Slots/SlotTemplate(Clone)/DescLabel: " + Nls.Str("무료 기부 시 행동력 보상"), screen);
+            StartTests.Play(null, "click DialogCloseButton\nclick CreateButton\nwait 1\n");
             var input = UnityEngine.Object.FindObjectOfType<CreateGuildDialog>().NameInput;
             foreach (var name in new[] { "", "ThirteenChars" })
             {
@@ -62,7 +64,7 @@ namespace Game.Tests
             }
 
             input.value = "Alpha";
-            var screen = StartTests.Play(null, "click ButtonOk\nclick Button1\nwait 3\n");
+            screen = StartTests.Play(null, "click ButtonOk\nclick Button1\nwait 3\n");
             Assert.Contains("Tab_MyGuild/InfoFrame/Accessor/GuildName: Alpha", screen);
             Assert.Equal(20000, G.Uc.User.Gold);
 
@@ -73,8 +75,10 @@ namespace Game.Tests
             screen = StartTests.Play(null, "click Button1\nclick DialogCloseButton\nclick GuildLeaveButton\nclick Button1\nwait 2\n");
             Assert.Equal(0, G.Uc.User.GuildId);
             UnityEngine.Object.FindObjectOfType<MainScene_Guild_SearchFrame>().Accessor.Search_Input.value = "Alp";
-            screen = StartTests.Play(null, "click GuildSearchButton\nwait 2\nclick JoinButton\nwait 2\n");
+            screen = StartTests.Play(null, "click GuildSearchButton\nwait 2\nclick VisitButton\nwait 2\n");
             Assert.Contains("SlotTemplate(Clone)/Name: Lv. 1 Alpha", screen);
+            Assert.Contains("GuildInfoDialog/InfoFrame/Accessor/GuildName: Alpha", screen);
+            screen = StartTests.Play(null, "click DialogCloseButton\nclick JoinButton\nwait 2\n");
             Assert.Contains("MessageLabel: " + Nls.Str("길드에 가입되었습니다."), screen);
             Assert.Equal(1, G.Uc.User.GuildId);
         }
@@ -90,6 +94,15 @@ namespace Game.Tests
             input.Submit();
             screen = StartTests.Play(null, "wait 2\n");
             Assert.Contains("ChatDialog/Accessor/MessageSlots/ChatMessage(Clone)(Clone)/Accessor/NoColorMessageLabel: Hello all", screen);
+
+            // A private channel of its own, in a tab of its own, and left.
+            screen = StartTests.Play(null, "click CreateChannelButton\nwait 2\n");
+            Assert.Contains("MessageLabel: " + Nls.Format("비공개채널{0}이 생성되었습니다", 1), screen);
+            Assert.Contains("TabButtonTemplate(Clone)/Label: " + Nls.Format("비공개채널{0}", 1), screen);
+
+            screen = StartTests.Play(null, "click Button1\nclick LeaveButton\nclick Button1\nwait 2\n");
+            Assert.Contains("ChatDialog/Accessor/TabButtons/TabButtonTemplate(Clone) [button]", screen);
+            Assert.DoesNotContain("TabButtonTemplate(Clone)/Label: " + Nls.Format("비공개채널{0}", 1), screen);
         }
 
         [Fact]
