@@ -2,6 +2,7 @@ using System;
 using Core.Utility;
 using GameCommon.Data;
 using GameCommon.Model;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -106,7 +107,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FestivalVisitShowsTheAttendanceDaysWithTheirRewards() // J50
+        public void FestivalAttendanceUserSupportAndCustomVisitShowTheirDaysWithTheirRewards() // J50
         {
             _server.NewUserSetup = uc => uc.User.FestivalVisitProgress = 3;
 
@@ -116,6 +117,20 @@ namespace Game.Tests
 
             screen = StartTests.Play(null, "click CloseButton\nwait 1\n");
             Assert.DoesNotContain("FestivalVisitDialog/", screen);
+
+            // A new user of a country with a user support and a special attendance festival: their days with their rewards.
+            StartTests.FreshStart();
+            PlayerPrefs.DeleteKey("GuestAuthToken:Localhost");
+            _server.NewUserSetup = uc =>
+            {
+                uc.User.RegisterCountry = "KR";
+                uc.User.FestivalNewUserSupportProgress = 2;
+            };
+            screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click NewUserSupportButton\nwait 2\n");
+            Assert.Contains("FestivalUserSupportDialog/Slots/SlotTemplate(Clone)/DayLabel: " + Nls.Format("{0}일차", 3), screen);
+
+            screen = StartTests.Play(null, "click FestivalCustomVisitButton\nwait 2\n");
+            Assert.Contains("FestivalCustomVisitDialog/Slots/SlotTemplate(Clone)/ProductSlot/CountLabel: 30", screen);
         }
     }
 }
