@@ -614,7 +614,7 @@ namespace GameServer
         }
 
         // A new user with the starter values of GameRule: gold, ruby, stamina, comment, tank, the chosen starter characters in team 1
-        // and the other teams of the rank's team count (GameRule) empty.
+        // and the other teams of the rank's team count (GameRule) empty, and the missions of its rank (ReplaceAllMissions).
         private TrackableUserContext NewUser(Account account, string name, int[] characterIds, UserConfigFlag configFlag)
         {
             var rule = GameRule.Data;
