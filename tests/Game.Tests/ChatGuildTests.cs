@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests
 {
     // Chat (J47), guild (J48), missions (J49) and festivals (J50) as a user runs them: the Player's frame loop and clicks,
-    // against the game-server stand-in after a guest login (offline from MainScene where the code has that branch).
+    // against the game-server stand-in after a guest login.
     public class ChatGuildTests : IDisposable
     {
         readonly GameServer.Server _server;
@@ -119,7 +119,6 @@ namespace Game.Tests
             Assert.DoesNotContain("FestivalVisitDialog/", screen);
 
             // A new user of a country with a user support and a special attendance festival: their days with their rewards.
-            StartTests.FreshStart();
             PlayerPrefs.DeleteKey("GuestAuthToken:Localhost");
             _server.NewUserSetup = uc =>
             {
