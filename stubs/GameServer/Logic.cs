@@ -149,6 +149,9 @@ namespace GameServer
             var tutorial = HandleTutorial(connection, request);
             if (tutorial != null)
                 return tutorial;
+            var guild = HandleGuild(connection, request);
+            if (guild != null)
+                return guild;
             var taken = TakeOrUse(connection.Account, request);
             if (taken != null)
                 return taken;
@@ -621,7 +624,7 @@ namespace GameServer
         }
 
         // A new user with the starter values of GameRule: gold, ruby, stamina, comment, tank, the chosen starter characters in team 1
-        // and the other teams of the rank's team count (GameRule) empty.
+        // and the other teams of the rank's team count (GameRule) empty, and the missions of its rank (ReplaceAllMissions).
         private TrackableUserContext NewUser(Account account, string name, int[] characterIds, UserConfigFlag configFlag)
         {
             var rule = GameRule.Data;
@@ -662,6 +665,7 @@ namespace GameServer
             for (byte teamId = 2; teamId <= user.GetTeamMaxCount(); ++teamId)
                 uc.Teams.Add(teamId, new UserTeam(string.Empty, new int[4]));
             user.MainTeamId = 1;
+            uc.ReplaceAllMissions();
             return uc;
         }
 

@@ -1,0 +1,135 @@
+using System;
+using Core.Utility;
+using GameCommon.Data;
+using GameCommon.Model;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Chat (J47), guild (J48), missions (J49) and festivals (J50) as a user runs them: the Player's frame loop and clicks,
+    // against the game-server stand-in after a guest login.
+    public class ChatGuildTests : IDisposable
+    {
+        readonly GameServer.Server _server;
+
+        public ChatGuildTests()
+        {
+            _server = StartTests.StartServer();
+        }
+
+        public void Dispose()
+        {
+            StartTests.FreshStart();
+            _server.Stop();
+        }
+
+        [Fact]
+        public void MissionsShowTheirProgressAndAFinishedOnesRewardIsTaken() // J49
+        {
+            // A user past the missions' stage who cleared stage 1-1: its mission is finished.
+            _server.NewUserSetup = uc =>
+            {
+                uc.User.MaxStage = 200105;
+                uc.Missions[230001] = new UserMission(MissionState.Open, 1);
+            };
+
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click MissionButton\nwait 2\nclick InfinitlyTabButton\nwait 1\n");
+            Assert.Contains("Infinitly/Missions/MissionTemplate(Clone)/ProgressBar_Label: 1/1", screen);
+
+            var gold = G.Uc.User.Gold;
+            screen = StartTests.Play(null, "click ReceiveRewardButton\nwait 3\n");
+            Assert.Equal(gold + 500, G.Uc.User.Gold);
+            Assert.Equal(MissionState.Completed, G.Uc.Missions[230001].State);
+            Assert.Contains("StatBar_Gold_Label: " + (gold + 500).ToString("N0"), screen);
+        }
+
+        [Fact]
+        public void GuildRefusesAnEmptyOrLongNameAndIsCreatedContributedLeftFoundAndJoined() // J48
+        {
+            _server.NewUserSetup = uc =>
+            {
+                uc.User.MaxStage = 200105;
+                uc.User.Gold = 70000;
+            };
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click CommunityButton\nwait 1\nclick GuildButton\nwait 2\nclick BenefitButton\nwait 1\n");
+            Assert.Contains("BenefitDialog/Slots/SlotTemplate(Clone)/DescLabel: " + Nls.Str("무료 기부 시 행동력 보상"), screen);
+            StartTests.Play(null, "click DialogCloseButton\nclick CreateButton\nwait 1\n");
+            var input = UnityEngine.Object.FindObjectOfType<CreateGuildDialog>().NameInput;
+            foreach (var name in new[] { "", "ThirteenChars" })
+            {
+                input.value = name;
+                var refused = StartTests.Play(null, "click ButtonOk\n");
+                Assert.Contains("MessageLabel: " + Nls.Format("최소 {0}글자 이상 입력해야 하며, 입력창 크기 이상 입력 할 수 없습니다.", 2), refused);
+                StartTests.Play(null, "click Button1\n");
+            }
+
+            input.value = "Alpha";
+            screen = StartTests.Play(null, "click ButtonOk\nclick Button1\nwait 3\n");
+            Assert.Contains("Tab_MyGuild/InfoFrame/Accessor/GuildName: Alpha", screen);
+            Assert.Equal(20000, G.Uc.User.Gold);
+
+            screen = StartTests.Play(null, "click Tab_MyGuild/ContributionButton\nwait 1\nclick ContributionDialog/Slots/SlotTemplate(Clone)\nclick Button1\nwait 2\n");
+            Assert.Contains("MessageLabel: " + Nls.Format("길드명성이 {0} 올랐습니다.", 10), screen);
+            Assert.Equal(10000, G.Uc.User.Gold);
+
+            screen = StartTests.Play(null, "click Button1\nclick DialogCloseButton\nclick GuildLeaveButton\nclick Button1\nwait 2\n");
+            Assert.Equal(0, G.Uc.User.GuildId);
+            UnityEngine.Object.FindObjectOfType<MainScene_Guild_SearchFrame>().Accessor.Search_Input.value = "Alp";
+            screen = StartTests.Play(null, "click GuildSearchButton\nwait 2\nclick VisitButton\nwait 2\n");
+            Assert.Contains("SlotTemplate(Clone)/Name: Lv. 1 Alpha", screen);
+            Assert.Contains("GuildInfoDialog/InfoFrame/Accessor/GuildName: Alpha", screen);
+            screen = StartTests.Play(null, "click DialogCloseButton\nclick JoinButton\nwait 2\n");
+            Assert.Contains("MessageLabel: " + Nls.Str("길드에 가입되었습니다."), screen);
+            Assert.Equal(1, G.Uc.User.GuildId);
+        }
+
+        [Fact]
+        public void ChatMessageIsSentAndShownBackInItsChannel() // J47
+        {
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click ChatButton\nwait 2\n");
+            Assert.Contains("ChatDialog/Accessor/MessageSlots/ChatMessage(Clone)(Clone)/Accessor/MessageLabel: [f0ac54]", screen);
+            var input = UnityEngine.Object.FindObjectOfType<ChatDialog>().Accessor.MessageInput;
+
+            input.value = "Hello all";
+            input.Submit();
+            screen = StartTests.Play(null, "wait 2\n");
+            Assert.Contains("ChatDialog/Accessor/MessageSlots/ChatMessage(Clone)(Clone)/Accessor/NoColorMessageLabel: Hello all", screen);
+
+            // A private channel of its own, in a tab of its own, and left.
+            screen = StartTests.Play(null, "click CreateChannelButton\nwait 2\n");
+            Assert.Contains("MessageLabel: " + Nls.Format("비공개채널{0}이 생성되었습니다", 1), screen);
+            Assert.Contains("TabButtonTemplate(Clone)/Label: " + Nls.Format("비공개채널{0}", 1), screen);
+
+            screen = StartTests.Play(null, "click Button1\nclick LeaveButton\nclick Button1\nwait 2\n");
+            Assert.Contains("ChatDialog/Accessor/TabButtons/TabButtonTemplate(Clone) [button]", screen);
+            Assert.DoesNotContain("TabButtonTemplate(Clone)/Label: " + Nls.Format("비공개채널{0}", 1), screen);
+        }
+
+        [Fact]
+        public void FestivalAttendanceUserSupportAndCustomVisitShowTheirDaysWithTheirRewards() // J50
+        {
+            _server.NewUserSetup = uc => uc.User.FestivalVisitProgress = 3;
+
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click FestivalVisitButton\nwait 2\n");
+            Assert.Contains("FestivalVisitDialog/Slots/SlotTemplate(Clone)/DayLabel: 3", screen);
+            Assert.Contains("FestivalVisitDialog/Slots/BigSlotTemplate(Clone)/BonusRequiredRankLabel: [fff89a]V1[-]     [dd]x2", screen);
+
+            screen = StartTests.Play(null, "click CloseButton\nwait 1\n");
+            Assert.DoesNotContain("FestivalVisitDialog/", screen);
+
+            // A new user of a country with a user support and a special attendance festival: their days with their rewards.
+            PlayerPrefs.DeleteKey("GuestAuthToken:Localhost");
+            _server.NewUserSetup = uc =>
+            {
+                uc.User.RegisterCountry = "KR";
+                uc.User.FestivalNewUserSupportProgress = 2;
+            };
+            screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click NewUserSupportButton\nwait 2\n");
+            Assert.Contains("FestivalUserSupportDialog/Slots/SlotTemplate(Clone)/DayLabel: " + Nls.Format("{0}일차", 3), screen);
+
+            screen = StartTests.Play(null, "click FestivalCustomVisitButton\nwait 2\n");
+            Assert.Contains("FestivalCustomVisitDialog/Slots/SlotTemplate(Clone)/ProductSlot/CountLabel: 30", screen);
+        }
+    }
+}
