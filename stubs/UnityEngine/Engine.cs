@@ -739,14 +739,18 @@ namespace UnityEngine
         internal static Component Sibling(GameObject go, Type type)
         {
             if (!go.placeholder || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.ContainsGenericParameters
-                || type == typeof(Transform) || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
+                || type == typeof(Transform) || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)
+                || (go.absent != null && go.absent.Contains(type)))
             {
                 return null;
             }
-            // An object is one of a kind of the game's (a tab page, a dialog): asked for another of that kind, it has none.
-            if (type.BaseType.Assembly.GetName().Name == "Assembly-CSharp" && go.components.Any(o => o.GetType().BaseType == type.BaseType))
+            // An object is one of a kind of the game's (a tab page, a dialog, a battle object): asked for another of that kind, it has none.
+            for (var kind = type.BaseType; kind.Assembly.GetName().Name == "Assembly-CSharp"; kind = kind.BaseType)
             {
-                return null;
+                if (go.components.Any(kind.IsInstanceOfType))
+                {
+                    return null;
+                }
             }
             var c = NewComponent(type, go);
             Fill(go, new HashSet<Type> { type }, 0);
@@ -785,7 +789,8 @@ namespace UnityEngine
         // name its components (each with its serialized field values) and "children" (child name -> object). The objects and
         // components come first, then the fields: a field of an object type takes a path in the prefab ("" for its root) to
         // that object or its component of the field's type; a serializable class (NGUI's EventDelegate) takes its fields, an
-        // array or list a JSON array, an enum its member's name. Each object gets the buttons its components' On<X>Click wire.
+        // array or list a JSON array, an enum its member's name; a component set to null is one the prefab lacks. Each object gets
+        // the buttons its components' On<X>Click wire.
         static void AddContent(GameObject go, string content)
         {
             if (content != null)
@@ -823,6 +828,12 @@ namespace UnityEngine
                 }
                 // A behaviour by its class name, or an engine component (ParticleSystem, ...).
                 var type = FindBehaviourType(p.Name) ?? typeof(Object).Assembly.GetType("UnityEngine." + p.Name);
+                if (p.Value.ValueKind == JsonValueKind.Null)
+                {
+                    // A component set to null: the prefab holds none (a lookup of it finds nothing).
+                    (go.absent ??= new HashSet<Type>()).Add(type);
+                    continue;
+                }
                 var component = go.components.FirstOrDefault(c => c.GetType() == type) ?? AddComponent(go, type);
                 if (fields)
                 {
@@ -1168,7 +1179,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject source, Dictionary<object, object> map)
         {
-            var copy = new GameObject(source.name, true) { activeSelfValue = source.activeSelfValue, layer = source.layer, tag = source.tag, placeholder = source.placeholder };
+            var copy = new GameObject(source.name, true) { activeSelfValue = source.activeSelfValue, layer = source.layer, tag = source.tag, placeholder = source.placeholder, absent = source.absent };
             map[source] = copy;
             var st = source.transform;
             var ct = copy.transform;

@@ -10,6 +10,7 @@ namespace UnityEngine
         internal bool activeSelfValue = true;
         internal bool asset;
         internal bool placeholder;
+        internal HashSet<Type> absent; // the game's components its content says it holds none of
         internal bool keepOnLoad;
         internal bool dying;
 

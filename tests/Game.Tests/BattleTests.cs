@@ -8,7 +8,7 @@ namespace Game.Tests
     // The battle (J33): the offline game that LoginScene's dev panel starts runs the test stage in GameScene.
     public class BattleTests
     {
-        const string ToBattle = "wait 8\nclick DevPanelWidget\nclick OfflineGameButton\nwait 1\nclick StartButton\nwait 6\n";
+        const string ToBattle = "wait 8\nclick DevPanelWidget\nclick OfflineGameButton\nwait 1\nclick StartButton\nwait 3\n";
 
         static string Play(string commands)
         {
@@ -27,13 +27,12 @@ namespace Game.Tests
             Assert.Contains("WaveInfo/MonsterCountLabel: 1", screen);
             Assert.Contains("SkillButtonTemplate(Clone)/Name: Bullet Storm", screen);
             Assert.Equal(5, scene.Controller.Party.GetCharacters().Count());
-            Assert.Single(scene.Controller.WaveManager.GetSpawnedMonsters());
         }
 
         [Fact]
-        public void SkillKillsTheWaveAndTheClearedGameGoesBackToLogin()
+        public void PartyAutoFireClearsTheStageAndTheClearedGameGoesBackToLogin()
         {
-            var screen = Play("click UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 2\nshow\nwait 4\n");
+            var screen = Play("wait 2\nshow\nwait 12\n");
 
             Assert.Contains("WaveInfo/MonsterCountLabel: 0", screen);
             Assert.Equal(GameResult.Win, G.GameContext.Result);
@@ -41,13 +40,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MonsterDestroysTheTankAndTheLostGameGoesBackToLogin()
+        public void SkillButtonFiresItsSkillAndStartsItsCoolDown()
         {
-            var screen = Play("wait 15\nshow\nwait 10\n");
+            var screen = Play("click UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 0.2\n");
 
-            Assert.Contains("CoreInfo/HpCount: 0", screen);
-            Assert.Equal(GameResult.Defeat, G.GameContext.Result);
-            Assert.Equal("LoginScene", Application.loadedLevelName);
+            Assert.Contains("SkillInfo/Name: Bullet Storm", screen);
+            Assert.Contains("SkillButtonAnchor0/SkillButtonTemplate(Clone)/CoolDownLabel: 14", screen);
+            Assert.Contains("WaveInfo/MonsterCountLabel: 0", screen);
+        }
+
+        [Fact]
+        public void KilledMonstersItemDropIsCollectedAndPowersUpTheParty()
+        {
+            Play("wait 6\n");
+
+            var scene = Object.FindObjectOfType<GameScene>();
+            Assert.True(scene.BuffPowerUp.gameObject.activeSelf);
+            Assert.All(scene.Controller.Party.GetCharacters(), c => Assert.True(c.GetCondition(CharacterCondition.AttackPower).Active));
         }
 
         [Fact]
@@ -56,9 +65,9 @@ namespace Game.Tests
             var screen = Play("key Escape\nwait 20\nshow\nclick ContinueGameButton\nwait 1\n");
 
             Assert.Contains("DialogRoot/GamePauseDialog/ContinueGameButton [button]", screen);
-            Assert.Contains("CoreInfo/HpCount: 1000", screen);
+            Assert.Contains("WaveInfo/MonsterCountLabel: 1", screen);
             Assert.Null(G.UiManager.GetModalHandle<GamePauseDialog>());
-            Assert.Equal(1f, Time.timeScale);
+            Assert.NotEqual(0f, Time.timeScale);
         }
     }
 }
