@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UIToggle, UIProgressBar, UISlider, UIScrollBar and UIPopupList: they keep their value and run
-// their onChange EventDelegates when it changes; a click flips a toggle (one checked per group).
+// their onChange EventDelegates when it changes; a click flips a toggle (one checked per group) and picks a popup list's next item.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -161,6 +161,15 @@ public class UIPopupList : UIWidgetContainer
         var selected = string.IsNullOrEmpty(mSelectedItem) && items.Count > 0 ? items[0] : mSelectedItem;
         mSelectedItem = null;
         value = selected;
+    }
+
+    // A click opens the list and picks the item after the selected one (the first after the last).
+    protected void OnClick()
+    {
+        if (items.Count > 0)
+        {
+            value = items[(items.IndexOf(mSelectedItem) + 1) % items.Count];
+        }
     }
 
     public string value

@@ -1,20 +1,21 @@
 using System.Linq;
+using GameCommon.Data;
 using GameCommon.Message;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    // The battle (J33): the offline game that LoginScene's dev panel starts runs the test stage in GameScene.
+    // The battle (J33): the offline game that LoginScene's dev panel starts runs the test stage in GameScene (or the
+    // first stage of the region that `regionClicks` clicks on its region list pick).
     public class BattleTests
     {
-        const string ToBattle = "wait 8\nclick DevPanelWidget\nclick OfflineGameButton\nwait 1\nclick StartButton\nwait 3\n";
-
-        static string Play(string commands)
+        static string Play(string commands, int regionClicks = 0)
         {
             foreach (var key in new[] { "PermissionDialog", "AgreementSigned", "PushSignedExt" })
                 PlayerPrefs.SetInt(key, 1);
-            return StartTests.Play("LoginScene", ToBattle + commands);
+            var region = string.Concat(Enumerable.Repeat("click RegionList\n", regionClicks));
+            return StartTests.Play("LoginScene", "wait 8\nclick DevPanelWidget\nclick OfflineGameButton\nwait 1\n" + region + "click StartButton\nwait 3\n" + commands);
         }
 
         [Fact]
@@ -57,6 +58,26 @@ namespace Game.Tests
             var scene = Object.FindObjectOfType<GameScene>();
             Assert.True(scene.BuffPowerUp.gameObject.activeSelf);
             Assert.All(scene.Controller.Party.GetCharacters(), c => Assert.True(c.GetCondition(CharacterCondition.AttackPower).Active));
+        }
+
+        [Fact]
+        public void MonsterThePartyCannotKillDestroysTheTankAndTheLostGameGoesBackToLogin()
+        {
+            var screen = Play("wait 28\nshow\nwait 20\n", 2);
+
+            Assert.Contains("CoreInfo/HpCount: 0", screen);
+            Assert.Equal(GameResult.Defeat, G.GameContext.Result);
+            Assert.Equal("LoginScene", Application.loadedLevelName);
+        }
+
+        [Fact]
+        public void ColosseumStageRunsToItsClear()
+        {
+            Play("wait 12\n", 10);
+
+            Assert.Equal(RegionType.Colosseum, G.GameContext.StageDesc.Type);
+            Assert.Equal(GameResult.Win, G.GameContext.Result);
+            Assert.Equal("LoginScene", Application.loadedLevelName);
         }
 
         [Fact]
