@@ -744,13 +744,10 @@ namespace UnityEngine
             {
                 return null;
             }
-            // An object is one of a kind of the game's (a tab page, a dialog, a battle object): asked for another of that kind, it has none.
-            for (var kind = type.BaseType; kind.Assembly.GetName().Name == "Assembly-CSharp"; kind = kind.BaseType)
+            // An object is one of a kind of the game's (a tab page, a dialog, an item drop): asked for another of that kind, it has none.
+            if (go.components.Any(o => GameBases(o.GetType()).Intersect(GameBases(type)).Any()))
             {
-                if (go.components.Any(kind.IsInstanceOfType))
-                {
-                    return null;
-                }
+                return null;
             }
             var c = NewComponent(type, go);
             Fill(go, new HashSet<Type> { type }, 0);
@@ -764,6 +761,14 @@ namespace UnityEngine
                 AwakeAndEnable(b);
             }
             return c;
+        }
+
+        static IEnumerable<Type> GameBases(Type type)
+        {
+            for (var t = type.BaseType; t != null && t.Assembly.GetName().Name == "Assembly-CSharp"; t = t.BaseType)
+            {
+                yield return t;
+            }
         }
 
         internal static GameObject NewPlaceholder(string name, Type type, string content = null)

@@ -63,11 +63,21 @@ namespace Game.Tests
         [Fact]
         public void MonsterThePartyCannotKillDestroysTheTankAndTheLostGameGoesBackToLogin()
         {
-            var screen = Play("wait 28\nshow\nwait 20\n", 2);
+            var screen = Play("wait 33\nshow\nwait 20\n", 2);
 
             Assert.Contains("CoreInfo/HpCount: 0", screen);
             Assert.Equal(GameResult.Defeat, G.GameContext.Result);
             Assert.Equal("LoginScene", Application.loadedLevelName);
+        }
+
+        [Fact]
+        public void TanksHealSkillRestoresTheStruckCore()
+        {
+            var screen = Play("wait 22\n", 2);
+
+            var core = Object.FindObjectOfType<GameScene>().Controller.Core;
+            Assert.Equal(core.MaxHp * 11 / 10, (int)core.TotalCoreHeal); // the start's fill and one heal of 10 %
+            Assert.Contains("CoreInfo/HpCount: " + (int)core.Hp, screen);
         }
 
         [Fact]
