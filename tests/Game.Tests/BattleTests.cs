@@ -78,6 +78,7 @@ namespace Game.Tests
             var core = Object.FindObjectOfType<GameScene>().Controller.Core;
             Assert.Equal(core.MaxHp * 11 / 10, (int)core.TotalCoreHeal); // the start's fill and one heal of 10 %
             Assert.Contains("CoreInfo/HpCount: " + (int)core.Hp, screen);
+            Assert.Contains("CoreInfo/SkillDescription: Repairs the tank every 10 seconds.", screen);
         }
 
         [Fact]
