@@ -1,0 +1,121 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The contents as a user runs them, by clicks from MainScene (offline) or after a guest login to the game-server
+    // stand-in: tanks (J42), the hall of fame (J41), event dungeons (J35), horde (J37), endless league (J38), friend raid (J39).
+    public class ContentTests : IDisposable
+    {
+        const string Tanks = "click TankButton\nwait 2\n";
+        const string BuyBulwark = "click TabButtonTemplate(Clone)#2\nwait 1\nclick InfoPanel_Button\nwait 1\nclick ButtonConfirm\nwait 2\n";
+
+        const string ToEventRegion = "click AdventureButton\nwait 2\nclick RegionButton#10\nwait 2\n";
+
+        readonly GameServer.Server _server = StartTests.StartServer();
+
+        public void Dispose()
+        {
+            StartTests.FreshStart();
+            _server.Stop();
+        }
+
+        [Fact]
+        public void OfflineTankIsFreeFromItsLevelAndItsRaiseWantsMedals() // J42
+        {
+            var screen = StartTests.Play("MainScene", Tanks + BuyBulwark + "click InfoPanel_Button\nwait 1\n");
+
+            Assert.True(G.Uc.Tanks.ContainsKey(180002));
+            Assert.Contains("TankPage/Accessor/InfoPanel_Button_ButtonLabel: 강화", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 메달이 부족합니다.", screen);
+        }
+
+        [Fact]
+        public void TankBoughtAndRaisedForMedalsOrRefused() // J42
+        {
+            _server.NewUserSetup = uc => uc.User.Medal = 3600;
+            _server.NewUserSetup += uc => uc.User.MaxStage = 200701;
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Tanks + "click TabButtonTemplate(Clone)#3\nwait 1\n"
+                + "click InfoPanel_Button\nwait 1\nshow\nclick Button2\n" + BuyBulwark + "show\nclick Button1\n"
+                + "click TabButtonTemplate(Clone)#1\nwait 1\nclick InfoPanel_Button\nwait 1\nclick ButtonConfirm\nwait 2\n");
+
+            Assert.Contains("UiMessageBox/MessageLabel: 메달이 부족합니다.", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: Bulwark 구매에 성공하였습니다.", screen);
+            Assert.Contains("TankRaiseResultDialog/Accessor/CaptionLabel: 강화 성공", screen);
+            Assert.Equal(100, G.Uc.User.Medal);
+            Assert.Equal(1, G.Uc.Tanks[180001].Level);
+        }
+
+        [Fact]
+        public void HallOfFameShowsTheHordeDaysAndWeeks() // J41
+        {
+            _server.NewUserSetup = uc => uc.User.MaxStage = 200701;
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click HallOfFameButton\nwait 2\nclick EventTabButton\nwait 1\nclick GuildTabButton\nwait 1\nclick HordeDailyTabButton\nwait 1\n"
+                + "show\nclick HordeWeeklyTabButton\nwait 1\n");
+
+            // The horde tabs come first; the daily one has a category for each of GameRule's 7 days, the weekly one for 4 weeks.
+            Assert.Equal(7, screen.Split('\n').Count(l => l.Contains("HordeDaily/Slots/CategoryTemplate(Clone)/Title: ") && l.EndsWith(" 속성")));
+            Assert.Contains("HallOfFameTabController/HordeWeekly/Slots/CategoryTemplate(Clone)/Title: 지난 주", screen);
+            Assert.Contains("HallOfFameTabController/HordeWeekly/Slots/CategoryTemplate(Clone)/Title: 4주 전", screen);
+        }
+
+        [Fact]
+        public void HordePageShowsItsStagesAndRankingsAndRefusesWhenNoPlayIsLeft() // J37
+        {
+            _server.NewUserSetup = uc => uc.User.MaxStage = 200701;
+            _server.NewUserSetup += uc => uc.RegionPlayCounts.Add(208000, 5);
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(2) + "click WeeklyTabButton\nwait 1\nclick AllTabButton\nwait 1\nclick StartButton\nwait 1\n");
+
+            Assert.Contains("StagesRoot/StageButtonTemplate(Clone)/StageName: Horde 1 도전", screen);
+            Assert.Contains("Adventure_Horde/MyRankLabel: [3C3A39]내 주간 순위:[-] -", screen);
+            Assert.Contains("Adventure_Horde/PlayCountLabel: 0", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 남은 도전 횟수가 없습니다.\n도전 횟수는 매일 밤 12시에 초기화됩니다.", screen);
+        }
+
+        [Fact]
+        public void EndlessLeagueShowsItsPlacementAndDivision() // J38
+        {
+            _server.NewUserSetup = uc => uc.User.MaxStage = 200708;
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(3) + "show\nclick DialogCloseButton\nwait 1\nclick LeagueCondition\nwait 1\n");
+
+            Assert.Contains("LeaguePlacementDialog/A/LeaguePlacementLabel: Newbie에 배치되었습니다", screen);
+            Assert.Contains("IndividualDivision/EndlessLeagueConditionDialog/DialogCloseButton", screen);
+            Assert.Contains("IndividualDivision/MyRecord_Record: 0m", screen);
+            // The guild division wants a guild.
+            Assert.Contains("GroupUnlockToolTip/Label: 길드에 소속되어 있어야 참여 가능합니다.", screen);
+        }
+
+        [Fact]
+        public void FriendRaidEntranceShowsTheRaidItsRewardsAndRefusesWithoutRaidStamina() // J39
+        {
+            var screen = StartTests.Play("MainScene", Challenge(1) + "click EnterButton\nwait 3\nclick ClearReward\nwait 1\n");
+
+            Assert.Contains("FriendRaid_Entrance/FriendRaidInfo/HpBar_Label: 2000/5000(40%)", screen);
+            Assert.Contains("FriendRaid_Entrance/Slots/SlotTemplate(Clone)/NameLabel: UserA", screen);
+            Assert.Contains("FriendRaidRewardDialog/Accessor/ParticipantReward/ValueLabel: 500", screen);
+            // A user whose raid stamina is spent.
+            G.Uc.User.RaidStamina = 0;
+            screen = StartTests.Play(null, "click DialogCloseButton\nwait 1\nclick EnterButton\nwait 1\n");
+            Assert.Contains("UiMessageBox/MessageLabel: 레이드 행동력이 부족합니다.", screen);
+        }
+
+        // Offline no festival opens an event region (the festivals come from the server); with the server Festival.json's does.
+        [Fact]
+        public void EventRegionShowsItsStagesRankingsAndRewards() // J35
+        {
+            Assert.Contains("UiMessageBox/MessageLabel: 열려 있는 강림 던전이 없습니다.", StartTests.Play("MainScene", ToEventRegion));
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + ToEventRegion + "show\nclick RewardInfoButton\nwait 1\n");
+
+            Assert.Contains("EventRegionDialog/Menus/SelectRegionButton(Clone)/NameLabel: Flame Rosa 강림!", screen);
+            Assert.Contains("EventRegionDialog/RegionScrollView/Slots/SlotTemplate(Clone)/NameLabel: Rosa Descent 1", screen);
+            Assert.Contains("EventRegionDialog/MyRankLabel: -", screen);
+            Assert.Contains("EventRewardInfoDialog/Rewards/RewardSlotTemplate(Clone)/Title: 2-10위", screen);
+        }
+
+        static string Challenge(int entry)
+        {
+            return "click ChallengingRegionButton\nwait 2\nclick Buttons/ButtonTemplate(Clone)#" + entry + "\nwait 3\n";
+        }
+    }
+}
