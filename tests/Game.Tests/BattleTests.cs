@@ -1,6 +1,7 @@
 using System.Linq;
 using GameCommon.Data;
 using GameCommon.Message;
+using GameCommon.Model;
 using UnityEngine;
 using Xunit;
 
@@ -89,6 +90,33 @@ namespace Game.Tests
             Assert.Equal(RegionType.Colosseum, G.GameContext.StageDesc.Type);
             Assert.Equal(GameResult.Win, G.GameContext.Result);
             Assert.Equal("LoginScene", Application.loadedLevelName);
+        }
+
+        [Fact]
+        public void LostServerBattleAsksToContinueAndItsGiveUpFinishesTheGame()
+        {
+            // Sky Fortress 7-1 from the party page, with a team whose leader doesn't shoot: the slime wins.
+            var server = StartTests.StartServer();
+            server.NewUserSetup = uc =>
+            {
+                uc.User.MaxStage = 200608;
+                uc.User.Stamina = 30;
+                uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
+            };
+            string screen;
+            try
+            {
+                screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\n"
+                    + "click SlotTemplate(Clone)/StartButton\nwait 2\nclick StartButton\nwait 1\nclick Button1\nwait 45\nshow\nclick GiveUpButton\nwait 10\n");
+            }
+            finally
+            {
+                server.Stop();
+            }
+
+            Assert.Contains("GameContinueDialog/Description: [282828]Repairs the tank fully and goes on with the battle.[-]", screen);
+            Assert.Equal(GameResult.GameOver, G.GameContext.Result);
+            Assert.Equal("MainScene", Application.loadedLevelName);
         }
 
         [Fact]
