@@ -739,7 +739,8 @@ namespace UnityEngine
         internal static Component Sibling(GameObject go, Type type)
         {
             if (!go.placeholder || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.ContainsGenericParameters
-                || type == typeof(Transform) || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
+                || type == typeof(Transform) || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)
+                || (go.absent != null && go.absent.Contains(type)))
             {
                 return null;
             }
@@ -793,7 +794,8 @@ namespace UnityEngine
         // name its components (each with its serialized field values) and "children" (child name -> object). The objects and
         // components come first, then the fields: a field of an object type takes a path in the prefab ("" for its root) to
         // that object or its component of the field's type; a serializable class (NGUI's EventDelegate) takes its fields, an
-        // array or list a JSON array, an enum its member's name. Each object gets the buttons its components' On<X>Click wire.
+        // array or list a JSON array, an enum its member's name; a component set to null is one the prefab lacks. Each object gets
+        // the buttons its components' On<X>Click wire.
         static void AddContent(GameObject go, string content)
         {
             if (content != null)
@@ -831,6 +833,12 @@ namespace UnityEngine
                 }
                 // A behaviour by its class name, or an engine component (ParticleSystem, ...).
                 var type = FindBehaviourType(p.Name) ?? typeof(Object).Assembly.GetType("UnityEngine." + p.Name);
+                if (p.Value.ValueKind == JsonValueKind.Null)
+                {
+                    // A component set to null: the prefab holds none (a lookup of it finds nothing).
+                    (go.absent ??= new HashSet<Type>()).Add(type);
+                    continue;
+                }
                 var component = go.components.FirstOrDefault(c => c.GetType() == type) ?? AddComponent(go, type);
                 if (fields)
                 {
@@ -1176,7 +1184,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject source, Dictionary<object, object> map)
         {
-            var copy = new GameObject(source.name, true) { activeSelfValue = source.activeSelfValue, layer = source.layer, tag = source.tag, placeholder = source.placeholder };
+            var copy = new GameObject(source.name, true) { activeSelfValue = source.activeSelfValue, layer = source.layer, tag = source.tag, placeholder = source.placeholder, absent = source.absent };
             map[source] = copy;
             var st = source.transform;
             var ct = copy.transform;

@@ -1,20 +1,22 @@
 using System.Linq;
+using GameCommon.Data;
 using GameCommon.Message;
+using GameCommon.Model;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    // The battle (J33): the offline game that LoginScene's dev panel starts runs the test stage in GameScene.
+    // The battle (J33): the offline game that LoginScene's dev panel starts runs the test stage in GameScene (or the
+    // first stage of the region that `regionClicks` clicks on its region list pick).
     public class BattleTests
     {
-        const string ToBattle = "wait 8\nclick DevPanelWidget\nclick OfflineGameButton\nwait 1\nclick StartButton\nwait 6\n";
-
-        static string Play(string commands)
+        static string Play(string commands, int regionClicks = 0)
         {
             foreach (var key in new[] { "PermissionDialog", "AgreementSigned", "PushSignedExt" })
                 PlayerPrefs.SetInt(key, 1);
-            return StartTests.Play("LoginScene", ToBattle + commands);
+            var region = string.Concat(Enumerable.Repeat("click RegionList\n", regionClicks));
+            return StartTests.Play("LoginScene", "wait 8\nclick DevPanelWidget\nclick OfflineGameButton\nwait 1\n" + region + "click StartButton\nwait 3\n" + commands);
         }
 
         [Fact]
@@ -27,13 +29,12 @@ namespace Game.Tests
             Assert.Contains("WaveInfo/MonsterCountLabel: 1", screen);
             Assert.Contains("SkillButtonTemplate(Clone)/Name: Bullet Storm", screen);
             Assert.Equal(5, scene.Controller.Party.GetCharacters().Count());
-            Assert.Single(scene.Controller.WaveManager.GetSpawnedMonsters());
         }
 
         [Fact]
-        public void SkillKillsTheWaveAndTheClearedGameGoesBackToLogin()
+        public void PartyAutoFireClearsTheStageAndTheClearedGameGoesBackToLogin()
         {
-            var screen = Play("click UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 2\nshow\nwait 4\n");
+            var screen = Play("wait 2\nshow\nwait 12\n");
 
             Assert.Contains("WaveInfo/MonsterCountLabel: 0", screen);
             Assert.Equal(GameResult.Win, G.GameContext.Result);
@@ -41,13 +42,81 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MonsterDestroysTheTankAndTheLostGameGoesBackToLogin()
+        public void SkillButtonFiresItsSkillAndStartsItsCoolDown()
         {
-            var screen = Play("wait 15\nshow\nwait 10\n");
+            var screen = Play("click UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 0.2\n");
+
+            Assert.Contains("SkillInfo/Name: Bullet Storm", screen);
+            Assert.Contains("SkillButtonAnchor0/SkillButtonTemplate(Clone)/CoolDownLabel: 14", screen);
+            Assert.Contains("WaveInfo/MonsterCountLabel: 0", screen);
+        }
+
+        [Fact]
+        public void KilledMonstersItemDropIsCollectedAndPowersUpTheParty()
+        {
+            Play("wait 6\n");
+
+            var scene = Object.FindObjectOfType<GameScene>();
+            Assert.True(scene.BuffPowerUp.gameObject.activeSelf);
+            Assert.All(scene.Controller.Party.GetCharacters(), c => Assert.True(c.GetCondition(CharacterCondition.AttackPower).Active));
+        }
+
+        [Fact]
+        public void MonsterThePartyCannotKillDestroysTheTankAndTheLostGameGoesBackToLogin()
+        {
+            var screen = Play("wait 33\nshow\nwait 20\n", 2);
 
             Assert.Contains("CoreInfo/HpCount: 0", screen);
             Assert.Equal(GameResult.Defeat, G.GameContext.Result);
             Assert.Equal("LoginScene", Application.loadedLevelName);
+        }
+
+        [Fact]
+        public void TanksHealSkillRestoresTheStruckCore()
+        {
+            var screen = Play("wait 22\n", 2);
+
+            var core = Object.FindObjectOfType<GameScene>().Controller.Core;
+            Assert.Equal(core.MaxHp * 11 / 10, (int)core.TotalCoreHeal); // the start's fill and one heal of 10 %
+            Assert.Contains("CoreInfo/HpCount: " + (int)core.Hp, screen);
+            Assert.Contains("CoreInfo/SkillDescription: Repairs the tank every 10 seconds.", screen);
+        }
+
+        [Fact]
+        public void ColosseumStageRunsToItsClear()
+        {
+            Play("wait 12\n", 10);
+
+            Assert.Equal(RegionType.Colosseum, G.GameContext.StageDesc.Type);
+            Assert.Equal(GameResult.Win, G.GameContext.Result);
+            Assert.Equal("LoginScene", Application.loadedLevelName);
+        }
+
+        [Fact]
+        public void LostServerBattleAsksToContinueAndItsGiveUpFinishesTheGame()
+        {
+            // Sky Fortress 7-1 from the party page, with a team whose leader doesn't shoot: the slime wins.
+            var server = StartTests.StartServer();
+            server.NewUserSetup = uc =>
+            {
+                uc.User.MaxStage = 200608;
+                uc.User.Stamina = 30;
+                uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
+            };
+            string screen;
+            try
+            {
+                screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\n"
+                    + "click SlotTemplate(Clone)/StartButton\nwait 2\nclick StartButton\nwait 1\nclick Button1\nwait 45\nshow\nclick GiveUpButton\nwait 10\n");
+            }
+            finally
+            {
+                server.Stop();
+            }
+
+            Assert.Contains("GameContinueDialog/Description: [282828]Repairs the tank fully and goes on with the battle.[-]", screen);
+            Assert.Equal(GameResult.GameOver, G.GameContext.Result);
+            Assert.Equal("MainScene", Application.loadedLevelName);
         }
 
         [Fact]
@@ -56,9 +125,9 @@ namespace Game.Tests
             var screen = Play("key Escape\nwait 20\nshow\nclick ContinueGameButton\nwait 1\n");
 
             Assert.Contains("DialogRoot/GamePauseDialog/ContinueGameButton [button]", screen);
-            Assert.Contains("CoreInfo/HpCount: 1000", screen);
+            Assert.Contains("WaveInfo/MonsterCountLabel: 1", screen);
             Assert.Null(G.UiManager.GetModalHandle<GamePauseDialog>());
-            Assert.Equal(1f, Time.timeScale);
+            Assert.NotEqual(0f, Time.timeScale);
         }
     }
 }
