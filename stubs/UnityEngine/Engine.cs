@@ -823,10 +823,14 @@ namespace UnityEngine
                         {
                             Fill(child, new HashSet<Type>(child.components.Select(o => o.GetType())), 1);
                             AddButtons(child);
-                            // A dialog in the content starts hidden too, until UiManager.ShowModal shows it.
-                            child.SetActive(!child.components.Any(o => IsDialog(o.GetType())));
+                            // A dialog in the content starts hidden too, until UiManager.ShowModal shows it; "active": false, an object saved off.
+                            child.SetActive(!child.components.Any(o => IsDialog(o.GetType())) && !(c.Value.TryGetProperty("active", out var on) && on.ValueKind == JsonValueKind.False));
                         }
                     }
+                    continue;
+                }
+                if (p.Name == "active")
+                {
                     continue;
                 }
                 // A behaviour by its class name, or an engine component (ParticleSystem, ...).
