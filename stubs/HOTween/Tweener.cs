@@ -277,6 +277,11 @@ namespace Holoville.HOTween
             {
                 return (Vector3)(Vector2)value;
             }
+            // A rotation's target given as euler angles (HOTween's PlugQuaternion takes a Vector3).
+            if (type == typeof(Quaternion) && value is Vector3)
+            {
+                return Quaternion.Euler((Vector3)value);
+            }
             return value;
         }
 

@@ -25,5 +25,17 @@ namespace Game.Tests
                 server.Stop();
             }
         }
+
+        [Fact]
+        public void BossOfTheLastWaveAppearsInItsCutSceneThatEndsByItself()
+        {
+            var screen = StartTests.Play("MainScene", "click AdventureButton\nwait 2\nclick RegionButton#2\nwait 2\nclick StartButton #5\nwait 2\n"
+                + "click StartButton\nwait 1\nclick Button1\nwait 3\nshow\nwait 3\n");
+
+            Assert.Contains("UI Root/GameScene/BossCutScene/Name2Label: Slime", screen);
+            var last = screen.Substring(screen.LastIndexOf("scene GameScene"));
+            Assert.DoesNotContain("BossCutScene", last);
+            Assert.Contains("UI Root/GameScene/BossInfo/Name: Wild Slime", last);
+        }
     }
 }

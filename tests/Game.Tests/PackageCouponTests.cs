@@ -69,7 +69,7 @@ namespace Game.Tests
             Assert.Contains("MessageLabel: " + Nls.Str("캐릭터를 선택해 주세요."), screen);
 
             var count = G.Uc.Items.Count;
-            screen = StartTests.Play(null, "click Button1\nclick CharacterPickSlotTemplate(Clone)/Accessor/CharacterSlot\nclick PickButton\nwait 1\nclick ConfirmButton\nwait 3\n");
+            screen = StartTests.Play(null, "click Button1\nclick CharacterPickSlotTemplate(Clone)/Accessor/CharacterSlot\nclick PickButton\nwait 1\nclick ConfirmButton\nwait 3\nclick ButtonOk\nwait 1\n");
             Assert.Equal(count + 1, G.Uc.Items.Count);
             Assert.Contains(G.Uc.Items.Values, i => i.CharacterId == 10000321);
             Assert.Empty(G.Uc.Posts);
