@@ -9,7 +9,7 @@ namespace Game.Tests
     public class CharacterEvolveTests : IDisposable
     {
         // Guest login and a new player with the first starter character (Flame Rosa, item 1), to the Character page.
-        const string ToCharacterPage = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
+        const string ToCharacterPage = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 9\nclick TutorialSkipButton\nwait 5\n"
             + "click CreateButton\nclick ButtonOk\nclick Button1\nwait 5\nclick CharacterButton\nwait 2\n";
         // A tab's inventory slot by its order among the list's slot objects (its empty rows come first).
         const string Slot = "/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#";

@@ -81,7 +81,7 @@ namespace Game.Tests
             try
             {
                 return Play(new[] { "wait 10", "click LoginButton_Guest", "click Button1", "wait 2", "click Button1", "wait 2",
-                    "click TouchHere_Accessor", "wait 5", "click RightButton", "click CreateButton", "click ButtonOk", "click Button1", "wait 5",
+                    "click TouchHere_Accessor", "wait 9", "click TutorialSkipButton", "wait 5", "click RightButton", "click CreateButton", "click ButtonOk", "click Button1", "wait 5",
                     "click CharacterButton", "wait 2", "click RaiseTabButton", "wait 1", "click Raise/" + Item + "1", "click Raise/" + Item + "2",
                     "click RaiseButton", "wait 1" }.Concat(commands).ToArray(), "LoginScene");
             }

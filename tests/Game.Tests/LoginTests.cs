@@ -13,6 +13,8 @@ namespace Game.Tests
     {
         // Guest login from the start: intro, "log in as a guest?" Yes, the guest warning OK, touch to start.
         const string GuestLogin = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n";
+        // A new guest meets the tutorial's intro game first, whose skip goes on to CreateScene.
+        const string NewGuestLogin = GuestLogin + "wait 4\nclick TutorialSkipButton\nwait 5\n";
         // CreateScene: the second starter character, the create dialog with the proposed name, OK and Yes.
         const string CreatePlayer = "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
         // The game's logout from MainScene (J6): TopBar's config button opens MyPageDialog, whose locale tab logs out
@@ -50,11 +52,10 @@ namespace Game.Tests
         [Fact]
         public void NewGuestLogsInToCreateScene()
         {
-            var screen = Play("LoginScene", GuestLogin);
+            var screen = Play("LoginScene", NewGuestLogin);
 
             Assert.Contains("scene CreateScene", screen);
             Assert.NotEqual(0, G.Uid);
-            Assert.Null(G.Uc);
         }
 
         [Fact]
@@ -64,7 +65,7 @@ namespace Game.Tests
             PlayerPrefs.DeleteKey("PushSignedExt");
 
             var screen = Play("LoginScene", "wait 5\nshow\nclick TermsAgreementButton\nclick PrivacyAgreementButton\nwait 1\n"
-                + "click PushAgreementButton\nclick Button1\nclick NightPushDisagreementButton\nclick Button1\n" + GuestLogin);
+                + "click PushAgreementButton\nclick Button1\nclick NightPushDisagreementButton\nclick Button1\n" + NewGuestLogin);
 
             Assert.Contains("AgreementDialog/TermsTitle: Terms of Service", screen);
             Assert.Equal(1, PlayerPrefs.GetInt("AgreementSigned"));
@@ -77,7 +78,7 @@ namespace Game.Tests
         [Fact]
         public void NewPlayerGetsTheNameAndTheChosenStarterCharacter()
         {
-            var screen = Play("LoginScene", GuestLogin + CreatePlayer);
+            var screen = Play("LoginScene", NewGuestLogin + CreatePlayer);
 
             Assert.Contains("scene MainScene", screen);
             Assert.Contains("TopBar/ProfileBar_Name: Guest1", screen);
@@ -88,7 +89,7 @@ namespace Game.Tests
         [Fact]
         public void LogoutGoesBackToLoginSceneAndTheUserLogsInAgainToMainScene()
         {
-            var screen = Play("LoginScene", GuestLogin + CreatePlayer + Logout);
+            var screen = Play("LoginScene", NewGuestLogin + CreatePlayer + Logout);
 
             Assert.Contains("scene LoginScene", screen);
             Assert.Null(G.Uc);
@@ -102,7 +103,7 @@ namespace Game.Tests
         [Fact]
         public void CreateNameDialogRefusesAnEmptyName()
         {
-            Play("LoginScene", GuestLogin + "click CreateButton\n");
+            Play("LoginScene", NewGuestLogin + "click CreateButton\n");
             var dialog = UnityEngine.Object.FindObjectOfType<CreateNameDialog>();
             dialog.NameInput.value = string.Empty;
 

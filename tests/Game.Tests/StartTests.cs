@@ -29,9 +29,9 @@ namespace Game.Tests
             typeof(G).GetField("_itemUpdateTimeMap", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
-        // A new guest's login and new player, as LoginTests runs them, to MainScene.
-        internal const string ToMainScene = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 5\n"
-            + "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
+        // A new guest's login, the intro game's skip and new player, as LoginTests runs them, to MainScene.
+        internal const string ToMainScene = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 9\n"
+            + "click TutorialSkipButton\nwait 5\nclick RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
 
         // The game-server stand-in for a new guest on this device, who answered the intro's dialogs before and whose user
         // has done the tutorial.

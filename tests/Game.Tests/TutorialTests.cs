@@ -7,20 +7,10 @@ namespace Game.Tests
     // The tutorial (J51) and the cut scenes and movies (J52), run by clicks through the Player.
     public class TutorialTests
     {
-        // A new guest up to CreateScene, then the tutorial on (GameRule is loaded at login), then the player's creation.
+        // A new guest's login and creation, then the commands.
         static string CreateWithTutorial(string commands)
         {
-            var create = StartTests.ToMainScene.IndexOf("click RightButton");
-            StartTests.Play("LoginScene", StartTests.ToMainScene.Substring(0, create));
-            GameRule.Data.EnableTutorial = true;
-            try
-            {
-                return StartTests.Play(null, StartTests.ToMainScene.Substring(create) + commands);
-            }
-            finally
-            {
-                GameRule.Data.EnableTutorial = false;
-            }
+            return StartTests.Play("LoginScene", StartTests.ToMainScene + commands);
         }
 
         [Fact]
@@ -79,12 +69,10 @@ namespace Game.Tests
             server.NewUserTutorialPending = true;
             var touch = StartTests.ToMainScene.IndexOf("click TouchHere_Accessor");
             var create = StartTests.ToMainScene.IndexOf("click RightButton");
-            StartTests.Play("LoginScene", StartTests.ToMainScene.Substring(0, touch));
-            GameRule.Data.EnableTutorial = true;
             try
             {
-                var screen = StartTests.Play(null, "click TouchHere_Accessor\nwait 9\nshow\nclick Next\nwait 3\nshow\nclick TutorialSkipButton\nwait 5\n"
-                    + StartTests.ToMainScene.Substring(create) + "wait 5\n");
+                var screen = StartTests.Play("LoginScene", StartTests.ToMainScene.Substring(0, touch) + "click TouchHere_Accessor\nwait 9\nshow\nclick Next\nwait 3\nshow\n"
+                    + "click TutorialSkipButton\nwait 5\n" + StartTests.ToMainScene.Substring(create) + "wait 5\n");
 
                 Assert.Contains("TalkBox(Clone)/LeftText: Monsters ahead! Let's clear the way.", screen);
                 Assert.Contains("Toolkit/Message/TextLabel: [+tk]터치[-]를 해서 [+tk]이동[-]해 보세요", screen);
@@ -93,7 +81,6 @@ namespace Game.Tests
             }
             finally
             {
-                GameRule.Data.EnableTutorial = false;
                 server.Stop();
             }
         }
