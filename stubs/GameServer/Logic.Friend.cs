@@ -32,7 +32,8 @@ namespace GameServer
                 return new Answer(Ok, new PrSearchRecommendedUser { ResultUserList = Users(a => a != account && !account.User.Friends.ContainsKey(a.Uid)).Select(Digest).ToList() });
             var digests = request as PqGetUserDigests;
             if (digests != null)
-                return new Answer(Ok, new PrGetUserDigests { UserDigestList = Users(a => digests.Uids.Contains(a.Uid)).Select(Digest).ToList() });
+                return new Answer(Ok, new PrGetUserDigests { UserDigestList = Users(a => digests.Uids.Contains(a.Uid)).Select(Digest)
+                    .Concat(digests.Uids.Where(Npc.IsNpcUid).Select(uid => Npc.Table[Npc.GetIdFromUid(uid)].GetUserDigest())).ToList() });
             var visit = request as PqGetUserVisitData;
             if (visit != null)
                 return VisitData(Users(a => a.Uid == visit.Uid).FirstOrDefault());

@@ -662,6 +662,8 @@ namespace GameServer
             for (byte teamId = 2; teamId <= user.GetTeamMaxCount(); ++teamId)
                 uc.Teams.Add(teamId, new UserTeam(string.Empty, new int[4]));
             user.MainTeamId = 1;
+            if (NewUserTutorialPending)
+                uc.Friends.Add(Npc.GetUidFromId(Npc.Table.Keys.Min()), new UserFriend(new DateTime(2000, 1, 1), 0, now, 0));
             return uc;
         }
 

@@ -41,19 +41,22 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NewAccountsStartStepLeadsByClicksFromTheLobbyToTheFirstStage()
+        public void NewAccountsStartStepLeadsByClicksFromTheLobbyToTheFirstStagesTeamWithTheGuide()
         {
             var server = StartTests.StartServer();
             server.NewUserTutorialPending = true;
             try
             {
                 var screen = CreateWithTutorial("wait 5\nclick Message/Button\nwait 3\nshow\nclick AdventureButton\nwait 6\nclick Message/Button\nwait 5\n"
-                    + "click Atlas_RegionTemplate(Clone)/Accessor/RegionButton\nwait 3\nclick Message/Button\nwait 5\n");
+                    + "click Atlas_RegionTemplate(Clone)/Accessor/RegionButton\nwait 3\nclick Message/Button\nwait 5\nshow\nclick StartButton\nwait 5\n"
+                    + "click Message/Button\nwait 3\nclick Slots/SlotTemplate(Clone)/SelectButton\nwait 3\n");
 
                 Assert.Contains("Toolkit/Message/TextLabel: 먼저 [+tk]모험 준비[-] 버튼을 터치해 볼까요?", screen);
+                Assert.Contains("Toolkit/Message/TextLabel: 그럼 첫 번째 스테이지부터 시작해 볼까요?", screen);
+                Assert.Contains("NormalRegionDialog/TitleLabel: Green Meadow", screen);
                 var last = screen.Substring(screen.LastIndexOf("scene MainScene"));
-                Assert.Contains("Toolkit/Message/TextLabel: 그럼 첫 번째 스테이지부터 시작해 볼까요?", last);
-                Assert.Contains("NormalRegionDialog/TitleLabel: Green Meadow", last);
+                Assert.Contains("Toolkit/Message/TextLabel: 이제 모험을 떠날 준비가 끝났네요.", last);
+                Assert.Contains("TeamCoplayFrame/Slots/SlotTemplate(Clone)/Name: Guide Rosa", last);
                 Assert.Equal(TutorialSequenceId.Start, G.MainContext.TutorialSequenceId);
             }
             finally
