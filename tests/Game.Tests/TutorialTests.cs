@@ -66,6 +66,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RubyGachaStepGivesTheTutorialsRubiesAndLeadsByClicksToTheRubyGacha()
+        {
+            var server = StartTests.StartServer();
+            // The user cleared the ruby gacha's stage; the ruby gacha step is still to come.
+            server.NewUserSetup = uc =>
+            {
+                uc.User.Tutorial &= ~UserTutorial.RubyGacha;
+                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[TutorialSequenceId.RubyGacha];
+            };
+            try
+            {
+                var screen = CreateWithTutorial("wait 5\nshow\nclick Message/Button\nwait 3\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n"
+                    + "click GachaButton\nwait 3\nshow\nclick PageTemplate(Clone)/SingleGachaButton\nwait 5\n");
+
+                Assert.Contains("Toolkit/Message/TextLabel: 이제 슬슬 모험을 시작한 기분이 나죠?", screen);
+                Assert.Contains("TopBar/StatBar_Ruby_Label: " + (GameRule.Data.RubyInitial + GameRule.Data.TutorialGachaRuby), screen);
+                Assert.Contains("Toolkit/Message/TextLabel: 아 두근두근하다~", screen);
+                Assert.Contains("CutScene_Gacha(Clone)/Accessor/PullDownLeverLabel: 레버를 당겨주세요!", screen.Substring(screen.LastIndexOf("scene MainScene")));
+                Assert.True((G.Uc.User.Tutorial & UserTutorial.RubyGacha) != 0);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void NewGuestMeetsTheIntroGameAndItsSkipLeadsThroughCreationToTheStartStep()
         {
             var server = StartTests.StartServer();
