@@ -7,7 +7,8 @@
 // prepared here), a due stamina refill, a comment, a day change, a team set, a raise (by GameRule's cost and exp), a
 // character's flag (lock), evolution (by its Character row), transcendence and awakening (by GameRule), a sale (by the
 // table's sell prices), a craft from soul stones (by the table's stone count) and the takes and uses that TakeOrUse
-// names change the user and send that change (PcUserContextChange); friends and posts in Logic.Friend.cs; the festivals (DynData) come from Festival.json.
+// names change the user and send that change (PcUserContextChange); friends and posts in Logic.Friend.cs; the festivals (DynData) come from Festival.json;
+// a new user with the tutorial ahead has the first NPC as friend.
 // Accounts and users live in memory for the server's life.
 using System;
 using System.Collections.Generic;
