@@ -7,20 +7,10 @@ namespace Game.Tests
     // The tutorial (J51) and the cut scenes and movies (J52), run by clicks through the Player.
     public class TutorialTests
     {
-        // A new guest up to CreateScene, then the tutorial on (GameRule is loaded at login), then the player's creation.
+        // A new guest's login and creation, then the commands.
         static string CreateWithTutorial(string commands)
         {
-            var create = StartTests.ToMainScene.IndexOf("click RightButton");
-            StartTests.Play("LoginScene", StartTests.ToMainScene.Substring(0, create));
-            GameRule.Data.EnableTutorial = true;
-            try
-            {
-                return StartTests.Play(null, StartTests.ToMainScene.Substring(create) + commands);
-            }
-            finally
-            {
-                GameRule.Data.EnableTutorial = false;
-            }
+            return StartTests.Play("LoginScene", StartTests.ToMainScene + commands);
         }
 
         [Fact]
@@ -51,20 +41,50 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NewAccountsStartStepLeadsByClicksFromTheLobbyToTheFirstStage()
+        public void NewAccountsStartStepLeadsByClicksFromTheLobbyToTheFirstStagesTeamWithTheGuide()
         {
             var server = StartTests.StartServer();
             server.NewUserTutorialPending = true;
             try
             {
                 var screen = CreateWithTutorial("wait 5\nclick Message/Button\nwait 3\nshow\nclick AdventureButton\nwait 6\nclick Message/Button\nwait 5\n"
-                    + "click Atlas_RegionTemplate(Clone)/Accessor/RegionButton\nwait 3\nclick Message/Button\nwait 5\n");
+                    + "click Atlas_RegionTemplate(Clone)/Accessor/RegionButton\nwait 3\nclick Message/Button\nwait 5\nshow\nclick StartButton\nwait 5\n"
+                    + "click Message/Button\nwait 3\nclick Slots/SlotTemplate(Clone)/SelectButton\nwait 3\n");
 
                 Assert.Contains("Toolkit/Message/TextLabel: 먼저 [+tk]모험 준비[-] 버튼을 터치해 볼까요?", screen);
+                Assert.Contains("Toolkit/Message/TextLabel: 그럼 첫 번째 스테이지부터 시작해 볼까요?", screen);
+                Assert.Contains("NormalRegionDialog/TitleLabel: Green Meadow", screen);
                 var last = screen.Substring(screen.LastIndexOf("scene MainScene"));
-                Assert.Contains("Toolkit/Message/TextLabel: 그럼 첫 번째 스테이지부터 시작해 볼까요?", last);
-                Assert.Contains("NormalRegionDialog/TitleLabel: Green Meadow", last);
+                Assert.Contains("Toolkit/Message/TextLabel: 이제 모험을 떠날 준비가 끝났네요.", last);
+                Assert.Contains("TeamCoplayFrame/Slots/SlotTemplate(Clone)/Name: Guide Rosa", last);
                 Assert.Equal(TutorialSequenceId.Start, G.MainContext.TutorialSequenceId);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void RubyGachaStepGivesTheTutorialsRubiesAndLeadsByClicksToTheRubyGacha()
+        {
+            var server = StartTests.StartServer();
+            // The user cleared the ruby gacha's stage; the ruby gacha step is still to come.
+            server.NewUserSetup = uc =>
+            {
+                uc.User.Tutorial &= ~UserTutorial.RubyGacha;
+                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[TutorialSequenceId.RubyGacha];
+            };
+            try
+            {
+                var screen = CreateWithTutorial("wait 5\nshow\nclick Message/Button\nwait 3\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n"
+                    + "click GachaButton\nwait 3\nshow\nclick PageTemplate(Clone)/SingleGachaButton\nwait 5\n");
+
+                Assert.Contains("Toolkit/Message/TextLabel: 이제 슬슬 모험을 시작한 기분이 나죠?", screen);
+                Assert.Contains("TopBar/StatBar_Ruby_Label: " + (GameRule.Data.RubyInitial + GameRule.Data.TutorialGachaRuby), screen);
+                Assert.Contains("Toolkit/Message/TextLabel: 아 두근두근하다~", screen);
+                Assert.Contains("CutScene_Gacha(Clone)/Accessor/PullDownLeverLabel: 레버를 당겨주세요!", screen.Substring(screen.LastIndexOf("scene MainScene")));
+                Assert.True((G.Uc.User.Tutorial & UserTutorial.RubyGacha) != 0);
             }
             finally
             {
@@ -79,12 +99,10 @@ namespace Game.Tests
             server.NewUserTutorialPending = true;
             var touch = StartTests.ToMainScene.IndexOf("click TouchHere_Accessor");
             var create = StartTests.ToMainScene.IndexOf("click RightButton");
-            StartTests.Play("LoginScene", StartTests.ToMainScene.Substring(0, touch));
-            GameRule.Data.EnableTutorial = true;
             try
             {
-                var screen = StartTests.Play(null, "click TouchHere_Accessor\nwait 9\nshow\nclick Next\nwait 3\nshow\nclick TutorialSkipButton\nwait 5\n"
-                    + StartTests.ToMainScene.Substring(create) + "wait 5\n");
+                var screen = StartTests.Play("LoginScene", StartTests.ToMainScene.Substring(0, touch) + "click TouchHere_Accessor\nwait 9\nshow\nclick Next\nwait 3\nshow\n"
+                    + "click TutorialSkipButton\nwait 5\n" + StartTests.ToMainScene.Substring(create) + "wait 5\n");
 
                 Assert.Contains("TalkBox(Clone)/LeftText: Monsters ahead! Let's clear the way.", screen);
                 Assert.Contains("Toolkit/Message/TextLabel: [+tk]터치[-]를 해서 [+tk]이동[-]해 보세요", screen);
@@ -93,7 +111,6 @@ namespace Game.Tests
             }
             finally
             {
-                GameRule.Data.EnableTutorial = false;
                 server.Stop();
             }
         }
