@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using GameCommon.Model;
 using Xunit;
 
 namespace Game.Tests
@@ -12,6 +13,10 @@ namespace Game.Tests
         const string BuyBulwark = "click TabButtonTemplate(Clone)#2\nwait 1\nclick InfoPanel_Button\nwait 1\nclick ButtonConfirm\nwait 2\n";
 
         const string ToEventRegion = "click AdventureButton\nwait 2\nclick RegionButton#10\nwait 2\n";
+
+        // Started without a friend; Legendary Flame Pyra's skill clears the wave; the won battle's reward box taken.
+        const string StartAndWin = "click StartButton\nwait 1\nclick Button1\nwait 3\nclick UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\n"
+            + "wait 10\nclick RewardBoxTemplate(Clone)\nwait 2\n";
 
         readonly GameServer.Server _server = StartTests.StartServer();
 
@@ -111,6 +116,25 @@ namespace Game.Tests
             Assert.Contains("EventRegionDialog/RegionScrollView/Slots/SlotTemplate(Clone)/NameLabel: Rosa Descent 1", screen);
             Assert.Contains("EventRegionDialog/MyRankLabel: -", screen);
             Assert.Contains("EventRewardInfoDialog/Rewards/RewardSlotTemplate(Clone)/Title: 2-10위", screen);
+        }
+
+        // A won event stage's score, its result, and back to the event region (J35).
+        [Fact]
+        public void EventBattleWonShowsItsScoreAndReturnsToTheRegion()
+        {
+            _server.NewUserSetup = Pyra;
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + ToEventRegion + "click SlotTemplate(Clone)/StartButton\nwait 2\n" + StartAndWin
+                + "click DoneButton\nwait 3\nshow\nclick DialogCloseButton\nwait 5\nshow\nclick ReturnButtons_OkButton\nwait 5\n");
+
+            Assert.Contains("GameEventResultDialog/ScoreLabel: 988", screen);
+            Assert.Contains("UI Root/ResultScene/Accessor/Stage_NameLabel: Rosa Descent 1", screen);
+            Assert.Equal("MainScene", UnityEngine.Application.loadedLevelName);
+            Assert.Contains("EventRegionDialog/RegionScrollView/Slots/SlotTemplate(Clone)/NameLabel: Rosa Descent 1", screen);
+        }
+
+        static void Pyra(TrackableUserContext uc)
+        {
+            uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
         }
 
         static string Challenge(int entry)

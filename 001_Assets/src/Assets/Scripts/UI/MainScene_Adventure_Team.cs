@@ -270,8 +270,8 @@ public class MainScene_Adventure_Team : PageItem {
 			}
 		}
 		else {
-			QuickPlayGo.GetComponentInChildren<BoxCollider>().enabled = false;
-			QuickPlayGo.GetComponentInChildren<UISprite>().color = Color.grey;
+			QuickPlayGo.GetComponentInChildren<BoxCollider>(true).enabled = false;
+			QuickPlayGo.GetComponentInChildren<UISprite>(true).color = Color.grey;
 			QuickPlayToggleButton.SetEnable(false);
 			QuickPlayToggleButton.GetComponentInChildren<UISprite>().color = Color.grey;
 			foreach(var label in QuickPlayGo.GetComponentsInChildren<UILabel>()) {
