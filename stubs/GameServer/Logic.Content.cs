@@ -2,7 +2,8 @@
 // bought (free from its Tank row's user level, else for its medal price) and a tank raised (for its row's raise price
 // in medals), each changing the user; the endless league's group and last week put the user in the first league
 // (Newbie), as a new player who has run no week yet; the horde halls of fame list their days and weeks (GameRule's
-// counts), with no ranker as nobody has played.
+// counts), with no ranker as nobody has played; a horde start counts a play of the day (IncreaseRegionDailyPlayCount),
+// its finish gives the rewards of the waves cleared (the stage's HordeWaveRewards) and, for a win, its HordeClearReward.
 using System.Collections.Generic;
 using System.Linq;
 using Core.Message;
@@ -30,7 +31,31 @@ namespace GameServer
                 return new Answer(Ok, new PrHordeDailyHallOfFame { DailyList = NoRankers(GameRule.Data.HordeDailyHallOfFameDays) });
             if (request is PqHordeWeeklyHallOfFame)
                 return new Answer(Ok, new PrHordeWeeklyHallOfFame { WeeklyList = NoRankers(GameRule.Data.HordeWeeklyHallOfFameWeeks) });
+            var hordeStart = request as PqStartHordeGame;
+            if (hordeStart != null)
+            {
+                _playing[connection.Account] = Stage.Table.TryGet(hordeStart.StageId);
+                return Change(connection.Account.User, u => u.IncreaseRegionDailyPlayCount(hordeStart.StageId.GetRegionId()), new PrStartHordeGame());
+            }
+            Stage horde;
+            var hordeFinish = request as PqFinishHordeGame;
+            if (hordeFinish != null && _playing.Remove(connection.Account, out horde))
+                return FinishHorde(connection.Account.User, horde, hordeFinish);
             return null;
+        }
+
+        private Answer FinishHorde(TrackableUserContext uc, Stage stage, PqFinishHordeGame finish)
+        {
+            var reply = new PrFinishHordeGame { ResultStat = new GameResultStat { UserOldLevel = uc.User.Level, UserOldExp = uc.User.Exp }, RewardExtras = new List<Goods>() };
+            reply.Rewards = stage.HordeWaveRewards.Take(finish.WaveProgress).ToList();
+            if (finish.Result == GameResult.Win)
+                reply.RewardExtras.Add(stage.HordeClearReward);
+            reply.ResultStat.Gold = reply.Rewards.Where(g => g.Type == GoodsType.Gold).Sum(g => g.Value);
+            return Change(uc, u =>
+            {
+                foreach (var goods in reply.Rewards.Concat(reply.RewardExtras))
+                    u.GainGoods(goods);
+            }, reply);
         }
 
         private static List<HallOfFameList> NoRankers(int count)

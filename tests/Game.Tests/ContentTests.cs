@@ -14,9 +14,8 @@ namespace Game.Tests
 
         const string ToEventRegion = "click AdventureButton\nwait 2\nclick RegionButton#10\nwait 2\n";
 
-        // Started without a friend; Legendary Flame Pyra's skill clears the wave; the won battle's reward box taken.
-        const string StartAndWin = "click StartButton\nwait 1\nclick Button1\nwait 3\nclick UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\n"
-            + "wait 10\nclick RewardBoxTemplate(Clone)\nwait 2\n";
+        // Started (without a friend where asked); Legendary Flame Pyra's skill clears the wave.
+        const string StartAndWin = "click StartButton\nwait 1\nclick Button1\nwait 3\nclick UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 10\n";
 
         readonly GameServer.Server _server = StartTests.StartServer();
 
@@ -124,12 +123,27 @@ namespace Game.Tests
         {
             _server.NewUserSetup = Pyra;
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + ToEventRegion + "click SlotTemplate(Clone)/StartButton\nwait 2\n" + StartAndWin
-                + "click DoneButton\nwait 3\nshow\nclick DialogCloseButton\nwait 5\nshow\nclick ReturnButtons_OkButton\nwait 5\n");
+                + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 3\nshow\nclick DialogCloseButton\nwait 5\nshow\nclick ReturnButtons_OkButton\nwait 5\n");
 
             Assert.Contains("GameEventResultDialog/ScoreLabel: 988", screen);
             Assert.Contains("UI Root/ResultScene/Accessor/Stage_NameLabel: Rosa Descent 1", screen);
             Assert.Equal("MainScene", UnityEngine.Application.loadedLevelName);
             Assert.Contains("EventRegionDialog/RegionScrollView/Slots/SlotTemplate(Clone)/NameLabel: Rosa Descent 1", screen);
+        }
+
+        // A horde start counts a play of the day; its first wave cleared gives that wave's reward (J37).
+        [Fact]
+        public void HordeBattleShowsTheWavesClearedAndTheirRewards()
+        {
+            _server.NewUserSetup = Pyra;
+            _server.NewUserSetup += uc => uc.User.MaxStage = 200701;
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(2) + "click StartButton\nwait 2\n" + StartAndWin.Replace("click Button1\n", "")
+                + "show\nclick DialogCloseButton\nwait 5\nshow\nclick ReturnButtons_OkButton\nwait 5\n");
+
+            Assert.Contains("GameHordeResultDialog/WaveLabel: 1/10", screen);
+            Assert.Contains("GameHordeResultDialog/Reward1/CountLabel: 100", screen);
+            Assert.Equal((1000 + 100, 1), (G.Uc.User.Gold, G.Uc.GetRegionPlayCount(208000)));
+            Assert.Contains("Adventure_Horde/PlayCountLabel: 4", screen);
         }
 
         static void Pyra(TrackableUserContext uc)
