@@ -658,6 +658,7 @@ namespace GameServer
             uc.Teams.Add(1, new UserTeam(string.Empty, members));
             for (byte teamId = 2; teamId <= user.GetTeamMaxCount(); ++teamId)
                 uc.Teams.Add(teamId, new UserTeam(string.Empty, new int[4]));
+            uc.SetEndlessTeamCount(user.GetTeamMaxCount());
             user.MainTeamId = 1;
             return uc;
         }

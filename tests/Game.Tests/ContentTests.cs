@@ -21,6 +21,8 @@ namespace Game.Tests
 
         public void Dispose()
         {
+            // The league placement is shown once a week to a uid; each test's new guest has the same.
+            UnityEngine.PlayerPrefs.DeleteKey("EndlessLeaguePlacedWeek_" + G.Uid);
             StartTests.FreshStart();
             _server.Stop();
         }
@@ -144,6 +146,18 @@ namespace Game.Tests
             Assert.Contains("GameHordeResultDialog/Reward1/CountLabel: 100", screen);
             Assert.Equal((1000 + 100, 1), (G.Uc.User.Gold, G.Uc.GetRegionPlayCount(208000)));
             Assert.Contains("Adventure_Horde/PlayCountLabel: 4", screen);
+        }
+
+        // The endless league's start opens its party page on the first endless team, whose missing leader refuses it (J38).
+        [Fact]
+        public void EndlessStartWantsALeaderInItsTeam()
+        {
+            _server.NewUserSetup = uc => uc.User.MaxStage = 200708;
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(3) + "click DialogCloseButton\nwait 1\nclick StartButton\nwait 2\nclick StartButton\nwait 1\n");
+
+            Assert.Contains("Adventure_Team/StartButtonLabel: 도전시작", screen);
+            Assert.Contains("Adventure_Team/WinRateLabel: ?", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 리더가 있어야 합니다!", screen);
         }
 
         static void Pyra(TrackableUserContext uc)
