@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
     // J31: the party page starts Sky Fortress' first stage (200701) with the team and tank chosen; J34: the won battle
-    // finishes back on MainScene; J32: a cleared stage's quick play.
+    // finishes back on MainScene; J32: a cleared stage's quick play; a coplay friend's skill.
     public class AdventureStageTests
     {
         const string ToTeam = "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\nclick SlotTemplate(Clone)/StartButton\nwait 2\n";
@@ -40,6 +40,16 @@ namespace Game.Tests
             Assert.Equal("MainScene", Application.loadedLevelName);
             Assert.Equal("Adventure_World", G.ActivePageNavigator.CurrentPageName);
             Assert.Contains("NormalRegionDialog/TitleLabel: Sky Fortress", screen);
+        }
+
+        // The first coplay friend chosen (Arrow Rain) joins the battle with the friend's skill on the fifth skill button.
+        [Fact]
+        public void OfflineStartWithACoplayFriendGivesItsSkill()
+        {
+            var screen = StartTests.Play("MainScene", ToTeam + "click SlotTemplate(Clone)/SelectButton\nwait 1\nclick StartButton\nwait 3\n");
+
+            Assert.Equal("GameScene", Application.loadedLevelName);
+            Assert.Contains("SkillButtonAnchor4/SkillButtonTemplate(Clone)/Name: Arrow Rain", screen);
         }
 
         // A new guest with Sky Fortress open (200608 cleared; or its first stage cleared with grade A) and a Legendary Flame
