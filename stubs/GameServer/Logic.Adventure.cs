@@ -2,7 +2,8 @@
 // the stamina its Stage row requires (Stage.GetRequiredStamina, UserExtensions.SpendStamina; refused with NotEnoughStamina);
 // a win (finish or quick play) gives the stage's sure rewards (its Rewards of probability 1; the stand-in draws none), its
 // ClearRewards on the first clear, the grade of the play time (Stage.GetRequiredPlayTime; a quick play's the grade held),
-// and the cleared stage as MaxStage.
+// and the cleared stage as MaxStage; an event stage's win its region's best score (GameRule.CalcEventRegionPlayScore) and
+// the EventRegionMaxScoreRewards of the scores it passes.
 using System.Collections.Generic;
 using System.Linq;
 using Core.Message;
@@ -49,9 +50,29 @@ namespace GameServer
                     return new Answer(Ok, reply);
                 var grade = new[] { UserStageGrade.S, UserStageGrade.A, UserStageGrade.B }
                     .FirstOrDefault(g => stage.GetRequiredPlayTime(g)?.TotalSeconds >= finish.PlayTime);
-                return Change(account.User, u => reply.ResultStat = Win(u, stage, grade == UserStageGrade.None ? UserStageGrade.D : grade, out reply.Rewards, out reply.RewardExtras), reply);
+                return Change(account.User, u =>
+                {
+                    reply.ResultStat = Win(u, stage, grade == UserStageGrade.None ? UserStageGrade.D : grade, out reply.Rewards, out reply.RewardExtras);
+                    if (stage.Type == RegionType.Event)
+                        reply.RegionMaxScoreRewards = MaxScoreRewards(u, stage.ParentRegion.Id, GameRule.Data.CalcEventRegionPlayScore(stage.Id, finish.WaveProgress, finish.WavePlayTimes, 0));
+                }, reply);
             }
             return null;
+        }
+
+        // An event region's new best score, with GameRule's rewards of the scores it passes.
+        private static List<Goods> MaxScoreRewards(TrackableUserContext uc, int regionId, int score)
+        {
+            int best;
+            uc.RegionMaxScores.TryGetValue(regionId, out best);
+            if (score <= best)
+                return new List<Goods>();
+            uc.RegionMaxScores[regionId] = score;
+            var rule = GameRule.Data;
+            var rewards = rule.EventRegionMaxScoreRewards.Where((g, i) => rule.EventRegionMaxScoreRewardScores[i] > best && rule.EventRegionMaxScoreRewardScores[i] <= score).ToList();
+            foreach (var goods in rewards)
+                uc.GainGoods(goods);
+            return rewards;
         }
 
         // The win's rewards and grade put in the user, as its result.

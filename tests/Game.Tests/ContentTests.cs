@@ -119,16 +119,18 @@ namespace Game.Tests
             Assert.Contains("EventRewardInfoDialog/Rewards/RewardSlotTemplate(Clone)/Title: 2-10위", screen);
         }
 
-        // A won event stage's score, its result, and back to the event region (J35).
+        // A won event stage's score, its result and best record reward (J34), and back to the event region (J35).
         [Fact]
         public void EventBattleWonShowsItsScoreAndReturnsToTheRegion()
         {
             _server.NewUserSetup = Pyra;
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + ToEventRegion + "click SlotTemplate(Clone)/StartButton\nwait 2\n" + StartAndWin
-                + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 3\nshow\nclick DialogCloseButton\nwait 5\nshow\nclick ReturnButtons_OkButton\nwait 5\n");
+                + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 3\nshow\nclick DialogCloseButton\nwait 5\nshow\nclick DialogCloseButton\nwait 3\nclick ReturnButtons_OkButton\nwait 5\n");
 
             Assert.Contains("GameEventResultDialog/ScoreLabel: 988", screen);
             Assert.Contains("UI Root/ResultScene/Accessor/Stage_NameLabel: Rosa Descent 1", screen);
+            // The first best score passes GameRule's first score reward.
+            Assert.Contains("BestRecordRewardDialog/RecordSlot/RecordLabel(Clone): 500점", screen);
             Assert.Equal("MainScene", UnityEngine.Application.loadedLevelName);
             Assert.Contains("EventRegionDialog/RegionScrollView/Slots/SlotTemplate(Clone)/NameLabel: Rosa Descent 1", screen);
         }
@@ -140,7 +142,7 @@ namespace Game.Tests
             _server.NewUserSetup = Pyra;
             _server.NewUserSetup += uc => uc.User.MaxStage = 200701;
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(2) + "click StartButton\nwait 2\n" + StartAndWin.Replace("click Button1\n", "")
-                + "show\nclick DialogCloseButton\nwait 5\nshow\nclick ReturnButtons_OkButton\nwait 5\n");
+                + "show\nclick DialogCloseButton\nwait 5\nshow\nclick DialogCloseButton\nwait 3\nclick ReturnButtons_OkButton\nwait 5\n");
 
             Assert.Contains("GameHordeResultDialog/WaveLabel: 1/10", screen);
             Assert.Contains("GameHordeResultDialog/Reward1/CountLabel: 100", screen);
