@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using GameCommon.Model;
 using Xunit;
 
 namespace Game.Tests
@@ -13,10 +14,15 @@ namespace Game.Tests
 
         const string ToEventRegion = "click AdventureButton\nwait 2\nclick RegionButton#10\nwait 2\n";
 
+        // Started (without a friend where asked); Legendary Flame Pyra's skill clears the wave.
+        const string StartAndWin = "click StartButton\nwait 1\nclick Button1\nwait 3\nclick UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 10\n";
+
         readonly GameServer.Server _server = StartTests.StartServer();
 
         public void Dispose()
         {
+            // The league placement is shown once a week to a uid; each test's new guest has the same.
+            UnityEngine.PlayerPrefs.DeleteKey("EndlessLeaguePlacedWeek_" + G.Uid);
             StartTests.FreshStart();
             _server.Stop();
         }
@@ -111,6 +117,54 @@ namespace Game.Tests
             Assert.Contains("EventRegionDialog/RegionScrollView/Slots/SlotTemplate(Clone)/NameLabel: Rosa Descent 1", screen);
             Assert.Contains("EventRegionDialog/MyRankLabel: -", screen);
             Assert.Contains("EventRewardInfoDialog/Rewards/RewardSlotTemplate(Clone)/Title: 2-10위", screen);
+        }
+
+        // A won event stage's score, its result and best record reward (J34), and back to the event region (J35).
+        [Fact]
+        public void EventBattleWonShowsItsScoreAndReturnsToTheRegion()
+        {
+            _server.NewUserSetup = Pyra;
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + ToEventRegion + "click SlotTemplate(Clone)/StartButton\nwait 2\n" + StartAndWin
+                + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 3\nshow\nclick DialogCloseButton\nwait 5\nshow\nclick DialogCloseButton\nwait 3\nclick ReturnButtons_OkButton\nwait 5\n");
+
+            Assert.Contains("GameEventResultDialog/ScoreLabel: 988", screen);
+            Assert.Contains("UI Root/ResultScene/Accessor/Stage_NameLabel: Rosa Descent 1", screen);
+            // The first best score passes GameRule's first score reward.
+            Assert.Contains("BestRecordRewardDialog/RecordSlot/RecordLabel(Clone): 500점", screen);
+            Assert.Equal("MainScene", UnityEngine.Application.loadedLevelName);
+            Assert.Contains("EventRegionDialog/RegionScrollView/Slots/SlotTemplate(Clone)/NameLabel: Rosa Descent 1", screen);
+        }
+
+        // A horde start counts a play of the day; its first wave cleared gives that wave's reward (J37).
+        [Fact]
+        public void HordeBattleShowsTheWavesClearedAndTheirRewards()
+        {
+            _server.NewUserSetup = Pyra;
+            _server.NewUserSetup += uc => uc.User.MaxStage = 200701;
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(2) + "click StartButton\nwait 2\n" + StartAndWin.Replace("click Button1\n", "")
+                + "show\nclick DialogCloseButton\nwait 5\nshow\nclick DialogCloseButton\nwait 3\nclick ReturnButtons_OkButton\nwait 5\n");
+
+            Assert.Contains("GameHordeResultDialog/WaveLabel: 1/10", screen);
+            Assert.Contains("GameHordeResultDialog/Reward1/CountLabel: 100", screen);
+            Assert.Equal((1000 + 100, 1), (G.Uc.User.Gold, G.Uc.GetRegionPlayCount(208000)));
+            Assert.Contains("Adventure_Horde/PlayCountLabel: 4", screen);
+        }
+
+        // The endless league's start opens its party page on the first endless team, whose missing leader refuses it (J38).
+        [Fact]
+        public void EndlessStartWantsALeaderInItsTeam()
+        {
+            _server.NewUserSetup = uc => uc.User.MaxStage = 200708;
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(3) + "click DialogCloseButton\nwait 1\nclick StartButton\nwait 2\nclick StartButton\nwait 1\n");
+
+            Assert.Contains("Adventure_Team/StartButtonLabel: 도전시작", screen);
+            Assert.Contains("Adventure_Team/WinRateLabel: ?", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 리더가 있어야 합니다!", screen);
+        }
+
+        static void Pyra(TrackableUserContext uc)
+        {
+            uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
         }
 
         static string Challenge(int entry)
