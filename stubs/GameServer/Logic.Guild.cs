@@ -1,7 +1,8 @@
 // Stand-in for the game server's answers to the social contents of issue 17's second half: the guilds it holds (create
 // by GameRule's name rule and gold cost, search by name, recommend, join, leave, a contribution of one of GameRule's
-// contribution products for its reputation), a chat channel and its messages, a new private channel, and a mission's
-// reward taken (the goods its Mission row lists).
+// contribution products for its reputation), a chat channel and its messages, private channels with their users and
+// the messages said there (sent again to a user who joins), private chat requests kept for the invited user (answered
+// by it), a channel's users, and a mission's reward taken (the goods its Mission row lists).
 using System.Collections.Generic;
 using System.Linq;
 using Core.Message;
@@ -15,7 +16,10 @@ namespace GameServer
 {
     internal sealed partial class Logic
     {
-        private long _lastPrivateChatChannel;
+        private long _lastPrivateChatRequest;
+        private readonly Dictionary<long, HashSet<int>> _privateChannelUsers = new Dictionary<long, HashSet<int>>();
+        private readonly Dictionary<string, List<MessageBase>> _privateChatMessages = new Dictionary<string, List<MessageBase>>();
+        private readonly List<KeyValuePair<int, PrivateChatRequest>> _privateChatRequests = new List<KeyValuePair<int, PrivateChatRequest>>();
         private readonly Dictionary<int, GuildDigestData> _guilds = new Dictionary<int, GuildDigestData>();
         private readonly Dictionary<int, List<GuildMemberDigest>> _guildMembers = new Dictionary<int, List<GuildMemberDigest>>();
 
@@ -32,8 +36,9 @@ namespace GameServer
                 return new Answer(Ok, new PrJoinChatChannel { Channel = 1, GuildChannel = account.User.User.GuildId });
             if (chat != null)
                 return SendChatMessage(account, chat);
-            if (request is PqCreatePrivateChatChannel)
-                return new Answer(Ok, new PrCreatePrivateChatChannel { Channel = System.Threading.Interlocked.Increment(ref _lastPrivateChatChannel) });
+            var privateChat = HandlePrivateChat(account, request);
+            if (privateChat != null)
+                return privateChat;
             var create = request as PqCreateGuild;
             var join = request as PqJoinGuild;
             var search = request as PqSearchGuild;
@@ -119,13 +124,69 @@ namespace GameServer
             });
         }
 
-        // A chat message comes back to its sender in its channel (the stand-in holds no other connection of that channel).
+        // A chat message comes back to its sender in its channel (the stand-in holds no other connection of that channel);
+        // one said in a private channel is kept for who joins it later.
         private Answer SendChatMessage(Account account, PqSendChatMessage request)
         {
             var info = new ChatMessageInfo { Type = ChatMessageType.UserChat, Uid = account.Uid, Name = account.User.User.Name, Message = request.Message };
             var answer = new Answer(Ok);
             answer.Pushes.Add(new PcRecvChatMessage { Channel = request.Channel, ChatMessageInfo = JsonConvert.SerializeObject(info) });
+            lock (_privateChannelUsers)
+                if (request.Channel.IsPrivateChannel())
+                    PrivateChatMessages(request.Channel).AddRange(answer.Pushes);
             return answer;
+        }
+
+        private List<MessageBase> PrivateChatMessages(string channel)
+        {
+            List<MessageBase> messages;
+            if (!_privateChatMessages.TryGetValue(channel, out messages))
+                _privateChatMessages.Add(channel, messages = new List<MessageBase>());
+            return messages;
+        }
+
+        // Private channels: created with their creator in, joined (the messages said there sent again), left; a request
+        // to join one kept for the invited user until it answers; a private or guild channel's users.
+        private Answer HandlePrivateChat(Account account, MessageBase request)
+        {
+            var join = request as PqJoinPrivateChatChannel;
+            var leave = request as PqLeavePrivateChatChannel;
+            var add = request as PqAddPrivateChatRequest;
+            var confirm = request as PqConfirmPrivateChatRequest;
+            var users = request as PqGetChatChannelUsers;
+            lock (_privateChannelUsers)
+            {
+                if (request is PqCreatePrivateChatChannel)
+                {
+                    var channel = _privateChannelUsers.Count + 1L;
+                    _privateChannelUsers.Add(channel, new HashSet<int> { account.Uid });
+                    return new Answer(Ok, new PrCreatePrivateChatChannel { Channel = channel });
+                }
+                if (join != null && _privateChannelUsers.ContainsKey(join.Channel))
+                {
+                    _privateChannelUsers[join.Channel].Add(account.Uid);
+                    var answer = new Answer(Ok, new PrJoinPrivateChatChannel { UserCount = _privateChannelUsers[join.Channel].Count });
+                    answer.Pushes.AddRange(PrivateChatMessages(join.Channel.GetPrivateChannelName()));
+                    return answer;
+                }
+                if (leave != null && _privateChannelUsers.ContainsKey(leave.Channel))
+                    _privateChannelUsers[leave.Channel].Remove(account.Uid);
+                if (add != null && _privateChannelUsers.ContainsKey(add.Channel))
+                    _privateChatRequests.Add(new KeyValuePair<int, PrivateChatRequest>(add.Uid, new PrivateChatRequest
+                    {
+                        RequestId = ++_lastPrivateChatRequest, Channel = add.Channel, Uid = account.Uid, UserCount = _privateChannelUsers[add.Channel].Count,
+                    }));
+                if (request is PqGetPrivateChatRequests)
+                    return new Answer(Ok, new PrGetPrivateChatRequests { Requests = _privateChatRequests.Where(r => r.Key == account.Uid).Select(r => r.Value).ToList() });
+                if (confirm != null && _privateChatRequests.RemoveAll(r => r.Key == account.Uid && r.Value.RequestId == confirm.RequestId) == 0)
+                    return new Answer((int)ResultCode.ParameterFail);
+                if (users != null && users.Type == ChatChannelType.Private && _privateChannelUsers.ContainsKey(users.Channel))
+                    return new Answer(Ok, new PrGetChatChannelUsers { Uids = _privateChannelUsers[users.Channel] });
+            }
+            lock (_guilds)
+                if (users != null && users.Type == ChatChannelType.Guild && _guildMembers.ContainsKey((int)users.Channel))
+                    return new Answer(Ok, new PrGetChatChannelUsers { Uids = new HashSet<int>(_guildMembers[(int)users.Channel].Select(m => m.Uid)) });
+            return null;
         }
 
         // An open mission that reached its goal gives its row's rewards and is completed.

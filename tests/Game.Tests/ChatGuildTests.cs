@@ -106,6 +106,62 @@ namespace Game.Tests
             Assert.DoesNotContain("TabButtonTemplate(Clone)/Label: " + Nls.Format("비공개채널{0}", 1), screen);
         }
 
+        // Two guests who are friends: the second invites the first to a new private channel where it says "Come in"; the
+        // first logs in again, accepts in its channel invitations and goes to that channel's tab. (The Plaza's friend list
+        // brings the friend's digest.)
+        static string Joined(GameServer.Server server)
+        {
+            const string ToChat = "click PlazaButton\nwait 2\nclick TopBar/BackButton\nwait 1\nclick ChatButton\nwait 2\n";
+            string[] keys = { "AuthToken", "GuestAuthToken:Localhost" };
+            var login = StartTests.ToMainScene.Substring(0, StartTests.ToMainScene.IndexOf("click RightButton"));
+            var made = 0;
+            // The private channels (and their names) that users of an earlier test's server kept on this device are not on this one.
+            Array.ForEach(new[] { "PrivateChatChannels_1", "PrivateChatChannels_2", "PrivateChannelName_1_1", "PrivateChannelName_1_2" }, PlayerPrefs.DeleteKey);
+            server.NewUserSetup = uc =>
+            {
+                uc.User.MaxStage = GameRule.Data.CommunityButtonRequiredStageId;
+                uc.Friends[++made == 1 ? 2 : 1] = new UserFriend();
+            };
+            StartTests.Play("LoginScene", StartTests.ToMainScene);
+            var first = Array.ConvertAll(keys, k => PlayerPrefs.GetString(k));
+            Array.ForEach(keys, PlayerPrefs.DeleteKey);
+            StartTests.Play("LoginScene", StartTests.ToMainScene);
+            StartTests.Play("LoginScene", login + ToChat + "click CreateChannelButton\nwait 2\nclick Button1\n");
+            var input = UnityEngine.Object.FindObjectOfType<ChatDialog>().Accessor.MessageInput;
+            input.value = "Come in";
+            input.Submit();
+            var screen = StartTests.Play(null, "wait 1\nclick ChannelMenuButton\nclick AddRequestButton\nwait 2\nshow\nclick SlotTemplate(Clone)/AddRequestButton\nwait 2\n");
+            Assert.Contains("AddPrivateChatRequestDialog/Slots/SlotTemplate(Clone)/UserName: Guest1", screen);
+            Assert.Contains("MessageLabel: " + Nls.Format("{0}님을\n채널에 초대하였습니다.", "Guest1"), screen);
+            for (int i = 0; i < keys.Length; ++i)
+                PlayerPrefs.SetString(keys[i], first[i]);
+            return StartTests.Play("LoginScene", login + ToChat + "click ChatDialog/ConfirmButton\nwait 2\nshow\n"
+                + "click SlotTemplate(Clone)/ConfirmOkButton\nwait 2\nshow\nclick Button1\nclick CloseButton\nwait 1\nclick TabButtonTemplate(Clone) #2\nwait 1\n");
+        }
+
+        [Fact]
+        public void PrivateChatRequestOfAFriendIsAcceptedAndItsChannelJoined() // J47
+        {
+            var screen = Joined(_server);
+
+            Assert.Contains("PrivateChatConfirmDialog/Slots/SlotTemplate(Clone)/UserName: Guest2", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: " + Nls.Str("채널 초대를 수락하였습니다.") + "\n" + Nls.Str("이제 해당 채널에 입장 가능합니다."), screen);
+            Assert.Contains("TabButtonTemplate(Clone)/Label: " + Nls.Format("비공개채널{0}", 1), screen);
+            Assert.Contains("ChatMessage(Clone)(Clone)/Accessor/NoColorMessageLabel: Come in", screen);
+            Assert.Single(G.ChatManager.PrivateChannels);
+        }
+
+        [Fact]
+        public void PrivateChannelJoinedListsItsUsers() // J47
+        {
+            Joined(_server);
+            var screen = StartTests.Play(null, "click ChannelMenuButton\nclick UserListButton\nwait 2\n");
+
+            Assert.Contains("ChatUserListDialog/CaptionLabel: " + Nls.Format("{0} 참여목록", Nls.Format("비공개채널{0}", 1)) + " (2/50)", screen);
+            Assert.Contains("ChatUserListDialog/Slots/SlotTemplate(Clone)/UserName: Guest1", screen);
+            Assert.Contains("ChatUserListDialog/Slots/SlotTemplate(Clone)/UserName: Guest2", screen);
+        }
+
         [Fact]
         public void FestivalAttendanceUserSupportAndCustomVisitShowTheirDaysWithTheirRewards() // J50
         {
