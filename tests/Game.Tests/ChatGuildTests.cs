@@ -152,11 +152,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PrivateChannelJoinedListsItsUsers() // J47
+        public void ChatUserLinkShowsTheUserInfoAndThePrivateChannelListsItsUsers() // J47
         {
             Joined(_server);
-            var screen = StartTests.Play(null, "click ChannelMenuButton\nclick UserListButton\nwait 2\n");
+            // Guest2's name in its message is a link to its user info.
+            var screen = StartTests.Play(null, "click MessageSlots/ChatMessage(Clone)(Clone)/Accessor/MessageLabel#1\nwait 2\n");
+            Assert.Contains("UserInfoDialog/Accessor/NameLabel: Guest2", screen);
 
+            screen = StartTests.Play(null, "click UserInfoDialog/DialogCloseButton\nclick ChannelMenuButton\nclick UserListButton\nwait 2\n");
             Assert.Contains("ChatUserListDialog/CaptionLabel: " + Nls.Format("{0} 참여목록", Nls.Format("비공개채널{0}", 1)) + " (2/50)", screen);
             Assert.Contains("ChatUserListDialog/Slots/SlotTemplate(Clone)/UserName: Guest1", screen);
             Assert.Contains("ChatUserListDialog/Slots/SlotTemplate(Clone)/UserName: Guest2", screen);
