@@ -2,7 +2,7 @@
 // the stamina its Stage row requires (Stage.GetRequiredStamina, UserExtensions.SpendStamina; refused with NotEnoughStamina);
 // a win (finish or quick play) gives the stage's sure rewards (its Rewards of probability 1; the stand-in draws none), its
 // ClearRewards on the first clear, the grade of the play time (Stage.GetRequiredPlayTime; a quick play's the grade held),
-// and the cleared stage as MaxStage.
+// and the cleared stage as MaxStage; a continue (PqContinueGame) takes its product's first free use, else its price in rubies.
 using System.Collections.Generic;
 using System.Linq;
 using Core.Message;
@@ -21,7 +21,10 @@ namespace GameServer
             var start = request as PqStartGame;
             var finish = request as PqFinishGame;
             var quick = request as PqQuickPlayGame;
+            var continueGame = request as PqContinueGame;
             var account = connection.Account;
+            if (continueGame != null)
+                return ContinueGame(account.User, ShopProduct.Table.TryGet(continueGame.ShopProductId));
             if (start != null || quick != null)
             {
                 var stage = Stage.Table.TryGet(start != null ? start.StageId : quick.StageId);
@@ -52,6 +55,20 @@ namespace GameServer
                 return Change(account.User, u => reply.ResultStat = Win(u, stage, grade == UserStageGrade.None ? UserStageGrade.D : grade, out reply.Rewards, out reply.RewardExtras), reply);
             }
             return null;
+        }
+
+        private Answer ContinueGame(TrackableUserContext uc, ShopProduct product)
+        {
+            var price = uc.GetProductPrice(product);
+            if (uc.User.GetRuby() < price)
+                return new Answer((int)ResultCode.NotEnoughRuby);
+            return Change(uc, u =>
+            {
+                if (u.HasFirstFreeProduct(product))
+                    u.UseFirstFreeProduct(product);
+                else
+                    u.SpendRuby(price);
+            });
         }
 
         // The win's rewards and grade put in the user, as its result.

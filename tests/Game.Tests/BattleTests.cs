@@ -92,31 +92,59 @@ namespace Game.Tests
             Assert.Equal("LoginScene", Application.loadedLevelName);
         }
 
-        [Fact]
-        public void LostServerBattleAsksToContinueAndItsGiveUpFinishesTheGame()
+        // Sky Fortress 7-1 from the party page, with a team whose leader doesn't shoot: the slime wins (about 45 s).
+        static string LoseServerBattle(string commands, bool usedFreeContinue = false)
         {
-            // Sky Fortress 7-1 from the party page, with a team whose leader doesn't shoot: the slime wins.
             var server = StartTests.StartServer();
             server.NewUserSetup = uc =>
             {
                 uc.User.MaxStage = 200608;
                 uc.User.Stamina = 30;
+                if (usedFreeContinue)
+                {
+                    uc.User.UserFlag |= UserFlag.FirstFreeContinue;
+                    uc.User.RubyCash = uc.User.RubyEvent = 0;
+                }
                 uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
             };
-            string screen;
             try
             {
-                screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\n"
-                    + "click SlotTemplate(Clone)/StartButton\nwait 2\nclick StartButton\nwait 1\nclick Button1\nwait 45\nshow\nclick GiveUpButton\nwait 10\n");
+                return StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\n"
+                    + "click SlotTemplate(Clone)/StartButton\nwait 2\nclick StartButton\nwait 1\nclick Button1\nwait 45\n" + commands);
             }
             finally
             {
                 server.Stop();
             }
+        }
+
+        [Fact]
+        public void LostServerBattleAsksToContinueAndItsGiveUpFinishesTheGame()
+        {
+            var screen = LoseServerBattle("show\nclick GiveUpButton\nwait 10\n");
 
             Assert.Contains("GameContinueDialog/Description: [282828]Repairs the tank fully and goes on with the battle.[-]", screen);
             Assert.Equal(GameResult.GameOver, G.GameContext.Result);
             Assert.Equal("MainScene", Application.loadedLevelName);
+        }
+
+        [Fact]
+        public void ContinueRevivesTheTankForItsFirstFreeUse()
+        {
+            var screen = LoseServerBattle("click ContinueButton\nwait 0.1\nclick Button1\nwait 0.5\nshow\nwait 1\n");
+
+            Assert.Contains("CoreInfo/HpCount: 1000", screen);
+            Assert.Equal(1, G.GameContext.GameContinueCount);
+            Assert.Equal(UserFlag.FirstFreeContinue, G.Uc.User.UserFlag & UserFlag.FirstFreeContinue);
+        }
+
+        [Fact]
+        public void ContinueWithoutRubiesAsksToBuyThem()
+        {
+            var screen = LoseServerBattle("click ContinueButton\nwait 0.1\nclick Button1\nwait 0.5\n", true);
+
+            Assert.Contains("UiMessageBox/MessageLabel: 루비가 부족합니다.", screen);
+            Assert.Equal(0, G.GameContext.GameContinueCount);
         }
 
         [Fact]
