@@ -4,6 +4,7 @@
 // ClearRewards on the first clear, the grade of the play time (Stage.GetRequiredPlayTime; a quick play's the grade held),
 // and the cleared stage as MaxStage; an event stage's win its region's best score (GameRule.CalcEventRegionPlayScore) and
 // the EventRegionMaxScoreRewards of the scores it passes.
+// A continue (PqContinueGame) takes its product's first free use, else its price in rubies.
 using System.Collections.Generic;
 using System.Linq;
 using Core.Message;
@@ -22,7 +23,10 @@ namespace GameServer
             var start = request as PqStartGame;
             var finish = request as PqFinishGame;
             var quick = request as PqQuickPlayGame;
+            var continueGame = request as PqContinueGame;
             var account = connection.Account;
+            if (continueGame != null)
+                return ContinueGame(account.User, ShopProduct.Table.TryGet(continueGame.ShopProductId));
             if (start != null || quick != null)
             {
                 var stage = Stage.Table.TryGet(start != null ? start.StageId : quick.StageId);
@@ -73,6 +77,20 @@ namespace GameServer
             foreach (var goods in rewards)
                 uc.GainGoods(goods);
             return rewards;
+        }
+
+        private Answer ContinueGame(TrackableUserContext uc, ShopProduct product)
+        {
+            var price = uc.GetProductPrice(product);
+            if (uc.User.GetRuby() < price)
+                return new Answer((int)ResultCode.NotEnoughRuby);
+            return Change(uc, u =>
+            {
+                if (u.HasFirstFreeProduct(product))
+                    u.UseFirstFreeProduct(product);
+                else
+                    u.SpendRuby(price);
+            });
         }
 
         // The win's rewards and grade put in the user, as its result.
