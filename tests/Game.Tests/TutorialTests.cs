@@ -41,7 +41,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NewAccountsStartStepLeadsByClicksFromTheLobbyToTheFirstStagesTeamWithTheGuide()
+        public void NewAccountsStartStepLeadsByClicksThroughTheFirstStagesBattleWithTheGuideAndBack()
         {
             var server = StartTests.StartServer();
             server.NewUserTutorialPending = true;
@@ -49,15 +49,20 @@ namespace Game.Tests
             {
                 var screen = CreateWithTutorial("wait 5\nclick Message/Button\nwait 3\nshow\nclick AdventureButton\nwait 6\nclick Message/Button\nwait 5\n"
                     + "click Atlas_RegionTemplate(Clone)/Accessor/RegionButton\nwait 3\nclick Message/Button\nwait 5\nshow\nclick StartButton\nwait 5\n"
-                    + "click Message/Button\nwait 3\nclick Slots/SlotTemplate(Clone)/SelectButton\nwait 3\n");
+                    + "click Message/Button\nwait 3\nclick Slots/SlotTemplate(Clone)/SelectButton\nwait 3\nshow\nclick StartButton\nwait 8\nclick Message/Button\nwait 3\n"
+                    + "click Message/Button\nwait 2\nclick UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 10\n"
+                    + "click RewardBoxTemplate(Clone)\nwait 2\nshow\nclick DoneButton\nwait 6\n");
 
                 Assert.Contains("Toolkit/Message/TextLabel: 먼저 [+tk]모험 준비[-] 버튼을 터치해 볼까요?", screen);
                 Assert.Contains("Toolkit/Message/TextLabel: 그럼 첫 번째 스테이지부터 시작해 볼까요?", screen);
                 Assert.Contains("NormalRegionDialog/TitleLabel: Green Meadow", screen);
-                var last = screen.Substring(screen.LastIndexOf("scene MainScene"));
-                Assert.Contains("Toolkit/Message/TextLabel: 이제 모험을 떠날 준비가 끝났네요.", last);
-                Assert.Contains("TeamCoplayFrame/Slots/SlotTemplate(Clone)/Name: Guide Rosa", last);
-                Assert.Equal(TutorialSequenceId.Start, G.MainContext.TutorialSequenceId);
+                var team = screen.Substring(0, screen.IndexOf("scene GameScene"));
+                Assert.Contains("Toolkit/Message/TextLabel: 이제 모험을 떠날 준비가 끝났네요.", team);
+                Assert.Contains("TeamCoplayFrame/Slots/SlotTemplate(Clone)/Name: Guide Rosa", team);
+                Assert.Contains("GameSelectRewardDialog/DoneButtonLabel: 결과창으로 가기", screen);
+                Assert.Contains("Toolkit/Message/TextLabel: 실력이 대단한걸요!", screen.Substring(screen.LastIndexOf("scene MainScene")));
+                Assert.True((G.Uc.User.Tutorial & UserTutorial.AutoPlaySkillGuide) != 0);
+                Assert.Equal(TutorialSequenceId.Team, G.MainContext.TutorialSequenceId);
             }
             finally
             {
