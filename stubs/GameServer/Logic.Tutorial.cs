@@ -1,5 +1,8 @@
 // Stand-in for the game server's tutorial answers: a tutorial step the client reports done (PqProgressTutorial) is
-// added to the user's Tutorial flags and that change is sent; the ruby gacha's step first gives GameRule's tutorial rubies.
+// added to the user's Tutorial flags and that change is sent; the ruby gacha's step first gives GameRule's tutorial rubies;
+// the first ruby gacha at its stage gives a tutorial gacha character of the first character's element.
+using System;
+using System.Collections.Generic;
 using Core.Message;
 using GameCommon.Data;
 using GameCommon.Message;
@@ -20,6 +23,17 @@ namespace GameServer
                     uc.GainGoods(Goods.Ruby(GameRule.Data.TutorialGachaRuby));
                 uc.User.Tutorial |= progress.Tutorial;
             });
+        }
+
+        private static List<Goods> TutorialGachaGoods(TrackableUserContext uc, ShopProduct product)
+        {
+            if (product.Type != ShopProductType.RubyGacha || uc.GetProductBuyTime(product) != default(DateTime)
+                || uc.User.MaxStage != TutorialSequenceManager.TutorialStages[TutorialSequenceId.RubyGacha])
+                return null;
+            var first = uc.GetItem(1);
+            var element = first != null ? Character.Table[first.CharacterId].Element : 0;
+            var chars = GameRule.Data.TutorialGachaCharacterIds[Math.Max(0, (int)element - 2)];
+            return new List<Goods> { Goods.Character(chars[new Random().Next(chars.Length)], 0) };
         }
     }
 }

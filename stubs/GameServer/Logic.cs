@@ -382,7 +382,7 @@ namespace GameServer
                 code = ResultCode.NotEnoughFame;
             if (code != ResultCode.Ok)
                 return new Answer((int)code);
-            var goods = Enumerable.Repeat(product.GetPackageItems(uc), request.Count).SelectMany(g => g).ToList();
+            var goods = TutorialGachaGoods(uc, product) ?? Enumerable.Repeat(product.GetPackageItems(uc), request.Count).SelectMany(g => g).ToList();
             return Change(uc, u =>
             {
                 if (u.HasFirstFreeProduct(product))

@@ -1,3 +1,4 @@
+using System.Linq;
 using GameCommon.Data;
 using GameCommon.Model;
 using Xunit;
@@ -71,7 +72,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RubyGachaStepGivesTheTutorialsRubiesAndLeadsByClicksToTheRubyGacha()
+        public void RubyGachaStepGivesTheTutorialsRubiesAndLeadsByClicksToTheRubyGachasTutorialCharacter()
         {
             var server = StartTests.StartServer();
             // The user cleared the ruby gacha's stage; the ruby gacha step is still to come.
@@ -90,6 +91,7 @@ namespace Game.Tests
                 Assert.Contains("Toolkit/Message/TextLabel: 아 두근두근하다~", screen);
                 Assert.Contains("CutScene_Gacha(Clone)/Accessor/PullDownLeverLabel: 레버를 당겨주세요!", screen.Substring(screen.LastIndexOf("scene MainScene")));
                 Assert.True((G.Uc.User.Tutorial & UserTutorial.RubyGacha) != 0);
+                Assert.Contains(G.Uc.Items[G.Uc.Items.Keys.Max()].CharacterId, GameRule.Data.TutorialGachaCharacterIds.SelectMany(ids => ids));
             }
             finally
             {
