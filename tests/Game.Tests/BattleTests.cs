@@ -92,6 +92,32 @@ namespace Game.Tests
             Assert.Equal("LoginScene", Application.loadedLevelName);
         }
 
+        // No click opens a Colosseum region (the world map has no case for it): its party page is opened as the code opens
+        // a stage's, and the leader's skill wins; the finish gives the stage's sure soul stone.
+        [Fact]
+        public void ColosseumServerWinGivesItsSoulStone()
+        {
+            var server = StartTests.StartServer();
+            server.NewUserSetup = uc => uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
+            string screen;
+            try
+            {
+                StartTests.Play("LoginScene", StartTests.ToMainScene);
+                G.ActivePageNavigator.GoTo("Adventure_Team", new MainScene_Adventure_Team.Argument { StageId = 207001 });
+                screen = StartTests.Play(null, "wait 2\nclick StartButton\nwait 1\nclick Button1\nwait 3\n"
+                    + "click UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 10\nclick RewardBoxTemplate(Clone)\nwait 2\n");
+            }
+            finally
+            {
+                server.Stop();
+            }
+
+            Assert.Equal(GameResult.Win, G.GameContext.Result);
+            Assert.Contains("RewardBoxTemplate(Clone)/ProductSlot/ProductSlot(Clone)/CountLabel: 1", screen);
+            Assert.Equal(50005521, Object.FindObjectOfType<ProductSlot>().SoulStoneSlot.SoulStoneId);
+            Assert.Equal(1, G.Uc.SoulStones[50005521].Count);
+        }
+
         // Sky Fortress 7-1 from the party page, with a team whose leader doesn't shoot: the slime wins (about 45 s).
         static string LoseServerBattle(string commands, bool usedFreeContinue = false)
         {
