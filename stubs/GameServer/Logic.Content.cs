@@ -3,7 +3,8 @@
 // in medals), each changing the user; the endless league's group and last week put the user in the first league
 // (Newbie), as a new player who has run no week yet; the horde halls of fame list their days and weeks (GameRule's
 // counts), with no ranker as nobody has played; a horde start counts a play of the day (IncreaseRegionDailyPlayCount),
-// its finish gives the rewards of the waves cleared (the stage's HordeWaveRewards) and, for a win, its HordeClearReward.
+// its finish gives the rewards of the waves cleared (the stage's HordeWaveRewards) and, for a win, its HordeClearReward;
+// an endless finish keeps a new best distance, giving the GameRule max distance rewards it passes (the day's one play).
 using System.Collections.Generic;
 using System.Linq;
 using Core.Message;
@@ -41,6 +42,9 @@ namespace GameServer
             var hordeFinish = request as PqFinishHordeGame;
             if (hordeFinish != null && _playing.Remove(connection.Account, out horde))
                 return FinishHorde(connection.Account.User, horde, hordeFinish);
+            var endlessFinish = request as PqFinishEndlessGame;
+            if (endlessFinish != null)
+                return FinishEndless(connection.Account.User, endlessFinish.Distance);
             return null;
         }
 
@@ -54,6 +58,21 @@ namespace GameServer
             return Change(uc, u =>
             {
                 foreach (var goods in reply.Rewards.Concat(reply.RewardExtras))
+                    u.GainGoods(goods);
+            }, reply);
+        }
+
+        private Answer FinishEndless(TrackableUserContext uc, int distance)
+        {
+            var reply = new PrFinishEndlessGame { IsMaxDistance = distance > uc.User.EndlessMaxDistance, AccumDistance = distance, MaxDistanceRewards = new List<Goods>() };
+            var distances = GameRule.Data.EndlessMaxDistanceRewardDistances;
+            for (var i = uc.User.EndlessMaxDistanceRewardIndex; i < distances.Length && distances[i] <= distance; i++)
+                reply.MaxDistanceRewards.Add(GameRule.Data.EndlessMaxDistanceRewards[i]);
+            return Change(uc, u =>
+            {
+                u.User.EndlessMaxDistance = System.Math.Max(distance, u.User.EndlessMaxDistance);
+                u.User.EndlessMaxDistanceRewardIndex += reply.MaxDistanceRewards.Count;
+                foreach (var goods in reply.MaxDistanceRewards)
                     u.GainGoods(goods);
             }, reply);
         }

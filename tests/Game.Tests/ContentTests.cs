@@ -162,6 +162,20 @@ namespace Game.Tests
             Assert.Contains("UiMessageBox/MessageLabel: 리더가 있어야 합니다!", screen);
         }
 
+        // The endless battle (a leader in the first endless team) ends in GameEndlessResultDialog (J38).
+        [Fact]
+        public void EndlessBattleEndsInItsResult()
+        {
+            _server.NewUserSetup = uc => uc.Teams[11] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
+            _server.NewUserSetup += uc => uc.User.MaxStage = 200708;
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(3) + "click DialogCloseButton\nwait 1\nclick StartButton\nwait 2\nclick StartButton\nwait 1\nclick Button1\nwait 60\n");
+
+            // The tank falls before a wave is run: 0 m, the best kept at 0.
+            Assert.Contains("GameEndlessResultDialog/WaveLabel: 0 m", screen);
+            Assert.Contains("GameEndlessResultDialog/MaxWaveLabel: 0  m", screen);
+            Assert.Contains("GameEndlessResultDialog/ConfirmButton [button]", screen);
+        }
+
         static void Pyra(TrackableUserContext uc)
         {
             uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
