@@ -153,6 +153,9 @@ namespace GameServer
             var guild = HandleGuild(connection, request);
             if (guild != null)
                 return guild;
+            var friendRaid = HandleFriendRaid(connection, request);
+            if (friendRaid != null)
+                return friendRaid;
             var taken = TakeOrUse(connection.Account, request);
             if (taken != null)
                 return taken;

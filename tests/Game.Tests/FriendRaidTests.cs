@@ -1,0 +1,41 @@
+using System;
+using GameCommon.Model;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The friend raid's battle (J39) through the game-server stand-in: the raid the friend raid tutorial finds for the user,
+    // entered from the challenge selector, fought in GameScene to GameFriendRaidResultDialog and back to its entrance.
+    public class FriendRaidTests : IDisposable
+    {
+        readonly GameServer.Server _server = StartTests.StartServer();
+
+        public void Dispose()
+        {
+            StartTests.FreshStart();
+            _server.Stop();
+        }
+
+        [Fact]
+        public void RaidBattleShowsItsResultAndReturnsToTheEndedRaid()
+        {
+            // Past stage 4-1 without the raid tutorial, Legendary Flame Pyra leading team 1; "No" to the tutorial's move.
+            _server.NewUserSetup = uc => uc.User.MaxStage = 200401;
+            _server.NewUserSetup += uc => uc.User.Tutorial &= ~UserTutorial.FriendRaid;
+            _server.NewUserSetup += uc => uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click Button2\nwait 2\nclick NavBar_BackButton\nwait 2\n"
+                + "click ChallengingRegionButton\nwait 2\nclick Buttons/ButtonTemplate(Clone)#1\nwait 3\nclick EnterButton\nwait 3\nclick EnterButton\nwait 2\n"
+                + "click StartButton\nwait 3\nclick UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 10\n"
+                + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 3\nshow\nclick DialogCloseButton\nwait 5\nshow\nclick EnterButton\nwait 1\n");
+
+            Assert.Contains("GameFriendRaidResultDialog/Accessor/DamageLabel: 2000(100%)", screen);
+            Assert.Contains("GameFriendRaidResultDialog/Accessor/BossHpLabel: 0(0%)", screen);
+            Assert.Contains("GameFriendRaidResultDialog/Accessor/Reward_ValueLabel: 500", screen);
+            Assert.Equal((9, 1000 + 500), (G.Uc.User.RaidStamina, G.Uc.User.Gold));
+            Assert.Contains("FriendRaid_Entrance/FriendRaidInfo/HpBar_Label: 0/2000(0%)", screen);
+            Assert.Contains("FriendRaid_Entrance/Slots/SlotTemplate(Clone)/PlayCount_Label: 1/5", screen);
+            // The raid the user finished is over.
+            Assert.Contains("UiMessageBox/MessageLabel: 이미 종료된 레이드 입니다.", screen);
+        }
+    }
+}
