@@ -19,14 +19,12 @@ namespace Game.Tests
         [Fact]
         public void RaidBattleShowsItsResultAndReturnsToTheEndedRaid()
         {
-            // Past stage 4-1 without the raid tutorial, Legendary Flame Pyra leading team 1; "No" to the tutorial's move.
+            // Past stage 4-1 without the raid tutorial; "No" to the tutorial's move. The starter team's auto-fire fells the boss.
             _server.NewUserSetup = uc => uc.User.MaxStage = 200401;
             _server.NewUserSetup += uc => uc.User.Tutorial &= ~UserTutorial.FriendRaid;
-            _server.NewUserSetup += uc => uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click Button2\nwait 2\nclick NavBar_BackButton\nwait 2\n"
                 + "click ChallengingRegionButton\nwait 2\nclick Buttons/ButtonTemplate(Clone)#1\nwait 3\nclick EnterButton\nwait 3\nclick EnterButton\nwait 2\n"
-                + "click StartButton\nwait 3\nclick UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 10\n"
-                + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 3\nshow\nclick DialogCloseButton\nwait 5\nshow\nclick EnterButton\nwait 1\n");
+                + "click StartButton\nwait 13\nclick RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 3\nshow\nclick DialogCloseButton\nwait 5\nshow\nclick EnterButton\nwait 1\n");
 
             Assert.Contains("GameFriendRaidResultDialog/Accessor/DamageLabel: 2000(100%)", screen);
             Assert.Contains("GameFriendRaidResultDialog/Accessor/BossHpLabel: 0(0%)", screen);
