@@ -1,10 +1,10 @@
 // Stand-in for the game server's friend raids (MainScene_FriendRaid_List, MainScene_FriendRaid_Entrance,
 // MainScene_Adventure_Team, GameScene): the raids it holds, each found by a user. The tutorial's raid
 // (PqCreateTutorialFriendRaid) is found by the user as the client's offline branch makes it (raid 220099 for a day, its
-// row's boss HP), the tutorial's step done
-// with it (the client reports no other); the list holds the raids that the user or a friend found; a start spends GameRule's raid stamina, answers the
-// boss HP and shows the team in the raid; a finish counts the user's play and the damage the client reports (where the boss
-// falls, its finisher and finish time) and gives the raid stage's sure rewards.
+// row's boss HP), the tutorial's step done with it (the client reports no other); the list holds the raids that the user
+// or a friend found; a start spends GameRule's raid stamina, answers the boss HP and shows the team in the raid; a finish
+// counts the user's play and the damage the client reports (where the boss falls, its finisher and finish time) and gives
+// the raid stage's sure rewards.
 using System.Collections.Generic;
 using System.Linq;
 using Core.Message;
