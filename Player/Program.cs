@@ -7,7 +7,7 @@ using UnityEngine;
 namespace Player
 {
     // The Unity player's part: loads the first scene, runs frames and feeds input read from a text stream,
-    // one command a line: click NAME (or NAME#N, NAME #N), key KEYCODE (released: Escape is the device's back key), wait SECONDS, show, quit. With --server it starts the game-server stand-in
+    // one command a line: click NAME (or NAME#N, NAME #N), press NAME (a touch held down and let go), key KEYCODE (released: Escape is the device's back key), wait SECONDS, show, quit. With --server it starts the game-server stand-in
     // in this process and points the client and its patch step at it.
     public static class Program
     {
@@ -69,6 +69,8 @@ namespace Player
                     Engine.Run(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture));
                 else if (command.StartsWith("click "))
                     Click(argument, output);
+                else if (command.StartsWith("press "))
+                    Click(argument, output, true);
                 else if (command.StartsWith("key "))
                 {
                     Input.ReleaseKey((KeyCode)Enum.Parse(typeof(KeyCode), argument));
@@ -79,10 +81,10 @@ namespace Player
             }
         }
 
-        // The active object with that name or path (a/b/c), else the button whose label shows that text, clicked the way NGUI
-        // delivers it. As a list's slots share one name, NAME#N is the N-th active object of that name or path in the
+        // The active object with that name or path (a/b/c), else the button whose label shows that text, clicked (press: held down and let go)
+        // the way NGUI delivers it. As a list's slots share one name, NAME#N is the N-th active object of that name or path in the
         // hierarchy, NAME #N the N-th on the screen (rows top to bottom, each left to right).
-        static void Click(string name, TextWriter output)
+        static void Click(string name, TextWriter output, bool press = false)
         {
             var nth = System.Text.RegularExpressions.Regex.Match(name, @"^(.+?)( ?)#(\d+)$");
             var path = nth.Success ? nth.Groups[1].Value : name;
@@ -94,7 +96,13 @@ namespace Player
                 output.WriteLine("no active object " + name);
                 return;
             }
-            UICamera.Notify(target, "OnClick", null);
+            if (press)
+            {
+                UICamera.Notify(target, "OnPress", true);
+                UICamera.Notify(target, "OnPress", false);
+            }
+            else
+                UICamera.Notify(target, "OnClick", null);
             Engine.Run(0.5f);
         }
 

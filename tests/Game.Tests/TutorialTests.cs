@@ -123,6 +123,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void NewGuestPlaysTheIntroGameByTouchClicksAndSkillsToItsEndAndGoesOnThroughCreationToTheStartStep()
+        {
+            var server = StartTests.StartServer();
+            server.NewUserTutorialPending = true;
+            var touch = StartTests.ToMainScene.IndexOf("click TouchHere_Accessor");
+            var create = StartTests.ToMainScene.IndexOf("click RightButton");
+            try
+            {
+                var screen = StartTests.Play("LoginScene", StartTests.ToMainScene.Substring(0, touch) + "click TouchHere_Accessor\nwait 9\nclick Next\nwait 3\n"
+                    + "press TouchArea\nwait 9\nclick Next\nwait 17\nclick Next\nwait 2\nshow\nclick SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 6\n"
+                    + "click Next\nwait 7\nclick Next\nwait 2\nshow\nclick SkillButtonAnchor1/SkillButtonTemplate(Clone)\nwait 4\nclick Next\nwait 32\nshow\n"
+                    + "click Next\nwait 10\nshow\n" + StartTests.ToMainScene.Substring(create) + "wait 5\n");
+
+                Assert.Contains("Toolkit/Message/TextLabel: [+tk]공격 스킬[-]을 사용하면 강력한 공격을 할 수 있어요.", screen);
+                Assert.Contains("Toolkit/Message/TextLabel: [+tk]제어 스킬[-]로 적을 모아서 처리해봐요!", screen);
+                Assert.Contains("TalkBox(Clone)/LeftText: We made it. Let's go on.", screen);
+                Assert.Contains("scene CreateScene", screen);
+                Assert.DoesNotContain("no active object", screen);
+                Assert.Contains("Toolkit/Message/TextLabel: [+tk]Guest1[-] 님, 반가워요!", screen);
+                Assert.Equal(TutorialSequenceId.Start, G.MainContext.TutorialSequenceId);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void DevCutScenePlaysTheGachaCutSceneToItsEnd()
         {
             var screen = StartTests.Play("DevCutScene", "wait 3\nshow\nclick CharacterInfoButtonOk\nwait 2\n");
