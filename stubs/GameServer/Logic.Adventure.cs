@@ -44,6 +44,7 @@ namespace GameServer
                     u.User.RemainingQuickPlayCount -= 1;
                     reply.ResultStat = Win(u, stage, u.GetStageGrade(stage.GradeId), out reply.Rewards, out _);
                     reply.RewardMores = new List<Goods>();
+                    reply.FriendRaidInstance = FoundRaid(account.Uid);
                 }, reply);
             }
             if (finish != null)
@@ -57,6 +58,7 @@ namespace GameServer
                 return Change(account.User, u =>
                 {
                     reply.ResultStat = Win(u, stage, grade == UserStageGrade.None ? UserStageGrade.D : grade, out reply.Rewards, out reply.RewardExtras);
+                    reply.FriendRaidInstance = FoundRaid(account.Uid);
                     if (stage.Type == RegionType.Event)
                         reply.RegionMaxScoreRewards = MaxScoreRewards(u, stage.ParentRegion.Id, GameRule.Data.CalcEventRegionPlayScore(stage.Id, finish.WaveProgress, finish.WavePlayTimes, 0));
                 }, reply);

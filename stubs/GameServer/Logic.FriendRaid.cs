@@ -4,7 +4,8 @@
 // row's boss HP), the tutorial's step done with it (the client reports no other); the list holds the raids that the user
 // or a friend found; a start spends GameRule's raid stamina, answers the boss HP and shows the team in the raid; a finish
 // counts the user's play and the damage the client reports (where the boss falls, its finisher and finish time) and gives
-// the raid stage's sure rewards.
+// the raid stage's sure rewards. A won stage (finish or quick play) finds the raid the server's FoundFriendRaidId names,
+// as a test sets it (the real server's chance is not known).
 using System.Collections.Generic;
 using System.Linq;
 using Core.Message;
@@ -25,10 +26,8 @@ namespace GameServer
             FriendRaidData raid;
             if (request is PqCreateTutorialFriendRaid)
             {
-                raid = new FriendRaidData { Id = _friendRaids.Count + 1, FriendRaidId = 220099, FinderUid = account.Uid, FinderRewardTaken = true,
-                    StartTime = Clock.ServiceNow.AddHours(-1), FinishTime = Clock.ServiceNow.AddDays(1), BossHp = FriendRaid.Table[220099].BossMaxHp,
-                    Participants = new List<FriendRaidParticipant>() };
-                _friendRaids.Add(raid.Id, raid);
+                raid = NewRaid(220099, account.Uid);
+                raid.FinderRewardTaken = true;
                 return Change(account.User, u => u.User.Tutorial |= UserTutorial.FriendRaid, new PrCreateTutorialFriendRaid { Instance = raid });
             }
             if (request is PqGetFriendRaidInstanceList)
@@ -52,6 +51,24 @@ namespace GameServer
             if (finish != null && _friendRaids.TryGetValue(finish.InstanceId, out raid) && _playing.Remove(account, out stage))
                 return FinishFriendRaid(account, raid, stage, finish.AttackDamage);
             return null;
+        }
+
+        // A new raid of the FriendRaid row found by the user, held in the list.
+        private FriendRaidData NewRaid(int friendRaidId, int finderUid)
+        {
+            var raid = new FriendRaidData { Id = _friendRaids.Count + 1, FriendRaidId = friendRaidId, FinderUid = finderUid,
+                StartTime = Clock.ServiceNow.AddHours(-1), FinishTime = Clock.ServiceNow.AddDays(1), BossHp = FriendRaid.Table[friendRaidId].BossMaxHp,
+                Participants = new List<FriendRaidParticipant>() };
+            _friendRaids.Add(raid.Id, raid);
+            return raid;
+        }
+
+        // The raid that the user's won stage finds: the server's FoundFriendRaidId, once (none when 0).
+        private FriendRaidData FoundRaid(int uid)
+        {
+            var id = _server.FoundFriendRaidId;
+            _server.FoundFriendRaidId = 0;
+            return id == 0 ? null : NewRaid(id, uid);
         }
 
         private Answer FinishFriendRaid(Account account, FriendRaidData raid, Stage stage, int damage)

@@ -5,7 +5,8 @@ using Xunit;
 namespace Game.Tests
 {
     // The friend raid's battle (J39) through the game-server stand-in: the raid the friend raid tutorial finds for the user,
-    // entered from the challenge selector, fought in GameScene to GameFriendRaidResultDialog and back to its entrance.
+    // entered from the challenge selector, fought in GameScene to GameFriendRaidResultDialog and back to its entrance; a raid
+    // that a quick play finds, shown by EncounterFriendRaidDialog and entered.
     public class FriendRaidTests : IDisposable
     {
         readonly GameServer.Server _server = StartTests.StartServer();
@@ -34,6 +35,27 @@ namespace Game.Tests
             Assert.Contains("FriendRaid_Entrance/Slots/SlotTemplate(Clone)/PlayCount_Label: 1/5", screen);
             // The raid the user finished is over.
             Assert.Contains("UiMessageBox/MessageLabel: 이미 종료된 레이드 입니다.", screen);
+        }
+
+        [Fact]
+        public void QuickPlayThatFindsARaidShowsItAndEntersIt()
+        {
+            // A cleared Sky Fortress entrance (grade A) quick-played; the server's next won stage finds Raid Golem.
+            _server.FoundFriendRaidId = 220001;
+            _server.NewUserSetup = uc =>
+            {
+                (uc.User.MaxStage, uc.User.RemainingQuickPlayCount) = (200701, 3);
+                uc.SetStageGrade(1, UserStageGrade.A);
+            };
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\n"
+                + "click SlotTemplate(Clone)/StartButton\nwait 2\nclick QuickPlayButton\nwait 1\nclick ButtonQuickPlay\nwait 10\n"
+                + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 5\nshow\nclick EncounterFriendRaidDialog/EnterButton\nwait 5\n");
+
+            Assert.Contains("EncounterFriendRaidDialog/Accessor/Caption_Label: 레이드 발견", screen);
+            Assert.Contains("EncounterFriendRaidDialog/Accessor/NameLabel: Raid Golem", screen);
+            Assert.Contains("EncounterFriendRaidDialog/Accessor/ClearReward_Description: 10 Medal", screen);
+            Assert.Contains("FriendRaid_Entrance/FriendRaidInfo/RaidNameLabel: Raid Golem", screen);
+            Assert.Contains("FriendRaid_Entrance/FriendRaidInfo/HpBar_Label: 5000/5000(100%)", screen);
         }
     }
 }
