@@ -9,7 +9,7 @@ namespace Game.Tests
     // clicks, offline from MainScene or against the game-server stand-in after a guest login.
     public class ShopGachaTests : IDisposable
     {
-        const string RubyGacha = "click GachaButton\nwait 2\nclick SingleGachaButton\nwait 5\n";
+        const string RubyGacha = "click GachaButton\nwait 2\nclick SingleGachaButton\nclick GachaConfirmButton\nwait 5\n";
 
         readonly GameServer.Server _server;
 
@@ -33,7 +33,7 @@ namespace Game.Tests
 
             Assert.Contains("CutScene_Gacha(Clone)/Accessor/CharacterInfo/NameLabel: Veteran Aqua Marina", screen);
             // The eleven-draw: the result slots of the characters gained, until the result's OK.
-            screen = StartTests.Play(null, "click CharacterInfoButtonOk\nwait 2\nclick MultipleGachaButton\nwait 8\n");
+            screen = StartTests.Play(null, "click CharacterInfoButtonOk\nwait 2\nclick MultipleGachaButton\nclick GachaConfirmButton\nwait 8\n");
             Assert.Equal(10, screen.Split('\n').Count(l => l.EndsWith("GachaSlotTemplate(Clone)/CharacterSlotPrefab/CharacterSlot(Clone)/LevelLabel: 1")));
             screen = StartTests.Play(null, "click GachaResultButtonOk\nwait 2\n");
             Assert.DoesNotContain("CutScene_Gacha", screen);

@@ -72,7 +72,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RubyGachaStepGivesTheTutorialsRubiesAndLeadsByClicksToTheRubyGachasTutorialCharacter()
+        public void RubyGachaStepGivesTheTutorialsRubiesAndLeadsByClicksThroughTheGachaAndTeamSettingToTheLobby()
         {
             var server = StartTests.StartServer();
             // The user cleared the ruby gacha's stage; the ruby gacha step is still to come.
@@ -84,14 +84,23 @@ namespace Game.Tests
             try
             {
                 var screen = CreateWithTutorial("wait 5\nshow\nclick Message/Button\nwait 3\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n"
-                    + "click GachaButton\nwait 3\nshow\nclick PageTemplate(Clone)/SingleGachaButton\nwait 5\n");
+                    + "click GachaButton\nwait 3\nshow\nclick PageTemplate(Clone)/SingleGachaButton\nshow\nclick GachaConfirmButton\nwait 5\nshow\nclick CharacterInfoButtonOk\nwait 3\n"
+                    + "click Message/Button\nwait 3\nshow\nclick ButtonOk\nwait 2\nclick ButtonOk\nwait 3\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n");
 
                 Assert.Contains("Toolkit/Message/TextLabel: 이제 슬슬 모험을 시작한 기분이 나죠?", screen);
                 Assert.Contains("TopBar/StatBar_Ruby_Label: " + (GameRule.Data.RubyInitial + GameRule.Data.TutorialGachaRuby), screen);
                 Assert.Contains("Toolkit/Message/TextLabel: 아 두근두근하다~", screen);
-                Assert.Contains("CutScene_Gacha(Clone)/Accessor/PullDownLeverLabel: 레버를 당겨주세요!", screen.Substring(screen.LastIndexOf("scene MainScene")));
+                Assert.Contains("BuyShopProductConfirmDialog/Frame_Label: 루비뽑기를 하시겠습니까?", screen);
+                Assert.Contains("CutScene_Gacha(Clone)/Accessor/PullDownLeverLabel: 레버를 당겨주세요!", screen);
+                Assert.Contains("CharacterMessageDialog/WarningMessageLabel: 캐릭터를 팀에 배치합니다.", screen);
+                var lobby = screen.Substring(screen.LastIndexOf("scene MainScene"));
+                Assert.Contains("Lobby/Lobby/GachaButton", lobby);
+                Assert.DoesNotContain("Toolkit/Message", lobby);
+                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
                 Assert.True((G.Uc.User.Tutorial & UserTutorial.RubyGacha) != 0);
-                Assert.Contains(G.Uc.Items[G.Uc.Items.Keys.Max()].CharacterId, GameRule.Data.TutorialGachaCharacterIds.SelectMany(ids => ids));
+                var gained = G.Uc.Items.Keys.Max();
+                Assert.Contains(G.Uc.Items[gained].CharacterId, GameRule.Data.TutorialGachaCharacterIds.SelectMany(ids => ids));
+                Assert.Contains(gained, G.Uc.Teams[(byte)TeamType.Primary].Members);
             }
             finally
             {

@@ -225,6 +225,20 @@ public class MainScene_Gacha : PageItem
 				break;
 		}
 
+		bool fame = product.PaymentOption == ShopProductPaymentOption.Fame;
+		UiDialogHandle confirm = G.UiManager.ShowModal(BuyShopProductConfirmDialog, new GachaConfirmDialog.Argument()
+		{
+			GachaType = fame ? CutSceneGacha.GachaType.FameMultiple : product.Value > 1 ? CutSceneGacha.GachaType.RubyMultiple : CutSceneGacha.GachaType.RubySingle,
+			IsMultipleTypeMachine = fame || product.Value > 1,
+			ProductId = productId,
+			Count = fame ? Math.Min(G.Uc.GetRemainingFameGachaCount(), product.BuyCountLimitAtOneTime) : 1,
+		});
+
+		yield return StartCoroutine(confirm.WaitForHide());
+
+		if (confirm.ReturnValue == null || (bool)confirm.ReturnValue == false)
+			yield break;
+
 		StartCoroutine(ProcessGacha(productId));
 	}
 
