@@ -1,5 +1,6 @@
 // Stand-in for the game server's tutorial answers: a tutorial step the client reports done (PqProgressTutorial) is
-// added to the user's Tutorial flags and that change is sent; the ruby gacha's step first gives GameRule's tutorial rubies;
+// added to the user's Tutorial flags and that change is sent; the ruby gacha's step first gives GameRule's tutorial rubies,
+// the evolve step's Inventory the first character's evolution materials;
 // the first ruby gacha at its stage gives a tutorial gacha character of the first character's element.
 using System;
 using System.Collections.Generic;
@@ -21,6 +22,10 @@ namespace GameServer
             {
                 if ((progress.Tutorial & ~uc.User.Tutorial & UserTutorial.COMPLETE_GACHABYTIME) != 0)
                     uc.GainGoods(Goods.Ruby(GameRule.Data.TutorialGachaRuby));
+                if ((progress.Tutorial & ~uc.User.Tutorial & UserTutorial.Inventory) != 0)
+                    foreach (var material in Character.Table[uc.GetItem(1).CharacterId].EvolutionMaterialIds)
+                        for (var i = 0; i < material.Count; i++)
+                            uc.GainGoods(Goods.Character(material.Id));
                 uc.User.Tutorial |= progress.Tutorial;
             });
         }

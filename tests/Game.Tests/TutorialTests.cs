@@ -109,6 +109,38 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EvolveStepGivesTheMaterialsAndLeadsByClicksThroughTheEvolutionToTheLobby()
+        {
+            var server = StartTests.StartServer();
+            // The user (Flame Rosa) cleared the evolve step's stage; the evolve step is still to come.
+            server.NewUserSetup = uc =>
+            {
+                uc.User.Tutorial &= ~(UserTutorial.Evolve | UserTutorial.Inventory);
+                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[TutorialSequenceId.Evolve];
+            };
+            try
+            {
+                var screen = StartTests.Play("LoginScene", StartTests.ToMainScene.Replace("click RightButton\n", "") + "wait 5\nshow\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n"
+                    + "click CharacterButton\nwait 3\nshow\nclick Message/Button\nwait 3\nclick Evolve/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot #1\nwait 2\nshow\n"
+                    + "click Message/Button\nwait 2\nclick Message/Button\nwait 3\nshow\nclick EvolveButton\nwait 5\nshow\nclick ButtonOk\nwait 3\nshow\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n");
+
+                Assert.Contains("Toolkit/Message/TextLabel: 모험은 즐겁게 하고 있나요?", screen);
+                Assert.Contains("Toolkit/Message/TextLabel: 이녀석을 진화시키려면 [+tk]재료[-]가 필요합니다만...", screen);
+                Assert.Contains("CutScene_Evolve(Clone)/CharacterInfo/NameLabel: Veteran Flame Rosa", screen);
+                var lobby = screen.Substring(screen.LastIndexOf("scene MainScene"));
+                Assert.Contains("Lobby/Lobby/CharacterButton", lobby);
+                Assert.DoesNotContain("Toolkit/Message", lobby);
+                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
+                Assert.Equal(UserTutorial.Evolve | UserTutorial.Inventory, G.Uc.User.Tutorial & (UserTutorial.Evolve | UserTutorial.Inventory));
+                Assert.Equal(10000322, G.Uc.GetItem(1).CharacterId);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void NewGuestMeetsTheIntroGameAndItsSkipLeadsThroughCreationToTheStartStep()
         {
             var server = StartTests.StartServer();
