@@ -141,6 +141,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RegionBossStepTalksAndIsRecordedInTheUsersFlags()
+        {
+            var server = StartTests.StartServer();
+            // The user cleared the region boss step's stage (after the ruby gacha's); the region boss step is still to come.
+            server.NewUserSetup = uc =>
+            {
+                uc.User.Tutorial &= ~UserTutorial.RegionBoss;
+                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[TutorialSequenceId.RegionBoss];
+            };
+            try
+            {
+                var screen = CreateWithTutorial("wait 5\nshow\nclick Next\nwait 3\n");
+
+                Assert.Contains("TalkBox(Clone)/RightText: A region's boss waits in its lair.", screen);
+                Assert.DoesNotContain("TalkBox", screen.Substring(screen.LastIndexOf("scene MainScene")));
+                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
+                Assert.True((G.Uc.User.Tutorial & UserTutorial.RegionBoss) != 0);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void NewGuestMeetsTheIntroGameAndItsSkipLeadsThroughCreationToTheStartStep()
         {
             var server = StartTests.StartServer();
