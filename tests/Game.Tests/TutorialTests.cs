@@ -166,6 +166,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GuildStepLeadsToTheGuildPageAndIsRecordedInTheUsersFlags()
+        {
+            var server = StartTests.StartServer();
+            // The user cleared the guild step's stage; the guild step is still to come.
+            server.NewUserSetup = uc =>
+            {
+                uc.User.Tutorial &= ~UserTutorial.Guild;
+                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[TutorialSequenceId.Guild];
+            };
+            try
+            {
+                var screen = CreateWithTutorial("wait 5\nshow\nclick Button1\nwait 3\nshow\nclick Button1\nwait 3\n");
+
+                Assert.Contains("UiMessageBox/MessageLabel: 길드 메뉴를 둘러 보시겠습니까?", screen);
+                Assert.Equal("Guild", G.ActivePageNavigator.CurrentPageName);
+                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
+                Assert.True((G.Uc.User.Tutorial & UserTutorial.Guild) != 0);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void NewGuestMeetsTheIntroGameAndItsSkipLeadsThroughCreationToTheStartStep()
         {
             var server = StartTests.StartServer();
