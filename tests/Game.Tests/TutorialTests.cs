@@ -191,6 +191,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TankStepTalksAndLeadsToTheTankPageAndIsRecordedInTheUsersFlags()
+        {
+            var server = StartTests.StartServer();
+            // The user cleared the tank step's stage; the tank step is still to come.
+            server.NewUserSetup = uc =>
+            {
+                uc.User.Tutorial &= ~UserTutorial.Tank;
+                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[TutorialSequenceId.Tank];
+            };
+            try
+            {
+                var screen = CreateWithTutorial("wait 5\nshow\nclick Next\nwait 3\nclick Button1\nwait 3\nshow\nclick Message/Button\nwait 3\nclick Message/Button\nwait 3\nshow\nclick Button1\nwait 3\n");
+
+                Assert.Contains("TalkBox(Clone)/RightText: Our tank carries the team.", screen);
+                Assert.Contains("Toolkit/Message/TextLabel: 이 곳에서 전차를 [+tk]강화[-]해", screen);
+                Assert.Equal("Tank", G.ActivePageNavigator.CurrentPageName);
+                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
+                Assert.True((G.Uc.User.Tutorial & UserTutorial.Tank) != 0);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void NewGuestMeetsTheIntroGameAndItsSkipLeadsThroughCreationToTheStartStep()
         {
             var server = StartTests.StartServer();
