@@ -72,7 +72,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RubyGachaStepGivesTheTutorialsRubiesAndLeadsByClicksToTheRubyGachasTutorialCharacter()
+        public void RubyGachaStepGivesTheTutorialsRubiesAndLeadsByClicksThroughTheGachaAndTeamSettingToTheLobby()
         {
             var server = StartTests.StartServer();
             // The user cleared the ruby gacha's stage; the ruby gacha step is still to come.
@@ -84,14 +84,131 @@ namespace Game.Tests
             try
             {
                 var screen = CreateWithTutorial("wait 5\nshow\nclick Message/Button\nwait 3\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n"
-                    + "click GachaButton\nwait 3\nshow\nclick PageTemplate(Clone)/SingleGachaButton\nwait 5\n");
+                    + "click GachaButton\nwait 3\nshow\nclick PageTemplate(Clone)/SingleGachaButton\nshow\nclick GachaConfirmButton\nwait 5\nshow\nclick CharacterInfoButtonOk\nwait 3\n"
+                    + "click Message/Button\nwait 3\nshow\nclick ButtonOk\nwait 2\nclick ButtonOk\nwait 3\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n");
 
                 Assert.Contains("Toolkit/Message/TextLabel: 이제 슬슬 모험을 시작한 기분이 나죠?", screen);
                 Assert.Contains("TopBar/StatBar_Ruby_Label: " + (GameRule.Data.RubyInitial + GameRule.Data.TutorialGachaRuby), screen);
                 Assert.Contains("Toolkit/Message/TextLabel: 아 두근두근하다~", screen);
-                Assert.Contains("CutScene_Gacha(Clone)/Accessor/PullDownLeverLabel: 레버를 당겨주세요!", screen.Substring(screen.LastIndexOf("scene MainScene")));
+                Assert.Contains("BuyShopProductConfirmDialog/Frame_Label: 루비뽑기를 하시겠습니까?", screen);
+                Assert.Contains("CutScene_Gacha(Clone)/Accessor/PullDownLeverLabel: 레버를 당겨주세요!", screen);
+                Assert.Contains("CharacterMessageDialog/WarningMessageLabel: 캐릭터를 팀에 배치합니다.", screen);
+                var lobby = screen.Substring(screen.LastIndexOf("scene MainScene"));
+                Assert.Contains("Lobby/Lobby/GachaButton", lobby);
+                Assert.DoesNotContain("Toolkit/Message", lobby);
+                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
                 Assert.True((G.Uc.User.Tutorial & UserTutorial.RubyGacha) != 0);
-                Assert.Contains(G.Uc.Items[G.Uc.Items.Keys.Max()].CharacterId, GameRule.Data.TutorialGachaCharacterIds.SelectMany(ids => ids));
+                var gained = G.Uc.Items.Keys.Max();
+                Assert.Contains(G.Uc.Items[gained].CharacterId, GameRule.Data.TutorialGachaCharacterIds.SelectMany(ids => ids));
+                Assert.Contains(gained, G.Uc.Teams[(byte)TeamType.Primary].Members);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void EvolveStepGivesTheMaterialsAndLeadsByClicksThroughTheEvolutionToTheLobby()
+        {
+            var server = StartTests.StartServer();
+            // The user (Flame Rosa) cleared the evolve step's stage; the evolve step is still to come.
+            server.NewUserSetup = uc =>
+            {
+                uc.User.Tutorial &= ~(UserTutorial.Evolve | UserTutorial.Inventory);
+                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[TutorialSequenceId.Evolve];
+            };
+            try
+            {
+                var screen = StartTests.Play("LoginScene", StartTests.ToMainScene.Replace("click RightButton\n", "") + "wait 5\nshow\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n"
+                    + "click CharacterButton\nwait 3\nshow\nclick Message/Button\nwait 3\nclick Evolve/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot #1\nwait 2\nshow\n"
+                    + "click Message/Button\nwait 2\nclick Message/Button\nwait 3\nshow\nclick EvolveButton\nwait 5\nshow\nclick ButtonOk\nwait 3\nshow\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n");
+
+                Assert.Contains("Toolkit/Message/TextLabel: 모험은 즐겁게 하고 있나요?", screen);
+                Assert.Contains("Toolkit/Message/TextLabel: 이녀석을 진화시키려면 [+tk]재료[-]가 필요합니다만...", screen);
+                Assert.Contains("CutScene_Evolve(Clone)/CharacterInfo/NameLabel: Veteran Flame Rosa", screen);
+                var lobby = screen.Substring(screen.LastIndexOf("scene MainScene"));
+                Assert.Contains("Lobby/Lobby/CharacterButton", lobby);
+                Assert.DoesNotContain("Toolkit/Message", lobby);
+                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
+                Assert.Equal(UserTutorial.Evolve | UserTutorial.Inventory, G.Uc.User.Tutorial & (UserTutorial.Evolve | UserTutorial.Inventory));
+                Assert.Equal(10000322, G.Uc.GetItem(1).CharacterId);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void RegionBossStepTalksAndIsRecordedInTheUsersFlags()
+        {
+            var server = StartTests.StartServer();
+            // The user cleared the region boss step's stage (after the ruby gacha's); the region boss step is still to come.
+            server.NewUserSetup = uc =>
+            {
+                uc.User.Tutorial &= ~UserTutorial.RegionBoss;
+                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[TutorialSequenceId.RegionBoss];
+            };
+            try
+            {
+                var screen = CreateWithTutorial("wait 5\nshow\nclick Next\nwait 3\n");
+
+                Assert.Contains("TalkBox(Clone)/RightText: A region's boss waits in its lair.", screen);
+                Assert.DoesNotContain("TalkBox", screen.Substring(screen.LastIndexOf("scene MainScene")));
+                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
+                Assert.True((G.Uc.User.Tutorial & UserTutorial.RegionBoss) != 0);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void GuildStepLeadsToTheGuildPageAndIsRecordedInTheUsersFlags()
+        {
+            var server = StartTests.StartServer();
+            // The user cleared the guild step's stage; the guild step is still to come.
+            server.NewUserSetup = uc =>
+            {
+                uc.User.Tutorial &= ~UserTutorial.Guild;
+                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[TutorialSequenceId.Guild];
+            };
+            try
+            {
+                var screen = CreateWithTutorial("wait 5\nshow\nclick Button1\nwait 3\nshow\nclick Button1\nwait 3\n");
+
+                Assert.Contains("UiMessageBox/MessageLabel: 길드 메뉴를 둘러 보시겠습니까?", screen);
+                Assert.Equal("Guild", G.ActivePageNavigator.CurrentPageName);
+                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
+                Assert.True((G.Uc.User.Tutorial & UserTutorial.Guild) != 0);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void TankStepTalksAndLeadsToTheTankPageAndIsRecordedInTheUsersFlags()
+        {
+            var server = StartTests.StartServer();
+            // The user cleared the tank step's stage; the tank step is still to come.
+            server.NewUserSetup = uc =>
+            {
+                uc.User.Tutorial &= ~UserTutorial.Tank;
+                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[TutorialSequenceId.Tank];
+            };
+            try
+            {
+                var screen = CreateWithTutorial("wait 5\nshow\nclick Next\nwait 3\nclick Button1\nwait 3\nshow\nclick Message/Button\nwait 3\nclick Message/Button\nwait 3\nshow\nclick Button1\nwait 3\n");
+
+                Assert.Contains("TalkBox(Clone)/RightText: Our tank carries the team.", screen);
+                Assert.Contains("Toolkit/Message/TextLabel: 이 곳에서 전차를 [+tk]강화[-]해", screen);
+                Assert.Equal("Tank", G.ActivePageNavigator.CurrentPageName);
+                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
+                Assert.True((G.Uc.User.Tutorial & UserTutorial.Tank) != 0);
             }
             finally
             {
