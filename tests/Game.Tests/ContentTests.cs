@@ -135,18 +135,19 @@ namespace Game.Tests
             Assert.Contains("EventRegionDialog/RegionScrollView/Slots/SlotTemplate(Clone)/NameLabel: Rosa Descent 1", screen);
         }
 
-        // A horde start counts a play of the day; its first wave cleared gives that wave's reward (J37).
+        // A horde start counts a play of the day; the starter gunner clears its ten waves: their rewards and the clear reward (J37).
         [Fact]
-        public void HordeBattleShowsTheWavesClearedAndTheirRewards()
+        public void HordeClearedShowsItsWaveRewardsAndItsClearReward()
         {
-            _server.NewUserSetup = Pyra;
+            _server.NewUserSetup = uc => Lead(uc, 1, uc.GainItem(10000321, 1).Key);
             _server.NewUserSetup += uc => uc.User.MaxStage = 200701;
-            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(2) + "click StartButton\nwait 2\n" + StartAndWin.Replace("click Button1\n", "")
-                + "show\nclick DialogCloseButton\nwait 5\nshow\nclick DialogCloseButton\nwait 3\nclick ReturnButtons_OkButton\nwait 5\n");
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(2) + "click StartButton\nwait 2\nclick StartButton\nwait 55\n"
+                + "show\nclick DialogCloseButton\nwait 1\nclick DialogCloseButton\nwait 5\nshow\nclick DialogCloseButton\nwait 3\nclick ReturnButtons_OkButton\nwait 5\n");
 
-            Assert.Contains("GameHordeResultDialog/WaveLabel: 1/10", screen);
+            Assert.Contains("GameHordeResultDialog/WaveLabel: 10/10", screen);
             Assert.Contains("GameHordeResultDialog/Reward1/CountLabel: 100", screen);
-            Assert.Equal((1000 + 100, 1), (G.Uc.User.Gold, G.Uc.GetRegionPlayCount(208000)));
+            Assert.Contains("GameHordeClearRewardDialog/Description1: 축하 선물로 루비 1개가 지급되었습니다.", screen);
+            Assert.Equal((1000 + 100, 30 + 1, 1), (G.Uc.User.Gold, G.Uc.User.GetRuby(), G.Uc.GetRegionPlayCount(208000)));
             Assert.Contains("Adventure_Horde/PlayCountLabel: 4", screen);
         }
 
@@ -162,23 +163,34 @@ namespace Game.Tests
             Assert.Contains("UiMessageBox/MessageLabel: 리더가 있어야 합니다!", screen);
         }
 
-        // The endless battle (a leader in the first endless team) ends in GameEndlessResultDialog (J38).
+        // The endless battle: Pyra's team can't shoot; EndlessTagButton brings the second team, a gunner, who kills the waves,
+        // so the distance grows; the result shows it as the best (J38).
         [Fact]
-        public void EndlessBattleEndsInItsResult()
+        public void EndlessTagBringsAGunnerWhoseWavesMakeTheDistance()
         {
-            _server.NewUserSetup = uc => uc.Teams[11] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
-            _server.NewUserSetup += uc => uc.User.MaxStage = 200708;
-            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(3) + "click DialogCloseButton\nwait 1\nclick StartButton\nwait 2\nclick StartButton\nwait 1\nclick Button1\nwait 60\n");
+            _server.NewUserSetup = uc => uc.User.MaxStage = 200708;
+            _server.NewUserSetup += uc => Lead(uc, 11, uc.GainItem(10006423, 70).Key);
+            _server.NewUserSetup += uc => Lead(uc, 12, uc.GainItem(10000321, 1).Key);
+            _server.NewUserSetup += uc => Lead(uc, 13, uc.User.MainItemId);
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(3) + "click DialogCloseButton\nwait 1\nclick StartButton\nwait 2\nclick StartButton\nwait 4\n"
+                + "click TagButtonTemplate(Clone)/Button#2\nwait 60\n");
 
-            // The tank falls before a wave is run: 0 m, the best kept at 0.
-            Assert.Contains("GameEndlessResultDialog/WaveLabel: 0 m", screen);
-            Assert.Contains("GameEndlessResultDialog/MaxWaveLabel: 0  m", screen);
-            Assert.Contains("GameEndlessResultDialog/ConfirmButton [button]", screen);
+            // Four waves of 100 m run and some of the fifth.
+            var distance = G.Uc.User.EndlessMaxDistance;
+            Assert.InRange(distance, 401, 499);
+            Assert.Contains("SkillButtonTemplate(Clone)/Name: Bullet Storm", screen);
+            Assert.Contains("GameEndlessResultDialog/WaveLabel: " + distance + " m", screen);
+            Assert.Contains("GameEndlessResultDialog/MaxWaveLabel: " + distance + "  m", screen);
         }
 
         static void Pyra(TrackableUserContext uc)
         {
-            uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
+            Lead(uc, 1, uc.GainItem(10006423, 70).Key);
+        }
+
+        static void Lead(TrackableUserContext uc, byte teamId, int itemId)
+        {
+            uc.Teams[teamId] = new UserTeam("", new[] { itemId, 0, 0, 0 });
         }
 
         static string Challenge(int entry)

@@ -690,7 +690,7 @@ namespace GameCommon.Data
         ChallengeMode = 14,
         Challenge = 15,
         Gauntlet = 16,
-        ARENATOWER = 17,
+        ARENATOWER = Endless, // PartyController's name for the endless battle (its tag teams)
         Tutorial = 18,
         Extinct = 19,
         Elite = 20,
