@@ -34,7 +34,7 @@ namespace Game.Tests
         [Fact]
         public void PartyAutoFireClearsTheStageAndTheClearedGameGoesBackToLogin()
         {
-            var screen = Play("wait 2\nshow\nwait 12\n");
+            var screen = Play("wait 5\nshow\nwait 9\n");
 
             Assert.Contains("WaveInfo/MonsterCountLabel: 0", screen);
             Assert.Equal(GameResult.Win, G.GameContext.Result);
