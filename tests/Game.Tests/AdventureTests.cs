@@ -32,7 +32,7 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData(1, "FriendRaid_List", "FriendRaid_List/TabController/Unparticipated/Pane/Description: ")]
+        [InlineData(1, "FriendRaid_List", "FriendRaid_List/TabController/Participated/Pane/Description: ")]
         [InlineData(2, "Adventure_Horde", "StagesRoot/StageButtonTemplate(Clone)/StageName: Horde 1")]
         [InlineData(3, "Adventure_Endless", "WeeklyRewardInfoTemplate(Clone)/Ranking: 2-3")]
         public void ChallengeEntryOpensItsPage(int entry, string page, string shown)

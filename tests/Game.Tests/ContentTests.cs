@@ -95,7 +95,7 @@ namespace Game.Tests
         [Fact]
         public void FriendRaidEntranceShowsTheRaidItsRewardsAndRefusesWithoutRaidStamina() // J39
         {
-            var screen = StartTests.Play("MainScene", Challenge(1) + "click EnterButton\nwait 3\nclick ClearReward\nwait 1\n");
+            var screen = StartTests.Play("MainScene", Challenge(1) + "click UnparticipatedTabButton\nwait 1\nclick EnterButton\nwait 3\nclick ClearReward\nwait 1\n");
 
             Assert.Contains("FriendRaid_Entrance/FriendRaidInfo/HpBar_Label: 2000/5000(40%)", screen);
             Assert.Contains("FriendRaid_Entrance/Slots/SlotTemplate(Clone)/NameLabel: UserA", screen);

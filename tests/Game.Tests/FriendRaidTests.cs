@@ -24,7 +24,7 @@ namespace Game.Tests
             _server.NewUserSetup = uc => uc.User.MaxStage = 200401;
             _server.NewUserSetup += uc => uc.User.Tutorial &= ~UserTutorial.FriendRaid;
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click Button2\nwait 2\nclick NavBar_BackButton\nwait 2\n"
-                + "click ChallengingRegionButton\nwait 2\nclick Buttons/ButtonTemplate(Clone)#1\nwait 3\nclick EnterButton\nwait 3\nclick EnterButton\nwait 2\n"
+                + "click ChallengingRegionButton\nwait 2\nclick Buttons/ButtonTemplate(Clone)#1\nwait 3\nclick UnparticipatedTabButton\nwait 1\nclick EnterButton\nwait 3\nclick EnterButton\nwait 2\n"
                 + "click StartButton\nwait 13\nclick RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 3\nshow\nclick DialogCloseButton\nwait 5\nshow\nclick EnterButton\nwait 1\n");
 
             Assert.Contains("GameFriendRaidResultDialog/Accessor/DamageLabel: 2000(100%)", screen);
