@@ -1,6 +1,6 @@
 // Stand-in for the game server's tutorial answers: a tutorial step the client reports done (PqProgressTutorial) is
 // added to the user's Tutorial flags and that change is sent; the ruby gacha's step first gives GameRule's tutorial rubies,
-// the evolve step's Inventory the first character's evolution materials;
+// the evolve step's Inventory the first character's evolution materials, the raise step's Raise its raise materials;
 // the first ruby gacha at its stage gives a tutorial gacha character of the first character's element.
 using System;
 using System.Collections.Generic;
@@ -26,6 +26,9 @@ namespace GameServer
                     foreach (var material in Character.Table[uc.GetItem(1).CharacterId].EvolutionMaterialIds)
                         for (var i = 0; i < material.Count; i++)
                             uc.GainGoods(Goods.Character(material.Id));
+                if ((progress.Tutorial & ~uc.User.Tutorial & UserTutorial.Raise) != 0)
+                    foreach (var id in GameRule.Data.RaiseTutorialMaterialIds[(int)Character.Table[uc.GetItem(1).CharacterId].Element - 2])
+                        uc.GainGoods(Goods.Character(id));
                 uc.User.Tutorial |= progress.Tutorial;
             });
         }

@@ -11,8 +11,8 @@ namespace Game.Tests
         // Guest login and a new player with the first starter character (Flame Rosa, item 1), to the Character page.
         const string ToCharacterPage = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\nwait 9\nclick TutorialSkipButton\nwait 5\n"
             + "click CreateButton\nclick ButtonOk\nclick Button1\nwait 5\nclick CharacterButton\nwait 2\n";
-        // A tab's inventory slot by its order among the list's slot objects (its empty rows come first).
-        const string Slot = "/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#";
+        // A slot of the tabs' shared inventory by its place on the screen.
+        const string Slot = "/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot #";
 
         readonly GameServer.Server _server = StartTests.StartServer();
 
@@ -44,7 +44,7 @@ namespace Game.Tests
         public void OfflineEvolvePlaysTheCutSceneOfTheEvolvedCharacter() // J16
         {
             // The offline user's Veteran Flame Pyra (item 9).
-            var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\nclick EvolveTabButton\nwait 1\nclick Evolve" + Slot + "10\nwait 1\n"
+            var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\nclick EvolveTabButton\nwait 1\nclick Character" + Slot + "2\nwait 1\n"
                 + "show\nclick EvolveButton\nwait 5\nshow\nclick ButtonOk\nwait 3\n");
 
             Assert.Contains("Evolve/EvolveButtonPriceLabel: 5,000", Shown(screens, 1));
@@ -56,7 +56,7 @@ namespace Game.Tests
         [Fact]
         public void EvolveOnTheServerTurnsTheCharacterIntoItsTargetForTheMaterialAndGold() // J16
         {
-            var screens = PlayOnServer(uc => uc.GainItem(10008921), "click EvolveTabButton\nwait 1\nclick Evolve" + Slot + "9\nwait 1\n"
+            var screens = PlayOnServer(uc => uc.GainItem(10008921), "click EvolveTabButton\nwait 1\nclick Character" + Slot + "1\nwait 1\n"
                 + "click EvolveButton\nwait 5\nshow\nclick ButtonOk\nwait 3\n");
 
             Assert.Contains("CutScene_Evolve(Clone)/CharacterInfo/NameLabel: Veteran Flame Rosa", Shown(screens, 1));
@@ -76,7 +76,7 @@ namespace Game.Tests
                 var material = uc.GainItem(10008921).Key;
                 if (materialInTeam)
                     uc.Teams[2] = new UserTeam(string.Empty, new[] { material, 0, 0, 0 });
-            }, "click EvolveTabButton\nwait 1\nclick Evolve" + Slot + "9\nwait 1\nclick EvolveButton\nwait 2\n");
+            }, "click EvolveTabButton\nwait 1\nclick Character" + Slot + "1\nwait 1\nclick EvolveButton\nwait 2\n");
 
             Assert.Contains(message, Shown(screens, 1));
             Assert.Equal(10000321, G.Uc.Items[1].CharacterId);
@@ -87,7 +87,7 @@ namespace Game.Tests
         // its effect played.
         static string Transcend(int slot, int materialSlot)
         {
-            return "click TranscendTabButton\nwait 1\nclick Transcend" + Slot + slot + "\nwait 1\nclick Transcend" + Slot + materialSlot + "\nwait 1\n"
+            return "click TranscendTabButton\nwait 1\nclick Character" + Slot + slot + "\nwait 1\nclick Character" + Slot + materialSlot + "\nwait 1\n"
                 + "click TranscendButton\nwait 1\nclick ButtonOk\nwait 20\n";
         }
 
@@ -95,7 +95,7 @@ namespace Game.Tests
         public void OfflineTranscendShowsTheRaisedMaxLevel() // J17
         {
             // Two of the offline user's Aqua Lumi.
-            var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\n" + Transcend(2, 3) + "show\nclick TranscendDialog/DialogCloseButton\nwait 1\n");
+            var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\n" + Transcend(10, 3) + "show\nclick TranscendDialog/DialogCloseButton\nwait 1\n");
 
             Assert.Contains("TranscendDialog/Accessor/DescLabel: [dac077]Aqua Lumi의 초월이 성공하였습니다.\n최대 레벨이 [+up]25[-]로 상승 하였습니다.", Shown(screens, 1));
             Assert.DoesNotContain("TranscendDialog/", Shown(screens, 2));
@@ -104,7 +104,7 @@ namespace Game.Tests
         [Fact]
         public void TranscendOnTheServerTakesTheMaterialAndGold() // J17
         {
-            var screens = PlayOnServer(uc => uc.GainItem(10000321), Transcend(9, 2));
+            var screens = PlayOnServer(uc => uc.GainItem(10000321), Transcend(1, 2));
 
             Assert.Contains("TranscendDialog/Accessor/StatsAfter_LevelLabel: [ffeb00]25", Shown(screens, 1));
             Assert.Equal(1, G.Uc.Items[1].Transcendence);
@@ -119,7 +119,7 @@ namespace Game.Tests
             {
                 uc.User.Gold = 999;
                 uc.GainItem(10000321);
-            }, Transcend(9, 2));
+            }, Transcend(1, 2));
 
             Assert.Contains("MessageLabel: 골드가 부족합니다.", Shown(screens, 1));
             Assert.Equal(0, G.Uc.Items[1].Transcendence);
@@ -129,8 +129,8 @@ namespace Game.Tests
         [Fact]
         public void AwakenOnTheServerFillsTheSlotForTheMaterialAndGold() // J18
         {
-            var screens = PlayOnServer(uc => uc.GainItem(10003221), "click AwakenTabButton\nwait 1\nclick Awaken" + Slot + "9\nwait 1\n"
-                + "click Awaken" + Slot + "2\nwait 1\nclick AwakenButton\nwait 20\n");
+            var screens = PlayOnServer(uc => uc.GainItem(10003221), "click AwakenTabButton\nwait 1\nclick Character" + Slot + "1\nwait 1\n"
+                + "click Character" + Slot + "2\nwait 1\nclick AwakenButton\nwait 20\n");
 
             Assert.Contains("Awaken/ResultDialog/Accessor/AcquiredAwakening_NameLabel: Power I", Shown(screens, 1));
             Assert.Equal(130001, G.Uc.Items[1].GetAwakeningId(1));
@@ -141,7 +141,7 @@ namespace Game.Tests
         [Fact]
         public void AwakenRefusesWithoutItsMaterials() // J18
         {
-            var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\nclick AwakenTabButton\nwait 1\nclick Awaken" + Slot + "1\nwait 1\n"
+            var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\nclick AwakenTabButton\nwait 1\nclick Character" + Slot + "30\nwait 1\n"
                 + "click AwakenButton\nwait 1\n");
 
             Assert.Contains("Awaken/AwakenButtonPriceLabel: 2000", Shown(screens, 1));

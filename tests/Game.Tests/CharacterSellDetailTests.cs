@@ -11,8 +11,8 @@ namespace Game.Tests
     public class CharacterSellDetailTests
     {
 
-        // Sell tab: the inventory's slots by their order among the list's slot objects (the list's empty rows come first).
-        const string SellSlot = "click Sell/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#";
+        // Sell tab: the inventory's slots by their place on the screen.
+        const string SellSlot = "click Character/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot #";
 
         [Fact]
         public void SellGivesTheGoldAndRefusesInTeamAndLockedCharacters() // J19, with J21's lock
@@ -29,9 +29,9 @@ namespace Game.Tests
                 };
 
                 // The Team tab's inventory: Flame Bruno's detail dialog, locked (the Favorite button).
-                var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click CharacterButton\nwait 2\nclick Team/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#2\n"
+                var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click CharacterButton\nwait 2\nclick Character/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot #2\n"
                     + "click Favorite\nwait 1\nshow\nclick CharacterDetailDialog/DialogCloseButton\nclick SellTabButton\nclick SellButton\nshow\nclick Button1\n"
-                    + SellSlot + "9\nshow\nclick Button1\n" + SellSlot + "10\nshow\nclick Button1\n" + SellSlot + "11\nshow\nclick SellButton\nwait 2\nshow\nclick Button1\n"
+                    + SellSlot + "1\nshow\nclick Button1\n" + SellSlot + "2\nshow\nclick Button1\n" + SellSlot + "3\nshow\nclick SellButton\nwait 2\nshow\nclick Button1\n"
                     + "click CharacterSellPriceInfoButton\n");
 
                 Assert.Contains("CharacterDetailDialog/Accessor/Base_Name: Flame Bruno", screen);
@@ -65,7 +65,7 @@ namespace Game.Tests
 
                 // The top bar's developer button turns developer mode on; the page shown again has the Dev tab.
                 screen = StartTests.Play(null, "key Escape\nclick ControlBar_DevButton\nshow\nclick Button1\nclick CharacterButton\nwait 2\nclick DevTabButton\n"
-                    + "click DeleteButton\nshow\nclick Button1\nclick Dev/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot#9\n");
+                    + "click DeleteButton\nshow\nclick Button1\nclick Character/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot #1\n");
 
                 Assert.Contains("MessageLabel: Developer mode ON", screen);
                 Assert.Contains("TabController/DevTabButton [button]", screen);
@@ -96,7 +96,7 @@ namespace Game.Tests
                 Assert.Contains("SoulStone/Accessor/Name: Leaf Sage", screen);
                 Assert.Contains("SoulStone/Accessor/CountLabel: [9F470A]보유한 소환석 개수 : [9F470A]90[9F470A]/90", screen);
                 Assert.Contains("UiMessageBox/CaptionLabel: 소환석 합성 경고", screen);
-                Assert.Contains("Team/Inventory/CountLabel: [633a39]내 캐릭터 [633a39]2", screen);
+                Assert.Contains("Character/Inventory/CountLabel: [633a39]내 캐릭터 [633a39]2", screen);
                 Assert.Contains(G.Uc.Items.Values, i => i.CharacterId == 10005241);
                 Assert.Equal(0, G.Uc.GetSoulStone(50005241).Count);
             }

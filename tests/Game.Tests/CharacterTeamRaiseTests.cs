@@ -12,9 +12,9 @@ namespace Game.Tests
     {
         const string Member = "Members/MemberTemplate(Clone)/CharacterSlot #";
         const string Item = "Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot #";
-        // The Raise tab with a base chosen (#12: an in-team level-1 Legendary Flame Pyra); in-team characters come first (#1-#14),
-        // #19 and #20 are free Aqua Lumi.
-        static readonly string[] RaiseBase = { "click CharacterButton", "wait 2", "click RaiseTabButton", "wait 1", "click Raise/" + Item + "12" };
+        // The Raise tab with a base chosen (#33: an in-team level-1 Legendary Flame Pyra); the shared inventory keeps the Team tab's
+        // order: #1 is in a team, #11 and #12 are free Aqua Lumi.
+        static readonly string[] RaiseBase = { "click CharacterButton", "wait 2", "click RaiseTabButton", "wait 1", "click " + Item + "33" };
 
         static string Play(string[] commands, string scene = "MainScene")
         {
@@ -37,7 +37,7 @@ namespace Game.Tests
         [Fact]
         public void RaiseWithTwoMaterialsShowsTheComputedResult()
         {
-            var shown = Play(RaiseBase.Concat(new[] { "click Raise/" + Item + "19", "click Raise/" + Item + "20", "click RaiseButton",
+            var shown = Play(RaiseBase.Concat(new[] { "click " + Item + "11", "click " + Item + "12", "click RaiseButton",
                 "click ButtonOk", "wait 12", "show", "click CloseButton", "wait 1" }).ToArray());
 
             Assert.Contains("Raise/RaiseButtonPriceLabel: 6,400", shown);
@@ -51,7 +51,7 @@ namespace Game.Tests
         [Fact]
         public void InTeamCharacterIsRefusedAsMaterial()
         {
-            var shown = Play(RaiseBase.Concat(new[] { "click Raise/" + Item + "1", "show" }).ToArray());
+            var shown = Play(RaiseBase.Concat(new[] { "click " + Item + "1", "show" }).ToArray());
 
             Assert.Contains("Raise/BaseSlot/LevelLabel: 1", shown);
             Assert.DoesNotContain("Raise/MaterialSlots/MaterialSlotTemplate(Clone)/CharacterSlot/LevelLabel", shown);
@@ -66,8 +66,8 @@ namespace Game.Tests
             Assert.DoesNotContain("ResultDialog/Accessor", shown);
         }
 
-        // Against the game-server stand-in: a guest's new player who may raise, with the starter in team 1 (#1 on the Raise
-        // tab) and an Aqua Lumi (#2, free or locked), raises #1 with #2 (the client checks the gold when it has a server).
+        // Against the game-server stand-in: a guest's new player who may raise, with the starter in team 1 (#2 on the Raise
+        // tab) and an Aqua Lumi (#1, free or locked), raises #2 with #1 (the client checks the gold when it has a server).
         static string RaiseOnServer(int gold, bool locked, params string[] commands)
         {
             var server = StartTests.StartServer();
@@ -82,7 +82,7 @@ namespace Game.Tests
             {
                 return Play(new[] { "wait 10", "click LoginButton_Guest", "click Button1", "wait 2", "click Button1", "wait 2",
                     "click TouchHere_Accessor", "wait 9", "click TutorialSkipButton", "wait 5", "click RightButton", "click CreateButton", "click ButtonOk", "click Button1", "wait 5",
-                    "click CharacterButton", "wait 2", "click RaiseTabButton", "wait 1", "click Raise/" + Item + "1", "click Raise/" + Item + "2",
+                    "click CharacterButton", "wait 2", "click RaiseTabButton", "wait 1", "click " + Item + "2", "click " + Item + "1",
                     "click RaiseButton", "wait 1" }.Concat(commands).ToArray(), "LoginScene");
             }
             finally

@@ -121,7 +121,7 @@ namespace Game.Tests
             try
             {
                 var screen = StartTests.Play("LoginScene", StartTests.ToMainScene.Replace("click RightButton\n", "") + "wait 5\nshow\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n"
-                    + "click CharacterButton\nwait 3\nshow\nclick Message/Button\nwait 3\nclick Evolve/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot #1\nwait 2\nshow\n"
+                    + "click CharacterButton\nwait 3\nshow\nclick Message/Button\nwait 3\nclick Character/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot #1\nwait 2\nshow\n"
                     + "click Message/Button\nwait 2\nclick Message/Button\nwait 3\nshow\nclick EvolveButton\nwait 5\nshow\nclick ButtonOk\nwait 3\nshow\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n");
 
                 Assert.Contains("Toolkit/Message/TextLabel: 모험은 즐겁게 하고 있나요?", screen);

@@ -18,7 +18,7 @@ namespace GameCommon.Model
         RegionBoss = 1 << 6,
         AddGroup = 1 << 7,
         Guild = 1 << 8,
-        RaiseAndSell = 1 << 9,
+        RaiseAndSell = Raise,
         Tank = 1 << 10,
         SpecialStage = 1 << 11,
         FriendRaid = 1 << 12,
