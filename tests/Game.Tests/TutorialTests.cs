@@ -141,6 +141,40 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RaiseStepGivesTheMaterialsAndLeadsByClicksThroughTheRaiseToTheLobby()
+        {
+            var server = StartTests.StartServer();
+            // The user cleared the raise step's stage; the raise step is still to come.
+            server.NewUserSetup = uc =>
+            {
+                uc.User.Tutorial &= ~(UserTutorial.RaiseAndSell | UserTutorial.Item);
+                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[TutorialSequenceId.RaiseAndSell];
+            };
+            try
+            {
+                const string Slot = "click Character/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot #";
+                var screen = CreateWithTutorial("wait 5\nshow\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\nclick CharacterButton\nwait 3\n"
+                    + "click Message/Button\nwait 2\n" + Slot + "1\nwait 2\nclick Message/Button\nwait 3\nshow\n" + Slot + "3\nwait 1\n" + Slot + "2\nwait 2\n"
+                    + "click RaiseButton\nwait 1\nshow\nclick ButtonOk\nwait 12\nshow\nclick CloseButton\nwait 3\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n");
+
+                Assert.Contains("Toolkit/Message/TextLabel: 배우는 속도가 빠른걸요.", screen);
+                Assert.Contains("Toolkit/Message/TextLabel: 마침 건강에 좋은[+tk]Leaf Robin[-]이 있네요~", screen);
+                Assert.Contains("CharacterMessageDialog/MessageLabel: 정말 강화하시겠습니까?", screen);
+                Assert.Contains("Raise/ResultDialog/Accessor/StatsAfter/LevelLabel: Lv.6", screen);
+                var lobby = screen.Substring(screen.LastIndexOf("scene MainScene"));
+                Assert.Contains("Lobby/Lobby/CharacterButton", lobby);
+                Assert.DoesNotContain("Toolkit/Message", lobby);
+                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
+                Assert.Equal(6, G.Uc.Items.Values.Single().Level);
+                Assert.Equal(UserTutorial.Raise | UserTutorial.Item, G.Uc.User.Tutorial & (UserTutorial.Raise | UserTutorial.Item));
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void RegionBossStepTalksAndIsRecordedInTheUsersFlags()
         {
             var server = StartTests.StartServer();
