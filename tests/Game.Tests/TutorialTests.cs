@@ -352,5 +352,77 @@ namespace Game.Tests
             Assert.DoesNotContain("MoviePlayer/SkipButton", last);
             Assert.Contains("ChacracterTemplate(Clone)/Name: Gunner", last);
         }
+
+        // A user who cleared the step's stage with the step still to come: its talk answered by a click, then the commands; the step recorded.
+        static string RunStep(TutorialSequenceId step, UserTutorial flag, string commands)
+        {
+            var server = StartTests.StartServer();
+            server.NewUserSetup = uc =>
+            {
+                uc.User.Tutorial &= ~flag;
+                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[step];
+            };
+            try
+            {
+                var screen = CreateWithTutorial("wait 5\nshow\nclick Next\nwait 3\nshow\n" + commands);
+
+                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
+                Assert.True((G.Uc.User.Tutorial & flag) != 0);
+                return screen;
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void HordeStepTalksAndMovesToTheHordePage()
+        {
+            var screen = RunStep(TutorialSequenceId.Horde, UserTutorial.Horde, "click Button1\nwait 3\n");
+
+            Assert.Contains("TalkBox(Clone)/RightText: The Horde's land tests", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 도전의 땅에 도전해 보시겠습니까?", screen);
+            Assert.Equal("Adventure_Horde", G.ActivePageNavigator.CurrentPageName);
+        }
+
+        [Fact]
+        public void AwakenStepTalksAndMovesToTheCharactersAwakeningTab()
+        {
+            var screen = RunStep(TutorialSequenceId.Awaken, UserTutorial.Awaken, "click Button1\nwait 3\nshow\nclick Button1\nwait 3\n");
+
+            Assert.Contains("TalkBox(Clone)/RightText: Characters can now awaken", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 각성을 직접 해보시겠습니까?", screen);
+            Assert.Contains("TabController/Awaken/AwakenButton", screen.Substring(screen.LastIndexOf("scene MainScene")));
+            Assert.Equal("Character", G.ActivePageNavigator.CurrentPageName);
+        }
+
+        [Fact]
+        public void SuperiorStageStepTalksAndIsRecorded()
+        {
+            var screen = RunStep(TutorialSequenceId.SuperiorStage, UserTutorial.SuperiorStage, "");
+
+            Assert.Contains("TalkBox(Clone)/RightText: Superior stages are open", screen);
+            Assert.DoesNotContain("TalkBox", screen.Substring(screen.LastIndexOf("scene MainScene")));
+        }
+
+        [Fact]
+        public void EndlessStepTalksAndMovesToTheGrandPrixPage()
+        {
+            var screen = RunStep(TutorialSequenceId.Endless, UserTutorial.Endless, "click Button1\nwait 3\n");
+
+            Assert.Contains("TalkBox(Clone)/RightText: The Grand Prix is open", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 그랑프리에 도전해 보시겠습니까?", screen);
+            Assert.Equal("Adventure_Endless", G.ActivePageNavigator.CurrentPageName);
+        }
+
+        [Fact]
+        public void EventStageStepTalksAndIsRecorded()
+        {
+            var screen = RunStep(TutorialSequenceId.EventStage, UserTutorial.EventStage, "");
+
+            Assert.Contains("TalkBox(Clone)/RightText: Event stages open for a limited time", screen);
+            Assert.DoesNotContain("TalkBox", screen.Substring(screen.LastIndexOf("scene MainScene")));
+        }
     }
 }
