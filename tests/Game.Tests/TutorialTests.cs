@@ -352,5 +352,69 @@ namespace Game.Tests
             Assert.DoesNotContain("MoviePlayer/SkipButton", last);
             Assert.Contains("ChacracterTemplate(Clone)/Name: Gunner", last);
         }
+        // A user who cleared the step's stage, the step still to come: the commands, then the step is over and its flag recorded.
+        static string RunStep(TutorialSequenceId step, UserTutorial flag, string commands)
+        {
+            var server = StartTests.StartServer();
+            server.NewUserSetup = uc =>
+            {
+                uc.User.Tutorial &= ~flag;
+                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[step];
+            };
+            try
+            {
+                var screen = CreateWithTutorial("wait 5\nshow\nclick Next\nwait 3\n" + commands);
+                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
+                Assert.True((G.Uc.User.Tutorial & flag) != 0);
+                return screen;
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void AddGroupStepAfterTheRegionBossPutsTheNewestCharacterInTheTeam()
+        {
+            var screen = RunStep(TutorialSequenceId.AddGroup, UserTutorial.AddGroup, "click ButtonOk\nwait 2\nshow\nclick ButtonOk\nwait 2\nshow\nclick Button1\nwait 3\n");
+
+            Assert.Contains("TalkBox(Clone)/RightText: New friends have joined us.", screen);
+            Assert.Contains("CharacterMessageDialog/WarningMessageLabel: 팀 배치가 완료되었습니다.", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 절친들이 추가되었습니다.", screen);
+            Assert.Contains("NormalRegionDialog/TitleLabel: Whispering Woods", screen);
+            Assert.Contains(G.Uc.Items.Keys.Max(), G.Uc.Teams[(byte)TeamType.Primary].Members);
+        }
+
+        [Fact]
+        public void SpecialStageStepTalksAndIsRecordedInTheUsersFlags()
+        {
+            var screen = RunStep(TutorialSequenceId.SpecialStage, UserTutorial.SpecialStage, "");
+
+            Assert.Contains("TalkBox(Clone)/RightText: The boss is down! Special stages", screen);
+            Assert.DoesNotContain("TalkBox", screen.Substring(screen.LastIndexOf("scene MainScene")));
+        }
+
+        [Fact]
+        public void TranscendStepLeadsToTheCharacterPagesTranscendTab()
+        {
+            var screen = RunStep(TutorialSequenceId.Transcend, UserTutorial.Transcend, "show\nclick Button1\nwait 3\nshow\nclick Button1\nwait 3\n");
+
+            Assert.Contains("UiMessageBox/MessageLabel: 캐릭터 관리 메뉴로 이동하여 캐릭터 초월을 살펴볼까요?", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 초월을 직접 해보시겠습니까?", screen);
+            Assert.Contains("Character/TabController/Transcend/MaxLevelLabel", screen);
+            Assert.Equal("Character", G.ActivePageNavigator.CurrentPageName);
+        }
+
+        [Fact]
+        public void SoulStoneStepLeadsToTheCharacterPagesSoulStoneTabWithItsGuide()
+        {
+            var screen = RunStep(TutorialSequenceId.SoulStone, UserTutorial.SoulStone, "click Button1\nwait 3\nshow\nclick Message/Button\nwait 3\nshow\nclick Button1\nwait 3\n");
+
+            Assert.Contains("Toolkit/Message/TextLabel: 이 곳에서 스테이지에서 획득한 [+tk]소환석[-]들을 확인할 수 있어요.", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 소환석 메뉴를 둘러 보시겠습니까?", screen);
+            Assert.Contains("Character/TabController/SoulStone/CraftButton", screen);
+            Assert.Equal("Character", G.ActivePageNavigator.CurrentPageName);
+        }
     }
 }

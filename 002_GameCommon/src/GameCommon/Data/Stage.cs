@@ -49,10 +49,11 @@ namespace GameCommon.Data
             get { return Region.Table.TryGet(Id.GetRegionId()); }
         }
 
+        // The next stage; after a normal region's last stage, the next region's first (as the world map's indicator reads it).
         [JsonIgnore]
         public Stage NextStage
         {
-            get { return Table.TryGet(Id + 1); }
+            get { return Table.TryGet(Id + 1) ?? (Type == RegionType.Normal ? Table.TryGet(Id.GetRegionId() + 101) : null); }
         }
 
         [JsonIgnore]
