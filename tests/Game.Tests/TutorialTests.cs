@@ -398,31 +398,47 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SuperiorStageStepTalksAndIsRecorded()
+        public void AddGroupStepAfterTheRegionBossPutsTheNewestCharacterInTheTeam()
         {
-            var screen = RunStep(TutorialSequenceId.SuperiorStage, UserTutorial.SuperiorStage, "");
+            var screen = RunStep(TutorialSequenceId.AddGroup, UserTutorial.AddGroup, "click ButtonOk\nwait 2\nshow\nclick ButtonOk\nwait 2\nshow\nclick Button1\nwait 3\n");
 
-            Assert.Contains("TalkBox(Clone)/RightText: Superior stages are open", screen);
+            Assert.Contains("TalkBox(Clone)/RightText: New friends have joined us.", screen);
+            Assert.Contains("CharacterMessageDialog/WarningMessageLabel: 팀 배치가 완료되었습니다.", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 절친들이 추가되었습니다.", screen);
+            Assert.Contains("NormalRegionDialog/TitleLabel: Whispering Woods", screen);
+            Assert.Contains(G.Uc.Items.Keys.Max(), G.Uc.Teams[(byte)TeamType.Primary].Members);
+        }
+
+        // The superior stage and event stage steps take the same path (a talk only); the Grand Prix step the horde step's.
+        [Fact]
+        public void SpecialStageStepTalksAndIsRecordedInTheUsersFlags()
+        {
+            var screen = RunStep(TutorialSequenceId.SpecialStage, UserTutorial.SpecialStage, "");
+
+            Assert.Contains("TalkBox(Clone)/RightText: The boss is down! Special stages", screen);
             Assert.DoesNotContain("TalkBox", screen.Substring(screen.LastIndexOf("scene MainScene")));
         }
 
         [Fact]
-        public void EndlessStepTalksAndMovesToTheGrandPrixPage()
+        public void TranscendStepLeadsToTheCharacterPagesTranscendTab()
         {
-            var screen = RunStep(TutorialSequenceId.Endless, UserTutorial.Endless, "click Button1\nwait 3\n");
+            var screen = RunStep(TutorialSequenceId.Transcend, UserTutorial.Transcend, "click Button1\nwait 3\nshow\nclick Button1\nwait 3\n");
 
-            Assert.Contains("TalkBox(Clone)/RightText: The Grand Prix is open", screen);
-            Assert.Contains("UiMessageBox/MessageLabel: 그랑프리에 도전해 보시겠습니까?", screen);
-            Assert.Equal("Adventure_Endless", G.ActivePageNavigator.CurrentPageName);
+            Assert.Contains("UiMessageBox/MessageLabel: 캐릭터 관리 메뉴로 이동하여 캐릭터 초월을 살펴볼까요?", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 초월을 직접 해보시겠습니까?", screen);
+            Assert.Contains("Character/TabController/Transcend/MaxLevelLabel", screen);
+            Assert.Equal("Character", G.ActivePageNavigator.CurrentPageName);
         }
 
         [Fact]
-        public void EventStageStepTalksAndIsRecorded()
+        public void SoulStoneStepLeadsToTheCharacterPagesSoulStoneTabWithItsGuide()
         {
-            var screen = RunStep(TutorialSequenceId.EventStage, UserTutorial.EventStage, "");
+            var screen = RunStep(TutorialSequenceId.SoulStone, UserTutorial.SoulStone, "click Button1\nwait 3\nshow\nclick Message/Button\nwait 3\nshow\nclick Button1\nwait 3\n");
 
-            Assert.Contains("TalkBox(Clone)/RightText: Event stages open for a limited time", screen);
-            Assert.DoesNotContain("TalkBox", screen.Substring(screen.LastIndexOf("scene MainScene")));
+            Assert.Contains("Toolkit/Message/TextLabel: 이 곳에서 스테이지에서 획득한 [+tk]소환석[-]들을 확인할 수 있어요.", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: 소환석 메뉴를 둘러 보시겠습니까?", screen);
+            Assert.Contains("Character/TabController/SoulStone/CraftButton", screen);
+            Assert.Equal("Character", G.ActivePageNavigator.CurrentPageName);
         }
     }
 }
