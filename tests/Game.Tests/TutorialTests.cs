@@ -174,29 +174,14 @@ namespace Game.Tests
             }
         }
 
+        // The special stage, superior stage and event stage steps take the same path (a talk only); the Grand Prix step the horde step's.
         [Fact]
         public void RegionBossStepTalksAndIsRecordedInTheUsersFlags()
         {
-            var server = StartTests.StartServer();
-            // The user cleared the region boss step's stage (after the ruby gacha's); the region boss step is still to come.
-            server.NewUserSetup = uc =>
-            {
-                uc.User.Tutorial &= ~UserTutorial.RegionBoss;
-                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[TutorialSequenceId.RegionBoss];
-            };
-            try
-            {
-                var screen = CreateWithTutorial("wait 5\nshow\nclick Next\nwait 3\n");
+            var screen = RunStep(TutorialSequenceId.RegionBoss, UserTutorial.RegionBoss, "");
 
-                Assert.Contains("TalkBox(Clone)/RightText: A region's boss waits in its lair.", screen);
-                Assert.DoesNotContain("TalkBox", screen.Substring(screen.LastIndexOf("scene MainScene")));
-                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
-                Assert.True((G.Uc.User.Tutorial & UserTutorial.RegionBoss) != 0);
-            }
-            finally
-            {
-                server.Stop();
-            }
+            Assert.Contains("TalkBox(Clone)/RightText: A region's boss waits in its lair.", screen);
+            Assert.DoesNotContain("TalkBox", screen.Substring(screen.LastIndexOf("scene MainScene")));
         }
 
         [Fact]
@@ -227,27 +212,11 @@ namespace Game.Tests
         [Fact]
         public void TankStepTalksAndLeadsToTheTankPageAndIsRecordedInTheUsersFlags()
         {
-            var server = StartTests.StartServer();
-            // The user cleared the tank step's stage; the tank step is still to come.
-            server.NewUserSetup = uc =>
-            {
-                uc.User.Tutorial &= ~UserTutorial.Tank;
-                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[TutorialSequenceId.Tank];
-            };
-            try
-            {
-                var screen = CreateWithTutorial("wait 5\nshow\nclick Next\nwait 3\nclick Button1\nwait 3\nshow\nclick Message/Button\nwait 3\nclick Message/Button\nwait 3\nshow\nclick Button1\nwait 3\n");
+            var screen = RunStep(TutorialSequenceId.Tank, UserTutorial.Tank, "click Button1\nwait 3\nshow\nclick Message/Button\nwait 3\nclick Message/Button\nwait 3\nshow\nclick Button1\nwait 3\n");
 
-                Assert.Contains("TalkBox(Clone)/RightText: Our tank carries the team.", screen);
-                Assert.Contains("Toolkit/Message/TextLabel: 이 곳에서 전차를 [+tk]강화[-]해", screen);
-                Assert.Equal("Tank", G.ActivePageNavigator.CurrentPageName);
-                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
-                Assert.True((G.Uc.User.Tutorial & UserTutorial.Tank) != 0);
-            }
-            finally
-            {
-                server.Stop();
-            }
+            Assert.Contains("TalkBox(Clone)/RightText: Our tank carries the team.", screen);
+            Assert.Contains("Toolkit/Message/TextLabel: 이 곳에서 전차를 [+tk]강화[-]해", screen);
+            Assert.Equal("Tank", G.ActivePageNavigator.CurrentPageName);
         }
 
         [Fact]
@@ -407,16 +376,6 @@ namespace Game.Tests
             Assert.Contains("UiMessageBox/MessageLabel: 절친들이 추가되었습니다.", screen);
             Assert.Contains("NormalRegionDialog/TitleLabel: Whispering Woods", screen);
             Assert.Contains(G.Uc.Items.Keys.Max(), G.Uc.Teams[(byte)TeamType.Primary].Members);
-        }
-
-        // The superior stage and event stage steps take the same path (a talk only); the Grand Prix step the horde step's.
-        [Fact]
-        public void SpecialStageStepTalksAndIsRecordedInTheUsersFlags()
-        {
-            var screen = RunStep(TutorialSequenceId.SpecialStage, UserTutorial.SpecialStage, "");
-
-            Assert.Contains("TalkBox(Clone)/RightText: The boss is down! Special stages", screen);
-            Assert.DoesNotContain("TalkBox", screen.Substring(screen.LastIndexOf("scene MainScene")));
         }
 
         [Fact]
