@@ -187,26 +187,10 @@ namespace Game.Tests
         [Fact]
         public void GuildStepLeadsToTheGuildPageAndIsRecordedInTheUsersFlags()
         {
-            var server = StartTests.StartServer();
-            // The user cleared the guild step's stage; the guild step is still to come.
-            server.NewUserSetup = uc =>
-            {
-                uc.User.Tutorial &= ~UserTutorial.Guild;
-                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[TutorialSequenceId.Guild];
-            };
-            try
-            {
-                var screen = CreateWithTutorial("wait 5\nshow\nclick Button1\nwait 3\nshow\nclick Button1\nwait 3\n");
+            var screen = RunStep(TutorialSequenceId.Guild, UserTutorial.Guild, "click Button1\nwait 3\nshow\nclick Button1\nwait 3\n", "");
 
-                Assert.Contains("UiMessageBox/MessageLabel: 길드 메뉴를 둘러 보시겠습니까?", screen);
-                Assert.Equal("Guild", G.ActivePageNavigator.CurrentPageName);
-                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
-                Assert.True((G.Uc.User.Tutorial & UserTutorial.Guild) != 0);
-            }
-            finally
-            {
-                server.Stop();
-            }
+            Assert.Contains("UiMessageBox/MessageLabel: 길드 메뉴를 둘러 보시겠습니까?", screen);
+            Assert.Equal("Guild", G.ActivePageNavigator.CurrentPageName);
         }
 
         [Fact]
@@ -222,32 +206,16 @@ namespace Game.Tests
         [Fact]
         public void FriendRaidStepMovesToTheRaidListAndLeadsByClicksIntoTheTutorialRaidsEntrance()
         {
-            var server = StartTests.StartServer();
-            // The user cleared stage 4-1; the friend raid step is still to come.
-            server.NewUserSetup = uc =>
-            {
-                uc.User.Tutorial &= ~UserTutorial.FriendRaid;
-                uc.User.MaxStage = TutorialSequenceManager.TutorialStages[TutorialSequenceId.FriendRaid];
-            };
-            try
-            {
-                var screen = CreateWithTutorial("wait 5\nshow\nclick Button1\nwait 3\nclick Message/Button\nwait 3\nshow\nclick Message/Button\nwait 3\n"
-                    + "click Message/Button\nwait 3\nclick EnterButton\nwait 3\nshow\nclick Message/Button\nwait 3\nclick Message/Button\nwait 3\n");
+            var screen = RunStep(TutorialSequenceId.FriendRaid, UserTutorial.FriendRaid, "click Button1\nwait 3\nclick Message/Button\nwait 3\nshow\nclick Message/Button\nwait 3\n"
+                + "click Message/Button\nwait 3\nclick EnterButton\nwait 3\nshow\nclick Message/Button\nwait 3\nclick Message/Button\nwait 3\n", "");
 
-                Assert.Contains("UiMessageBox/MessageLabel: 절친레이드로 이동하시겠습니까?", screen);
-                Assert.Contains("Toolkit/Message/TextLabel: 이 곳에서 발견한 [+tk]레이드[-]를 한눈에 볼 수 있답니다.", screen);
-                Assert.Contains("TabController/Unparticipated/Pane/Slots/SlotTemplate(Clone)/RaidNameLabel: Jurz's Secret Book(랭크1)", screen);
-                Assert.Contains("Toolkit/Message/TextLabel: 여기에서 레이드 정보를 확인하세요.", screen);
-                var entrance = screen.Substring(screen.LastIndexOf("scene MainScene"));
-                Assert.Contains("FriendRaid_Entrance/FriendRaidInfo/HpBar_Label: 2000/2000(100%)", entrance);
-                Assert.DoesNotContain("Toolkit/Message", entrance);
-                Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
-                Assert.True((G.Uc.User.Tutorial & UserTutorial.FriendRaid) != 0);
-            }
-            finally
-            {
-                server.Stop();
-            }
+            Assert.Contains("UiMessageBox/MessageLabel: 절친레이드로 이동하시겠습니까?", screen);
+            Assert.Contains("Toolkit/Message/TextLabel: 이 곳에서 발견한 [+tk]레이드[-]를 한눈에 볼 수 있답니다.", screen);
+            Assert.Contains("TabController/Unparticipated/Pane/Slots/SlotTemplate(Clone)/RaidNameLabel: Jurz's Secret Book(랭크1)", screen);
+            Assert.Contains("Toolkit/Message/TextLabel: 여기에서 레이드 정보를 확인하세요.", screen);
+            var entrance = screen.Substring(screen.LastIndexOf("scene MainScene"));
+            Assert.Contains("FriendRaid_Entrance/FriendRaidInfo/HpBar_Label: 2000/2000(100%)", entrance);
+            Assert.DoesNotContain("Toolkit/Message", entrance);
         }
 
         [Fact]
@@ -322,8 +290,9 @@ namespace Game.Tests
             Assert.Contains("ChacracterTemplate(Clone)/Name: Gunner", last);
         }
 
-        // A user who cleared the step's stage with the step still to come: its talk answered by a click, then the commands; the step recorded.
-        static string RunStep(TutorialSequenceId step, UserTutorial flag, string commands)
+        // A user who cleared the step's stage with the step still to come: its talk (if it has one) answered by a click, then the
+        // commands; the step recorded.
+        static string RunStep(TutorialSequenceId step, UserTutorial flag, string commands, string talk = "click Next\nwait 3\nshow\n")
         {
             var server = StartTests.StartServer();
             server.NewUserSetup = uc =>
@@ -333,7 +302,7 @@ namespace Game.Tests
             };
             try
             {
-                var screen = CreateWithTutorial("wait 5\nshow\nclick Next\nwait 3\nshow\n" + commands);
+                var screen = CreateWithTutorial("wait 5\nshow\n" + talk + commands);
 
                 Assert.Equal(TutorialSequenceId.None, G.MainContext.TutorialSequenceId);
                 Assert.True((G.Uc.User.Tutorial & flag) != 0);
