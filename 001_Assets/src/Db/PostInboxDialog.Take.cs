@@ -65,6 +65,9 @@ public partial class PostInboxDialog
 		}
 		else
 		{
+			// The user's change is tracked and raised as an applied change of the server is (G.ApplyUserContextChange).
+			var tracker = new TrackableUserContextTracker();
+			G.Uc.Tracker = tracker;
 			rewards = new List<Goods>();
 			foreach (var pair in posts.Where(p => !p.Value.Goods.ShouldUseGainPost()))
 			{
@@ -72,6 +75,10 @@ public partial class PostInboxDialog
 				G.Uc.Posts.Remove(pair.Key);
 				rewards.Add(pair.Value.Goods);
 			}
+			G.Uc.Tracker = null;
+			G.EventSystem.Trigger(new UserDataChangeEvent { UserTracker = tracker.UserTracker });
+			G.EventSystem.Trigger(new UserItemChangeEvent { ItemsTracker = tracker.ItemsTracker });
+			G.EventSystem.Trigger(new UserPostChangeEvent { PostsTracker = tracker.PostsTracker });
 		}
 
 		var characters = rewards.Where(g => g.Type == GoodsType.Character).ToList();

@@ -15,7 +15,6 @@ public static class ElementColors
             case CharacterElement.Water: return new Color(0.3f, 0.62f, 1f);
             case CharacterElement.Wood: return new Color(0.38f, 0.85f, 0.3f);
             case CharacterElement.Earth: return new Color(0.86f, 0.66f, 0.3f);
-            case CharacterElement.Wind: return new Color(0.5f, 0.92f, 0.85f);
             case CharacterElement.Dark: return new Color(0.65f, 0.42f, 0.9f);
             case CharacterElement.Holy: return new Color(1f, 0.95f, 0.55f);
             default: return Color.white;

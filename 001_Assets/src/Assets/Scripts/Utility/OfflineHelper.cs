@@ -27,6 +27,7 @@ public static class OfflineHelper
         LoadSound();
         
         G.LoadingScreenManager.Init();
+        G.SocialPlatformManager.GetAuthToken(AuthType.Guest); // no login: the saved auth map (none), as a login reads it
         InitUser();
         InitFriends();
         InitGuild();
