@@ -36,6 +36,7 @@ namespace Game.Tests
 
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click MissionButton\nwait 2\nclick InfinitlyTabButton\nwait 1\n");
             Assert.Contains("Infinitly/Missions/MissionTemplate(Clone)/ProgressBar_Label: 1/1", screen);
+            Assert.DoesNotContain("MissionTemplate(Clone)/MoveButton", screen);
 
             var gold = G.Uc.User.Gold;
             screen = StartTests.Play(null, "click ReceiveRewardButton\nwait 3\n");

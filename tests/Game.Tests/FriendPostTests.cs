@@ -93,7 +93,7 @@ namespace Game.Tests
         [Fact]
         public void OfflineVisitOfAPlazaFriendShowsTheOfflineUsersTeam() // J44, offline
         {
-            var screen = StartTests.Play("MainScene", "click PlazaButton\nwait 2\nclick FriendTemplate(Clone)\nwait 2\nclick CharacterDetailDialog/VisitButton\nwait 3\n");
+            var screen = StartTests.Play("MainScene", "click PlazaButton\nwait 2\nclick FriendTemplate(Clone)\nwait 2\nclick CharacterDetailDialog/Accessor/Friend/VisitButton\nwait 3\n");
 
             Assert.Contains("Visit/Visit/Accessor/ProfileCard/UserNameLabel: Offline", screen);
             Assert.Contains("PageTemplate(Clone)/Characters/CharacterStandeeTemplate(Clone)/Accessor/NameLabel: Pyra", screen);
@@ -165,6 +165,9 @@ namespace Game.Tests
 
             Assert.Contains("PostInboxDialog/CaptionCountLabel: 3 / [ccaa88]100[-]", screen);
             Assert.Equal(1000 + 12345, G.Uc.User.Gold);
+            // The top bar shows the change.
+            Assert.Contains("TopBar/StatBar_Gold_Label: 13,345", screen);
+            Assert.Contains("TopBar/ControlBar_PostButton_Notice/Label: 3", screen);
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace Game.Tests
         [InlineData("CharacterButton", "Character", "Character/TabController/Team/TeamTabController/Team1 [button]")]
         [InlineData("TankButton", "Tank", "Tank/Accessor/TankPage/Accessor/InfoPanel_Name_Label: Rover")]
         [InlineData("ShopButton", "Shop", "Premium/ShopProductView/Slots/Page/SlotTemplate(Clone)/Accessor/Default_Name: Ruby Summon")]
-        [InlineData("RubySubscriptionButton", "Shop", "Shop/TabController/Ruby/RubyProducts/RubyProductTemplate(Clone)/Count: 60")]
+        [InlineData("RubySubscriptionButton", "Shop", "Premium/ShopProductView/Slots/Page/SlotTemplate(Clone)/Accessor/Default_Name: Monthly Ruby Pass")]
         [InlineData("GachaButton", "Gacha", "Gacha/Pages/PageTemplate(Clone)/Frame_Title: 루비뽑기")]
         [InlineData("GrowPackageButton", "Lobby", "DialogRoot/GrowPackageDialog/Accessor/Description_SumRubyLabel: 총600루비")]
         [InlineData("FreeRubyButton", "Lobby", "DialogRoot/FreeRubyDialog/Accessor/Frame_RubyMaxCountLabel: 최대저장: 5개")]

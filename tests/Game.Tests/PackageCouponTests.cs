@@ -83,6 +83,7 @@ namespace Game.Tests
 
             Assert.Contains("MessageLabel: " + Nls.Format("루비 {0}개가 우편함으로 지급 되었습니다.", 5), screen);
             Assert.Contains("Frame_RubyCountLabel: " + Nls.Format("생산된 루비: {0}개", 0), screen);
+            Assert.DoesNotContain("FreeRubyButton_Badge", screen);
             Assert.Contains(G.Uc.Posts.Values, p => p.Goods.Type == GoodsType.Ruby && p.Goods.Value == 5);
         }
 

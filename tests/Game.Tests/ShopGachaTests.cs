@@ -89,6 +89,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OfflineCashPurchaseEndsWithoutALogin() // J25, offline: the guest warning, then no server to prepare it
+        {
+            var screen = StartTests.Play("MainScene", "click ShopButton\nwait 2\nclick RubyTabButton\nwait 1\nclick RubyProductTemplate(Clone)\nwait 2\nshow\nclick Button1\nwait 3\n");
+
+            Assert.Contains("UiMessageBox/CaptionLabel: 결제 경고", screen);
+            screen = screen.Substring(screen.LastIndexOf("scene MainScene"));
+            Assert.DoesNotContain("UiMessageBox", screen);
+            Assert.Contains("TopBar/StatBar_Ruby_Label: 10", screen);
+        }
+
+        [Fact]
         public void RubiesTheStoreReportsPaidRaiseTheVipLevel() // J25
         {
             IapStoreGooglePlay.PaymentSucceeds = true;
@@ -106,9 +117,10 @@ namespace Game.Tests
         {
             IapStoreGooglePlay.PaymentSucceeds = true;
 
-            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click ShopButton\nwait 2\nclick Starter Package\nwait 1\nclick BuyButton\nwait 2\n"
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click ShopButton\nwait 2\nclick Starter Package\nwait 1\nshow\nclick BuyButton\nwait 2\n"
                 + "click Button1\nwait 3\nshow\nclick PackageBuyResultDialog/DialogCloseButton\nwait 1\n");
 
+            Assert.Contains("BuyShopProductDialog/Accessor/Slots/SlotTemplate(Clone)/Label: Gold 5000", screen);
             Assert.Contains("PackageBuyResultDialog/TitleLabel: Starter Package 구매 완료!", screen);
             Assert.Contains("PackageBuyResultDialog/Items/ProductSlotTemplate(Clone)/CountLabel: 5,000", screen);
             Assert.Contains("StatBar_Ruby_Label: 80", screen);

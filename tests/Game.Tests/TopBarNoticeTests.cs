@@ -134,6 +134,7 @@ namespace Game.Tests
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click EventNoticeButton\nwait 3\n");
 
             Assert.Contains("DialogRoot/NoticeDialog/CloseButton [button]", screen);
+            Assert.DoesNotContain("NoticeDialog/DontShowDialogButton", screen);
 
             screen = StartTests.Play(null, "click CloseButton\nclick EventButton\nwait 2\n");
             var slot = GameObject.Find("SlotTemplate(Clone)");
