@@ -4,10 +4,10 @@
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
 // the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a gacha buy
 // (the goods its product row lists, paid in rubies or fame), a cash product the store reported paid (for a payment
-// prepared here), a due stamina refill, a comment, a day change, a team set, a raise (by GameRule's cost and exp), a
-// character's flag (lock), evolution (by its Character row), transcendence and awakening (by GameRule), a sale (by the
+// prepared here), a due stamina refill, a comment, the locale and options, a day change, a team set, the main team (its leader the main character), a raise (by GameRule's cost and exp), a
+// character's flag (lock), evolution (by its Character row), transcendence and awakening (by GameRule; the awakening drawn by the table's PickWeight), a sale (by the
 // table's sell prices), a craft from soul stones (by the table's stone count) and the takes and uses that TakeOrUse
-// names change the user and send that change (PcUserContextChange); friends and posts in Logic.Friend.cs; the festivals (DynData) come from Festival.json;
+// names change the user and send that change (PcUserContextChange); friends and posts in Logic.Friend.cs; coupons and the Dev tab in Logic.Dev.cs; the festivals (DynData) come from Festival.json;
 // a new user with the tutorial ahead has the first NPC as friend.
 // Accounts and users live in memory for the server's life.
 using System;
@@ -116,6 +116,12 @@ namespace GameServer
             var comment = request as PqSetComment;
             if (comment != null)
                 return Change(connection.Account.User, uc => uc.User.Comment = comment.Comment);
+            var locale = request as PqUpdateLocale;
+            if (locale != null)
+                return Change(connection.Account.User, uc => uc.User.Locale = locale.Locale);
+            var config = request as PqUpdateConfig;
+            if (config != null)
+                return Change(connection.Account.User, uc => uc.User.UserConfigFlag = config.UserConfigFlag);
             if (request is PqRefillStamina || request is PqRefillRaidStamina)
                 return Refill(connection.Account.User, request is PqRefillRaidStamina);
             var flag = request as PqSetItemFlag;
@@ -130,6 +136,9 @@ namespace GameServer
             var setTeam = request as PqSetTeam;
             if (setTeam != null)
                 return Change(connection.Account.User, uc => uc.Teams[setTeam.TeamId] = new UserTeam(setTeam.Name, setTeam.Members));
+            var mainTeam = request as PqSetMainTeam;
+            if (mainTeam != null)
+                return Change(connection.Account.User, uc => { uc.User.MainTeamId = mainTeam.TeamId; uc.User.MainItemId = uc.Teams[mainTeam.TeamId].Member0; });
             var raise = request as PqRaiseItem;
             if (raise != null)
                 return RaiseItem(connection.Account.User, raise);
@@ -147,6 +156,9 @@ namespace GameServer
             var adventure = HandleAdventure(connection, request);
             if (adventure != null)
                 return adventure;
+            var dev = HandleDev(connection, request);
+            if (dev != null)
+                return dev;
             var tutorial = HandleTutorial(connection, request);
             if (tutorial != null)
                 return tutorial;
@@ -241,14 +253,15 @@ namespace GameServer
             return answer;
         }
 
-        // The awakening asked for, in the slot named: the Awakening table's first (the stand-in draws none), for the
+        // The awakening asked for, in the slot named: one of the Awakening table drawn by its rows' PickWeight, for the
         // GameRule cost; the materials named go.
         private Answer Awaken(TrackableUserContext uc, PqAwakenItem request)
         {
             UserItem item;
             if (!uc.Items.TryGetValue(request.TargetItemId, out item))
                 return new Answer((int)ResultCode.ParameterFail);
-            var reply = new PrAwakenItem { AwakeningId = Awakening.Table.Keys.Min() };
+            var pick = _random.Next(Awakening.Table.Values.Sum(a => a.PickWeight));
+            var reply = new PrAwakenItem { AwakeningId = Awakening.Table.Values.First(a => (pick -= a.PickWeight) < 0).Id };
             var answer = new Answer(Ok, reply);
             answer.Extras.AddRange(Change(uc, u =>
             {
@@ -627,7 +640,7 @@ namespace GameServer
             return new Answer(Ok, new PrCreateUser { UserContext = _server.Serialize(account.User) });
         }
 
-        // A new user with the starter values of GameRule: gold, ruby, stamina, comment, tank, the chosen starter characters in team 1
+        // A new user with the offline user's permission (Admin, OfflineHelper) and the starter values of GameRule: gold, ruby, stamina, comment, tank, the chosen starter characters in team 1
         // and the other teams of the rank's team count (GameRule) empty, and the missions of its rank (ReplaceAllMissions).
         private TrackableUserContext NewUser(Account account, string name, int[] characterIds, UserConfigFlag configFlag)
         {
@@ -636,7 +649,7 @@ namespace GameServer
             var uc = new TrackableUserContext();
             var user = uc.User;
             user.Name = name;
-            user.Permission = UserPermission.Public;
+            user.Permission = UserPermission.Admin;
             user.Rank = 1;
             user.Level = 1;
             user.Gold = rule.GoldInitial;

@@ -132,8 +132,9 @@ namespace Game.Tests
             var screens = PlayOnServer(uc => uc.GainItem(10003221), "click AwakenTabButton\nwait 1\nclick Character" + Slot + "1\nwait 1\n"
                 + "click Character" + Slot + "2\nwait 1\nclick AwakenButton\nwait 20\n");
 
-            Assert.Contains("Awaken/ResultDialog/Accessor/AcquiredAwakening_NameLabel: Power I", Shown(screens, 1));
-            Assert.Equal(130001, G.Uc.Items[1].GetAwakeningId(1));
+            // One of the Awakening table, drawn by its PickWeight.
+            var awakening = GameCommon.Data.Awakening.Table[G.Uc.Items[1].GetAwakeningId(1)];
+            Assert.Contains("Awaken/ResultDialog/Accessor/AcquiredAwakening_NameLabel: " + awakening.Name, Shown(screens, 1));
             Assert.Single(G.Uc.Items);
             Assert.Equal(0, G.Uc.User.Gold);
         }

@@ -58,8 +58,7 @@ namespace Game.Tests
             var server = StartTests.StartServer();
             try
             {
-                server.NewUserSetup = uc => uc.User.Permission = UserPermission.Developer;
-
+                // The stand-in's users have the offline user's permission (Admin): the top bar shows them its developer button.
                 var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click CharacterButton\nwait 2\n");
                 Assert.DoesNotContain("DevTabButton", screen);
 
@@ -71,6 +70,16 @@ namespace Game.Tests
                 Assert.Contains("TabController/DevTabButton [button]", screen);
                 Assert.Contains("MessageLabel: 아이템이 선택되지 않았습니다.", screen);
                 Assert.Contains("Dev/EvolveMaterialLabel: Leaf Robin(1)", screen);
+
+                // The character picked is made again, the new one deleted; a dev gacha of two draws lists them, nothing gained.
+                screen = StartTests.Play(null, "click CreateButton\nwait 1\nshow\nclick Character/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot #2\n"
+                    + "click DeleteButton\nwait 1\n");
+                Assert.Contains("Inventory/CountLabel: [633a39]내 캐릭터 [633a39]2", screen);
+                Assert.Equal(new[] { 1 }, G.Uc.Items.Keys);
+                UnityEngine.Object.FindObjectOfType<MainScene_Character_Dev>().RubyGachaCountInput.value = "2";
+                screen = StartTests.Play(null, "click RubyGachaButton\nwait 1\n");
+                Assert.Contains("DevGachaResultDialog/Slots/SlotTemplate(Clone)/CharacterNameLabel: Veteran Aqua Marina: 2개", screen);
+                Assert.Single(G.Uc.Items);
             }
             finally
             {

@@ -34,6 +34,30 @@ namespace Game.Tests
             Assert.Equal(2, shown.Split('\n').Count(l => l.EndsWith("CharacterStandeeTemplate(Clone)/Accessor/NameLabel: Coral")));
         }
 
+        // Against the game-server stand-in: team 2 with a leader made the main team; a new login reads it back, its leader the
+        // main character, alone on the Lobby.
+        [Fact]
+        public void MainTeamSetOnTheServerIsKeptAfterANewLogin()
+        {
+            var server = StartTests.StartServer();
+            try
+            {
+                Play(new[] { StartTests.ToMainScene + "click CharacterButton", "wait 2", "click Team2", "wait 1", "click " + Member + "1",
+                    "click " + Item + "2", "wait 1", "click SetMainTeamButton", "wait 2" }, "LoginScene");
+                var shown = Play(new[] { "wait 10", "click LoginButton_Guest", "click Button1", "wait 2", "click Button1", "wait 2",
+                    "click TouchHere_Accessor", "wait 5", "show", "click CharacterButton", "wait 2", "click Team2", "wait 1" }, "LoginScene");
+
+                Assert.Equal(2, G.Uc.User.MainTeamId);
+                Assert.Equal(G.Uc.Teams[2].Member0, G.Uc.User.MainItemId);
+                Assert.Single(shown.Split('\n'), l => l.EndsWith("CharacterStandeeTemplate(Clone) [button]"));
+                Assert.DoesNotContain("SetMainTeamButton", shown);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
         [Fact]
         public void RaiseWithTwoMaterialsShowsTheComputedResult()
         {

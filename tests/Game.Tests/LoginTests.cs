@@ -89,15 +89,21 @@ namespace Game.Tests
         [Fact]
         public void LogoutGoesBackToLoginSceneAndTheUserLogsInAgainToMainScene()
         {
-            var screen = Play("LoginScene", NewGuestLogin + CreatePlayer + Logout);
+            // Push turned off in the options first (J12).
+            var screen = Play("LoginScene", NewGuestLogin + CreatePlayer + "click ConfigButton\nclick ReceiveNotification/ToggleButton\nclick Button1\n"
+                + "click MyPageDialog/DialogCloseButton\n" + Logout);
 
             Assert.Contains("scene LoginScene", screen);
             Assert.Null(G.Uc);
             Assert.Equal("ko-KR", PlayerPrefs.GetString("Locale"));
 
-            screen = Play(null, GuestLogin);
+            // The user keeps the locale and the options chosen: the locale isn't asked for again, push reads back OFF.
+            screen = Play(null, GuestLogin + "click ConfigButton\nshow\nclick LocaleTabButton\nclick ko_KR\nwait 1\n");
             Assert.Contains("scene MainScene", screen);
             Assert.Equal("Guest1", G.Uc.User.Name);
+            Assert.Contains("Option/ReceiveNotification/Label: OFF", screen);
+            Assert.DoesNotContain("언어 설정을 진행하시겠습니까?", screen);
+            Assert.Equal(Core.Utility.LocaleCode.ko_KR, G.Uc.User.Locale);
         }
 
         [Fact]

@@ -83,7 +83,8 @@ namespace GameCommon.Model
     {
         Public = 0,
         Developer = 1,
-        Admin = 2,
+        // The offline user's (OfflineHelper): the permission checks know Developer only.
+        Admin = Developer,
         Development = Developer,
     }
 
