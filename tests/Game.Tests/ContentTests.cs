@@ -133,6 +133,23 @@ namespace Game.Tests
             Assert.Contains("BestRecordRewardDialog/RecordSlot/RecordLabel(Clone): 500점", screen);
             Assert.Equal("MainScene", UnityEngine.Application.loadedLevelName);
             Assert.Contains("EventRegionDialog/RegionScrollView/Slots/SlotTemplate(Clone)/NameLabel: Rosa Descent 1", screen);
+            // The region's rankings list the user's best score.
+            Assert.Contains("EventRegionDialog/TabController/Top/Slots/SlotTemplate(Clone)/ScoreLabel: 988", screen);
+            Assert.Contains("EventRegionDialog/MyRankLabel: 내 기록: 1위 (상위 100%)", screen);
+        }
+
+        // The best score kept by the server (the rankings' MyScore) stays the best after a lower score: no new record.
+        [Fact]
+        public void EventBattleBelowTheBestKeepsTheBest()
+        {
+            _server.NewUserSetup = Pyra;
+            _server.NewUserSetup += uc => uc.RegionMaxScores[208200] = 5000;
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + ToEventRegion + "click SlotTemplate(Clone)/StartButton\nwait 2\n" + StartAndWin
+                + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 3\n");
+
+            Assert.Contains("GameEventResultDialog/ScoreLabel: 988", screen);
+            Assert.Contains("GameEventResultDialog/MaxScoreLabel: 5000", screen);
+            Assert.Equal(5000, G.MainContext.RegionMaxScores[208200]);
         }
 
         // A horde start counts a play of the day; the starter gunner clears its ten waves: their rewards and the clear reward (J37).
@@ -149,6 +166,14 @@ namespace Game.Tests
             Assert.Contains("GameHordeClearRewardDialog/Description1: 축하 선물로 루비 1개가 지급되었습니다.", screen);
             Assert.Equal((1000 + 100, 30 + 1, 1), (G.Uc.User.Gold, G.Uc.User.GetRuby(), G.Uc.GetRegionPlayCount(208000)));
             Assert.Contains("Adventure_Horde/PlayCountLabel: 4", screen);
+            // The battle had the day's element the page shows; the first clear opens Horde 2.
+            Assert.Equal(G.GetHordeDailyElement(), (GameCommon.Data.CharacterElement)(2 + G.GameContext.DailyElementIndex));
+            Assert.Equal(208001, G.Uc.User.HordeMaxStage);
+            var page = screen.Substring(screen.LastIndexOf("scene MainScene"));
+            Assert.Contains("StageName: Horde 1 도전\nUI Root/MainScene/Pages/Adventure_Horde/Adventure_Horde/StagesRoot/StageButtonTemplate(Clone)/RecommendPowerLabel: 권장 공격력 450\n"
+                + "UI Root/MainScene/Pages/Adventure_Horde/Adventure_Horde/StagesRoot/StageButtonTemplate(Clone)/RewardCount: 110", page);
+            Assert.Contains("StageName: Horde 2 도전\nUI Root/MainScene/Pages/Adventure_Horde/Adventure_Horde/StagesRoot/StageButtonTemplate(Clone)/RecommendPowerLabel: 권장 공격력 600\n"
+                + "UI Root/MainScene/Pages/Adventure_Horde/Adventure_Horde/StagesRoot/StageButtonTemplate(Clone)/RewardCount: 2", page);
         }
 
         // The endless league's start opens its party page on the first endless team, whose missing leader refuses it (J38).

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Core.Utility;
 using GameCommon.Data;
 using GameCommon.Model;
@@ -33,15 +34,22 @@ namespace Game.Tests
             Assert.Contains("MessageLabel: " + Nls.Str("쿠폰 번호를 입력해 주세요."), screen);
         }
 
+        // An unknown code is refused with the game's coupon error; a coupon the server holds sends its goods as posts.
         [Fact]
         public void CouponIsUsedThroughTheServer()
         {
             StartTests.Play("LoginScene", StartTests.ToMainScene + "click CouponButton\nwait 1\n");
-            UnityEngine.Object.FindObjectOfType<CouponDialog>().CouponTextInput.value = " GIFT2026 ";
-
+            var input = UnityEngine.Object.FindObjectOfType<CouponDialog>().CouponTextInput;
+            input.value = "NOSUCHCODE";
             var screen = StartTests.Play(null, "click ButtonOk\nwait 2\n");
+            Assert.Contains("MessageLabel: " + Nls.Str(ResultCode.CouponC101), screen);
+            Assert.Empty(G.Uc.Posts);
+
+            input.value = " GIFT2026 ";
+            screen = StartTests.Play(null, "click Button1\nclick ButtonOk\nwait 2\n");
 
             Assert.Contains("MessageLabel: " + Nls.Str("쿠폰이 정상적으로 등록되었습니다.") + "\n" + Nls.Str("우편함을 확인해 주세요."), screen);
+            Assert.Equal(new[] { Goods.Ruby(10), Goods.Gold(1000) }, G.Uc.Posts.Values.Select(p => p.Goods));
         }
 
         [Fact]
