@@ -4,8 +4,9 @@
 // the connect point, auth checks, a session and the user context at login ("not created yet" for a new account),
 // the name check and the new user. A shop buy (by the game's own UserExtensions rules, paid in rubies), a gacha buy
 // (the goods its product row lists, paid in rubies or fame), a cash product the store reported paid (for a payment
-// prepared here), a due stamina refill, a comment, the locale and options, a day change, a team set, the main team (its leader the main character), a raise (by GameRule's cost and exp), a
-// character's flag (lock), evolution (by its Character row), transcendence and awakening (by GameRule; the awakening drawn by the table's PickWeight), a sale (by the
+// prepared here), a due stamina refill, a comment, the locale and options, a day change, a team set, the main team (its
+// leader the main character), a raise (by GameRule's cost and exp), a character's flag (lock), evolution (by its Character
+// row), transcendence (by GameRule) and awakening (GameRule's cost, drawn by the Awakening table's PickWeight), a sale (by the
 // table's sell prices), a craft from soul stones (by the table's stone count) and the takes and uses that TakeOrUse
 // names change the user and send that change (PcUserContextChange); friends and posts in Logic.Friend.cs; coupons and the Dev tab in Logic.Dev.cs; the festivals (DynData) come from Festival.json;
 // a new user with the tutorial ahead has the first NPC as friend.
@@ -640,8 +641,9 @@ namespace GameServer
             return new Answer(Ok, new PrCreateUser { UserContext = _server.Serialize(account.User) });
         }
 
-        // A new user with the offline user's permission (Admin, OfflineHelper) and the starter values of GameRule: gold, ruby, stamina, comment, tank, the chosen starter characters in team 1
-        // and the other teams of the rank's team count (GameRule) empty, and the missions of its rank (ReplaceAllMissions).
+        // A new user with the offline user's permission (Admin, OfflineHelper) and the starter values of GameRule: gold, ruby,
+        // stamina, comment, tank, the chosen starter characters in team 1 and the other teams of the rank's team count
+        // (GameRule) empty, and the missions of its rank (ReplaceAllMissions).
         private TrackableUserContext NewUser(Account account, string name, int[] characterIds, UserConfigFlag configFlag)
         {
             var rule = GameRule.Data;
