@@ -7,7 +7,7 @@ using UnityEngine;
 namespace Player
 {
     // The Unity player's part: loads the first scene, runs frames and feeds input read from a text stream,
-    // one command a line: click NAME (or NAME#N, NAME #N), press NAME (a touch held down and let go), key KEYCODE (released: Escape is the device's back key), wait SECONDS, show, quit. With --server it starts the game-server stand-in
+    // one command a line: click NAME (or NAME#N, NAME #N), press NAME (a touch held down and let go), type NAME TEXT (typed into an input), key KEYCODE (released: Escape is the device's back key), wait SECONDS, show, quit. With --server it starts the game-server stand-in
     // in this process and points the client and its patch step at it.
     public static class Program
     {
@@ -71,6 +71,8 @@ namespace Player
                     Click(argument, output);
                 else if (command.StartsWith("press "))
                     Click(argument, output, true);
+                else if (command.StartsWith("type "))
+                    Type(argument, output);
                 else if (command.StartsWith("key "))
                 {
                     Input.ReleaseKey((KeyCode)Enum.Parse(typeof(KeyCode), argument));
@@ -86,11 +88,7 @@ namespace Player
         // hierarchy, NAME #N the N-th on the screen (rows top to bottom, each left to right).
         static void Click(string name, TextWriter output, bool press = false)
         {
-            var nth = System.Text.RegularExpressions.Regex.Match(name, @"^(.+?)( ?)#(\d+)$");
-            var path = nth.Success ? nth.Groups[1].Value : name;
-            var found = Active().Where(go => go.name == path || PathOf(go) == path || PathOf(go).EndsWith("/" + path));
-            var target = (nth.Success ? (nth.Groups[2].Length > 0 ? ByPlace(found) : found).Skip(int.Parse(nth.Groups[3].Value) - 1) : found).FirstOrDefault()
-                ?? Active().Where(go => go.GetComponents<UILabel>().Any(l => l.text == name)).Select(Clickable).FirstOrDefault(go => go != null);
+            var target = Find(name) ?? Active().Where(go => go.GetComponents<UILabel>().Any(l => l.text == name)).Select(Clickable).FirstOrDefault(go => go != null);
             if (target == null)
             {
                 output.WriteLine("no active object " + name);
@@ -103,6 +101,32 @@ namespace Player
             }
             else
                 UICamera.Notify(target, "OnClick", null);
+            Engine.Run(0.5f);
+        }
+
+        static GameObject Find(string name)
+        {
+            var nth = System.Text.RegularExpressions.Regex.Match(name, @"^(.+?)( ?)#(\d+)$");
+            var path = nth.Success ? nth.Groups[1].Value : name;
+            var found = Active().Where(go => go.name == path || PathOf(go) == path || PathOf(go).EndsWith("/" + path));
+            return (nth.Success ? (nth.Groups[2].Length > 0 ? ByPlace(found) : found).Skip(int.Parse(nth.Groups[3].Value) - 1) : found).FirstOrDefault();
+        }
+
+        // The text typed into the active input with that name or path (NAME#N as for click; no text: emptied) as a keyboard gives it
+        // through NGUI: the input selected, its value set, its submit (the keyboard's Enter or Done) run, deselected.
+        static void Type(string argument, TextWriter output)
+        {
+            var name = argument.Split(' ')[0];
+            var input = Find(name)?.GetComponents<UIInput>().FirstOrDefault();
+            if (input == null)
+            {
+                output.WriteLine("no active input " + name);
+                return;
+            }
+            input.isSelected = true;
+            input.value = argument.Substring(name.Length).Trim();
+            input.Submit();
+            input.isSelected = false;
             Engine.Run(0.5f);
         }
 
@@ -120,7 +144,7 @@ namespace Player
             return null;
         }
 
-        // The screen as text: every active label with its text, and every active object that takes a click.
+        // The screen as text: every active label with its text, every active input, and every active object that takes a click.
         public static string Show()
         {
             var text = new StringBuilder();
@@ -128,8 +152,11 @@ namespace Player
             foreach (var go in Active())
             {
                 var label = go.GetComponents<UILabel>().FirstOrDefault();
+                var input = go.GetComponents<UIInput>().FirstOrDefault();
                 if (label != null && !string.IsNullOrEmpty(label.text))
                     text.AppendLine(PathOf(go) + ": " + label.text);
+                else if (input != null)
+                    text.AppendLine(PathOf(go) + " [input]");
                 else if (go.GetComponents<UIButton>().Any() || go.GetComponents<UIEventListener>().Any())
                     text.AppendLine(PathOf(go) + " [button]");
             }

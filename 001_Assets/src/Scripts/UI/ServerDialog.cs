@@ -9,16 +9,13 @@ public class ServerDialog : UiDialog
         "Localhost",
         "Hot",
         "Daily",
-        "Korea_Alpha",
-        "Korea_Beta",
-        "Korea_Public",
-        "Global_Alpha",
-        "Global_Beta",
+        "Alpha",
+        "Beta",
+        "Public",
         "Local.8",
         "Local.26",
         "Local.45",
-        "Local.46",
-        "Local.sandbox"
+        "Local.46"
     };
 	
 	public override void OnShow(object param)

@@ -9,6 +9,7 @@ public class PushAgreementDialog : UiDialog
 
     public override void OnShow(object param)
     {
+        _doneFlag = 0;
         Accessor.PushAgreeButton.isEnabled = true;
         Accessor.PushAgreeButton_CheckedSprite.gameObject.SetActive(false);
         Accessor.PushDisagreeButton.isEnabled = true;
