@@ -144,7 +144,7 @@ namespace Player
             return null;
         }
 
-        // The screen as text: every active label with its text, every active input, and every active object that takes a click.
+        // The screen as text: every active label with its text, every active input with its value, and every active object that takes a click.
         public static string Show()
         {
             var text = new StringBuilder();
@@ -156,7 +156,7 @@ namespace Player
                 if (label != null && !string.IsNullOrEmpty(label.text))
                     text.AppendLine(PathOf(go) + ": " + label.text);
                 else if (input != null)
-                    text.AppendLine(PathOf(go) + " [input]");
+                    text.AppendLine(PathOf(go) + " [input]" + (input.value.Length > 0 ? ": " + input.value : ""));
                 else if (go.GetComponents<UIButton>().Any() || go.GetComponents<UIEventListener>().Any())
                     text.AppendLine(PathOf(go) + " [button]");
             }

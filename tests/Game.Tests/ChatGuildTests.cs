@@ -55,17 +55,14 @@ namespace Game.Tests
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click CommunityButton\nwait 1\nclick GuildButton\nwait 2\nclick BenefitButton\nwait 1\n");
             Assert.Contains("BenefitDialog/Slots/SlotTemplate(Clone)/DescLabel: " + Nls.Str("무료 기부 시 행동력 보상"), screen);
             StartTests.Play(null, "click DialogCloseButton\nclick CreateButton\nwait 1\n");
-            var input = UnityEngine.Object.FindObjectOfType<CreateGuildDialog>().NameInput;
             foreach (var name in new[] { "", "ThirteenChars" })
             {
-                input.value = name;
-                var refused = StartTests.Play(null, "click ButtonOk\n");
+                var refused = StartTests.Play(null, "type CreateDialog/NameInput " + name + "\nclick ButtonOk\n");
                 Assert.Contains("MessageLabel: " + Nls.Format("최소 {0}글자 이상 입력해야 하며, 입력창 크기 이상 입력 할 수 없습니다.", 2), refused);
                 StartTests.Play(null, "click Button1\n");
             }
 
-            input.value = "Alpha";
-            screen = StartTests.Play(null, "click ButtonOk\nclick Button1\nwait 3\n");
+            screen = StartTests.Play(null, "type CreateDialog/NameInput Alpha\nclick ButtonOk\nclick Button1\nwait 3\n");
             Assert.Contains("Tab_MyGuild/InfoFrame/Accessor/GuildName: Alpha", screen);
             Assert.Equal(20000, G.Uc.User.Gold);
 
@@ -75,8 +72,7 @@ namespace Game.Tests
 
             screen = StartTests.Play(null, "click Button1\nclick DialogCloseButton\nclick GuildLeaveButton\nclick Button1\nwait 2\n");
             Assert.Equal(0, G.Uc.User.GuildId);
-            UnityEngine.Object.FindObjectOfType<MainScene_Guild_SearchFrame>().Accessor.Search_Input.value = "Alp";
-            screen = StartTests.Play(null, "click GuildSearchButton\nwait 2\nclick VisitButton\nwait 2\n");
+            screen = StartTests.Play(null, "type Search_Input Alp\nclick GuildSearchButton\nwait 2\nclick VisitButton\nwait 2\n");
             Assert.Contains("SlotTemplate(Clone)/Name: Lv. 1 Alpha", screen);
             Assert.Contains("GuildInfoDialog/InfoFrame/Accessor/GuildName: Alpha", screen);
             screen = StartTests.Play(null, "click DialogCloseButton\nclick JoinButton\nwait 2\n");
@@ -89,11 +85,7 @@ namespace Game.Tests
         {
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click ChatButton\nwait 2\n");
             Assert.Contains("ChatDialog/Accessor/MessageSlots/ChatMessage(Clone)(Clone)/Accessor/MessageLabel: [f0ac54]", screen);
-            var input = UnityEngine.Object.FindObjectOfType<ChatDialog>().Accessor.MessageInput;
-
-            input.value = "Hello all";
-            input.Submit();
-            screen = StartTests.Play(null, "wait 2\n");
+            screen = StartTests.Play(null, "type MessageInput Hello all\nwait 2\n");
             Assert.Contains("ChatDialog/Accessor/MessageSlots/ChatMessage(Clone)(Clone)/Accessor/NoColorMessageLabel: Hello all", screen);
 
             // A private channel of its own, in a tab of its own, and left.
@@ -127,10 +119,7 @@ namespace Game.Tests
             Array.ForEach(keys, PlayerPrefs.DeleteKey);
             StartTests.Play("LoginScene", StartTests.ToMainScene);
             StartTests.Play("LoginScene", login + ToChat + "click CreateChannelButton\nwait 2\nclick Button1\n");
-            var input = UnityEngine.Object.FindObjectOfType<ChatDialog>().Accessor.MessageInput;
-            input.value = "Come in";
-            input.Submit();
-            var screen = StartTests.Play(null, "wait 1\nclick ChannelMenuButton\nclick AddRequestButton\nwait 2\nshow\nclick SlotTemplate(Clone)/AddRequestButton\nwait 2\n");
+            var screen = StartTests.Play(null, "type MessageInput Come in\nwait 1\nclick ChannelMenuButton\nclick AddRequestButton\nwait 2\nshow\nclick SlotTemplate(Clone)/AddRequestButton\nwait 2\n");
             Assert.Contains("AddPrivateChatRequestDialog/Slots/SlotTemplate(Clone)/UserName: Guest1", screen);
             Assert.Contains("MessageLabel: " + Nls.Format("{0}님을\n채널에 초대하였습니다.", "Guest1"), screen);
             for (int i = 0; i < keys.Length; ++i)

@@ -44,7 +44,7 @@ namespace Game.Tests
         // The user types in the Friend page's search box.
         static void Type(string text)
         {
-            UnityEngine.Object.FindObjectOfType<MainScene_Friend_GroupFriendMate_Request>().SearchInput.value = text;
+            StartTests.Play(null, "type SearchInput " + text + "\n");
         }
 
         [Fact]

@@ -35,14 +35,6 @@ namespace Game.Tests
             get { return Object.FindObjectOfType<LoginScene>().Accessor; }
         }
 
-        // The active object carrying a label with that text (the items of a list share one name).
-        static void ClickLabel(string text)
-        {
-            var label = Object.FindObjectsOfType<UILabel>().First(l => l.gameObject.activeInHierarchy && l.text == text);
-            UICamera.Notify(label.gameObject, "OnClick", null);
-            Engine.Run(0.5f);
-        }
-
         [Fact]
         public void PatchStepGoesOnToTheLoginButtons() // J1
         {
@@ -56,30 +48,42 @@ namespace Game.Tests
         [Fact]
         public void PermissionDialogAndServerChoice() // J2
         {
-            var screen = Play("show\nclick DialogCloseButton\nwait 8\nclick ServerPanelWidget\nshow\nclick ServerItem(Clone)\nquit\n");
+            // The login buttons stand hidden under their parents while the dialog is up.
+            var screen = Play("show\nclick LoginButton_Guest\nclick DialogCloseButton\nwait 8\nclick ServerPanelWidget\nshow\nclick ServerItem(Clone)\nquit\n");
 
             Assert.Contains("DialogRoot/PermissionDialog/DialogCloseButton [button]", screen);
+            Assert.Contains("no active object LoginButton_Guest", screen);
             Assert.True(PermissionGranter.IsGranted(PermissionGranter.GET_ACCOUNTS));
             Assert.Equal(1, PlayerPrefs.GetInt("PermissionDialog"));
             Assert.Contains("ServerDialog/Accessor/ServerList/ServerItem(Clone): Hot", screen);
             Assert.Equal("Localhost", PlayerPrefs.GetString("LastSelectedServer"));
             Assert.Null(Object.FindObjectOfType<ServerDialog>());
+
+            // Each server the dialog lists is one the client knows (its address is not called here).
+            try
+            {
+                screen = StartTests.Play(null, "click ServerPanelWidget\nclick Alpha\n");
+                Assert.Contains("Widgets/ServerPanelLabel: Alpha", screen);
+                Assert.Equal("Alpha", PlayerPrefs.GetString("LastSelectedServer"));
+            }
+            finally
+            {
+                PlayerPrefs.DeleteKey("LastSelectedServer");
+            }
         }
 
         [Fact]
         public void LocaleDialogSetsTheLocale() // J3
         {
-            Play("click DialogCloseButton\nwait 8\nclick LocalePanelWidget\nquit\n");
             try
             {
-                ClickLabel("ko-KR");
-                var dialog = Object.FindObjectOfType<LocaleDialog>();
-                UICamera.Notify(dialog.transform.Find("OkButton").gameObject, "OnClick", null);
-                Engine.Run(0.5f);
+                // The texts change to the chosen language: the guest login's question in Korean.
+                var screen = Play("click DialogCloseButton\nwait 8\nclick LocalePanelWidget\nclick ko-KR\nclick OkButton\nclick LoginButton_Guest\nshow\nquit\n");
 
                 Assert.Equal("ko-KR", PlayerPrefs.GetString("Locale"));
                 Assert.Equal("ko-KR", LocalizationManager.GetLangKey());
-                Assert.False(dialog.gameObject.activeSelf);
+                Assert.Null(Object.FindObjectOfType<LocaleDialog>());
+                Assert.Contains("UiMessageBox/CaptionLabel: 게스트 로그인", screen);
             }
             finally
             {

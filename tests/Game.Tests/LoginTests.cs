@@ -103,13 +103,8 @@ namespace Game.Tests
         [Fact]
         public void CreateNameDialogRefusesAnEmptyName()
         {
-            Play("LoginScene", NewGuestLogin + "click CreateButton\n");
-            var dialog = UnityEngine.Object.FindObjectOfType<CreateNameDialog>();
-            dialog.NameInput.value = string.Empty;
+            var screen = Play("LoginScene", NewGuestLogin + "click CreateButton\ntype NameInput\nclick ButtonOk\n");
 
-            var screen = Play(null, "click ButtonOk\n");
-
-            Assert.False(dialog.CheckName());
             Assert.Contains("MessageLabel: Enter at least 2 characters", screen);
             Assert.DoesNotContain("Use the nickname", screen);
             Assert.Equal("CreateScene", Application.loadedLevelName);

@@ -49,14 +49,10 @@ namespace Game.Tests
         {
             _server.NewUserSetup = uc => uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.NameTicket()));
             StartTests.Play("LoginScene", StartTests.ToMainScene + "click PostButton\nwait 2\nclick TakeButton\nwait 1\n");
-            var input = UnityEngine.Object.FindObjectOfType<UseNameTicketDialog>().NameInput;
-            input.value = string.Empty;
-
-            var screen = StartTests.Play(null, "click ButtonOk\n");
+            var screen = StartTests.Play(null, "type NameInput\nclick ButtonOk\n");
             Assert.Contains("MessageLabel: " + Nls.Format("최소 {0}글자 이상 입력해야 하며, 입력창 크기 이상 입력 할 수 없습니다.", GameRule.Data.UserNameMinLength), screen);
 
-            input.value = "Renamed";
-            screen = StartTests.Play(null, "click Button1\nclick ButtonOk\nclick Button1\nwait 5\n");
+            screen = StartTests.Play(null, "click Button1\ntype NameInput Renamed\nclick ButtonOk\nclick Button1\nwait 5\n");
             Assert.Contains("ProfileBar_Name: Renamed", screen);
             Assert.Empty(G.Uc.Posts);
         }

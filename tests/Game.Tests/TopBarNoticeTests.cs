@@ -108,24 +108,16 @@ namespace Game.Tests
             Assert.Equal(5, G.Uc.User.Stamina);
         }
 
-        // The Player has no keyboard: the comment is typed into the profile bar's input and submitted (its Enter).
         [Fact]
         public void CommentEditIsSentAndAStaffWordIsRefused()
         {
-            StartTests.Play("LoginScene", StartTests.ToMainScene);
-            var input = GameObject.Find("ProfileBar_CommentInput").GetComponent<UIInput>();
-
-            input.value = "Hello";
-            input.Submit();
-            var screen = StartTests.Play(null, "wait 2\n");
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "type ProfileBar_CommentInput Hello\nwait 2\n");
             Assert.Equal("Hello", G.Uc.User.Comment);
             Assert.Contains("ProfileBar_CommentInput/label: Hello", screen);
 
-            input.value = "I am an admin";
-            input.Submit();
-            screen = StartTests.Play(null, "wait 1\n");
+            screen = StartTests.Play(null, "type ProfileBar_CommentInput I am an admin\nwait 1\n");
             Assert.Contains("MessageLabel: " + ResultCode.NotProperWord.ToLocaleString(), screen);
-            Assert.Equal("Hello", input.value);
+            Assert.Contains("ProfileBar_CommentInput [input]: Hello\n", screen);
         }
 
         [Fact]
