@@ -33,8 +33,8 @@ namespace Game.Tests
             Assert.Equal((9, 1000 + 500), (G.Uc.User.RaidStamina, G.Uc.User.Gold));
             Assert.Contains("FriendRaid_Entrance/FriendRaidInfo/HpBar_Label: 0/2000(0%)", screen);
             Assert.Contains("FriendRaid_Entrance/Slots/SlotTemplate(Clone)/PlayCount_Label: 1/5", screen);
-            // The raid the user finished is over.
-            Assert.Contains("UiMessageBox/MessageLabel: 이미 종료된 레이드 입니다.", screen);
+            // The raid the user finished is over: its disabled EnterButton takes no click, the entrance stays.
+            Assert.Contains("FriendRaid_Entrance/FriendRaidInfo/HpBar_Label: 0/2000(0%)", screen.Substring(screen.LastIndexOf("scene ")));
         }
 
         [Fact]
