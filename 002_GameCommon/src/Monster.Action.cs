@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Core.Utility;
+using Newtonsoft.Json;
 
 namespace GameCommon.Data
 {
+	[JsonConverter(typeof(KindJsonConverter), "Action", "Action")]
 	public class MonsterAction : IMonsterResource
 	{
 		public string Name;

@@ -1,8 +1,10 @@
 using System.ComponentModel;
 using Core.Utility;
+using Newtonsoft.Json;
 
 namespace GameCommon.Data
 {
+	[JsonConverter(typeof(KindJsonConverter), "Pattern", "Pattern")]
 	public class MonsterPattern
 	{
 		public string Name;
