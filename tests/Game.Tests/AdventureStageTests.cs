@@ -89,6 +89,31 @@ namespace Game.Tests
             Assert.Contains("NormalRegionDialog/TitleLabel: Sky Fortress", screen);
         }
 
+        // Trail (1-2, wave Stage/200102.json: a move pattern, a spawn group, a spitting slime's bullets, drops) won by a new
+        // guest's skill buttons.
+        [Fact]
+        public void ServerSecondStageIsWonByClicks()
+        {
+            var server = StartTests.StartServer();
+            server.NewUserSetup = uc => uc.User.MaxStage = 200101;
+            const string Skill = "click SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 5\n";
+            try
+            {
+                var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#2\nwait 2\n"
+                    + "click SlotTemplate(Clone)/StartButton#2\nwait 2\nclick StartButton\nwait 1\nclick Button1\nwait 4\nshow\n" + string.Concat(Enumerable.Repeat(Skill, 6))
+                    + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 6\n");
+
+                Assert.Contains("WaveInfo/TotalWaveLabel: 2", screen);
+                Assert.Equal(GameCommon.Message.GameResult.Win, G.GameContext.Result);
+                Assert.Equal(200102, G.Uc.User.MaxStage);
+                Assert.Contains("NormalRegionDialog/TitleLabel: Green Meadow", screen);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
         [Fact]
         public void StartWithoutEnoughStaminaIsRefused()
         {

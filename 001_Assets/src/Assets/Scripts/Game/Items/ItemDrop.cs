@@ -117,7 +117,8 @@ public class ItemDrop : GameControlObject
 
     private void ProcessCollision()
     {
-        if (!Collision.IsEnable())
+        // Despawned on leaving the collision world (GameControlObject.OnHitBoundary) while it moved.
+        if (Collision == null || !Collision.IsEnable())
             return;
 
         CollisionInfo[] hits;
