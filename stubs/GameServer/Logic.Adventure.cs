@@ -2,7 +2,11 @@
 // the stamina its Stage row requires (Stage.GetRequiredStamina, UserExtensions.SpendStamina; refused with NotEnoughStamina);
 // a win (finish or quick play) gives the stage's sure rewards (its Rewards of probability 1; the stand-in draws none), its
 // ClearRewards on the first clear, the grade of the play time (Stage.GetRequiredPlayTime; a quick play's the grade held),
-// and the cleared stage as MaxStage; an event stage's win its region's best score (GameRule.CalcEventRegionPlayScore) and
+// the stage's RequiredStamina as exp to the user (UserExtensions.GainExp) and to each member of the team played
+// (UserItem.GainExp), the cleared stage as MaxStage (SuperiorMaxStage for a superior stage; no other type counts);
+// a normal region's last stage first cleared clears the region: the rank of the region's number + 1 (as
+// MainScene_Adventure_World reads the last rank; up to RankMax) and the region's RewardCid, RewardRuby, RewardStamina;
+// the first clear of the tutorial's first stage gives GameRule's TutorialStage1Rewards character; an event stage's win its region's best score (GameRule.CalcEventRegionPlayScore) and
 // the EventRegionMaxScoreRewards of the scores it passes.
 // A continue (PqContinueGame) takes its product's first free use, else its price in rubies.
 using System.Collections.Generic;
@@ -17,6 +21,7 @@ namespace GameServer
     internal sealed partial class Logic
     {
         private readonly Dictionary<Account, Stage> _playing = new Dictionary<Account, Stage>();
+        private readonly Dictionary<Account, byte> _playingTeams = new Dictionary<Account, byte>();
 
         private Answer HandleAdventure(Connection connection, MessageBase request)
         {
@@ -35,6 +40,7 @@ namespace GameServer
                 if (uc.User.Stamina < stamina || (quick != null && uc.User.RemainingQuickPlayCount <= 0))
                     return new Answer((int)(uc.User.Stamina < stamina ? ResultCode.NotEnoughStamina : ResultCode.ParameterFail));
                 _playing[account] = stage;
+                _playingTeams[account] = start != null ? start.TeamId : quick.TeamId;
                 if (start != null)
                     return Change(uc, u => u.SpendStamina(stamina), new PrStartGame { RewardMaxCount = stage.Rewards.Length });
                 var reply = new PrQuickPlayGame();
@@ -42,7 +48,7 @@ namespace GameServer
                 {
                     u.SpendStamina(stamina);
                     u.User.RemainingQuickPlayCount -= 1;
-                    reply.ResultStat = Win(u, stage, u.GetStageGrade(stage.GradeId), out reply.Rewards, out _);
+                    reply.ResultStat = Win(u, stage, quick.TeamId, u.GetStageGrade(stage.GradeId), out reply.Rewards, out _);
                     reply.RewardMores = new List<Goods>();
                     reply.FriendRaidInstance = FoundRaid(account.Uid);
                 }, reply);
@@ -57,7 +63,7 @@ namespace GameServer
                     .FirstOrDefault(g => stage.GetRequiredPlayTime(g)?.TotalSeconds >= finish.PlayTime);
                 return Change(account.User, u =>
                 {
-                    reply.ResultStat = Win(u, stage, grade == UserStageGrade.None ? UserStageGrade.D : grade, out reply.Rewards, out reply.RewardExtras);
+                    reply.ResultStat = Win(u, stage, _playingTeams[account], grade == UserStageGrade.None ? UserStageGrade.D : grade, out reply.Rewards, out reply.RewardExtras);
                     reply.FriendRaidInstance = FoundRaid(account.Uid);
                     if (stage.Type == RegionType.Event)
                         reply.RegionMaxScoreRewards = MaxScoreRewards(u, stage.ParentRegion.Id, GameRule.Data.CalcEventRegionPlayScore(stage.Id, finish.WaveProgress, finish.WavePlayTimes, 0));
@@ -96,18 +102,41 @@ namespace GameServer
         }
 
         // The win's rewards and grade put in the user, as its result.
-        private static GameResultStat Win(TrackableUserContext uc, Stage stage, UserStageGrade grade, out List<Goods> rewards, out List<Goods> clearRewards)
+        private static GameResultStat Win(TrackableUserContext uc, Stage stage, byte teamId, UserStageGrade grade, out List<Goods> rewards, out List<Goods> clearRewards)
         {
+            var firstClear = !uc.IsStageCleared(stage.Id);
             rewards = stage.Rewards.Where(r => r.Probability >= 1f).Select(r => r.Goods).ToList();
-            clearRewards = uc.User.MaxStage < stage.Id ? (stage.ClearRewards ?? new Goods[0]).ToList() : new List<Goods>();
+            clearRewards = firstClear ? (stage.ClearRewards ?? new Goods[0]).ToList() : new List<Goods>();
+            if (firstClear && GameRule.Data.EnableTutorial && stage.Id == TutorialSequenceManager.TutorialStages[TutorialSequenceId.Team])
+                clearRewards.Add(Goods.Character(GameRule.Data.TutorialStage1Rewards[(int)uc.GetFirstGivenCharacterElement()][0], 0));
             var stat = new GameResultStat { StageGrade = grade, NewStageGradeRecorded = grade > uc.GetStageGrade(stage.GradeId), UserOldLevel = uc.User.Level, UserOldExp = uc.User.Exp };
             foreach (var goods in rewards.Concat(clearRewards))
                 uc.GainGoods(goods);
-            stat.Gold = rewards.Where(g => g.Type == GoodsType.Gold).Sum(g => g.Value);
             if (stat.NewStageGradeRecorded)
                 uc.SetStageGrade(stage.GradeId, grade);
-            if (uc.User.MaxStage < stage.Id)
+            stat.Exp = stat.UserExp = stage.RequiredStamina;
+            uc.GainExp(stat.Exp);
+            var members = uc.Teams.TryGetValue(teamId, out var team) ? team.Members : new int[4];
+            stat.CharacterOldLevels = members.Select(id => uc.GetItem(id)?.Level ?? (short)0).ToList();
+            stat.CharacterOldExps = members.Select(id => uc.GetItem(id)?.Exp ?? 0).ToList();
+            foreach (var id in members.Where(id => uc.GetItem(id) != null))
+                uc.Items[id] = uc.Items[id].GainExp(stat.Exp);
+            if (stage.Type == RegionType.Superior && firstClear)
+                uc.User.SuperiorMaxStage = stage.Id;
+            var region = stage.ParentRegion;
+            if (stage.Type == RegionType.Normal && firstClear)
+            {
                 uc.User.MaxStage = stage.Id;
+                stat.RegionClear = region.Stages.Last() == stage;
+            }
+            var rank = stat.RegionClear ? System.Math.Min(region.Id % 10000 / 100 + 1, GameRule.Data.RankMax) : 0;
+            if (rank > uc.User.Rank)
+            {
+                uc.User.Rank = (short)rank;
+                stat.RankUp = true;
+                foreach (var goods in new[] { Goods.Character(region.RewardCid, 0), Goods.Ruby(region.RewardRuby), Goods.Stamina(region.RewardStamina) }.Where(g => g.Value > 0))
+                    uc.GainGoods(goods);
+            }
             return stat;
         }
     }

@@ -679,7 +679,7 @@ namespace GameCommon.Data
         Raid = FriendRaid,
         EventRegion = Event,
         EventScenario = Event,
-        Stage = Normal,
+        Stage = Superior, // NormalRegionDialog reads SuperiorMaxStage for it; its win returns to the stage list
         Adventure = Normal,
         Daily = Weekly,
         Planet = Guerrilla,

@@ -30,7 +30,7 @@ namespace GameCommon.Model
         Endless = 1 << 18,
         EventStage = 1 << 19,
         AutoPlay = 1 << 20,
-        AutoPlaySkillGuide = 1 << 21,
+        AutoPlaySkillGuide = AutoPlay,
         Item = 1 << 22,
         Inventory = 1 << 23,
         AppReview = 1 << 24,

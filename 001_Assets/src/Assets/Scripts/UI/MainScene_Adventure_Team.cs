@@ -1030,7 +1030,7 @@ public class MainScene_Adventure_Team : PageItem {
 		}
 		else {
 			// 오프라인 빠른전투 시작
-			G.GameContext.ResultStat = new GameResultStat();
+			G.GameContext.ResultStat = new GameResultStat { UserOldLevel = G.Uc.User.Level, UserOldExp = G.Uc.User.Exp };
 			Application.LoadLevel("ResultScene");
 		}
 	}

@@ -876,7 +876,7 @@ public class GameScene : SceneObject
 		G.GameContext.Result = result;
 		G.GameContext.WaveProgress = (byte)Controller.WaveManager.CurrentWaveIndex;
 		G.GameContext.CoreHealth = CoreInfo.HpBar.value;
-		G.GameContext.ResultStat = new GameResultStat();
+		G.GameContext.ResultStat = new GameResultStat { UserOldLevel = (G.Uc != null) ? G.Uc.User.Level : 1, UserOldExp = (G.Uc != null) ? G.Uc.User.Exp : 0 };
 		G.GameContext.Rewards = new List<Goods>();
 		G.GameContext.FriendRewardIndices = new List<int>();
 		G.GameContext.StageRewards = new List<Goods>();

@@ -476,7 +476,7 @@ public class PartyController : MonoBehaviour
     private static LeaderSkillItem[] GetLeaderSkillItems(GameContext.Member[] members, CoplayType coplayType)
     {
         var list = new List<LeaderSkillItem>();
-        LeaderSkillItem[] items = members[0] != null ? members[0].GetLeaderSkillItems() : null;
+        LeaderSkillItem[] items = members[0] != null && members[0].CharacterId != 0 ? members[0].GetLeaderSkillItems() : null;
         if (items != null)
             list.AddRange(items);
 
