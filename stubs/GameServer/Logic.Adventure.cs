@@ -56,7 +56,7 @@ namespace GameServer
             if (finish != null)
             {
                 Stage stage;
-                var reply = new PrFinishGame { RewardMores = new List<Goods>(), RegionMaxScoreRewards = new List<Goods>() };
+                var reply = new PrFinishGame { ResultStat = new GameResultStat(), RewardMores = new List<Goods>(), RegionMaxScoreRewards = new List<Goods>() };
                 if (!_playing.Remove(account, out stage) || finish.Result != GameResult.Victory)
                     return new Answer(Ok, reply);
                 var grade = new[] { UserStageGrade.S, UserStageGrade.A, UserStageGrade.B }

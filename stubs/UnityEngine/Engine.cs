@@ -908,7 +908,7 @@ namespace UnityEngine
         }
 
         // The prefab's buttons wired to its root (NGUI's UIButtonMessage): each public parameterless On<X>Click method of
-        // the game's components on the root gets the child <X> (the one a field or the content made, at any depth, or a new one) carrying a UIButton
+        // the game's components on the root gets the child <X> (the one a field made, or a new one) carrying a UIButton
         // and a UIButtonMessage that sends On<X>Click to the root.
         static void AddButtons(GameObject go)
         {
@@ -926,7 +926,7 @@ namespace UnityEngine
             foreach (var method in methods)
             {
                 var name = method.Substring(2, method.Length - 7);
-                var child = Below(go.transform).Select(t => t.gameObject).FirstOrDefault(c => c.name == name);
+                var child = go.transform.children.Select(t => t.gameObject).FirstOrDefault(c => c.name == name);
                 if (child == null)
                 {
                     child = new GameObject(name, true) { placeholder = true };
@@ -944,11 +944,6 @@ namespace UnityEngine
                 message.GetField("target").SetValue(sender, go);
                 message.GetField("functionName").SetValue(sender, method);
             }
-        }
-
-        static IEnumerable<Transform> Below(Transform t)
-        {
-            return t.children.SelectMany(c => new[] { c }.Concat(Below(c)));
         }
 
         // A TabController's tabs: the TabPage classes <X>_<Tab> of the component X that holds it (in a field, or on its object),

@@ -32,11 +32,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OfflineWonBattleReturnsToTheStageList()
+        public void OfflineWonBattleShowsItsResultAndReturnsToTheStageList()
         {
-            var screen = StartTests.Play("MainScene", ToTeam + StartAndWin + "wait 10\n");
+            var screen = StartTests.Play("MainScene", ToTeam + StartAndWin + "wait 10\nshow\nclick ReturnButtons_OkButton\nwait 5\n");
 
             Assert.Equal(GameCommon.Message.GameResult.Win, G.GameContext.Result);
+            Assert.Contains("UI Root/ResultScene/Accessor/Stage_RegionNumber: 7", screen);
+            Assert.Contains("ReturnButtons/ReturnButtons_NextStageButton [button]", screen);
             Assert.Equal("MainScene", Application.loadedLevelName);
             Assert.Equal("Adventure_World", G.ActivePageNavigator.CurrentPageName);
             Assert.Contains("NormalRegionDialog/TitleLabel: Sky Fortress", screen);
@@ -50,6 +52,38 @@ namespace Game.Tests
 
             Assert.Equal("GameScene", Application.loadedLevelName);
             Assert.Contains("SkillButtonAnchor4/SkillButtonTemplate(Clone)/Name: Arrow Rain", screen);
+        }
+
+        // J34: Green Meadow's Boss Lair (its last stage) first won clears the region: its exp (the stage's stamina) levels the
+        // user up in the result, which has no next stage, and the world map's RankUpDialog shows rank 2.
+        const string Skill = "click UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\n";
+
+        [Fact]
+        public void RegionsLastStageWonRanksUpTheUser()
+        {
+            var server = StartTests.StartServer();
+            server.NewUserSetup = uc =>
+            {
+                uc.User.MaxStage = 200104;
+                uc.User.Exp = 33;
+                uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
+            };
+            try
+            {
+                var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#2\nwait 2\nclick StartButton #5\nwait 2\n"
+                    + "click StartButton\nwait 1\nclick Button1\nwait 4.5\n" + Skill + "wait 0.5\n" + Skill + "wait 2\n" + Skill + "wait 12\nclick RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 3\nshow\n"
+                    + "click DialogCloseButton\nwait 3\nclick Button1\nwait 3\nshow\nclick ReturnButtons_OkButton\nwait 8\n");
+                var result = screen.Substring(screen.IndexOf("scene ResultScene"));
+                Assert.Contains("UserLevelUpDialog/LevelUpSplash/Subtitles/SubtitleTemplate(Clone)/Label: 2", result);
+                Assert.Contains("ReturnButtons/ReturnButtons_OkButton [button]", result);
+                Assert.DoesNotContain("ReturnButtons_NextStageButton", result);
+                Assert.Contains("RankUpDialog/RankUp_ClearLabel: 지역 1스테이지를 모두 클리어 하였습니다.", screen);
+                Assert.Equal((200105, 2, 2, 1), (G.Uc.User.MaxStage, (int)G.Uc.User.Rank, (int)G.Uc.User.Level, G.Uc.User.Exp));
+            }
+            finally
+            {
+                server.Stop();
+            }
         }
 
         // A new guest with Sky Fortress open (200608 cleared; or its first stage cleared with grade A) and a Legendary Flame
@@ -79,12 +113,18 @@ namespace Game.Tests
         [Fact]
         public void ServerStartSpendsStaminaAndTheWinGivesTheStageRewards()
         {
-            var screen = PlayOnServer(false, 30, StartAndWin + "wait 10\nclick RewardBoxTemplate(Clone)\nwait 2\nshow\nclick DoneButton\nwait 6\n");
+            var screen = PlayOnServer(false, 30, StartAndWin + "wait 10\nclick RewardBoxTemplate(Clone)\nwait 2\nshow\nclick DoneButton\nwait 6\n"
+                + "click Button1\nwait 3\nshow\nclick ReturnButtons_OkButton\nwait 6\n");
 
             Assert.Contains("GameSelectRewardDialog/RewardBoxes/RewardBoxTemplate(Clone)/ProductSlot/ProductSlot(Clone)/CountLabel: 1,080", screen);
+            // The result: the reward's gold once, the stage's exp (its stamina) to the user and the leader, the next stage.
+            var result = screen.Substring(screen.IndexOf("scene ResultScene"));
+            Assert.Contains("Rewards/RewardTemplate(Clone)/ProductSlot/CountLabel: 1,080", result);
+            Assert.Contains("Accessor/UserExpLabel: 6/35", result);
+            Assert.Contains("ReturnButtons/ReturnButtons_NextStageButton [button]", result);
             Assert.Contains("TopBar/StatBar_Stamina_Label: 24/30", screen);
             Assert.Equal(1000 + 1080 + 2160, G.Uc.User.Gold);
-            Assert.Equal(200701, G.Uc.User.MaxStage);
+            Assert.Equal((200701, 1, 6), (G.Uc.User.MaxStage, G.Uc.User.Level, G.Uc.User.Exp));
             Assert.Equal("Adventure_World", G.ActivePageNavigator.CurrentPageName);
             Assert.Contains("NormalRegionDialog/TitleLabel: Sky Fortress", screen);
         }

@@ -147,10 +147,12 @@ namespace Game.Tests
         [Fact]
         public void LostServerBattleAsksToContinueAndItsGiveUpFinishesTheGame()
         {
-            var screen = LoseServerBattle("show\nclick GiveUpButton\nwait 10\n");
+            var screen = LoseServerBattle("show\nclick GiveUpButton\nwait 10\nshow\nclick Button1\nwait 2\nclick DefeatReturnButtons_OkButton\nwait 5\n");
 
             Assert.Contains("GameContinueDialog/Description: [282828]Repairs the tank fully and goes on with the battle.[-]", screen);
             Assert.Equal(GameResult.GameOver, G.GameContext.Result);
+            // The lost normal stage's result gives the stamina back (ResultScene's defeat).
+            Assert.Contains("ProductMessageBox/CaptionLabel: 행동력 반환", screen);
             Assert.Equal("MainScene", Application.loadedLevelName);
         }
 

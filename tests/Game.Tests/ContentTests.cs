@@ -183,6 +183,23 @@ namespace Game.Tests
             Assert.Contains("GameEndlessResultDialog/MaxWaveLabel: " + distance + "  m", screen);
         }
 
+        // Only the first endless team has a leader: the warning's yes runs the battle; its result goes on to ResultScene
+        // with the user's level before the game (J38).
+        [Fact]
+        public void EndlessWithTeamsWithoutLeaderRunsAfterTheWarningAndShowsItsResult()
+        {
+            _server.NewUserSetup = uc => uc.User.MaxStage = 200708;
+            _server.NewUserSetup += uc => Lead(uc, 11, uc.GainItem(10006423, 70).Key);
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(3) + "click DialogCloseButton\nwait 1\nclick StartButton\nwait 2\nclick StartButton\nwait 1\nshow\n"
+                + "click Button1\nwait 40\nshow\nclick DialogCloseButton\nwait 5\n");
+
+            Assert.Contains("UiMessageBox/MessageLabel: 2, 3번 팀에 리더가 배치되어 있지 않아 태그 팀으로 활용할 수 없습니다.", screen);
+            Assert.Contains("GameEndlessResultDialog/WaveLabel: " + G.Uc.User.EndlessMaxDistance + " m", screen);
+            var result = screen.Substring(screen.LastIndexOf("scene ResultScene"));
+            Assert.Contains("UI Root/ResultScene/Accessor/UserLevelLabel: Lv.1", result);
+            Assert.Contains("ReturnButtons/ReturnButtons_OkButton [button]", result);
+        }
+
         static void Pyra(TrackableUserContext uc)
         {
             Lead(uc, 1, uc.GainItem(10006423, 70).Key);
