@@ -6,7 +6,8 @@
 // (UserItem.GainExp), the cleared stage as MaxStage (SuperiorMaxStage for a superior stage; no other type counts);
 // a normal region's last stage first cleared clears the region: the rank of the region's number + 1 (as
 // MainScene_Adventure_World reads the last rank; up to RankMax) and the region's RewardCid, RewardRuby, RewardStamina;
-// the first clear of the tutorial's first stage gives GameRule's TutorialStage1Rewards character; an event stage's win its region's best score (GameRule.CalcEventRegionPlayScore) and
+// the first clear of the tutorial's first stage gives GameRule's TutorialStage1Rewards character of the first given
+// friend's element (as the tutorial gacha's); an event stage's win its region's best score (GameRule.CalcEventRegionPlayScore) and
 // the EventRegionMaxScoreRewards of the scores it passes.
 // A continue (PqContinueGame) takes its product's first free use, else its price in rubies.
 using System.Collections.Generic;
@@ -108,7 +109,7 @@ namespace GameServer
             rewards = stage.Rewards.Where(r => r.Probability >= 1f).Select(r => r.Goods).ToList();
             clearRewards = firstClear ? (stage.ClearRewards ?? new Goods[0]).ToList() : new List<Goods>();
             if (firstClear && GameRule.Data.EnableTutorial && stage.Id == TutorialSequenceManager.TutorialStages[TutorialSequenceId.Team])
-                clearRewards.Add(Goods.Character(GameRule.Data.TutorialStage1Rewards[(int)uc.GetFirstGivenCharacterElement()][0], 0));
+                clearRewards.Add(Goods.Character(GameRule.Data.TutorialStage1Rewards[System.Math.Max(0, (int)uc.GetFirstGivenCharacterElement() - 2)][0], 0));
             var stat = new GameResultStat { StageGrade = grade, NewStageGradeRecorded = grade > uc.GetStageGrade(stage.GradeId), UserOldLevel = uc.User.Level, UserOldExp = uc.User.Exp };
             foreach (var goods in rewards.Concat(clearRewards))
                 uc.GainGoods(goods);

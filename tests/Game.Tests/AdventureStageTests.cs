@@ -29,6 +29,7 @@ namespace Game.Tests
             Assert.Equal((200701, 180003), (stage, tank));
             Assert.Equal(new[] { 5, 6, 0, 0 }, members);
             Assert.Contains("WaveInfo/MonsterCountLabel: 1", screen);
+            Assert.DoesNotContain("TutorialSkipButton", screen);
         }
 
         [Fact]

@@ -115,6 +115,8 @@ namespace Game.Tests
 
             Assert.Contains("EventRegionDialog/Menus/SelectRegionButton(Clone)/NameLabel: Flame Rosa 강림!", screen);
             Assert.Contains("EventRegionDialog/RegionScrollView/Slots/SlotTemplate(Clone)/NameLabel: Rosa Descent 1", screen);
+            // An event win is no normal stage's progress.
+            Assert.Equal(0, G.Uc.User.MaxStage);
             Assert.Contains("EventRegionDialog/MyRankLabel: -", screen);
             Assert.Contains("EventRewardInfoDialog/Rewards/RewardSlotTemplate(Clone)/Title: 2-10위", screen);
         }

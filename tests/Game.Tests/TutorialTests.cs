@@ -64,7 +64,7 @@ namespace Game.Tests
                 Assert.Contains("GameSelectRewardDialog/DoneButtonLabel: 결과창으로 가기", screen);
                 // The first clear's reward: GameRule's TutorialStage1Rewards character, which the team step puts in the team.
                 Assert.Contains("ProductMessageBox/CaptionLabel: 스테이지 클리어 보상", screen);
-                Assert.Equal(2, G.Uc.Items.Count);
+                Assert.Equal((2, GameRule.Data.TutorialStage1Rewards[0][0]), (G.Uc.Items.Count, G.Uc.Items[G.Uc.User.LastItemId].CharacterId));
                 Assert.Contains("Toolkit/Message/TextLabel: 실력이 대단한걸요!", screen.Substring(screen.LastIndexOf("scene MainScene")));
                 Assert.True((G.Uc.User.Tutorial & UserTutorial.AutoPlaySkillGuide) != 0);
                 Assert.Equal(TutorialSequenceId.Team, G.MainContext.TutorialSequenceId);
