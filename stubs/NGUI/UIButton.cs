@@ -16,7 +16,7 @@ public class UIButtonColor : UIWidgetContainer
     protected State mState = State.Normal;
     protected UIWidget mWidget;
 
-    private GameObject mTweenTarget;
+    [SerializeField] private GameObject mTweenTarget;
 
     // The object whose widget shows the state; the button's own object unless set.
     public GameObject tweenTarget

@@ -12,7 +12,7 @@ public class UIToggle : UIWidgetContainer
     public int group;
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
-    private bool mValue;
+    [SerializeField] private bool mValue;
 
     public bool value
     {
@@ -72,9 +72,9 @@ public class UIProgressBar : UIWidgetContainer
 
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
-    private float mValue = 1f;
-    private UIWidget mFG;
-    private UIWidget mBG;
+    [SerializeField] private float mValue = 1f;
+    [SerializeField] private UIWidget mFG;
+    [SerializeField] private UIWidget mBG;
 
     public float value
     {
@@ -137,7 +137,7 @@ public class UISlider : UIProgressBar
 
 public class UIScrollBar : UISlider
 {
-    private float mSize = 1f;
+    [SerializeField] private float mSize = 1f;
 
     public float barSize
     {
@@ -153,7 +153,7 @@ public class UIPopupList : UIWidgetContainer
     public List<string> items = new List<string>();
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
-    private string mSelectedItem;
+    [SerializeField] private string mSelectedItem;
 
     // As NGUI does, the selection a prefab or a clone holds is announced when the list starts.
     protected void Start()

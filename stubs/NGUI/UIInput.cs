@@ -18,8 +18,8 @@ public class UIInput : MonoBehaviour
     public List<EventDelegate> onChange = new List<EventDelegate>();
     public List<EventDelegate> onSubmit = new List<EventDelegate>();
 
-    private string mValue = "";
-    private string mDefaultText = "";
+    [SerializeField] private string mValue = "";
+    [SerializeField] private string mDefaultText = "";
     private int mSelectionStart;
     private bool mClamped;
 

@@ -20,8 +20,8 @@ public class UILabel : UIWidget
     public int spacingY;
     public UnityEngine.Object ambigiousFont;
 
-    private string mText = "";
-    private int mFontSize = 16;
+    [SerializeField] private string mText = "";
+    [SerializeField] private int mFontSize = 16;
 
     public string text
     {

@@ -8,8 +8,8 @@ public class UIPanel : UIRect
     public Clipping clipping = Clipping.None;
     public Vector4 baseClipRegion = new Vector4(0f, 0f, 300f, 200f);
 
-    private float mAlpha = 1f;
-    private int mDepth;
+    [SerializeField] private float mAlpha = 1f;
+    [SerializeField] private int mDepth;
 
     public override float alpha
     {

@@ -5,7 +5,7 @@ using UnityEngine;
 
 public abstract class UIBasicSprite : UIWidget
 {
-    protected float mFillAmount = 1f;
+    [SerializeField] protected float mFillAmount = 1f;
 
     public float fillAmount
     {
@@ -16,8 +16,8 @@ public abstract class UIBasicSprite : UIWidget
 
 public class UISprite : UIBasicSprite
 {
-    private string mSpriteName;
-    private UIAtlas mAtlas;
+    [SerializeField] private string mSpriteName;
+    [SerializeField] private UIAtlas mAtlas;
 
     public string spriteName
     {
@@ -35,7 +35,7 @@ public class UISprite : UIBasicSprite
 
 public class UITexture : UIBasicSprite
 {
-    private Texture mTexture;
+    [SerializeField] private Texture mTexture;
 
     public Texture mainTexture
     {

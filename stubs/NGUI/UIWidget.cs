@@ -26,12 +26,12 @@ public class UIWidget : UIRect
     public AspectRatioSource keepAspectRatio = AspectRatioSource.Free;
 
     protected bool mChanged = true;
-    protected Color mColor = new Color(1f, 1f, 1f, 1f);
-    protected Pivot mPivot = Pivot.Center;
-    protected int mWidth = 100;
-    protected int mHeight = 100;
-    protected int mDepth;
-    protected Material mMat;
+    [SerializeField] protected Color mColor = new Color(1f, 1f, 1f, 1f);
+    [SerializeField] protected Pivot mPivot = Pivot.Center;
+    [SerializeField] protected int mWidth = 100;
+    [SerializeField] protected int mHeight = 100;
+    [SerializeField] protected int mDepth;
+    [SerializeField] protected Material mMat;
 
     public Color color
     {

@@ -1220,15 +1220,32 @@ namespace UnityEngine
             {
                 foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
-                    var value = f.GetValue(source);
-                    if (typeof(Delegate).IsAssignableFrom(f.FieldType) || (value is IEnumerable && !(value is IList) && !(value is string)
-                        && (value.GetType().Namespace ?? "").StartsWith("System.Collections", StringComparison.Ordinal)))
+                    // As Unity serializes: public or [SerializeField] fields, not readonly or [NonSerialized], of a serializable type.
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeFieldAttribute), true)) && !f.IsInitOnly
+                        && !f.IsDefined(typeof(NonSerializedAttribute), false) && IsSerializedType(f.FieldType))
                     {
-                        continue;
+                        f.SetValue(copy, CopyValue(f.GetValue(source), map));
                     }
-                    f.SetValue(copy, CopyValue(value, map));
                 }
             }
+        }
+
+        // A primitive, enum, string, Unity object, engine struct or [Serializable] class or struct, or a one-dimensional array or
+        // List<T> of one (no nested lists, dictionaries, interfaces or delegates).
+        static bool IsSerializedType(Type type, bool element = false)
+        {
+            if (!element && type.IsArray && type.GetArrayRank() == 1)
+            {
+                return IsSerializedType(type.GetElementType(), true);
+            }
+            if (!element && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                return IsSerializedType(type.GetGenericArguments()[0], true);
+            }
+            return type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)
+                || (type.IsValueType && type.Assembly == typeof(Object).Assembly)
+                || (type.IsSerializable && !type.IsArray && !type.IsGenericType && !type.IsAbstract && !typeof(Delegate).IsAssignableFrom(type)
+                    && type.Assembly != typeof(object).Assembly);
         }
 
         static object CopyValue(object value, Dictionary<object, object> map)

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Resources: loads files under 001_Assets/Resources (Engine.ResourcesPath); where no file stands
-// behind a path it hands out a blank placeholder (a prefab GameObject carrying the component named after the path, or the
-// requested component; a blank instance of other asset types). A <path>.prefab.json beside it holds the prefab content that
+// behind a path it hands out a blank placeholder for the missing art (a prefab GameObject carrying the component named after
+// the path, or the requested component; a blank instance of other asset types), but null for a prefab that a folder of prefab
+// content lacks (as Unity gives null for what no asset holds). A <path>.prefab.json beside it holds the prefab content that
 // no placeholder rule gives (Engine.AddContent).
 using System;
 using System.Reflection;
@@ -59,7 +60,13 @@ namespace UnityEngine
             }
             if (type == null || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                var go = Engine.NewPlaceholder(name, type, FindFile(path + ".prefab"));
+                var content = FindFile(path + ".prefab");
+                // A folder of prefab content holds the game's prefabs: a prefab it lacks, that no class is named after, is none (null, as in Unity).
+                if ((type == null || type == typeof(GameObject)) && content == null && Engine.FindBehaviourType(name) == null && HoldsContent(path))
+                {
+                    return null;
+                }
+                var go = Engine.NewPlaceholder(name, type, content);
                 return type == null || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
             }
             if (type.IsAbstract || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
@@ -80,6 +87,12 @@ namespace UnityEngine
                 Debug.LogException(e.InnerException ?? e);
                 return null;
             }
+        }
+
+        static bool HoldsContent(string path)
+        {
+            var dir = Engine.ResourcesPath == null ? null : Path.GetDirectoryName(Path.Combine(Engine.ResourcesPath, path));
+            return dir != null && Directory.Exists(dir) && Directory.EnumerateFiles(dir, "*.prefab.json").Any();
         }
 
         internal static string FindFile(string path)

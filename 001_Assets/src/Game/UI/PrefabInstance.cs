@@ -39,7 +39,7 @@ public class PrefabInstance : MonoBehaviour
         var name = gameObject.name.Replace("(Clone)", string.Empty);
         name = name.Substring(name.LastIndexOf('_') + 1).Replace("PrefabInstance", string.Empty).Replace("Prefab", string.Empty);
         var prefab = Resources.Load<GameObject>(name);
-        if (prefab != null && prefab.GetComponent<MonoBehaviour>() == null)
+        if (prefab == null || prefab.GetComponent<MonoBehaviour>() == null)
         {
             var template = Resources.Load<GameObject>(name + "Template");
             if (template != null && template.GetComponent<MonoBehaviour>() != null)
