@@ -54,7 +54,7 @@ namespace Game.Tests
         [Fact]
         public void KilledMonstersItemDropIsCollectedAndPowersUpTheParty()
         {
-            Play("wait 6\n");
+            Play("wait 5\n");
 
             var scene = Object.FindObjectOfType<GameScene>();
             Assert.True(scene.BuffPowerUp.gameObject.activeSelf);
@@ -118,7 +118,7 @@ namespace Game.Tests
             Assert.Equal(1, G.Uc.SoulStones[50005521].Count);
         }
 
-        // Sky Fortress 7-1 from the party page, with a team whose leader doesn't shoot: the slime wins (about 45 s).
+        // Sky Fortress 7-1 from the party page, with a team whose leader doesn't shoot (a crystal): the slime wins (about 45 s).
         static string LoseServerBattle(string commands, bool usedFreeContinue = false)
         {
             var server = StartTests.StartServer();
@@ -131,7 +131,7 @@ namespace Game.Tests
                     uc.User.UserFlag |= UserFlag.FirstFreeContinue;
                     uc.User.RubyCash = uc.User.RubyEvent = 0;
                 }
-                uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
+                uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10008921, 1).Key, 0, 0, 0 });
             };
             try
             {
