@@ -11,12 +11,12 @@ namespace Game.Tests
     // first stage of the region that `regionClicks` clicks on its region list pick).
     public class BattleTests
     {
-        static string Play(string commands, int regionClicks = 0)
+        static string Play(string commands, int regionClicks = 0, string picks = "")
         {
             foreach (var key in new[] { "PermissionDialog", "AgreementSigned", "PushSignedExt" })
                 PlayerPrefs.SetInt(key, 1);
             var region = string.Concat(Enumerable.Repeat("click RegionList\n", regionClicks));
-            return StartTests.Play("LoginScene", "wait 8\nclick DevPanelWidget\nclick OfflineGameButton\nwait 1\n" + region + "click StartButton\nwait 3\n" + commands);
+            return StartTests.Play("LoginScene", "wait 8\nclick DevPanelWidget\nclick OfflineGameButton\nwait 1\n" + picks + region + "click StartButton\nwait 3\n" + commands);
         }
 
         [Fact]
@@ -49,6 +49,28 @@ namespace Game.Tests
             Assert.Contains("SkillInfo/Name: Bullet Storm", screen);
             Assert.Contains("SkillButtonAnchor0/SkillButtonTemplate(Clone)/CoolDownLabel: 14", screen);
             Assert.Contains("WaveInfo/MonsterCountLabel: 0", screen);
+        }
+
+        // The first member's fourth kind, Flame Wren: her Binding Arrow (110016) had no prefab.
+        [Fact]
+        public void SkillThatHadNoPrefabFiresAndStartsItsCoolDown()
+        {
+            var screen = Play("click UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 0.2\n", 0, "click KindList\nclick KindList\nclick KindList\n");
+
+            Assert.Contains("SkillButtonAnchor0/SkillButtonTemplate(Clone)/Name: Binding Arrow", screen);
+            Assert.Contains("SkillButtonAnchor0/SkillButtonTemplate(Clone)/CoolDownLabel: 16", screen);
+        }
+
+        // Two Whirlwinds (the third and fifth members') are two clones of one prefab: each keeps its own cool-down (the iron slime
+        // keeps the wave on).
+        [Fact]
+        public void ClonesOfOneSkillPrefabKeepTheirOwnCoolDown()
+        {
+            var screen = Play("click UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor2/SkillButtonTemplate(Clone)\nwait 1.5\n"
+                + "click UI Root/GameScene/SkillButtonAnchor4/SkillButtonTemplate(Clone)\nwait 0.5\n", 2);
+
+            Assert.Contains("SkillButtonAnchor2/SkillButtonTemplate(Clone)/CoolDownLabel: 1", screen);
+            Assert.Contains("SkillButtonAnchor4/SkillButtonTemplate(Clone)/CoolDownLabel: 1", screen);
         }
 
         [Fact]
