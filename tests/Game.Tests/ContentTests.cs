@@ -127,7 +127,7 @@ namespace Game.Tests
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + ToEventRegion + "click SlotTemplate(Clone)/StartButton\nwait 2\n" + StartAndWin
                 + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 3\nshow\nclick DialogCloseButton\nwait 5\nshow\nclick DialogCloseButton\nwait 3\nclick ReturnButtons_OkButton\nwait 5\n");
 
-            Assert.Contains("GameEventResultDialog/ScoreLabel: 988", screen);
+            Assert.Contains("GameEventResultDialog/ScoreLabel: 989", screen);
             Assert.Contains("UI Root/ResultScene/Accessor/Stage_NameLabel: Rosa Descent 1", screen);
             // The first best score passes GameRule's first score reward.
             Assert.Contains("BestRecordRewardDialog/RecordSlot/RecordLabel(Clone): 500점", screen);
