@@ -11,12 +11,12 @@ namespace Game.Tests
     // first stage of the region that `regionClicks` clicks on its region list pick).
     public class BattleTests
     {
-        static string Play(string commands, int regionClicks = 0)
+        static string Play(string commands, int regionClicks = 0, string picks = "")
         {
             foreach (var key in new[] { "PermissionDialog", "AgreementSigned", "PushSignedExt" })
                 PlayerPrefs.SetInt(key, 1);
             var region = string.Concat(Enumerable.Repeat("click RegionList\n", regionClicks));
-            return StartTests.Play("LoginScene", "wait 8\nclick DevPanelWidget\nclick OfflineGameButton\nwait 1\n" + region + "click StartButton\nwait 3\n" + commands);
+            return StartTests.Play("LoginScene", "wait 8\nclick DevPanelWidget\nclick OfflineGameButton\nwait 1\n" + picks + region + "click StartButton\nwait 3\n" + commands);
         }
 
         [Fact]
@@ -51,10 +51,32 @@ namespace Game.Tests
             Assert.Contains("WaveInfo/MonsterCountLabel: 0", screen);
         }
 
+        // The first member's fourth kind, Flame Wren: her Binding Arrow (110016) had no prefab.
+        [Fact]
+        public void SkillThatHadNoPrefabFiresAndStartsItsCoolDown()
+        {
+            var screen = Play("click UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 0.2\n", 0, "click KindList\nclick KindList\nclick KindList\n");
+
+            Assert.Contains("SkillButtonAnchor0/SkillButtonTemplate(Clone)/Name: Binding Arrow", screen);
+            Assert.Contains("SkillButtonAnchor0/SkillButtonTemplate(Clone)/CoolDownLabel: 16", screen);
+        }
+
+        // Two Whirlwinds (the third and fifth members') are two clones of one prefab: each keeps its own cool-down (the iron slime
+        // keeps the wave on).
+        [Fact]
+        public void ClonesOfOneSkillPrefabKeepTheirOwnCoolDown()
+        {
+            var screen = Play("click UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor2/SkillButtonTemplate(Clone)\nwait 1.5\n"
+                + "click UI Root/GameScene/SkillButtonAnchor4/SkillButtonTemplate(Clone)\nwait 0.5\n", 2);
+
+            Assert.Contains("SkillButtonAnchor2/SkillButtonTemplate(Clone)/CoolDownLabel: 1", screen);
+            Assert.Contains("SkillButtonAnchor4/SkillButtonTemplate(Clone)/CoolDownLabel: 1", screen);
+        }
+
         [Fact]
         public void KilledMonstersItemDropIsCollectedAndPowersUpTheParty()
         {
-            Play("wait 6\n");
+            Play("wait 5\n");
 
             var scene = Object.FindObjectOfType<GameScene>();
             Assert.True(scene.BuffPowerUp.gameObject.activeSelf);
@@ -118,7 +140,7 @@ namespace Game.Tests
             Assert.Equal(1, G.Uc.SoulStones[50005521].Count);
         }
 
-        // Sky Fortress 7-1 from the party page, with a team whose leader doesn't shoot: the slime wins (about 45 s).
+        // Sky Fortress 7-1 from the party page, with a team whose leader doesn't shoot (a crystal): the slime wins (about 45 s).
         static string LoseServerBattle(string commands, bool usedFreeContinue = false)
         {
             var server = StartTests.StartServer();
@@ -131,7 +153,7 @@ namespace Game.Tests
                     uc.User.UserFlag |= UserFlag.FirstFreeContinue;
                     uc.User.RubyCash = uc.User.RubyEvent = 0;
                 }
-                uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
+                uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10008921, 1).Key, 0, 0, 0 });
             };
             try
             {
