@@ -142,7 +142,7 @@ namespace Game.Tests
             {
                 var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#2\nwait 2\n"
                     + "click SlotTemplate(Clone)/StartButton#2\nwait 2\nclick StartButton\nwait 1\nclick Button1\nwait 4\nshow\n" + string.Concat(Enumerable.Repeat(Skill, 6))
-                    + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 6\n");
+                    + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 6\nclick Button1\nwait 2\nclick ReturnButtons_OkButton\nwait 6\n");
 
                 Assert.Contains("WaveInfo/TotalWaveLabel: 2", screen);
                 Assert.Equal(GameCommon.Message.GameResult.Win, G.GameContext.Result);

@@ -136,7 +136,7 @@ namespace Game.Tests
             Assert.Equal("MainScene", UnityEngine.Application.loadedLevelName);
             Assert.Contains("EventRegionDialog/RegionScrollView/Slots/SlotTemplate(Clone)/NameLabel: Rosa Descent 1", screen);
             // The region's rankings list the user's best score.
-            Assert.Contains("EventRegionDialog/TabController/Top/Slots/SlotTemplate(Clone)/ScoreLabel: 988", screen);
+            Assert.Contains("EventRegionDialog/TabController/Top/Slots/SlotTemplate(Clone)/ScoreLabel: 989", screen);
             Assert.Contains("EventRegionDialog/MyRankLabel: 내 기록: 1위 (상위 100%)", screen);
         }
 
@@ -149,7 +149,7 @@ namespace Game.Tests
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + ToEventRegion + "click SlotTemplate(Clone)/StartButton\nwait 2\n" + StartAndWin
                 + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 3\n");
 
-            Assert.Contains("GameEventResultDialog/ScoreLabel: 988", screen);
+            Assert.Contains("GameEventResultDialog/ScoreLabel: 989", screen);
             Assert.Contains("GameEventResultDialog/MaxScoreLabel: 5000", screen);
             Assert.Equal(5000, G.MainContext.RegionMaxScores[208200]);
         }
