@@ -36,7 +36,7 @@ namespace GameServer
                     return new Answer((int)(uc.User.Stamina < stamina ? ResultCode.NotEnoughStamina : ResultCode.ParameterFail));
                 _playing[account] = stage;
                 if (start != null)
-                    return Change(uc, u => u.SpendStamina(stamina), new PrStartGame { RewardMaxCount = stage.Rewards.Length });
+                    return Change(uc, u => { u.SpendStamina(stamina); StageMissions(u, stage, MissionType.StagePlay); StartCoplay(account, start); }, new PrStartGame { RewardMaxCount = stage.Rewards.Length });
                 var reply = new PrQuickPlayGame();
                 return Change(uc, u =>
                 {
@@ -45,6 +45,8 @@ namespace GameServer
                     reply.ResultStat = Win(u, stage, u.GetStageGrade(stage.GradeId), out reply.Rewards, out _);
                     reply.RewardMores = new List<Goods>();
                     reply.FriendRaidInstance = FoundRaid(account.Uid);
+                    StageMissions(u, stage, MissionType.StagePlay);
+                    StageMissions(u, stage, MissionType.StageClear);
                 }, reply);
             }
             if (finish != null)
@@ -59,6 +61,8 @@ namespace GameServer
                 {
                     reply.ResultStat = Win(u, stage, grade == UserStageGrade.None ? UserStageGrade.D : grade, out reply.Rewards, out reply.RewardExtras);
                     reply.FriendRaidInstance = FoundRaid(account.Uid);
+                    reply.FriendRewardIndices = FriendRewardIndices(account);
+                    StageMissions(u, stage, MissionType.StageClear);
                     if (stage.Type == RegionType.Event)
                         reply.RegionMaxScoreRewards = MaxScoreRewards(u, stage.ParentRegion.Id, GameRule.Data.CalcEventRegionPlayScore(stage.Id, finish.WaveProgress, finish.WavePlayTimes, 0));
                 }, reply);

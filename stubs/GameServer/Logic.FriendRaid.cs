@@ -4,8 +4,13 @@
 // row's boss HP), the tutorial's step done with it (the client reports no other); the list holds the raids that the user
 // or a friend found; a start spends GameRule's raid stamina, answers the boss HP and shows the team in the raid; a finish
 // counts the user's play and the damage the client reports (where the boss falls, its finisher and finish time) and gives
-// the raid stage's sure rewards. A won stage (finish or quick play) finds the raid the server's FoundFriendRaidId names,
-// as a test sets it (the real server's chance is not known).
+// the raid stage's sure rewards; where the boss falls, each participant gets the FriendRaid row's rewards of its roles
+// (FriendRaidData.GetRewardTypes: finder, contributor, finisher, participant; the finder's once), the finisher with the
+// stage's, the others as posts. A quick play (PqQuickPlayFriendRaid) deals the team's damage as the client foresees it
+// (GameRule.CalcFriendRaidDamage, GetFriendRaidAttackDamage, down to QuickPlayFriendRaidRequireHpPercent of the boss HP).
+// A won stage (finish or quick play) of a user who may play friend raids (GameRule.CanUserPlayFriendRaid) and has no open
+// raid of its own finds a raid of the first FriendRaid row that is not the tutorial's (the real server's chance is not
+// known).
 using System.Collections.Generic;
 using System.Linq;
 using Core.Message;
@@ -50,6 +55,9 @@ namespace GameServer
             Stage stage;
             if (finish != null && _friendRaids.TryGetValue(finish.InstanceId, out raid) && _playing.Remove(account, out stage))
                 return FinishFriendRaid(account, raid, stage, finish.AttackDamage);
+            var quick = request as PqQuickPlayFriendRaid;
+            if (quick != null && _friendRaids.TryGetValue(quick.InstanceId, out raid))
+                return QuickPlayFriendRaid(account, raid, quick);
             return null;
         }
 
@@ -63,12 +71,14 @@ namespace GameServer
             return raid;
         }
 
-        // The raid that the user's won stage finds: the server's FoundFriendRaidId, once (none when 0).
+        // The raid that the user's won stage finds: the first row's when the user may play friend raids and has no open raid
+        // of its own.
         private FriendRaidData FoundRaid(int uid)
         {
-            var id = _server.FoundFriendRaidId;
-            _server.FoundFriendRaidId = 0;
-            return id == 0 ? null : NewRaid(id, uid);
+            if (!GameRule.Data.CanUserPlayFriendRaid(Users(a => a.Uid == uid).First().User.User)
+                || _friendRaids.Values.Any(r => r.FinderUid == uid && r.FinishTime > Clock.ServiceNow))
+                return null;
+            return NewRaid(FriendRaid.Table.Keys.Where(k => k != EidTable.FriendRaid.Tutorial).Min(), uid);
         }
 
         private Answer FinishFriendRaid(Account account, FriendRaidData raid, Stage stage, int damage)
@@ -77,18 +87,65 @@ namespace GameServer
             participant.PlayCount += 1;
             participant.Damage += damage;
             raid.BossHp = System.Math.Max(raid.BossHp - damage, 0);
-            if (raid.BossHp == 0 && raid.FinisherUid == 0)
+            var felled = raid.BossHp == 0 && raid.FinisherUid == 0;
+            if (felled)
             {
                 raid.FinisherUid = account.Uid;
                 raid.FinishTime = Clock.ServiceNow;
             }
             var reply = new PrFinishFriendRaidGame { RaidInstance = raid, RewardMores = new List<Goods>(),
-                Rewards = stage.Rewards.Where(r => r.Probability >= 1f).Select(r => r.Goods).ToList() };
+                Rewards = stage.Rewards.Where(r => r.Probability >= 1f).Select(r => r.Goods).Concat(felled ? RaidRewards(raid, account.Uid) : new List<Goods>()).ToList() };
             return Change(account.User, u =>
             {
                 foreach (var goods in reply.Rewards)
                     u.GainGoods(goods);
             }, reply);
+        }
+
+        // The quick play's damage, its play counted, the raid stage's sure rewards (and the raid's where the boss falls).
+        private Answer QuickPlayFriendRaid(Account account, FriendRaidData raid, PqQuickPlayFriendRaid request)
+        {
+            var uc = account.User;
+            var row = FriendRaid.Table[raid.FriendRaidId];
+            var rule = GameRule.Data;
+            if (uc.User.RaidStamina < rule.FriendRaidStaminaCost || uc.User.RemainingQuickPlayCount <= 0)
+                return new Answer((int)ResultCode.ParameterFail);
+            var items = uc.Teams[request.TeamId].Members.Where(id => id != 0).Select(id => uc.Items[id]).ToArray();
+            var damage = rule.GetFriendRaidAttackDamage(rule.CalcFriendRaidDamage(request.StageId, new LeaderSkillItem[0], items, uc.User.Level, uc.User.MainTankId, uc.Tanks[uc.User.MainTankId].Level), row.BossMaxHp);
+            damage = System.Math.Min(damage, raid.BossHp - row.BossMaxHp * rule.QuickPlayFriendRaidRequireHpPercent);
+            Participant(raid, account.Uid).TeamCharacterIds = items.Select(i => i.CharacterId).ToList();
+            _playing[account] = Stage.Table[request.StageId];
+            var finish = FinishFriendRaid(account, raid, Stage.Table[request.StageId], (int)System.Math.Ceiling(damage));
+            _playing.Remove(account);
+            var finished = (PrFinishFriendRaidGame)finish.Message;
+            var answer = Change(uc, u =>
+            {
+                u.SpendRaidStamina(rule.FriendRaidStaminaCost);
+                u.User.RemainingQuickPlayCount -= 1;
+            }, new PrQuickPlayFriendRaid { RaidInstance = finished.RaidInstance, Rewards = finished.Rewards, RewardMores = finished.RewardMores });
+            answer.Extras.InsertRange(0, finish.Extras);
+            return answer;
+        }
+
+        // The boss fallen: the raid's rewards of the finisher's roles; the other participants get theirs as posts.
+        private List<Goods> RaidRewards(FriendRaidData raid, int uid)
+        {
+            foreach (var participant in raid.Participants.Where(p => p.Uid != uid))
+            {
+                var user = Users(a => a.Uid == participant.Uid).FirstOrDefault();
+                foreach (var goods in user == null ? new List<Goods>() : RoleRewards(raid, participant.Uid))
+                    user.User.GainPost(new UserPost(0, PostSendReason.Etc, default(System.DateTime), default(System.DateTime), goods));
+            }
+            return RoleRewards(raid, uid);
+        }
+
+        private static List<Goods> RoleRewards(FriendRaidData raid, int uid)
+        {
+            var row = FriendRaid.Table[raid.FriendRaidId];
+            var rewards = raid.GetRewardTypes(uid).Where(t => t != FriendRaidRewardType.Finder || !raid.FinderRewardTaken)
+                .Select(t => row.GetReward(t)).Where(g => g.Type != GoodsType.None).ToList();
+            raid.FinderRewardTaken |= uid == raid.FinderUid;
+            return rewards;
         }
 
         private static FriendRaidParticipant Participant(FriendRaidData raid, int uid)

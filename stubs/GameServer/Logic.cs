@@ -134,7 +134,7 @@ namespace GameServer
             if (raise != null)
                 return RaiseItem(connection.Account.User, raise);
             if (request is PqProcessDayChange)
-                return Change(connection.Account.User, uc => uc.User.DayChangeTime = Clock.ServiceNow);
+                return Change(connection.Account.User, DayChange);
             var dynData = request as PqGetDynData;
             if (dynData != null && dynData.DataId == DynDataId.Festival)
                 return new Answer(Ok, new PrGetDynData { DataId = DynDataId.Festival, Hash = Djb2Hash.GetPositiveHash(GameData.Festivals), Data = GameData.Festivals });
@@ -156,6 +156,9 @@ namespace GameServer
             var friendRaid = HandleFriendRaid(connection, request);
             if (friendRaid != null)
                 return friendRaid;
+            var reward = HandleReward(connection, request);
+            if (reward != null)
+                return reward;
             var taken = TakeOrUse(connection.Account, request);
             if (taken != null)
                 return taken;
@@ -324,7 +327,7 @@ namespace GameServer
 
         // What a take or use request names, put in the user: the ruby maker's rubies (GetRubyMakeCount) and the grow package
         // reward of RewardIndex (GameRule) as posts, the ticket post used for the name or character, a jackpot box of the
-        // festival (Festival.json) with all its items left, bought for the product's keys with its first normal item.
+        // festival (Festival.json), bought for the product's keys with an item drawn (Logic.Reward.cs).
         private Answer TakeOrUse(Account account, MessageBase request)
         {
             var grow = request as PqTakeGrowPackageReward;
@@ -359,10 +362,10 @@ namespace GameServer
                 });
             var box = GameData.JackpotBox;
             if (request is PqGetJackpotBoxInfo && box != null)
-                return new Answer(Ok, new PrGetJackpotBoxInfo { JackpotBoxInfos = new List<JackpotBoxInfo> { new JackpotBoxInfo { DisplayOrder = 1, JackpotBoxId = 1, RemainingCount = box.TotalItemCount } } });
+                return new Answer(Ok, new PrGetJackpotBoxInfo { JackpotBoxInfos = new List<JackpotBoxInfo> { new JackpotBoxInfo { DisplayOrder = 1, JackpotBoxId = 1, RemainingCount = JackpotBoxCount(box) } } });
             if (jackpot == null || box == null)
                 return null;
-            var item = box.NormalItems[0].Goods;
+            var item = DrawJackpotBox(box);
             return Change(account.User, uc =>
             {
                 uc.SpendJackpotKey(ShopProduct.Table[jackpot.ProductId].Price);
@@ -557,7 +560,7 @@ namespace GameServer
                     account.Uid = ++_lastUid;
             }
             account.Locale = request.Locale;
-            account.Country = request.Country;
+            account.Country = string.IsNullOrEmpty(request.Country) ? request.Locale.ToKeyString().Split('-').Last() : request.Country;
             var lastLogin = account.LastLoginTime;
             account.LastLoginTime = DateTime.UtcNow;
 
@@ -702,6 +705,8 @@ namespace GameServer
         // The first jackpot box festival of Festival.json, or null.
         public static FestivalJackpotBox JackpotBox { get; private set; }
 
+        public static FestivalManager FestivalManager { get; private set; }
+
         public static void EnsureLoaded(string resourcesPath)
         {
             lock (Gate)
@@ -716,6 +721,7 @@ namespace GameServer
                     var manager = new FestivalManager();
                     manager.SetData(festivals);
                     JackpotBox = manager.Festivals.OfType<FestivalJackpotBox>().FirstOrDefault();
+                    FestivalManager = manager;
                 }
                 if (GameRule.Data != null && Character.Table != null)
                     return;

@@ -73,9 +73,6 @@ namespace GameServer
             set { Logic.NewUserSetup = value; }
         }
 
-        // The FriendRaid row of the raid that the user's next won stage finds (0: none), as a test sets it.
-        public int FoundFriendRaidId;
-
         public void Stop()
         {
             if (_stopping.IsCancellationRequested)

@@ -6,7 +6,8 @@ namespace Game.Tests
 {
     // The friend raid's battle (J39) through the game-server stand-in: the raid the friend raid tutorial finds for the user,
     // entered from the challenge selector, fought in GameScene to GameFriendRaidResultDialog and back to its entrance; a raid
-    // that a quick play finds, shown by EncounterFriendRaidDialog and entered.
+    // that a won quick play finds, shown by EncounterFriendRaidDialog and entered, quick-played and felled for its finder's
+    // medals (J42: a tank bought with them).
     public class FriendRaidTests : IDisposable
     {
         readonly GameServer.Server _server = StartTests.StartServer();
@@ -30,7 +31,8 @@ namespace Game.Tests
             Assert.Contains("GameFriendRaidResultDialog/Accessor/DamageLabel: 2000(100%)", screen);
             Assert.Contains("GameFriendRaidResultDialog/Accessor/BossHpLabel: 0(0%)", screen);
             Assert.Contains("GameFriendRaidResultDialog/Accessor/Reward_ValueLabel: 500", screen);
-            Assert.Equal((9, 1000 + 500), (G.Uc.User.RaidStamina, G.Uc.User.Gold));
+            // The stage's 500 gold and the raid's participant reward (the tutorial's raid has no finder reward).
+            Assert.Equal((9, 1000 + 500 + 500), (G.Uc.User.RaidStamina, G.Uc.User.Gold));
             Assert.Contains("FriendRaid_Entrance/FriendRaidInfo/HpBar_Label: 0/2000(0%)", screen);
             Assert.Contains("FriendRaid_Entrance/Slots/SlotTemplate(Clone)/PlayCount_Label: 1/5", screen);
             // The raid the user finished is over.
@@ -38,14 +40,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void QuickPlayThatFindsARaidShowsItAndEntersIt()
+        public void WonStageFindsARaidWhoseFallGivesTheFindersMedals()
         {
-            // A cleared Sky Fortress entrance (grade A) quick-played; the server's next won stage finds Raid Golem.
-            _server.FoundFriendRaidId = 220001;
+            // A cleared Sky Fortress entrance (grade A) quick-played by a user past 4-1 without a raid: it finds Raid Golem.
             _server.NewUserSetup = uc =>
             {
                 (uc.User.MaxStage, uc.User.RemainingQuickPlayCount) = (200701, 3);
                 uc.SetStageGrade(1, UserStageGrade.A);
+                uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
             };
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\n"
                 + "click SlotTemplate(Clone)/StartButton\nwait 2\nclick QuickPlayButton\nwait 1\nclick ButtonQuickPlay\nwait 10\n"
@@ -53,9 +55,25 @@ namespace Game.Tests
 
             Assert.Contains("EncounterFriendRaidDialog/Accessor/Caption_Label: 레이드 발견", screen);
             Assert.Contains("EncounterFriendRaidDialog/Accessor/NameLabel: Raid Golem", screen);
-            Assert.Contains("EncounterFriendRaidDialog/Accessor/ClearReward_Description: 10 Medal", screen);
+            Assert.Contains("EncounterFriendRaidDialog/Accessor/ClearReward_Description: 3000 Medal", screen);
             Assert.Contains("FriendRaid_Entrance/FriendRaidInfo/RaidNameLabel: Raid Golem", screen);
             Assert.Contains("FriendRaid_Entrance/FriendRaidInfo/HpBar_Label: 5000/5000(100%)", screen);
+
+            // A quick play hurts the boss (the team's damage, at most GameRule's share); then the fight fells it: the finder's
+            // medals and the participant's gold, and the medals buy a tank.
+            screen = StartTests.Play(null, "click EnterButton\nwait 2\nclick QuickPlayButton\nwait 1\nclick ButtonQuickPlay\nwait 5\nclick RewardBoxTemplate(Clone)\nwait 2\n"
+                + "click DoneButton\nwait 3\nshow\nclick DialogCloseButton\nwait 5\n");
+            Assert.Contains("GameFriendRaidResultDialog/Accessor/DamageLabel: 1000(20%)", screen);
+            Assert.Contains("FriendRaid_Entrance/FriendRaidInfo/HpBar_Label: 4000/5000(80%)", screen);
+            var gold = G.Uc.User.Gold;
+            screen = StartTests.Play(null, "click EnterButton\nwait 2\nclick StartButton\nwait 3\n"
+                + "click UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 20\nclick RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 3\nshow\n"
+                + "click DialogCloseButton\nwait 8\nclick NavBar_BackButton\nwait 2\nclick NavBar_BackButton\nwait 2\nshow\nclick TankButton\nwait 2\nclick TabButtonTemplate(Clone)#2\nwait 1\nclick InfoPanel_Button\nwait 1\nclick ButtonConfirm\nwait 2\n");
+            Assert.Contains("GameFriendRaidResultDialog/Accessor/BossHpLabel: 0(0%)", screen);
+            Assert.Equal(gold + 500 + 500, G.Uc.User.Gold);
+            Assert.Contains("StatBar_Medal_Label: 3,000", screen);
+            Assert.Equal(0, G.Uc.User.Medal);
+            Assert.True(G.Uc.Tanks.ContainsKey(180002));
         }
     }
 }
