@@ -27,14 +27,17 @@ namespace Game.Tests
         [Fact]
         public void MissionsShowTheirProgressAndAFinishedOnesRewardIsTaken() // J49
         {
-            // A user past the missions' stage who cleared stage 1-1: its mission is finished.
+            // A user past the missions' stage plays and wins stage 1-1 (a leader whose skill clears it): its missions move.
             _server.NewUserSetup = uc =>
             {
                 uc.User.MaxStage = 200105;
-                uc.Missions[230001] = new UserMission(MissionState.Open, 1);
+                uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
             };
 
-            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click MissionButton\nwait 2\nclick InfinitlyTabButton\nwait 1\n");
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#2\nwait 2\nclick SlotTemplate(Clone)/StartButton\nwait 2\n"
+                + "click StartButton\nwait 1\nclick Button1\nwait 3\nclick UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 10\n"
+                + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 6\nclick NavBar_BackButton\nwait 2\nclick MissionButton\nwait 2\nshow\nclick InfinitlyTabButton\nwait 1\n");
+            Assert.Contains("Daily/Missions/MissionTemplate(Clone)/ProgressBar_Label: 1/3", screen);
             Assert.Contains("Infinitly/Missions/MissionTemplate(Clone)/ProgressBar_Label: 1/1", screen);
 
             var gold = G.Uc.User.Gold;
