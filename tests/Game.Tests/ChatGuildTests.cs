@@ -171,27 +171,35 @@ namespace Game.Tests
         [Fact]
         public void FestivalAttendanceUserSupportAndCustomVisitShowTheirDaysWithTheirRewards() // J50
         {
-            _server.NewUserSetup = uc => uc.User.FestivalVisitProgress = 3;
+            // A user of two days' visits whose day changes: the third day's visit and its reward.
+            _server.NewUserSetup = uc => (uc.User.FestivalVisitProgress, uc.User.DayChangeTime) = (2, uc.User.DayChangeTime.AddDays(-1));
 
-            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click FestivalVisitButton\nwait 2\n");
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "wait 2\nclick FestivalVisitButton\nwait 2\n");
             Assert.Contains("FestivalVisitDialog/Slots/SlotTemplate(Clone)/DayLabel: 3", screen);
             Assert.Contains("FestivalVisitDialog/Slots/BigSlotTemplate(Clone)/BonusRequiredRankLabel: [fff89a]V1[-]     [dd]x2", screen);
+            Assert.Contains("StatBar_Gold_Label: 1,300", screen);
 
             screen = StartTests.Play(null, "click CloseButton\nwait 1\n");
             Assert.DoesNotContain("FestivalVisitDialog/", screen);
 
-            // A new user of a country with a user support and a special attendance festival: their days with their rewards.
+            // A new user who chose Korean on the login screen (the device reports no country: the locale's): the user support
+            // and special attendance festivals of KR, their days with their rewards.
             PlayerPrefs.DeleteKey("GuestAuthToken:Localhost");
-            _server.NewUserSetup = uc =>
+            _server.NewUserSetup = uc => uc.User.FestivalNewUserSupportProgress = 2;
+            try
             {
-                uc.User.RegisterCountry = "KR";
-                uc.User.FestivalNewUserSupportProgress = 2;
-            };
-            screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click NewUserSupportButton\nwait 2\n");
-            Assert.Contains("FestivalUserSupportDialog/Slots/SlotTemplate(Clone)/DayLabel: " + Nls.Format("{0}일차", 3), screen);
+                screen = StartTests.Play("LoginScene", "wait 10\nclick LocalePanelWidget\nclick ko-KR\nclick OkButton\n" + StartTests.ToMainScene + "click NewUserSupportButton\nwait 2\n");
+                Assert.Equal("KR", G.Uc.User.RegisterCountry);
+                Assert.Contains("FestivalUserSupportDialog/Slots/SlotTemplate(Clone)/DayLabel: " + Nls.Format("{0}일차", 3), screen);
 
-            screen = StartTests.Play(null, "click FestivalCustomVisitButton\nwait 2\n");
-            Assert.Contains("FestivalCustomVisitDialog/Slots/SlotTemplate(Clone)/ProductSlot/CountLabel: 30", screen);
+                screen = StartTests.Play(null, "click FestivalCustomVisitButton\nwait 2\n");
+                Assert.Contains("FestivalCustomVisitDialog/Slots/SlotTemplate(Clone)/ProductSlot/CountLabel: 30", screen);
+            }
+            finally
+            {
+                PlayerPrefs.DeleteKey("Locale");
+                LocalizationManager.Initialize();
+            }
         }
     }
 }

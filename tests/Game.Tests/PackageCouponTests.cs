@@ -116,16 +116,21 @@ namespace Game.Tests
         [Fact]
         public void JackpotBoxIsOpenedWithAKeyAndRefusedWithoutOne()
         {
-            const string OpenBox = "click JackpotBoxButton\nwait 1\nclick JackpotBox_BoxTemplate(Clone)/BuyButton\nwait 5\n";
-            _server.NewUserSetup = uc => uc.User.JackpotKey = 1;
+            const string OpenBox = "click JackpotBoxButton\nwait 1\nshow\nclick JackpotBox_BoxTemplate(Clone)/BuyButton\nwait 5\n";
+            // A user without keys whose day changes: the day's key arrives as a post, taken.
+            _server.NewUserSetup = uc => (uc.User.JackpotKey, uc.User.DayChangeTime) = (0, uc.User.DayChangeTime.AddDays(-1));
 
-            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + OpenBox);
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "wait 2\nclick PostButton\nwait 2\nclick TakeButton\nwait 2\nclick PostInboxDialog/DialogCloseButton\nwait 1\n" + OpenBox);
 
-            Assert.Contains("JackpotResultDialog/Accessor/LastUI_Label: 10 " + GoodsType.Ruby.ToLocaleString(), screen);
+            // One of the box's items by their weights (Festival.json): the ruby it gives; one item fewer in the box.
+            Assert.Contains("JackpotBox_BoxTemplate(Clone)/RemainingCountLabel: 100/100", screen);
+            var ruby = G.Uc.User.GetRuby() - GameRule.Data.RubyInitial;
+            Assert.Contains(ruby, new[] { 10, 100 });
+            Assert.Contains("JackpotResultDialog/Accessor/LastUI_Label: " + ruby + " " + GoodsType.Ruby.ToLocaleString(), screen);
             Assert.Equal(0, G.Uc.User.JackpotKey);
-            Assert.Equal(GameRule.Data.RubyInitial + 10, G.Uc.User.GetRuby());
 
-            screen = StartTests.Play(null, "click JackpotResultDialog/DialogCloseButton\nwait 1\nclick JackpotBox_BoxTemplate(Clone)/BuyButton\n");
+            screen = StartTests.Play(null, "click JackpotResultDialog/DialogCloseButton\nwait 1\nclick JackpotBoxDialog/DialogCloseButton\nwait 1\nclick JackpotBoxButton\nwait 1\nclick JackpotBox_BoxTemplate(Clone)/BuyButton\n");
+            Assert.Contains("JackpotBox_BoxTemplate(Clone)/RemainingCountLabel: " + (ruby == 10 ? 99 : 100) + "/100", screen);
             Assert.Contains("JackpotKeyInfo_Label: " + Nls.Format("{0}개", 0), screen);
             Assert.Contains("MessageLabel: " + Nls.Str("열쇠가 필요합니다."), screen);
         }
