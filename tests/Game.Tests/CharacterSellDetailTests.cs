@@ -87,16 +87,24 @@ namespace Game.Tests
             var server = StartTests.StartServer();
             try
             {
-                // Leaf Sage's 90 soul stones, as many as its row requires.
-                server.NewUserSetup = uc => uc.GainSoulStone(50005241, 90);
+                // Sky Fortress 7-1's first clear gives Leaf Sage's 90 soul stones (its ClearRewards), as many as its row requires.
+                server.NewUserSetup = uc =>
+                {
+                    uc.User.MaxStage = 200608;
+                    uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
+                };
+                var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\nclick SlotTemplate(Clone)/StartButton\nwait 2\n"
+                    + "click StartButton\nwait 1\nclick Button1\nwait 3\nclick UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 10\n"
+                    + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 6\n");
+                Assert.Equal(90, G.Uc.GetSoulStone(50005241).Count);
 
-                var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click CharacterButton\nwait 2\nclick SoulStoneTabButton\nclick SoulStoneInventory/Slots/New Game Object/SlotTemplate(Clone)/SoulStoneSlot#1\nshow\n"
+                screen = StartTests.Play(null, "click NavBar_BackButton\nwait 2\nclick CharacterButton\nwait 2\nclick SoulStoneTabButton\nclick SoulStoneInventory/Slots/New Game Object/SlotTemplate(Clone)/SoulStoneSlot#1\nshow\n"
                     + "click CraftButton\nshow\nclick Button1\nwait 5\nclick TeamTabButton\n");
 
                 Assert.Contains("SoulStone/Accessor/Name: Leaf Sage", screen);
                 Assert.Contains("SoulStone/Accessor/CountLabel: [9F470A]보유한 소환석 개수 : [9F470A]90[9F470A]/90", screen);
                 Assert.Contains("UiMessageBox/CaptionLabel: 소환석 합성 경고", screen);
-                Assert.Contains("Character/Inventory/CountLabel: [633a39]내 캐릭터 [633a39]2", screen);
+                Assert.Contains("Character/Inventory/CountLabel: [633a39]내 캐릭터 [633a39]3", screen);
                 Assert.Contains(G.Uc.Items.Values, i => i.CharacterId == 10005241);
                 Assert.Equal(0, G.Uc.GetSoulStone(50005241).Count);
             }
