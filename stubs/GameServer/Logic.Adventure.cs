@@ -36,7 +36,7 @@ namespace GameServer
                     return new Answer((int)(uc.User.Stamina < stamina ? ResultCode.NotEnoughStamina : ResultCode.ParameterFail));
                 _playing[account] = stage;
                 if (start != null)
-                    return Change(uc, u => { u.SpendStamina(stamina); StageMissions(u, stage, MissionType.StagePlay); StartCoplay(account, start); }, new PrStartGame { RewardMaxCount = stage.Rewards.Length });
+                    return Change(uc, u => { u.SpendStamina(stamina); StageMissions(u, stage, MissionType.StagePlay); StartCoplay(account, start.CoplayType, start.CoplayUid); }, new PrStartGame { RewardMaxCount = stage.Rewards.Length });
                 var reply = new PrQuickPlayGame();
                 return Change(uc, u =>
                 {
@@ -47,6 +47,8 @@ namespace GameServer
                     reply.FriendRaidInstance = FoundRaid(account.Uid);
                     StageMissions(u, stage, MissionType.StagePlay);
                     StageMissions(u, stage, MissionType.StageClear);
+                    StartCoplay(account, quick.CoplayType, quick.CoplayUid);
+                    reply.FriendRewardIndices = FriendRewardIndices(account);
                 }, reply);
             }
             if (finish != null)

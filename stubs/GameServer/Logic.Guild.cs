@@ -63,7 +63,7 @@ namespace GameServer
                     var guild = _guilds[account.User.User.GuildId];
                     _guildMembers[guild.GuildId].RemoveAll(m => m.Uid == account.Uid);
                     guild.MemberCount--;
-                    return Change(account.User, uc => uc.User.GuildId = 0);
+                    return Change(account.User, uc => (uc.User.GuildId, uc.User.GuildLevel) = (0, 0));
                 }
                 if (contribute != null)
                     return Contribute(account, contribute.Goods);
@@ -87,7 +87,7 @@ namespace GameServer
             return Change(account.User, uc =>
             {
                 uc.User.Gold -= rule.CreateGuildGoldCost;
-                uc.User.GuildId = guild.GuildId;
+                (uc.User.GuildId, uc.User.GuildLevel) = (guild.GuildId, guild.Level);
             }, new PrCreateGuild { GuildDigestData = guild, GuildMembers = _guildMembers[guild.GuildId] });
         }
 
@@ -100,7 +100,7 @@ namespace GameServer
                 return new Answer((int)ResultCode.ParameterFail);
             _guildMembers[guildId].Add(new GuildMemberDigest { Uid = account.Uid, RegisterTime = System.DateTime.UtcNow });
             guild.MemberCount++;
-            return Change(account.User, uc => uc.User.GuildId = guildId, new PrJoinGuild { GuildDigestData = guild, GuildMembers = _guildMembers[guildId] });
+            return Change(account.User, uc => (uc.User.GuildId, uc.User.GuildLevel) = (guildId, guild.Level), new PrJoinGuild { GuildDigestData = guild, GuildMembers = _guildMembers[guildId] });
         }
 
         // One of GameRule's contribution products (the free one once a day): its goods are spent and its reputation added

@@ -16,7 +16,7 @@ namespace GameServer
 {
     internal sealed partial class Logic
     {
-        private readonly Dictionary<Account, PqStartGame> _coplays = new Dictionary<Account, PqStartGame>();
+        private readonly Dictionary<Account, KeyValuePair<CoplayType, int>> _coplays = new Dictionary<Account, KeyValuePair<CoplayType, int>>();
         private int _jackpotBoxCount = -1;
 
         private Answer HandleReward(Connection connection, MessageBase request)
@@ -26,13 +26,13 @@ namespace GameServer
             if (end == null)
                 return null;
             var indices = FriendRewardIndices(account);
-            PqStartGame coplay;
+            KeyValuePair<CoplayType, int> coplay;
             _coplays.Remove(account, out coplay);
             if (end.FriendRewardIndex < 0 || indices.Count == 0)
                 return new Answer(Ok);
             // The slot chosen (ResultScene_FriendRewardDialog: the indices in turn), its special or plain gift.
             var goods = GameRule.Data.FriendRewardTable[indices[end.FriendRewardIndex % indices.Count]][end.IsSpecial ? 1 : 0];
-            Users(a => a.Uid == coplay.CoplayUid).First().User.GainPost(new UserPost(account.Uid,
+            Users(a => a.Uid == coplay.Value).First().User.GainPost(new UserPost(account.Uid,
                 end.IsSpecial ? PostSendReason.BySpecialFriend : PostSendReason.ByGood, default(System.DateTime), default(System.DateTime), goods, end.Comment));
             return end.IsSpecial ? Change(account.User, u => u.User.SpecialFriendRewardSendCount += 1) : new Answer(Ok);
         }
@@ -49,19 +49,19 @@ namespace GameServer
             }
         }
 
-        // A started stage's coplayer, kept for its finish and end.
-        private void StartCoplay(Account account, PqStartGame start)
+        // A started or quick-played stage's coplayer, kept for its finish and end.
+        private void StartCoplay(Account account, CoplayType type, int uid)
         {
-            _coplays[account] = start;
+            _coplays[account] = new KeyValuePair<CoplayType, int>(type, uid);
         }
 
         // The gifts a won stage offers for its coplayer: none for a friend (the result offers a friend request) or no coplayer.
         private List<int> FriendRewardIndices(Account account)
         {
-            PqStartGame start;
-            if (!_coplays.TryGetValue(account, out start) || start.CoplayType == CoplayType.None || start.CoplayType == CoplayType.Group)
+            KeyValuePair<CoplayType, int> coplay;
+            if (!_coplays.TryGetValue(account, out coplay) || coplay.Key == CoplayType.None || coplay.Key == CoplayType.Group)
                 return new List<int>();
-            var friend = Users(a => a.Uid == start.CoplayUid).FirstOrDefault();
+            var friend = Users(a => a.Uid == coplay.Value).FirstOrDefault();
             return friend == null ? new List<int>() : GameRule.Data.GetDesiredFriendRewardIndices(friend.User.User.DesiredFriendRewardSetting);
         }
 
