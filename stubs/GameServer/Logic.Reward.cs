@@ -65,6 +65,7 @@ namespace GameServer
             return friend == null ? new List<int>() : GameRule.Data.GetDesiredFriendRewardIndices(friend.User.User.DesiredFriendRewardSetting);
         }
 
+        // A new day: its jackpot key as a post, the visit festival's next day (after its last, the first) and that day's rewards.
         private static void DayChange(TrackableUserContext uc)
         {
             uc.User.DayChangeTime = Clock.ServiceNow;
@@ -84,8 +85,13 @@ namespace GameServer
         {
             var items = box.JackpotItems.Concat(box.NormalItems).ToList();
             var pick = (float)_random.NextDouble() * items.Sum(i => i.Probability);
-            var item = items.FirstOrDefault(i => (pick -= i.Probability) < 0);
-            var goods = item.Probability > 0 ? item.Goods : items[0].Goods;
+            var goods = items.Last().Goods;
+            foreach (var item in items)
+                if ((pick -= item.Probability) < 0)
+                {
+                    goods = item.Goods;
+                    break;
+                }
             _jackpotBoxCount = JackpotBoxCount(box) - 1;
             if (_jackpotBoxCount == 0 || box.JackpotItems.Any(j => j.Goods.Equals(goods)))
                 _jackpotBoxCount = box.TotalItemCount;

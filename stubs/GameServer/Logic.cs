@@ -560,6 +560,7 @@ namespace GameServer
                     account.Uid = ++_lastUid;
             }
             account.Locale = request.Locale;
+            // A device that reports no country: the country of the locale chosen.
             account.Country = string.IsNullOrEmpty(request.Country) ? request.Locale.ToKeyString().Split('-').Last() : request.Country;
             var lastLogin = account.LastLoginTime;
             account.LastLoginTime = DateTime.UtcNow;
@@ -705,6 +706,7 @@ namespace GameServer
         // The first jackpot box festival of Festival.json, or null.
         public static FestivalJackpotBox JackpotBox { get; private set; }
 
+        // The festivals of Festival.json (the visit festival of a day change).
         public static FestivalManager FestivalManager { get; private set; }
 
         public static void EnsureLoaded(string resourcesPath)
