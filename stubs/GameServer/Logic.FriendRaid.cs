@@ -35,9 +35,10 @@ namespace GameServer
                 raid.FinderRewardTaken = true;
                 return Change(account.User, u => u.User.Tutorial |= UserTutorial.FriendRaid, new PrCreateTutorialFriendRaid { Instance = raid });
             }
+            // (A login asks for the list before its user is made: no friend's raid yet.)
             if (request is PqGetFriendRaidInstanceList)
                 return new Answer(Ok, new PrGetFriendRaidInstanceList { Instances = _friendRaids.Values
-                    .Where(r => r.FinderUid == account.Uid || account.User.Friends.ContainsKey(r.FinderUid)).ToList() });
+                    .Where(r => r.FinderUid == account.Uid || account.User?.Friends.ContainsKey(r.FinderUid) == true).ToList() });
             var get = request as PqGetFriendRaidInstance;
             if (get != null)
                 return new Answer(Ok, new PrGetFriendRaidInstance { Instance = _friendRaids.GetValueOrDefault(get.InstanceId) });

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using UnityEngine;
 using GameCommon.Model;
 using Xunit;
 
@@ -7,7 +9,7 @@ namespace Game.Tests
     // The friend raid's battle (J39) through the game-server stand-in: the raid the friend raid tutorial finds for the user,
     // entered from the challenge selector, fought in GameScene to GameFriendRaidResultDialog and back to its entrance; a raid
     // that a won quick play finds, shown by EncounterFriendRaidDialog and entered, quick-played and felled for its finder's
-    // medals (J42: a tank bought with them).
+    // medals (J42: a tank bought with them); a friend who fells a found raid: the finder's reward as a post.
     public class FriendRaidTests : IDisposable
     {
         readonly GameServer.Server _server = StartTests.StartServer();
@@ -74,6 +76,40 @@ namespace Game.Tests
             Assert.Contains("StatBar_Medal_Label: 3,000", screen);
             Assert.Equal(0, G.Uc.User.Medal);
             Assert.True(G.Uc.Tanks.ContainsKey(180002));
+        }
+
+        [Fact]
+        public void FriendWhoFellsTheRaidGivesTheFinderItsRewardAsAPost()
+        {
+            // The first finds Raid Golem by a won quick play; the second, its friend, fells it from its raid list: the finisher's
+            // medals at once, the finder's (and its participant's gold, having quick-played it) as posts.
+            string[] keys = { "AuthToken", "GuestAuthToken:Localhost" };
+            _server.NewUserSetup = uc =>
+            {
+                (uc.User.MaxStage, uc.User.RemainingQuickPlayCount) = (200701, 3);
+                uc.SetStageGrade(1, UserStageGrade.A);
+                uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
+            };
+            StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\nclick SlotTemplate(Clone)/StartButton\nwait 2\n"
+                + "click QuickPlayButton\nwait 1\nclick ButtonQuickPlay\nwait 10\nclick RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 5\nclick EncounterFriendRaidDialog/EnterButton\nwait 5\n"
+                + "click EnterButton\nwait 2\nclick QuickPlayButton\nwait 1\nclick ButtonQuickPlay\nwait 5\nclick RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 3\nclick DialogCloseButton\nwait 5\n");
+            var first = keys.Select(k => PlayerPrefs.GetString(k)).ToArray();
+            Array.ForEach(keys, PlayerPrefs.DeleteKey);
+            _server.NewUserSetup += uc => uc.Friends[1] = new UserFriend();
+
+            // (Made, the second comes again: a login brings its friends' raids.)
+            var login = StartTests.ToMainScene.Substring(0, StartTests.ToMainScene.IndexOf("click RightButton"));
+            StartTests.Play("LoginScene", StartTests.ToMainScene);
+            var screen = StartTests.Play("LoginScene", login + "click ChallengingRegionButton\nwait 2\nclick Buttons/ButtonTemplate(Clone)#1\nwait 3\nclick UnparticipatedTabButton\nwait 1\n"
+                + "click EnterButton\nwait 3\nclick EnterButton\nwait 2\nclick StartButton\nwait 3\n"
+                + "click UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 20\nclick RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 3\nshow\n");
+            Assert.Contains("GameFriendRaidResultDialog/Accessor/BossHpLabel: 0(0%)", screen);
+            Assert.Equal(1000, G.Uc.User.Medal);
+
+            for (int i = 0; i < keys.Length; ++i)
+                PlayerPrefs.SetString(keys[i], first[i]);
+            screen = StartTests.Play("LoginScene", login + "click PostButton\nwait 2\nclick TakeAllButton\nwait 2\n");
+            Assert.Contains("StatBar_Medal_Label: 3,000", screen);
         }
     }
 }
