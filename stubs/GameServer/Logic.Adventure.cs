@@ -43,7 +43,7 @@ namespace GameServer
                 _playing[account] = stage;
                 _playingTeams[account] = start != null ? start.TeamId : quick.TeamId;
                 if (start != null)
-                    return Change(uc, u => u.SpendStamina(stamina), new PrStartGame { RewardMaxCount = stage.Rewards.Length });
+                    return Change(uc, u => { u.SpendStamina(stamina); StageMissions(u, stage, MissionType.StagePlay); StartCoplay(account, start.CoplayType, start.CoplayUid); }, new PrStartGame { RewardMaxCount = stage.Rewards.Length });
                 var reply = new PrQuickPlayGame();
                 return Change(uc, u =>
                 {
@@ -52,6 +52,10 @@ namespace GameServer
                     reply.ResultStat = Win(u, stage, quick.TeamId, u.GetStageGrade(stage.GradeId), out reply.Rewards, out _);
                     reply.RewardMores = new List<Goods>();
                     reply.FriendRaidInstance = FoundRaid(account.Uid);
+                    StageMissions(u, stage, MissionType.StagePlay);
+                    StageMissions(u, stage, MissionType.StageClear);
+                    StartCoplay(account, quick.CoplayType, quick.CoplayUid);
+                    reply.FriendRewardIndices = FriendRewardIndices(account);
                 }, reply);
             }
             if (finish != null)
@@ -66,6 +70,8 @@ namespace GameServer
                 {
                     reply.ResultStat = Win(u, stage, _playingTeams[account], grade == UserStageGrade.None ? UserStageGrade.D : grade, out reply.Rewards, out reply.RewardExtras);
                     reply.FriendRaidInstance = FoundRaid(account.Uid);
+                    reply.FriendRewardIndices = FriendRewardIndices(account);
+                    StageMissions(u, stage, MissionType.StageClear);
                     if (stage.Type == RegionType.Event)
                         reply.RegionMaxScoreRewards = MaxScoreRewards(u, stage.ParentRegion.Id, GameRule.Data.CalcEventRegionPlayScore(stage.Id, finish.WaveProgress, finish.WavePlayTimes, 0));
                 }, reply);
