@@ -104,7 +104,7 @@ namespace Game.Tests
                 };
                 var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\nclick SlotTemplate(Clone)/StartButton\nwait 2\n"
                     + "click StartButton\nwait 1\nclick Button1\nwait 3\nclick UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 10\n"
-                    + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 6\n");
+                    + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 6\nclick Button1\nwait 2\nclick ReturnButtons_OkButton\nwait 6\n");
                 Assert.Equal(90, G.Uc.GetSoulStone(50005241).Count);
 
                 screen = StartTests.Play(null, "click NavBar_BackButton\nwait 2\nclick CharacterButton\nwait 2\nclick SoulStoneTabButton\nclick SoulStoneInventory/Slots/New Game Object/SlotTemplate(Clone)/SoulStoneSlot#1\nshow\n"

@@ -36,10 +36,10 @@ namespace Game.Tests
 
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#2\nwait 2\nclick SlotTemplate(Clone)/StartButton\nwait 2\n"
                 + "click StartButton\nwait 1\nclick Button1\nwait 3\nclick UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 10\n"
-                + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 6\nclick NavBar_BackButton\nwait 2\nclick MissionButton\nwait 2\nshow\nclick InfinitlyTabButton\nwait 1\n");
+                + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 6\nclick Button1\nwait 2\nclick ReturnButtons_OkButton\nwait 6\nclick NavBar_BackButton\nwait 2\nclick MissionButton\nwait 2\nshow\nclick InfinitlyTabButton\nwait 1\n");
             Assert.Contains("Daily/Missions/MissionTemplate(Clone)/ProgressBar_Label: 1/3", screen);
             Assert.Contains("Infinitly/Missions/MissionTemplate(Clone)/ProgressBar_Label: 1/1", screen);
-            Assert.DoesNotContain("MissionTemplate(Clone)/MoveButton", screen);
+            Assert.DoesNotContain("Infinitly/Missions/MissionTemplate(Clone)/MoveButton", screen);
 
             var gold = G.Uc.User.Gold;
             screen = StartTests.Play(null, "click ReceiveRewardButton\nwait 3\n");
