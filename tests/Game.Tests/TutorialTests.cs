@@ -178,6 +178,58 @@ namespace Game.Tests
             }
         }
 
+        // A normal stage won by the skill buttons, its result and rank-up dialogs closed (those it has).
+        static string Stage(int region, int number)
+        {
+            return "click AdventureButton\nwait 2\nclick RegionButton#" + region + "\nwait 2\nclick SlotTemplate(Clone)/StartButton#" + number + "\nwait 2\n"
+                + "click StartButton\nwait 1\nclick Button1\nwait 4\n"
+                + string.Concat(Enumerable.Repeat("click SkillButtonAnchor0/SkillButtonTemplate(Clone)\nclick SkillButtonAnchor1/SkillButtonTemplate(Clone)\nwait 5\n", 8))
+                + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 6\nclick Button1\nwait 3\nclick DialogCloseButton\nwait 3\nclick Button1\nwait 3\n"
+                + "click ReturnButtons_OkButton\nwait 6\nclick RankUpDialog/DialogCloseButton\nwait 3\nshow\n";
+        }
+
+        // A new guest (Flame Rosa) meets the steps in TutorialSequenceManager's order by winning 1-1 to 2-3: the raise step finds the
+        // hero fourth in the Raise tab (the team first, by character id) and the two materials after it.
+        [Fact]
+        public void NewGuestMeetsTheStepsInOrderByPlayingTheStagesToTheRaiseStep()
+        {
+            var server = StartTests.StartServer();
+            server.NewUserTutorialPending = true;
+            const string Slot = "click Character/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot #";
+            try
+            {
+                var screen = StartTests.Play("LoginScene", StartTests.ToMainScene.Replace("click RightButton\n", "") + "wait 5\nclick Message/Button\nwait 3\n"
+                    + "click AdventureButton\nwait 6\nclick Message/Button\nwait 5\nclick Atlas_RegionTemplate(Clone)/Accessor/RegionButton\nwait 3\nclick Message/Button\nwait 5\n"
+                    + "click StartButton\nwait 5\nclick Message/Button\nwait 3\nclick Slots/SlotTemplate(Clone)/SelectButton\nwait 3\nclick StartButton\nwait 8\n"
+                    + "click Message/Button\nwait 3\nclick Message/Button\nwait 2\nclick SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 10\nclick RewardBoxTemplate(Clone)\nwait 2\n"
+                    + "click DoneButton\nwait 6\nclick GroupRequest_ButtonCancel\nwait 3\nclick Button1\nwait 3\nclick ReturnButtons_OkButton\nwait 6\nshow\n"
+                    + "click Message/Button\nwait 1\nclick ButtonOk\nwait 2\nclick ButtonOk\nwait 2\n" + Stage(2, 2)
+                    + "click Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\nclick CharacterButton\nwait 3\nclick Message/Button\nwait 3\n" + Slot + "1\nwait 2\n"
+                    + "click Message/Button\nwait 2\nclick Message/Button\nwait 3\nclick EvolveButton\nwait 5\nclick ButtonOk\nwait 3\nclick Message/Button\nwait 3\n"
+                    + "click NavBar_BackButton\nwait 3\n" + Stage(2, 3) + "click Message/Button\nwait 3\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n"
+                    + "click GachaButton\nwait 3\nclick PageTemplate(Clone)/SingleGachaButton\nclick GachaConfirmButton\nwait 5\nclick CharacterInfoButtonOk\nwait 3\n"
+                    + "click Message/Button\nwait 3\nclick ButtonOk\nwait 2\nclick ButtonOk\nwait 3\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n"
+                    + Stage(2, 4) + "click Next\nwait 3\n" + Stage(2, 5) + "click Next\nwait 3\nclick ButtonOk\nwait 2\nclick ButtonOk\nwait 2\nclick Button1\nwait 3\n"
+                    + Stage(3, 1) + "click Button1\nwait 3\nclick Button1\nwait 3\nclick NavBar_BackButton\nwait 3\n" + Stage(3, 2) + Stage(3, 3)
+                    + "click Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\nclick CharacterButton\nwait 3\nclick Message/Button\nwait 2\n" + Slot + "4\nwait 3\n"
+                    + "click Message/Button\nwait 3\n" + Slot + "5\nwait 2\n" + Slot + "6\nwait 2\nclick RaiseButton\nwait 1\nclick ButtonOk\nwait 12\nshow\n"
+                    + "click CloseButton\nwait 3\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n");
+
+                var steps = new[] { "실력이 대단한걸요!", "모험은 즐겁게 하고 있나요?", "이제 슬슬 모험을 시작한 기분이 나죠?", "A region's boss waits in its lair.",
+                    "New friends have joined us.", "길드에 가입하면", "배우는 속도가 빠른걸요.", "Raise/ResultDialog/Accessor/StatsAfter/LevelLabel: Lv.5" };
+                var at = steps.Select(s => screen.IndexOf(s)).ToArray();
+                Assert.True(at.All(i => i > 0) && at.SequenceEqual(at.OrderBy(i => i)), string.Join(", ", at));
+                Assert.Equal((200203, TutorialSequenceId.None), (G.Uc.User.MaxStage, G.MainContext.TutorialSequenceId));
+                const UserTutorial Met = UserTutorial.Team | UserTutorial.Evolve | UserTutorial.RubyGacha | UserTutorial.RegionBoss | UserTutorial.AddGroup
+                    | UserTutorial.Guild | UserTutorial.Raise | UserTutorial.Item;
+                Assert.Equal(Met, G.Uc.User.Tutorial & Met);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
         // The special stage, superior stage and event stage steps take the same path (a talk only); the Grand Prix step the horde step's.
         [Fact]
         public void RegionBossStepTalksAndIsRecordedInTheUsersFlags()
