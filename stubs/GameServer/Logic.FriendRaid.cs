@@ -8,9 +8,9 @@
 // (FriendRaidData.GetRewardTypes: finder, contributor, finisher, participant; the finder's once), the finisher with the
 // stage's, the others as posts. A quick play (PqQuickPlayFriendRaid) deals the team's damage as the client foresees it
 // (GameRule.CalcFriendRaidDamage, GetFriendRaidAttackDamage, down to QuickPlayFriendRaidRequireHpPercent of the boss HP).
-// A won stage (finish or quick play) of a user who may play friend raids (GameRule.CanUserPlayFriendRaid, its tutorial done)
-// and has no open raid of its own finds a raid of the first FriendRaid row that is not the tutorial's (the real server's
-// chance is not known).
+// A won stage (finish or quick play) of a user who may play friend raids (GameRule.CanUserPlayFriendRaid; its tutorial done
+// where GameRule's EnableTutorial runs it) and has no open raid of its own finds a raid of the first FriendRaid row that
+// is not the tutorial's (the real server's chance is not known).
 using System.Collections.Generic;
 using System.Linq;
 using Core.Message;
@@ -73,11 +73,11 @@ namespace GameServer
         }
 
         // The raid that the user's won stage finds: the first row's when the user may play friend raids, has met them (the raid
-        // tutorial done) and has no open raid of its own.
+        // tutorial done, where the tutorial runs) and has no open raid of its own.
         private FriendRaidData FoundRaid(int uid)
         {
             var user = Users(a => a.Uid == uid).First().User.User;
-            if (!GameRule.Data.CanUserPlayFriendRaid(user) || (user.Tutorial & UserTutorial.FriendRaid) == 0
+            if (!GameRule.Data.CanUserPlayFriendRaid(user) || GameRule.Data.EnableTutorial && (user.Tutorial & UserTutorial.FriendRaid) == 0
                 || _friendRaids.Values.Any(r => r.FinderUid == uid && r.FinishTime > Clock.ServiceNow))
                 return null;
             return NewRaid(FriendRaid.Table.Keys.Where(k => k != EidTable.FriendRaid.Tutorial).Min(), uid);

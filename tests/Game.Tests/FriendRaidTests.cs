@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using GameCommon.Data;
 using GameCommon.Model;
 using Xunit;
 
@@ -8,8 +9,8 @@ namespace Game.Tests
 {
     // The friend raid's battle (J39) through the game-server stand-in: the raid the friend raid tutorial finds for the user,
     // entered from the challenge selector, fought in GameScene to GameFriendRaidResultDialog and back to its entrance; a raid
-    // that a won quick play finds, shown by EncounterFriendRaidDialog and entered, quick-played and felled for its finder's
-    // medals (J42: a tank bought with them); a friend who fells a found raid: the finder's reward as a post.
+    // that a won quick play finds (the tutorial off), shown by EncounterFriendRaidDialog and entered, quick-played and felled
+    // for its finder's medals (J42: a tank bought with them); a friend who fells a found raid: the finder's reward as a post.
     public class FriendRaidTests : IDisposable
     {
         readonly GameServer.Server _server = StartTests.StartServer();
@@ -44,14 +45,30 @@ namespace Game.Tests
         [Fact]
         public void WonStageFindsARaidWhoseFallGivesTheFindersMedals()
         {
-            // A cleared Sky Fortress entrance (grade A) quick-played by a user past 4-1 without a raid: it finds Raid Golem.
+            // A cleared Sky Fortress entrance (grade A) quick-played by a user past 4-1 without a raid, where the tutorial is off
+            // (GameRule's EnableTutorial, from the data's load at the login on: the raid tutorial never met): it finds Raid Golem.
             _server.NewUserSetup = uc =>
             {
-                (uc.User.MaxStage, uc.User.RemainingQuickPlayCount) = (200701, 3);
+                (uc.User.MaxStage, uc.User.RemainingQuickPlayCount, uc.User.Tutorial) = (200701, 3, UserTutorial.None);
                 uc.SetStageGrade(1, UserStageGrade.A);
                 uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
             };
-            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\n"
+            const string Login = "wait 10\nclick LoginButton_Guest\nclick Button1\nwait 2\nclick Button1\nwait 2\nclick TouchHere_Accessor\n";
+            StartTests.Play("LoginScene", Login);
+            GameRule.Data.EnableTutorial = false;
+            try
+            {
+                FindAndFellARaid(StartTests.ToMainScene.Substring(Login.Length));
+            }
+            finally
+            {
+                GameRule.Data.EnableTutorial = true;
+            }
+        }
+
+        void FindAndFellARaid(string toMainScene)
+        {
+            var screen = StartTests.Play(null, toMainScene + "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\n"
                 + "click SlotTemplate(Clone)/StartButton\nwait 2\nclick QuickPlayButton\nwait 1\nclick ButtonQuickPlay\nwait 10\n"
                 + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 5\nshow\nclick EncounterFriendRaidDialog/EnterButton\nwait 5\n");
 
