@@ -1,6 +1,7 @@
-// Stand-in for the game server's friend and post answers: the users it holds searched by name and recommended, friend
-// requests kept in memory (sent, received, accepted or declined), friends added and deleted on both sides, a user's
-// digest and visit data from the user it holds, the plaza's gift setting, and posts taken (their goods to the user).
+// Stand-in for the game server's friend and post answers: the users it holds searched by name and recommended (as friends,
+// and as a coplay's adventurers: those who are not the user's friends), friend requests kept in memory (sent, received,
+// accepted or declined), friends added and deleted on both sides, a user's digest and visit data from the user it holds,
+// the plaza's gift setting, and posts taken (their goods to the user).
 using System.Collections.Generic;
 using System.Linq;
 using Core.Message;
@@ -30,6 +31,8 @@ namespace GameServer
                 return new Answer(Ok, new PrSearchUser { ResultUserList = Users(a => a != account && a.User.User.Name == search.Name).Select(Digest).ToList() });
             if (request is PqSearchRecommendedUser)
                 return new Answer(Ok, new PrSearchRecommendedUser { ResultUserList = Users(a => a != account && !account.User.Friends.ContainsKey(a.Uid)).Select(Digest).ToList() });
+            if (request is PqSearchRecommendedAdventurer)
+                return new Answer(Ok, new PrSearchRecommendedAdventurer { AdventurerList = Users(a => a != account && !account.User.Friends.ContainsKey(a.Uid)).Select(Digest).ToList() });
             var digests = request as PqGetUserDigests;
             if (digests != null)
                 return new Answer(Ok, new PrGetUserDigests { UserDigestList = Users(a => digests.Uids.Contains(a.Uid)).Select(Digest)

@@ -7,8 +7,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Friends (J43), a visit (J44), the plaza's gifts (J45) and posts (J46) as a user runs them: the Player's frame loop and
-    // clicks, against the game-server stand-in, where a second guest on the same server finds the first.
+    // Friends (J43), a visit (J44), the plaza's gifts (J45), an adventurer's coplay (J31) and posts (J46) as a user runs them:
+    // the Player's frame loop and clicks, against the game-server stand-in, where a second guest on the same server finds the first.
     public class FriendPostTests : IDisposable
     {
         const string FriendPage = "click CommunityButton\nwait 1\nclick FriendButton\nwait 2\nclick GroupFriendMateTabButton\nwait 2\n";
@@ -149,6 +149,23 @@ namespace Game.Tests
             screen = StartTests.Play("LoginScene", Login + "click PlazaButton\nwait 2\nclick TakeAllPostButton\nwait 1\nshow\nclick DialogCloseButton\nwait 2\n");
             Assert.Contains("StatBar_Gold_Label: 20,500", screen);
             Assert.Empty(G.Uc.Posts);
+        }
+
+        [Fact]
+        public void AdventurerListedOnThePartyPageCoplaysAndIsOfferedAGift() // J31, J45
+        {
+            // A second guest of the adventurers' rank, not the first's friend, quick-plays its cleared Sky Fortress 7-1 with the
+            // first's character from the party page's adventurers (an adventurer's coplay gets gifts, ResultScene).
+            TwoGuests(uc =>
+            {
+                (uc.User.Rank, uc.User.MaxStage, uc.User.RemainingQuickPlayCount) = ((short)GameRule.Data.AdventurerRequiredRank, 200701, 3);
+                uc.SetStageGrade(1, UserStageGrade.A);
+            }, _server);
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\n"
+                + "click SlotTemplate(Clone)/StartButton\nwait 2\nshow\nclick TeamCoplayFrame/Slots/SlotTemplate(Clone)/SelectButton\nwait 1\nclick QuickPlayButton\nwait 1\n"
+                + "click ButtonQuickPlay\nwait 10\nclick RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 5\n");
+            Assert.Contains("TeamCoplayFrame/Slots/SlotTemplate(Clone)/Name: Guest1", screen);
+            Assert.Contains("FriendRewardDialog/ProfileCard_NameLabel: Guest1", screen);
         }
 
         [Fact]
