@@ -72,6 +72,8 @@ namespace GameServer
                     reply.FriendRaidInstance = FoundRaid(account.Uid);
                     reply.FriendRewardIndices = FriendRewardIndices(account);
                     StageMissions(u, stage, MissionType.StageClear);
+                    if (reply.ResultStat.RegionClear)
+                        StageMissions(u, stage, MissionType.RegionAllClear);
                     if (stage.Type == RegionType.Event)
                         reply.RegionMaxScoreRewards = MaxScoreRewards(u, stage.ParentRegion.Id, GameRule.Data.CalcEventRegionPlayScore(stage.Id, finish.WaveProgress, finish.WavePlayTimes, 0));
                 }, reply);

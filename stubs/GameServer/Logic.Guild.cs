@@ -189,18 +189,18 @@ namespace GameServer
             return null;
         }
 
-        // An open mission that reached its goal gives its row's rewards and is completed.
+        // A completed mission (its goal reached) gives its row's rewards, and its reward is taken.
         private Answer TakeMissionReward(TrackableUserContext uc, int missionId)
         {
             UserMission userMission;
             var mission = Mission.Table.TryGet(missionId);
-            if (mission == null || !uc.Missions.TryGetValue(missionId, out userMission) || userMission.State != MissionState.Open || userMission.Progress < mission.Goal)
+            if (mission == null || !uc.Missions.TryGetValue(missionId, out userMission) || userMission.State != MissionState.Completed)
                 return new Answer((int)ResultCode.MissionRewardAlreadyReceived);
             return Change(uc, u =>
             {
                 foreach (var reward in mission.Rewards)
                     u.GainGoods(reward);
-                u.Missions[missionId] = new UserMission(MissionState.Completed, userMission.Progress);
+                u.Missions[missionId] = new UserMission(MissionState.RewardReceived, userMission.Progress);
             }, new PrTakeMissionReward { Rewards = mission.Rewards.ToList() });
         }
     }

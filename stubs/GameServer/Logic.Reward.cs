@@ -1,9 +1,11 @@
 // Stand-in for the game server's rewards around play: the missions a stage moves (Mission rows of Parameters [region
-// type, stage or region id]: StagePlay at each start, StageClear at each win), the coplay gift (a guild member's or an
-// adventurer's win offers the coplayer's desired gifts, GameRule.GetDesiredFriendRewardIndices, as ResultScene gives
-// them; PqEndGame's choice goes to the coplayer as a post from the user), the day change (GameRule's daily jackpot key,
-// UserExtensions.TakeDailyJackpotKey, and the next day of the visit festival with its rewards) and the jackpot box (one of
-// its items drawn by their Probability weights, the box's count down by one, a new box after the last or a jackpot).
+// type, stage or region id]: StagePlay at each start, StageClear at each win, RegionAllClear at a region's clear; moved by
+// UserExtensions.AddMissionProgress), the coplay gift (a guild member's or an adventurer's win offers the coplayer's
+// desired gifts, GameRule.GetDesiredFriendRewardIndices, as ResultScene gives them; PqEndGame's choice goes to the
+// coplayer as a post from the user), the day change (GameRule's daily jackpot key, UserExtensions.TakeDailyJackpotKey,
+// the next day of the user support and special attendance festivals with its rewards as posts, and the next day of the
+// visit festival with its rewards) and the jackpot box (one of its items drawn by their Probability weights, the box's
+// count down by one, a new box after the last or a jackpot).
 using System.Collections.Generic;
 using System.Linq;
 using Core.Message;
@@ -37,15 +39,16 @@ namespace GameServer
             return end.IsSpecial ? Change(account.User, u => u.User.SpecialFriendRewardSendCount += 1) : new Answer(Ok);
         }
 
-        // The open missions of the type that a play of the stage moves, up to their goal (their reward then taken, PqTakeMissionReward).
+        // The open missions of the type that a play of the stage moves, by the game's rule (UserExtensions.AddMissionProgress: up
+        // to their goal, then completed, their next mission opened; their reward then taken, PqTakeMissionReward).
         private static void StageMissions(TrackableUserContext uc, Stage stage, MissionType type)
         {
             foreach (var id in uc.Missions.Where(m => m.Value.State == MissionState.Open).Select(m => m.Key).ToList())
             {
                 var m = Mission.Table[id];
-                if (m.Type == type && uc.Missions[id].Progress < m.Goal && (m.RegionType == RegionType.None || m.RegionType == stage.ParentRegion.Type)
+                if (m.Type == type && (m.RegionType == RegionType.None || m.RegionType == stage.ParentRegion.Type)
                     && (m.StageId == stage.Id || m.StageId == 0 && (m.RegionId == 0 || m.RegionId == stage.ParentRegion.Id)))
-                    uc.Missions[id] = uc.Missions[id].SetProgress(uc.Missions[id].Progress + 1);
+                    uc.AddMissionProgress(id, 1);
             }
         }
 
@@ -65,11 +68,25 @@ namespace GameServer
             return friend == null ? new List<int>() : GameRule.Data.GetDesiredFriendRewardIndices(friend.User.User.DesiredFriendRewardSetting);
         }
 
-        // A new day: its jackpot key as a post, the visit festival's next day (after its last, the first) and that day's rewards.
+        // A new day: its jackpot key as a post, the next day of the user support and special attendance festivals of the user's
+        // country (up to their last) with that day's rewards as posts (their dialogs: "선물은 우편함에서 확인하세요"), the visit
+        // festival's next day (after its last, the first) and that day's rewards.
         private static void DayChange(TrackableUserContext uc)
         {
             uc.User.DayChangeTime = Clock.ServiceNow;
             uc.TakeDailyJackpotKey();
+            var support = GameData.FestivalManager.UserSupport.GetFestivalNewUserSupport(uc);
+            if (support != null && uc.User.FestivalNewUserSupportProgress < support.DailyRewards.Length)
+            {
+                var reward = support.DailyRewards[uc.User.FestivalNewUserSupportProgress++];
+                DayRewardPosts(uc, reward.Rewards, reward.ConvertToUserElement);
+            }
+            var custom = GameData.FestivalManager.CustomVisitContext.GetFestival(uc);
+            if (custom != null && uc.User.FestivalCustomVisitProgress < custom.DailyRewards.Length)
+            {
+                var reward = custom.DailyRewards[uc.User.FestivalCustomVisitProgress++];
+                DayRewardPosts(uc, reward.Rewards, reward.ConvertToUserElement);
+            }
             var visit = GameData.FestivalManager.VisitContext.GetFestival(uc);
             if (visit == null)
                 return;
@@ -78,6 +95,14 @@ namespace GameServer
             var rewards = visit.GetRewards(day);
             foreach (var goods in visit.GetBonusToday(uc.User.VipLevel, day) ? rewards.Concat(rewards) : rewards)
                 uc.GainGoods(goods);
+        }
+
+        // A festival day's rewards as posts (a character in the element of the user's first one where the day says so).
+        private static void DayRewardPosts(TrackableUserContext uc, Goods[] rewards, bool convertToUserElement)
+        {
+            foreach (var goods in rewards)
+                uc.GainPost(new UserPost(0, PostSendReason.Etc, default(System.DateTime), default(System.DateTime),
+                    convertToUserElement ? goods.ConvertElementOrNot(uc.GetFirstGivenCharacterElement()) : goods));
         }
 
         // An item of the box drawn by the weights of its rows.

@@ -27,24 +27,25 @@ namespace Game.Tests
         [Fact]
         public void MissionsShowTheirProgressAndAFinishedOnesRewardIsTaken() // J49
         {
-            // A user past the missions' stage plays and wins stage 1-1 (a leader whose skill clears it): its missions move.
+            // A user before Green Meadow's boss lair wins stage 1-1, then 1-5 (a leader whose skill clears them): their missions
+            // move; 1-1's is completed and opens the next, Clear Green Meadow, which the region's clear completes.
             _server.NewUserSetup = uc =>
             {
-                uc.User.MaxStage = 200105;
+                uc.User.MaxStage = 200104;
                 uc.Teams[1] = new UserTeam("", new[] { uc.GainItem(10006423, 70).Key, 0, 0, 0 });
             };
-
+            const string Win = "click StartButton\nwait 1\nclick Button1\nwait 3\nclick UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 10\n"
+                + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 6\nclick Button1\nwait 2\nclick ReturnButtons_OkButton\nwait 6\n";
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#2\nwait 2\nclick SlotTemplate(Clone)/StartButton\nwait 2\n"
-                + "click StartButton\nwait 1\nclick Button1\nwait 3\nclick UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 10\n"
-                + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 6\nclick Button1\nwait 2\nclick ReturnButtons_OkButton\nwait 6\nclick NavBar_BackButton\nwait 2\nclick MissionButton\nwait 2\nshow\nclick InfinitlyTabButton\nwait 1\n");
-            Assert.Contains("Daily/Missions/MissionTemplate(Clone)/ProgressBar_Label: 1/3", screen);
+                + Win + "click StartButton #5\nwait 2\n" + Win + "click RankUpDialog/DialogCloseButton\nwait 1\nclick NavBar_BackButton\nwait 2\nclick MissionButton\nwait 2\nshow\nclick InfinitlyTabButton\nwait 1\n");
+            Assert.Contains("Daily/Missions/MissionTemplate(Clone)/ProgressBar_Label: 2/3", screen);
             Assert.Contains("Infinitly/Missions/MissionTemplate(Clone)/ProgressBar_Label: 1/1", screen);
             Assert.DoesNotContain("Infinitly/Missions/MissionTemplate(Clone)/MoveButton", screen);
 
-            var gold = G.Uc.User.Gold;
-            screen = StartTests.Play(null, "click ReceiveRewardButton\nwait 3\n");
-            Assert.Equal(gold + 500, G.Uc.User.Gold);
-            Assert.Equal(MissionState.Completed, G.Uc.Missions[230001].State);
+            var (gold, ruby) = (G.Uc.User.Gold, G.Uc.User.GetRuby());
+            screen = StartTests.Play(null, "click ReceiveRewardButton\nwait 3\nclick ReceiveRewardButton\nwait 3\n");
+            Assert.Equal((gold + 500, ruby + 10), (G.Uc.User.Gold, G.Uc.User.GetRuby()));
+            Assert.Equal((MissionState.RewardReceived, MissionState.RewardReceived), (G.Uc.Missions[230001].State, G.Uc.Missions[230002].State));
             Assert.Contains("StatBar_Gold_Label: " + (gold + 500).ToString("N0"), screen);
         }
 
@@ -172,15 +173,19 @@ namespace Game.Tests
             screen = StartTests.Play(null, "click CloseButton\nwait 1\n");
             Assert.DoesNotContain("FestivalVisitDialog/", screen);
 
-            // A new user who chose Korean on the login screen (the device reports no country: the locale's): the user support
-            // and special attendance festivals of KR, their days with their rewards.
+            // A new user who chose Korean on the login screen (the device reports no country: the locale's) and whose day changes:
+            // the user support and special attendance festivals of KR, their days with their rewards, the first day's as posts.
             PlayerPrefs.DeleteKey("GuestAuthToken:Localhost");
-            _server.NewUserSetup = uc => uc.User.FestivalNewUserSupportProgress = 2;
+            _server.NewUserSetup = uc => uc.User.DayChangeTime = uc.User.DayChangeTime.AddDays(-1);
             try
             {
-                screen = StartTests.Play("LoginScene", "wait 10\nclick LocalePanelWidget\nclick ko-KR\nclick OkButton\n" + StartTests.ToMainScene + "click NewUserSupportButton\nwait 2\n");
+                screen = StartTests.Play("LoginScene", "wait 10\nclick LocalePanelWidget\nclick ko-KR\nclick OkButton\n" + StartTests.ToMainScene + "wait 2\nclick NewUserSupportButton\nwait 2\n");
                 Assert.Equal("KR", G.Uc.User.RegisterCountry);
                 Assert.Contains("FestivalUserSupportDialog/Slots/SlotTemplate(Clone)/DayLabel: " + Nls.Format("{0}일차", 3), screen);
+                Assert.Equal((1, 1), (G.Uc.User.FestivalNewUserSupportProgress, G.Uc.User.FestivalCustomVisitProgress));
+                var (gold, ruby) = (G.Uc.User.Gold, G.Uc.User.GetRuby());
+                screen = StartTests.Play(null, "click CloseButton\nwait 1\nclick PostButton\nwait 2\nclick TakeAllButton\nwait 2\n");
+                Assert.Equal((gold + 1000, ruby + 10), (G.Uc.User.Gold, G.Uc.User.GetRuby()));
 
                 screen = StartTests.Play(null, "click FestivalCustomVisitButton\nwait 2\n");
                 Assert.Contains("FestivalCustomVisitDialog/Slots/SlotTemplate(Clone)/ProductSlot/CountLabel: 30", screen);

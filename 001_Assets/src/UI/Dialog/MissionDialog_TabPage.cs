@@ -131,7 +131,7 @@ public class MissionDialog_TabPage : TabPage
 			accessor.Curtain.gameObject.SetActive(true);
 			accessor.LockButton.gameObject.SetActive(true);
 		}
-		else if (userMission.State == MissionState.Completed)
+		else if (userMission.State == MissionState.RewardReceived)
 		{
 			accessor.Curtain.gameObject.SetActive(true);
 			accessor.CompleteButton.gameObject.SetActive(true);
