@@ -79,13 +79,13 @@ namespace GameServer
             if (support != null && uc.User.FestivalNewUserSupportProgress < support.DailyRewards.Length)
             {
                 var reward = support.DailyRewards[uc.User.FestivalNewUserSupportProgress++];
-                DayRewardPosts(uc, reward.Rewards, reward.ConvertToUserElement);
+                DayRewardPosts(uc, support.Name, reward.Rewards, reward.ConvertToUserElement);
             }
             var custom = GameData.FestivalManager.CustomVisitContext.GetFestival(uc);
             if (custom != null && uc.User.FestivalCustomVisitProgress < custom.DailyRewards.Length)
             {
                 var reward = custom.DailyRewards[uc.User.FestivalCustomVisitProgress++];
-                DayRewardPosts(uc, reward.Rewards, reward.ConvertToUserElement);
+                DayRewardPosts(uc, custom.Name, reward.Rewards, reward.ConvertToUserElement);
             }
             var visit = GameData.FestivalManager.VisitContext.GetFestival(uc);
             if (visit == null)
@@ -97,12 +97,13 @@ namespace GameServer
                 uc.GainGoods(goods);
         }
 
-        // A festival day's rewards as posts (a character in the element of the user's first one where the day says so).
-        private static void DayRewardPosts(TrackableUserContext uc, Goods[] rewards, bool convertToUserElement)
+        // A festival day's rewards as posts that name the festival (a character in the element of the user's first one where the
+        // day says so).
+        private static void DayRewardPosts(TrackableUserContext uc, string festival, Goods[] rewards, bool convertToUserElement)
         {
             foreach (var goods in rewards)
                 uc.GainPost(new UserPost(0, PostSendReason.Etc, default(System.DateTime), default(System.DateTime),
-                    convertToUserElement ? goods.ConvertElementOrNot(uc.GetFirstGivenCharacterElement()) : goods));
+                    convertToUserElement ? goods.ConvertElementOrNot(uc.GetFirstGivenCharacterElement()) : goods, festival));
         }
 
         // An item of the box drawn by the weights of its rows.
