@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 
 namespace Player
@@ -49,8 +50,8 @@ namespace Player
         // scene null: go on with the scene that runs.
         public static void Run(string scene, TextReader input, TextWriter output)
         {
-            // Frames run faster than real time: each first waits (bounded) for replies the client is waiting for.
-            Engine.Busy = () => G.Comm != null && G.Comm.IsWaiting;
+            // Frames run faster than real time: each first waits (bounded) for replies the client is waiting for and its downloads.
+            Engine.Busy = () => (G.Comm != null && G.Comm.IsWaiting) || Volatile.Read(ref WwwAlternative.InFlight) > 0;
             if (scene != null)
             {
                 Engine.Start(scene);

@@ -7,9 +7,11 @@ using System.Threading.Tasks;
 
 // Downloads a URL into a stream in the background (http, https, file or a plain path), for files too big for WWW.
 // ProcessDownload runs one frame of waiting; Progress, IsDone and Error tell how it goes. A download that gets no
-// data for Timeout fails.
+// data for Timeout fails. InFlight counts the downloads under way.
 public class WwwAlternative : IDisposable
 {
+    public static int InFlight;
+
     private readonly string _url;
     private readonly Stream _output;
     private readonly CancellationTokenSource _cancel = new CancellationTokenSource();
@@ -51,7 +53,18 @@ public class WwwAlternative : IDisposable
         if (_task == null)
         {
             _lastDataTime = DateTime.UtcNow;
-            _task = Task.Run(() => Download(_cancel.Token));
+            Interlocked.Increment(ref InFlight);
+            _task = Task.Run(async () =>
+            {
+                try
+                {
+                    await Download(_cancel.Token);
+                }
+                finally
+                {
+                    Interlocked.Decrement(ref InFlight);
+                }
+            });
         }
 
         yield return null;
