@@ -72,6 +72,10 @@ namespace Game.Tests
             Assert.Contains("StatBar_Ruby_Label: 10", screen);
             Assert.Contains("UiMessageBox/MessageLabel: 루비가 부족합니다.", screen);
             Assert.Equal(11000, G.Uc.User.Gold);
+            // The list rebuilt after the buy reuses its rows: the empty sixth slot shows nothing, the notice only Refill Stamina's.
+            var bought = screen.Split("scene MainScene")[1].Split('\n');
+            Assert.Equal(5, bought.Count(l => l.Contains("Functional/ShopProductView/Slots/Page/SlotTemplate(Clone)/Accessor/Contents/Default/Default_Name: ")));
+            Assert.Single(bought, l => l.EndsWith("Default_Notice/Default_Notice_Label: 최초 1회 무료"));
             // The question's ruby button goes to the Ruby tab.
             Assert.Contains("Shop/TabController/Ruby/RubyProducts/RubyProductTemplate(Clone)/Count: 60", screen);
         }

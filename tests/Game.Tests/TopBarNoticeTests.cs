@@ -35,7 +35,7 @@ namespace Game.Tests
             StartTests.FreshStart();
             var screen = StartTests.Play("MainScene", "click " + button + "\nwait 2\n");
 
-            Assert.Contains("Functional/ShopProductView/Slots/Page/SlotTemplate(Clone)/Accessor/Default_Name: " + product, screen);
+            Assert.Contains("Functional/ShopProductView/Slots/Page/SlotTemplate(Clone)/Accessor/Contents/Default/Default_Name: " + product, screen);
             Assert.Equal("Shop", G.ActivePageNavigator.CurrentPageName);
         }
 
