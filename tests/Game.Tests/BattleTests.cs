@@ -29,6 +29,9 @@ namespace Game.Tests
             Assert.Contains("WaveInfo/MonsterCountLabel: 1", screen);
             Assert.Contains("SkillButtonTemplate(Clone)/Name: Bullet Storm", screen);
             Assert.Equal(5, scene.Controller.Party.GetCharacters().Count());
+            // Outside developer mode the dev buttons stay off, as the scene saved them.
+            Assert.False(G.DeveloperMode);
+            Assert.DoesNotContain("DevWaveSkipButton", screen);
         }
 
         [Fact]
