@@ -209,7 +209,7 @@ namespace Game.Tests
             _server.NewUserSetup += uc => uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.Stamina(GameRule.Data.StaminaMax)));
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click PostButton\nwait 2\nclick TakeButton\nwait 2\n");
 
-            Assert.Contains("UiMessageBox/MessageLabel: Other\nGainFailedMaxStamina", screen);
+            Assert.Contains("UiMessageBox/MessageLabel: Other\nYou cannot hold more stamina.", screen);
             Assert.Single(G.Uc.Posts);
         }
     }

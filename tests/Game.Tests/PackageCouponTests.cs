@@ -42,7 +42,7 @@ namespace Game.Tests
             var input = UnityEngine.Object.FindObjectOfType<CouponDialog>().CouponTextInput;
             input.value = "NOSUCHCODE";
             var screen = StartTests.Play(null, "click ButtonOk\nwait 2\n");
-            Assert.Contains("MessageLabel: " + Nls.Str(ResultCode.CouponC101), screen);
+            Assert.Contains("MessageLabel: This coupon code does not exist.", screen);
             Assert.Empty(G.Uc.Posts);
 
             input.value = " GIFT2026 ";

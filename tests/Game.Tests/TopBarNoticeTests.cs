@@ -68,7 +68,7 @@ namespace Game.Tests
             Assert.Contains("StatBar_Ruby_Label: 20", screen);
 
             screen = StartTests.Play(null, "click Button1\nwait 1\nclick Refill Stamina\nclick BuyButton\nwait 2\n");
-            Assert.Contains("MessageLabel: " + ResultCode.StaminaFulled.ToLocaleString(), screen);
+            Assert.Contains("MessageLabel: Your stamina is already full.", screen);
             Assert.Equal(35, G.Uc.User.Stamina);
             Assert.Equal(20, G.Uc.User.GetRuby());
         }
@@ -116,7 +116,7 @@ namespace Game.Tests
             Assert.Contains("ProfileBar_CommentInput/label: Hello", screen);
 
             screen = StartTests.Play(null, "type ProfileBar_CommentInput I am an admin\nwait 1\n");
-            Assert.Contains("MessageLabel: " + ResultCode.NotProperWord.ToLocaleString(), screen);
+            Assert.Contains("MessageLabel: The text contains a word that cannot be used.", screen);
             Assert.Contains("ProfileBar_CommentInput [input]: Hello\n", screen);
         }
 
