@@ -56,7 +56,8 @@ namespace Game.Tests
         }
 
         // J34: Green Meadow's Boss Lair (its last stage) first won clears the region: its exp (the stage's stamina) levels the
-        // user up in the result, which has no next stage, and the world map's RankUpDialog shows rank 2.
+        // user up in the result, which plays the region's character's cut scene (J52) and has no next stage, and the world
+        // map's RankUpDialog shows rank 2.
         const string Skill = "click UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\n";
 
         [Fact]
@@ -73,9 +74,11 @@ namespace Game.Tests
             {
                 var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#2\nwait 2\nclick StartButton #5\nwait 2\n"
                     + "click StartButton\nwait 1\nclick Button1\nwait 4.5\n" + Skill + "wait 0.5\n" + Skill + "wait 2\n" + Skill + "wait 12\nclick RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 3\nshow\n"
-                    + "click DialogCloseButton\nwait 3\nclick Button1\nwait 3\nshow\nclick ReturnButtons_OkButton\nwait 8\n");
+                    + "click DialogCloseButton\nwait 3\nclick Button1\nwait 3\nshow\nclick ButtonOk\nwait 3\nshow\nclick ReturnButtons_OkButton\nwait 8\n");
                 var result = screen.Substring(screen.IndexOf("scene ResultScene"));
                 Assert.Contains("UserLevelUpDialog/LevelUpSplash/Subtitles/SubtitleTemplate(Clone)/Label: 2", result);
+                // The region's character (its RewardCid), new to the user, plays its CharacterAcquired cut scene.
+                Assert.Contains("ResultScene/CutScene Root/CutScene_CharacterAcquired(Clone)/CharacterInfo/NameLabel: Flame Rosa", result);
                 Assert.Contains("ReturnButtons/ReturnButtons_OkButton [button]", result);
                 Assert.DoesNotContain("ReturnButtons_NextStageButton", result);
                 Assert.Contains("RankUpDialog/RankUp_ClearLabel: 지역 1스테이지를 모두 클리어 하였습니다.", screen);

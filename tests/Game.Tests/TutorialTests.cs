@@ -53,7 +53,7 @@ namespace Game.Tests
                     + "click Message/Button\nwait 3\nclick Slots/SlotTemplate(Clone)/SelectButton\nwait 3\nshow\nclick StartButton\nwait 8\nclick Message/Button\nwait 3\n"
                     + "click Message/Button\nwait 2\nclick UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 10\n"
                     + "click RewardBoxTemplate(Clone)\nwait 2\nshow\nclick DoneButton\nwait 6\nclick GroupRequest_ButtonCancel\nwait 3\nshow\nclick Button1\nwait 3\n"
-                    + "click ReturnButtons_OkButton\nwait 6\n");
+                    + "show\nclick ButtonOk\nwait 3\nclick ReturnButtons_OkButton\nwait 6\n");
 
                 Assert.Contains("Toolkit/Message/TextLabel: 먼저 [+tk]모험 준비[-] 버튼을 터치해 볼까요?", screen);
                 Assert.Contains("Toolkit/Message/TextLabel: 그럼 첫 번째 스테이지부터 시작해 볼까요?", screen);
@@ -65,6 +65,7 @@ namespace Game.Tests
                 // The first clear's reward: GameRule's TutorialStage1Rewards character, which the team step puts in the team.
                 Assert.Contains("ProductMessageBox/CaptionLabel: 스테이지 클리어 보상", screen);
                 Assert.Equal((2, GameRule.Data.TutorialStage1Rewards[0][0]), (G.Uc.Items.Count, G.Uc.Items[G.Uc.User.LastItemId].CharacterId));
+                Assert.Contains("CutScene_CharacterAcquired(Clone)/CharacterInfo/NameLabel: Flame Rosa", screen);
                 Assert.Contains("Toolkit/Message/TextLabel: 실력이 대단한걸요!", screen.Substring(screen.LastIndexOf("scene MainScene")));
                 Assert.True((G.Uc.User.Tutorial & UserTutorial.AutoPlaySkillGuide) != 0);
                 Assert.Equal(TutorialSequenceId.Team, G.MainContext.TutorialSequenceId);
