@@ -28,7 +28,7 @@ namespace Game.Tests
         public void MissionsShowTheirProgressAndAFinishedOnesRewardIsTaken() // J49
         {
             // A user before Green Meadow's boss lair wins stage 1-1, then 1-5 (a leader whose skill clears them): their missions
-            // move; 1-1's is completed and opens the next, Clear Green Meadow, which the region's clear completes.
+            // move; 1-1's is completed and opens the next, Clear Green Meadow, which the region's clear completes (its character's cut scene ended).
             _server.NewUserSetup = uc =>
             {
                 uc.User.MaxStage = 200104;
@@ -37,7 +37,7 @@ namespace Game.Tests
             const string Win = "click StartButton\nwait 1\nclick Button1\nwait 3\nclick UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 10\n"
                 + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 6\nclick Button1\nwait 2\nclick ReturnButtons_OkButton\nwait 6\n";
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#2\nwait 2\nclick SlotTemplate(Clone)/StartButton\nwait 2\n"
-                + Win + "click StartButton #5\nwait 2\n" + Win + "click RankUpDialog/DialogCloseButton\nwait 1\nclick NavBar_BackButton\nwait 2\nclick MissionButton\nwait 2\nshow\nclick InfinitlyTabButton\nwait 1\n");
+                + Win + "click StartButton #5\nwait 2\n" + Win.Replace("click ReturnButtons", "click ButtonOk\nwait 3\nclick ReturnButtons") + "click RankUpDialog/DialogCloseButton\nwait 1\nclick NavBar_BackButton\nwait 2\nclick MissionButton\nwait 2\nshow\nclick InfinitlyTabButton\nwait 1\n");
             Assert.Contains("Daily/Missions/MissionTemplate(Clone)/ProgressBar_Label: 2/3", screen);
             Assert.Contains("Infinitly/Missions/MissionTemplate(Clone)/ProgressBar_Label: 1/1", screen);
             Assert.DoesNotContain("Infinitly/Missions/MissionTemplate(Clone)/MoveButton", screen);
