@@ -1,11 +1,14 @@
 // Stand-in for the game server's answers to the social contents of issue 17's second half: the guilds it holds (create
-// by GameRule's name rule and gold cost, search by name, recommend, join, leave, a contribution of one of GameRule's
-// contribution products for its reputation), a chat channel and its messages, private channels with their users and
-// the messages said there (sent again to a user who joins), private chat requests kept for the invited user (answered
-// by it), a channel's users, and a mission's reward taken (the goods its Mission row lists).
+// by GameRule's name rule and gold cost, search by name, recommend, join (at once where the guild approves automatically,
+// else a join request its leader confirms or refuses), leave, a contribution of one of GameRule's contribution products
+// for its reputation (refused when the user can't pay), the leader's notice, auto approval, kick and new leader, the
+// guilds' digests, reputation ranking and members' endless scores), a chat channel and its messages, private channels
+// with their users and the messages said there (sent again to a user who joins), private chat requests kept for the
+// invited user (answered by it), a channel's users, and a mission's reward taken (the goods its Mission row lists).
 using System.Collections.Generic;
 using System.Linq;
 using Core.Message;
+using Core.Utility;
 using GameCommon.Data;
 using GameCommon.Message;
 using GameCommon.Model;
@@ -22,6 +25,7 @@ namespace GameServer
         private readonly List<KeyValuePair<int, PrivateChatRequest>> _privateChatRequests = new List<KeyValuePair<int, PrivateChatRequest>>();
         private readonly Dictionary<int, GuildDigestData> _guilds = new Dictionary<int, GuildDigestData>();
         private readonly Dictionary<int, List<GuildMemberDigest>> _guildMembers = new Dictionary<int, List<GuildMemberDigest>>();
+        private readonly List<KeyValuePair<int, GuildJoinRequest>> _guildJoinRequests = new List<KeyValuePair<int, GuildJoinRequest>>();
 
         private Answer HandleGuild(Connection connection, MessageBase request)
         {
@@ -57,7 +61,11 @@ namespace GameServer
                 if (members != null && _guilds.ContainsKey(members.GuildId))
                     return new Answer(Ok, new PrGetGuildMembers { GuildMembers = _guildMembers[members.GuildId] });
                 if (request is PqGetGuildData && _guilds.ContainsKey(account.User.User.GuildId))
-                    return new Answer(Ok, new PrGetGuildData { Guild = _guilds[account.User.User.GuildId], GuildMembers = _guildMembers[account.User.User.GuildId] });
+                    return new Answer(Ok, new PrGetGuildData { Guild = _guilds[account.User.User.GuildId], GuildMembers = _guildMembers[account.User.User.GuildId],
+                        JoinRequests = _guildJoinRequests.Where(r => r.Key == account.User.User.GuildId).Select(r => r.Value).ToList() });
+                if (request is PqGetGuildData)
+                    return new Answer(Ok, new PrGetGuildData { UserJoinRequests = _guildJoinRequests.Where(r => r.Value.MemberUid == account.Uid)
+                        .Select(r => new GuildUserJoinRequest { GuildId = r.Key, RequestTime = r.Value.RequestTime }).ToList() });
                 if (request is PqLeaveGuild && _guilds.ContainsKey(account.User.User.GuildId))
                 {
                     var guild = _guilds[account.User.User.GuildId];
@@ -67,8 +75,69 @@ namespace GameServer
                 }
                 if (contribute != null)
                     return Contribute(account, contribute.Goods);
+                return ManageGuild(account, request);
             }
-            return null;
+        }
+
+        // The guilds named, their reputation ranking and their members' endless scores (the max distance each user holds, the
+        // guild's score their sum); a join request cancelled; and what the guild's leader manages: the notice, the auto
+        // approval, a join request confirmed (the user joins) or refused, a member kicked, the leadership handed over (each
+        // change pushed to the leader as PcNoticeGuildContextChanged).
+        private Answer ManageGuild(Account account, MessageBase request)
+        {
+            var digests = request as PqGetGuildDigests;
+            if (digests != null)
+                return new Answer(Ok, new PrGetGuildDigests { GuildList = _guilds.Values.Where(g => digests.GuildIdList.Contains(g.GuildId)).ToList() });
+            var ranking = request as PqGetGuildReputationRanking;
+            if (ranking != null)
+            {
+                var index = _guilds.Values.OrderByDescending(g => g.Reputation).ToList().FindIndex(g => g.GuildId == ranking.GuildId);
+                return new Answer(Ok, new PrGetGuildReputationRanking { Ranking = index < 0 ? (int?)null : index });
+            }
+            var scores = request as PqGetGuildMemberScores;
+            if (scores != null && _guildMembers.ContainsKey(scores.GuildId))
+            {
+                var memberScores = Users(a => _guildMembers[scores.GuildId].Any(m => m.Uid == a.Uid))
+                    .Select(a => new EndlessScore { Uid = a.Uid, WeeklyMaxDistance = a.User.User.EndlessMaxDistance }).ToList();
+                return new Answer(Ok, new PrGetGuildMemberScores { GuildScore = memberScores.Sum(m => m.WeeklyMaxDistance), MemberScores = memberScores });
+            }
+            var cancel = request as PqCancelGuildJoinRequest;
+            if (cancel != null)
+                return new Answer(_guildJoinRequests.RemoveAll(r => r.Key == cancel.GuildId && r.Value.MemberUid == account.Uid) == 0 ? (int)ResultCode.GuildNotExist : Ok);
+            var notice = request as PqSetGuildNotice;
+            var approval = request as PqSetGuildAutoApproval;
+            var confirm = request as PqConfirmGuildMemberRequest;
+            var kick = request as PqKickGuildMember;
+            var leader = request as PqSetGuildLeader;
+            GuildDigestData guild;
+            if (notice == null && approval == null && confirm == null && kick == null && leader == null)
+                return null;
+            if (!_guilds.TryGetValue(account.User.User.GuildId, out guild) || guild.LeaderUid != account.Uid)
+                return new Answer((int)ResultCode.GuildNotMember);
+            var members = _guildMembers[guild.GuildId];
+            if (notice != null)
+                guild.Notice = notice.Notice;
+            if (approval != null)
+                guild.AutoApproval = approval.AutoApproval;
+            var target = Users(a => a.Uid == (confirm != null ? confirm.Uid : kick != null ? kick.TargetUid : leader != null ? leader.LeaderUid : 0)).FirstOrDefault();
+            if ((confirm != null && _guildJoinRequests.RemoveAll(r => r.Key == guild.GuildId && r.Value.MemberUid == confirm.Uid) == 0)
+                || ((kick != null || leader != null) && (target == null || !members.Any(m => m.Uid == target.Uid))))
+                return new Answer((int)ResultCode.GuildNotMember);
+            if (confirm != null && confirm.Ok && (target == null || target.User.User.GuildId != 0))
+                return new Answer((int)ResultCode.GuildAlreadyJoined);
+            if (confirm != null && confirm.Ok)
+                AddGuildMember(target, guild);
+            if (kick != null)
+            {
+                members.RemoveAll(m => m.Uid == target.Uid);
+                guild.MemberCount--;
+                (target.User.User.GuildId, target.User.User.GuildLevel) = (0, 0);
+            }
+            if (leader != null)
+                guild.LeaderUid = target.Uid;
+            var answer = new Answer(Ok);
+            answer.Pushes.Add(new PcNoticeGuildContextChanged { GuildDigestData = guild, GuildMembers = members });
+            return answer;
         }
 
         private Answer CreateGuild(Account account, string name)
@@ -98,30 +167,50 @@ namespace GameServer
                 return new Answer((int)ResultCode.GuildAlreadyJoined);
             if (!_guilds.TryGetValue(guildId, out guild))
                 return new Answer((int)ResultCode.ParameterFail);
-            _guildMembers[guildId].Add(new GuildMemberDigest { Uid = account.Uid, RegisterTime = System.DateTime.UtcNow });
+            if (!guild.AutoApproval)
+            {
+                if (_guildJoinRequests.Any(r => r.Key == guildId && r.Value.MemberUid == account.Uid))
+                    return new Answer((int)ResultCode.GuildAlreadyRequested);
+                _guildJoinRequests.Add(new KeyValuePair<int, GuildJoinRequest>(guildId, new GuildJoinRequest { MemberUid = account.Uid, RequestTime = Clock.ServiceNow }));
+                return new Answer(Ok);
+            }
+            return Change(account.User, uc => AddGuildMember(account, guild), new PrJoinGuild { GuildDigestData = guild, GuildMembers = _guildMembers[guildId] });
+        }
+
+        private void AddGuildMember(Account account, GuildDigestData guild)
+        {
+            _guildMembers[guild.GuildId].Add(new GuildMemberDigest { Uid = account.Uid, RegisterTime = System.DateTime.UtcNow });
             guild.MemberCount++;
-            return Change(account.User, uc => (uc.User.GuildId, uc.User.GuildLevel) = (guildId, guild.Level), new PrJoinGuild { GuildDigestData = guild, GuildMembers = _guildMembers[guildId] });
+            (account.User.User.GuildId, account.User.User.GuildLevel) = (guild.GuildId, guild.Level);
         }
 
         // One of GameRule's contribution products (the free one once a day): its goods are spent and its reputation added
-        // to the guild and to the member's contribution.
+        // to the guild and to the member's contribution (pushed to the user); goods the user can't pay are refused
+        // (NotEnoughGold, or SpendRuby's refusal as NotEnoughRuby).
         private Answer Contribute(Account account, Goods goods)
         {
             var product = GameRule.Data.GuildContributionProducts.FirstOrDefault(p => p.Goods.Type == goods.Type && p.Goods.Value == goods.Value);
             GuildDigestData guild;
             if (product == null || !_guilds.TryGetValue(account.User.User.GuildId, out guild))
                 return new Answer((int)ResultCode.GuildContributionInvalidGoods);
-            guild.Reputation += product.Reputation;
-            _guildMembers[guild.GuildId].First(m => m.Uid == account.Uid).Contribution += product.Reputation;
-            return Change(account.User, uc =>
+            if (goods.Type == GoodsType.Gold && account.User.User.Gold < goods.Value)
+                return new Answer((int)ResultCode.NotEnoughGold);
+            var paid = true;
+            var answer = Change(account.User, uc =>
             {
                 if (goods.Type == GoodsType.Invalid)
                     uc.IncreaseGuildFreeContributionCount();
                 else if (goods.Type == GoodsType.Gold)
                     uc.User.Gold -= goods.Value;
                 else
-                    uc.SpendRuby(goods.Value);
+                    paid = uc.SpendRuby(goods.Value);
             });
+            if (!paid)
+                return new Answer((int)ResultCode.NotEnoughRuby);
+            guild.Reputation += product.Reputation;
+            _guildMembers[guild.GuildId].First(m => m.Uid == account.Uid).Contribution += product.Reputation;
+            answer.Pushes.Add(new PcNoticeGuildContextChanged { GuildDigestData = guild, GuildMembers = _guildMembers[guild.GuildId] });
+            return answer;
         }
 
         // A chat message comes back to its sender in its channel (the stand-in holds no other connection of that channel);

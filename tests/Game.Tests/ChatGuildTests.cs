@@ -54,7 +54,7 @@ namespace Game.Tests
             _server.NewUserSetup = uc =>
             {
                 uc.User.MaxStage = 200105;
-                uc.User.Gold = 70000;
+                uc.User.Gold = 65000;
             };
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click CommunityButton\nwait 1\nclick GuildButton\nwait 2\nclick BenefitButton\nwait 1\n");
             Assert.Contains("BenefitDialog/Slots/SlotTemplate(Clone)/DescLabel: " + Nls.Str("무료 기부 시 행동력 보상"), screen);
@@ -68,20 +68,50 @@ namespace Game.Tests
 
             screen = StartTests.Play(null, "type CreateDialog/NameInput Alpha\nclick ButtonOk\nclick Button1\nwait 3\n");
             Assert.Contains("Tab_MyGuild/InfoFrame/Accessor/GuildName: Alpha", screen);
-            Assert.Equal(20000, G.Uc.User.Gold);
+            Assert.Equal(15000, G.Uc.User.Gold);
 
             screen = StartTests.Play(null, "click Tab_MyGuild/ContributionButton\nwait 1\nclick ContributionDialog/Slots/SlotTemplate(Clone)\nclick Button1\nwait 2\n");
             Assert.Contains("MessageLabel: " + Nls.Format("길드명성이 {0} 올랐습니다.", 10), screen);
-            Assert.Equal(10000, G.Uc.User.Gold);
+            Assert.Equal(5000, G.Uc.User.Gold);
+            // A contribution the user can't pay is refused: the gold offer, no gold taken.
+            screen = StartTests.Play(null, "click Button1\nclick ContributionDialog/Slots/SlotTemplate(Clone)\nclick Button1\nwait 2\n");
+            Assert.Contains("PurchaseInductionDialog/CaptionLabel: Gold Pouch", screen);
+            Assert.Equal(5000, G.Uc.User.Gold);
 
-            screen = StartTests.Play(null, "click Button1\nclick DialogCloseButton\nclick GuildLeaveButton\nclick Button1\nwait 2\n");
+            // The leader lets the guild approve joins automatically before leaving it.
+            screen = StartTests.Play(null, "click PurchaseInductionDialog/DialogCloseButton\nclick DialogCloseButton\nclick Tab_GuildManagementTabButton\nwait 1\n"
+                + "click Tab_GuildManagement/InfoFrame/Accessor/AutoApprovalButton\nwait 1\nclick Tab_MyGuildTabButton\nclick GuildLeaveButton\nclick Button1\nwait 2\n");
             Assert.Equal(0, G.Uc.User.GuildId);
             screen = StartTests.Play(null, "type Search_Input Alp\nclick GuildSearchButton\nwait 2\nclick VisitButton\nwait 2\n");
             Assert.Contains("SlotTemplate(Clone)/Name: Lv. 1 Alpha", screen);
             Assert.Contains("GuildInfoDialog/InfoFrame/Accessor/GuildName: Alpha", screen);
-            screen = StartTests.Play(null, "click DialogCloseButton\nclick JoinButton\nwait 2\n");
+            screen = StartTests.Play(null, "click DialogCloseButton\nclick AutoJoinButton\nwait 2\n");
             Assert.Contains("MessageLabel: " + Nls.Str("길드에 가입되었습니다."), screen);
             Assert.Equal(1, G.Uc.User.GuildId);
+        }
+
+        // Two guests: the first creates a guild, the second asks to join it, the first logs in again and confirms in its
+        // management tab; the second is a member.
+        [Fact]
+        public void GuildJoinRequestIsConfirmedByTheLeader() // J48
+        {
+            const string ToGuild = "click CommunityButton\nwait 1\nclick GuildButton\nwait 2\n";
+            string[] keys = { "AuthToken", "GuestAuthToken:Localhost" };
+            _server.NewUserSetup = uc => (uc.User.MaxStage, uc.User.Gold) = (200105, GameRule.Data.CreateGuildGoldCost);
+            StartTests.Play("LoginScene", StartTests.ToMainScene + ToGuild + "click CreateButton\nwait 1\ntype CreateDialog/NameInput Alpha\nclick ButtonOk\nclick Button1\nwait 3\n");
+            var first = Array.ConvertAll(keys, k => PlayerPrefs.GetString(k));
+            Array.ForEach(keys, PlayerPrefs.DeleteKey);
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + ToGuild + "type Search_Input Alp\nclick GuildSearchButton\nwait 2\nclick JoinButton\nwait 2\n");
+            Assert.Contains("RequestFrame/Accessor/WaitingCountLabel: " + Nls.Format("신청현황 ({0})", 1), screen);
+            Assert.Equal(0, G.Uc.User.GuildId);
+
+            for (int i = 0; i < keys.Length; ++i)
+                PlayerPrefs.SetString(keys[i], first[i]);
+            var login = StartTests.ToMainScene.Substring(0, StartTests.ToMainScene.IndexOf("click RightButton"));
+            screen = StartTests.Play("LoginScene", login + ToGuild + "click Tab_GuildManagementTabButton\nwait 2\nshow\nclick ConfirmButton\nwait 2\nshow\nclick Button1\nclick Tab_MyGuildTabButton\nwait 2\n");
+            Assert.Contains("RequestedListFrame/Accessor/Slots/SlotTemplate(Clone)/Name: Guest2", screen);
+            Assert.Contains("MessageLabel: " + Nls.Str("길드에 추가되었습니다."), screen);
+            Assert.Contains("Tab_MyGuild/MemberListFrame/Accessor/Slots/SlotTemplate(Clone)/Name: Guest2", screen);
         }
 
         [Fact]

@@ -121,7 +121,7 @@ namespace Game.Tests
         [Fact]
         public void GuildCoplayWinSendsAGiftThatTheCoplayerTakesInThePlaza() // J45
         {
-            // The first makes guild Alpha; the second joins it and quick-plays its cleared Sky Fortress 7-1 with the first's
+            // The first makes guild Alpha (joined without approval); the second joins it and quick-plays its cleared Sky Fortress 7-1 with the first's
             // character from the party page's guild tab (a guild mate's coplay gets gifts, ResultScene), and sends the first offered.
             _server.NewUserSetup += uc =>
             {
@@ -130,13 +130,13 @@ namespace Game.Tests
             };
             StartTests.Play("LoginScene", StartTests.ToMainScene + "click CommunityButton\nwait 1\nclick GuildButton\nwait 2\nclick CreateButton\nwait 1\n");
             UnityEngine.Object.FindObjectOfType<CreateGuildDialog>().NameInput.value = "Alpha";
-            StartTests.Play(null, "click ButtonOk\nclick Button1\nwait 3\n");
+            StartTests.Play(null, "click ButtonOk\nclick Button1\nwait 3\nclick Tab_GuildManagementTabButton\nwait 1\nclick Tab_GuildManagement/InfoFrame/Accessor/AutoApprovalButton\nwait 1\n");
             var first = TokenKeys.Select(k => PlayerPrefs.GetString(k)).ToArray();
             Array.ForEach(TokenKeys, k => PlayerPrefs.DeleteKey(k));
 
             StartTests.Play("LoginScene", StartTests.ToMainScene + "click CommunityButton\nwait 1\nclick GuildButton\nwait 2\n");
             UnityEngine.Object.FindObjectOfType<MainScene_Guild_SearchFrame>().Accessor.Search_Input.value = "Alp";
-            var screen = StartTests.Play(null, "click GuildSearchButton\nwait 2\nclick JoinButton\nwait 2\nclick Button1\nclick TopBar/BackButton\nwait 1\n"
+            var screen = StartTests.Play(null, "click GuildSearchButton\nwait 2\nclick AutoJoinButton\nwait 2\nclick Button1\nclick TopBar/BackButton\nwait 1\n"
                 + "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\nclick SlotTemplate(Clone)/StartButton\nwait 2\nclick TypeTabController/Guild\nwait 2\n"
                 + "click TeamCoplayFrame/Slots/SlotTemplate(Clone)/SelectButton\nwait 1\nclick QuickPlayButton\nwait 1\nclick ButtonQuickPlay\nwait 10\n"
                 + "click RewardBoxTemplate(Clone)\nwait 2\nclick DoneButton\nwait 5\nshow\nclick RewardSelector_Rewards/RewardSelector_RewardTemplate(Clone)#1\nwait 2\n");

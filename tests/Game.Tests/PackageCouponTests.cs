@@ -34,7 +34,7 @@ namespace Game.Tests
             Assert.Contains("MessageLabel: " + Nls.Str("쿠폰 번호를 입력해 주세요."), screen);
         }
 
-        // An unknown code is refused with the game's coupon error; a coupon the server holds sends its goods as posts.
+        // An unknown code is refused with the game's coupon error; a coupon the server holds sends its goods as posts, once.
         [Fact]
         public void CouponIsUsedThroughTheServer()
         {
@@ -50,6 +50,11 @@ namespace Game.Tests
 
             Assert.Contains("MessageLabel: " + Nls.Str("쿠폰이 정상적으로 등록되었습니다.") + "\n" + Nls.Str("우편함을 확인해 주세요."), screen);
             Assert.Equal(new[] { Goods.Ruby(10), Goods.Gold(1000) }, G.Uc.Posts.Values.Select(p => p.Goods));
+
+            // Taken once by a user: used again, the game's coupon error and no more posts.
+            screen = StartTests.Play(null, "click Button1\nclick ButtonOk\nwait 2\n");
+            Assert.Contains("MessageLabel: " + Nls.Str(ResultCode.CouponC102), screen);
+            Assert.Equal(2, G.Uc.Posts.Count);
         }
 
         [Fact]

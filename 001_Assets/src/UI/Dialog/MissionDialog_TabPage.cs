@@ -442,7 +442,7 @@ public class MissionDialog_TabPage : TabPage
 			TargetRank = rank
 		});
 		yield return base.StartCoroutine(G.ChannelSend(call, SendOption.Normal));
-		this.ShowItems();
+		this.OnPageShow(null);
 		yield break;
 	}
 
