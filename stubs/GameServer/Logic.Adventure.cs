@@ -10,6 +10,9 @@
 // friend's element (as the tutorial gacha's); an event stage's win its region's best score (GameRule.CalcEventRegionPlayScore) and
 // the EventRegionMaxScoreRewards of the scores it passes.
 // A continue (PqContinueGame) takes its product's first free use, else its price in rubies.
+// A win's boxes that the keys don't open (RewardMores) hold the stage's rewards not given (those not sure); each one more
+// box bought (PqBuyRewardMore) gives the next of them for its product's price at the boxes bought so far (UserExtensions
+// GetProductPrice, as the dialog shows it), in rubies.
 using System.Collections.Generic;
 using System.Linq;
 using Core.Message;
@@ -23,6 +26,7 @@ namespace GameServer
     {
         private readonly Dictionary<Account, Stage> _playing = new Dictionary<Account, Stage>();
         private readonly Dictionary<Account, byte> _playingTeams = new Dictionary<Account, byte>();
+        private readonly Dictionary<Account, KeyValuePair<List<Goods>, int>> _rewardMores = new Dictionary<Account, KeyValuePair<List<Goods>, int>>();
 
         private Answer HandleAdventure(Connection connection, MessageBase request)
         {
@@ -33,6 +37,9 @@ namespace GameServer
             var account = connection.Account;
             if (continueGame != null)
                 return ContinueGame(account.User, ShopProduct.Table.TryGet(continueGame.ShopProductId));
+            var buyMore = request as PqBuyRewardMore;
+            if (buyMore != null)
+                return BuyRewardMore(account, ShopProduct.Table.TryGet(buyMore.ShopProductId));
             if (start != null || quick != null)
             {
                 var stage = Stage.Table.TryGet(start != null ? start.StageId : quick.StageId);
@@ -50,7 +57,7 @@ namespace GameServer
                     u.SpendStamina(stamina);
                     u.User.RemainingQuickPlayCount -= 1;
                     reply.ResultStat = Win(u, stage, quick.TeamId, u.GetStageGrade(stage.GradeId), out reply.Rewards, out _);
-                    reply.RewardMores = new List<Goods>();
+                    reply.RewardMores = RewardMores(account, stage);
                     reply.FriendRaidInstance = FoundRaid(account.Uid);
                     StageMissions(u, stage, MissionType.StagePlay);
                     StageMissions(u, stage, MissionType.StageClear);
@@ -69,6 +76,7 @@ namespace GameServer
                 return Change(account.User, u =>
                 {
                     reply.ResultStat = Win(u, stage, _playingTeams[account], grade == UserStageGrade.None ? UserStageGrade.D : grade, out reply.Rewards, out reply.RewardExtras);
+                    reply.RewardMores = RewardMores(account, stage);
                     reply.FriendRaidInstance = FoundRaid(account.Uid);
                     reply.FriendRewardIndices = FriendRewardIndices(account);
                     StageMissions(u, stage, MissionType.StageClear);
@@ -92,6 +100,28 @@ namespace GameServer
             foreach (var goods in rewards)
                 uc.GainGoods(goods);
             return rewards;
+        }
+
+        // The won stage's rewards not given, kept for the boxes bought.
+        private List<Goods> RewardMores(Account account, Stage stage)
+        {
+            var mores = stage.Rewards.Where(r => r.Probability < 1f).Select(r => r.Goods).ToList();
+            _rewardMores[account] = new KeyValuePair<List<Goods>, int>(mores, 0);
+            return mores;
+        }
+
+        private Answer BuyRewardMore(Account account, ShopProduct product)
+        {
+            KeyValuePair<List<Goods>, int> mores;
+            if (product == null || !_rewardMores.TryGetValue(account, out mores) || mores.Value >= mores.Key.Count)
+                return new Answer((int)ResultCode.ParameterFail);
+            var uc = account.User;
+            var price = uc.GetProductPrice(product, mores.Value);
+            if (uc.User.GetRuby() < price)
+                return new Answer((int)ResultCode.NotEnoughRuby);
+            var goods = mores.Key[mores.Value];
+            _rewardMores[account] = new KeyValuePair<List<Goods>, int>(mores.Key, mores.Value + 1);
+            return Change(uc, u => { u.SpendRuby(price); u.GainGoods(goods); }, new PrBuyRewardMore { RewardMores = new List<Goods> { goods } });
         }
 
         private Answer ContinueGame(TrackableUserContext uc, ShopProduct product)

@@ -130,6 +130,19 @@ namespace Game.Tests
             Assert.Contains("NormalRegionDialog/TitleLabel: Sky Fortress", screen);
         }
 
+        // J34: the box the key doesn't open holds the stage's reward not given (its character, 10003231); one more box bought
+        // for the product's 5 rubies gives it.
+        [Fact]
+        public void OneMoreBoxBoughtGivesTheStageRewardNotGiven()
+        {
+            var screen = PlayOnServer(false, 30, StartAndWin + "wait 10\nclick RewardBoxTemplate(Clone)\nwait 2\nshow\nclick BuyMoreButton\nwait 1\nclick ConfirmButton\nwait 5\n"
+                + "click RewardBoxTemplate(Clone)#2\nwait 2\n");
+
+            Assert.Contains("GameSelectRewardDialog/BuyMoreButton/Label: 5개를 사용해 한 번 더 열기", screen);
+            Assert.Equal((30 - 5, 3), (G.Uc.User.GetRuby(), G.Uc.Items.Count));
+            Assert.Contains(G.Uc.Items.Values, i => i.CharacterId == 10003231);
+        }
+
         // Trail (1-2, wave Stage/200102.json: a move pattern, a spawn group, a spitting slime's bullets, drops) won by a new
         // guest's skill buttons.
         [Fact]
