@@ -53,17 +53,25 @@ namespace Game.Tests
             Assert.Equal(1, G.Uc.Tanks[180001].Level);
         }
 
+        // The event's best scorer and a guild the user made (Alpha) are listed too.
         [Fact]
-        public void HallOfFameShowsTheHordeDaysAndWeeks() // J41
+        public void HallOfFameShowsTheHordeDaysAndWeeksTheEventsBestAndTheGuilds() // J41
         {
             _server.NewUserSetup = uc => uc.User.MaxStage = 200701;
-            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click HallOfFameButton\nwait 2\nclick EventTabButton\nwait 1\nclick GuildTabButton\nwait 1\nclick HordeDailyTabButton\nwait 1\n"
+            _server.NewUserSetup += uc => (uc.User.Gold, uc.RegionMaxScores[208200]) = (70000, 5000);
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click CommunityButton\nwait 1\nclick GuildButton\nwait 2\nclick CreateButton\nwait 1\n"
+                + "type CreateDialog/NameInput Alpha\nclick ButtonOk\nclick Button1\nwait 3\nclick NavBar_BackButton\nwait 2\n"
+                + "click HallOfFameButton\nwait 2\nclick EventTabButton\nwait 2\nshow\nclick GuildTabButton\nwait 2\nshow\nclick HordeDailyTabButton\nwait 1\n"
                 + "show\nclick HordeWeeklyTabButton\nwait 1\n");
 
             // The horde tabs come first; the daily one has a category for each of GameRule's 7 days, the weekly one for 4 weeks.
             Assert.Equal(7, screen.Split('\n').Count(l => l.Contains("HordeDaily/Slots/CategoryTemplate(Clone)/Title: ") && l.EndsWith(" 속성")));
             Assert.Contains("HallOfFameTabController/HordeWeekly/Slots/CategoryTemplate(Clone)/Title: 지난 주", screen);
             Assert.Contains("HallOfFameTabController/HordeWeekly/Slots/CategoryTemplate(Clone)/Title: 4주 전", screen);
+            Assert.Contains("Event/Slots/CategoryTemplate(Clone)/Title: [FF6140]Flame Rosa 강림!", screen);
+            Assert.Contains("Event/Slots/SlotTemplate(Clone)/Name: " + G.Uc.User.Name, screen);
+            Assert.Contains("Event/Slots/SlotTemplate(Clone)/Score: 5000", screen);
+            Assert.Contains("Guild/Slots/SlotTemplate(Clone)/Guild_Name: Alpha", screen);
         }
 
         [Fact]
@@ -154,7 +162,8 @@ namespace Game.Tests
             Assert.Equal(5000, G.MainContext.RegionMaxScores[208200]);
         }
 
-        // A horde start counts a play of the day; the starter gunner clears its ten waves: their rewards and the clear reward (J37).
+        // A horde start counts a play of the day; the starter gunner clears its ten waves: their rewards and the clear reward,
+        // and its score ranks the user on the page (J37).
         [Fact]
         public void HordeClearedShowsItsWaveRewardsAndItsClearReward()
         {
@@ -172,6 +181,11 @@ namespace Game.Tests
             Assert.Equal(G.GetHordeDailyElement(), (GameCommon.Data.CharacterElement)(2 + G.GameContext.DailyElementIndex));
             Assert.Equal(208001, G.Uc.User.HordeMaxStage);
             var page = screen.Substring(screen.LastIndexOf("scene MainScene"));
+            // The play's score ranks the user first of the day, in its friends' list too.
+            var score = GameCommon.Data.GameRule.Data.CalcHordePlayScore(208001, G.GameContext.WaveProgress, G.GameContext.WavePlayTimes);
+            Assert.Contains("GameHordeResultDialog/ScoreLabel: " + score, screen);
+            Assert.Contains("Adventure_Horde/MyRankLabel: [3C3A39]내 전체 순위:[-] [3C3A39]1위[-]", page);
+            Assert.Contains("InnerTabController/Friend/Slots/SlotTemplate(Clone)/ScoreLabel: " + score, page);
             Assert.Contains("StageName: Horde 1 도전\nUI Root/MainScene/Pages/Adventure_Horde/Adventure_Horde/StagesRoot/StageButtonTemplate(Clone)/RecommendPowerLabel: 권장 공격력 450\n"
                 + "UI Root/MainScene/Pages/Adventure_Horde/Adventure_Horde/StagesRoot/StageButtonTemplate(Clone)/RewardCount: 110", page);
             Assert.Contains("StageName: Horde 2 도전\nUI Root/MainScene/Pages/Adventure_Horde/Adventure_Horde/StagesRoot/StageButtonTemplate(Clone)/RecommendPowerLabel: 권장 공격력 600\n"
@@ -191,7 +205,7 @@ namespace Game.Tests
         }
 
         // The endless battle: Pyra's team can't shoot; EndlessTagButton brings the second team, a gunner, who kills the waves,
-        // so the distance grows; the result shows it as the best (J38).
+        // so the distance grows; the result shows it as the best, and the league's page the play in the user's group (J38).
         [Fact]
         public void EndlessTagBringsAGunnerWhoseWavesMakeTheDistance()
         {
@@ -200,7 +214,7 @@ namespace Game.Tests
             _server.NewUserSetup += uc => Lead(uc, 12, uc.GainItem(10000321, 1).Key);
             _server.NewUserSetup += uc => Lead(uc, 13, uc.User.MainItemId);
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(3) + "click DialogCloseButton\nwait 1\nclick StartButton\nwait 2\nclick StartButton\nwait 4\n"
-                + "click TagButtonTemplate(Clone)/Button#2\nwait 60\n");
+                + "click TagButtonTemplate(Clone)/Button#2\nwait 60\nshow\nclick DialogCloseButton\nwait 5\nclick ReturnButtons_OkButton\nwait 6\n");
 
             // Four waves of 100 m run and some of the fifth.
             var distance = G.Uc.User.EndlessMaxDistance;
@@ -208,6 +222,16 @@ namespace Game.Tests
             Assert.Contains("SkillButtonTemplate(Clone)/Name: Bullet Storm", screen);
             Assert.Contains("GameEndlessResultDialog/WaveLabel: " + distance + " m", screen);
             Assert.Contains("GameEndlessResultDialog/MaxWaveLabel: " + distance + "  m", screen);
+            // Back on the league's page: the play counted, the user alone and first in its group.
+            var page = screen.Substring(screen.LastIndexOf("scene MainScene"));
+            Assert.Contains("IndividualDivision/RewardPane_DailyRewardFrame_PlayCount: 참여횟수: 1", page);
+            Assert.Contains("IndividualDivision/RewardPane_DailyRewardFrame_AccumDistance: 현재 누적 거리: " + distance + "m", page);
+            Assert.Contains("IndividualDivision/RewardPane_LeagueTitle_Label: Newbie 1조", page);
+            Assert.Contains("IndividualDivision/RewardPane_UserCountInGroup: 총 인원 1명", page);
+            Assert.Contains("IndividualDivision/TitleFrame_MyRankLabel: [3C3A39]1위[-]", page);
+            // The next start gets the group's bests: the battle tells the distance left to the user's own.
+            screen = StartTests.Play(null, "click StartButton\nwait 2\nclick StartButton\nwait 4\nclick TagButtonTemplate(Clone)/Button#2\nwait 20\n");
+            Assert.Contains("EndlessDistanceNotice/Accessor/Labels_NameLabel: 내 최고 기록까지", screen);
         }
 
         // Only the first endless team has a leader: the warning's yes runs the battle; its result goes on to ResultScene
