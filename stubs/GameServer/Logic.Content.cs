@@ -11,7 +11,8 @@
 // (GameRule.CalcHordePlayScore), the endless starts and the distances run. The horde's rankings are the day's bests and
 // the week's (their sum); the endless league is one group of the first league (Newbie 1) of the users who ran this
 // week, by their week's best, with the user's plays and distance of the day (a start gets the group too, for the
-// distances to pass). The halls of fame (GameRule's counts, each ranker with its main team and tank): the horde's past
+// distances to pass); a guild's member sees every guild held in one group of the first guild league (Beginner 1), by
+// its members' bests summed, and last week's record and rank of its guild and its own. The halls of fame (GameRule's counts, each ranker with its main team and tank): the horde's past
 // days and weeks, the event festivals' best scorers, the guilds held by reputation (with their digests, PqGetGuildDigests).
 using System.Collections.Generic;
 using Core.Utility;
@@ -38,7 +39,7 @@ namespace GameServer
             if (request is PqStartEndlessGame)
             {
                 Today(connection.Account.Uid).EndlessPlays++;
-                return new Answer(Ok, new PrStartEndlessGame { GroupUsers = EndlessGroup() });
+                return new Answer(Ok, new PrStartEndlessGame { GroupUsers = EndlessGroup(DateHelper.WeekIndex) });
             }
             if (request is PqGetHordeRankings)
                 return HordeRankings(connection.Account);
@@ -53,6 +54,8 @@ namespace GameServer
                 if (digests != null)
                     return new Answer(Ok, new PrGetGuildDigests { GuildList = _guilds.Values.Where(g => digests.GuildIdList.Contains(g.GuildId)).ToList() });
             }
+            if (request is PqGetLastWeekEndlessGuildInfo)
+                return LastWeekEndlessGuildInfo(connection.Account);
             if (request is PqGetLastWeekEndlessInfo)
                 return new Answer(Ok, new PrGetLastWeekEndlessInfo { CurrentWeekLeague = EndlessLeagueType.Newbie });
             var rule = GameRule.Data;
@@ -190,17 +193,16 @@ namespace GameServer
             return mine < 0 ? (int?)null : mine;
         }
 
-        // The users who ran this week, by their week's best distance (up to GameRule's group size).
-        private List<EndlessScore> EndlessGroup()
+        // The users who ran in the week, by their week's best distance (up to GameRule's group size).
+        private List<EndlessScore> EndlessGroup(int week)
         {
-            var week = DateHelper.WeekIndex;
             return Ranked(d => d / 7 == week, g => g.Max(), s => s.EndlessMax).Take(GameRule.Data.EndlessMaxUserCountInGroup)
                 .Select(s => new EndlessScore { Uid = s.Key, WeeklyMaxDistance = s.Value }).ToList();
         }
 
         private Answer EndlessGroupInfo(Account account)
         {
-            var group = EndlessGroup();
+            var group = EndlessGroup(DateHelper.WeekIndex);
             var mine = group.FindIndex(s => s.Uid == account.Uid);
             var today = Today(account.Uid);
             return new Answer(Ok, new PrGetEndlessGroupInfo
@@ -213,6 +215,37 @@ namespace GameServer
                 PlayCount = today.EndlessPlays,
                 GroupUsers = group,
                 Friends = group.Where(s => s.Uid == account.Uid || account.User.Friends.ContainsKey(s.Uid)).ToList(),
+                GuildLeagueKey = account.User.User.GuildId == 0 ? null : new GuildLeagueKey { LeagueType = EndlessGuildLeagueType.Beginner, GroupId = 1 },
+                GuildScores = GuildScores(group),
+            });
+        }
+
+        // The guilds held, by their members' best distances of the week summed (-1: none ran), up to GameRule's group size.
+        private List<GuildScore> GuildScores(List<EndlessScore> group)
+        {
+            lock (_guilds)
+                return _guildMembers.Select(g => new GuildScore { GuildId = g.Key, Score = group.Where(s => g.Value.Any(m => m.Uid == s.Uid)).Select(s => s.WeeklyMaxDistance).DefaultIfEmpty(-1).Sum() })
+                    .OrderByDescending(g => g.Score).Take(GameRule.Data.EndlessMaxGuildCountInGroup).ToList();
+        }
+
+        // Last week's record and rank of the user's guild among the guilds, and the user's among its guild's members.
+        private Answer LastWeekEndlessGuildInfo(Account account)
+        {
+            var group = EndlessGroup(DateHelper.WeekIndex - 1);
+            var guilds = GuildScores(group).Where(g => g.Score >= 0).ToList();
+            var guild = guilds.FindIndex(g => g.GuildId == account.User.User.GuildId);
+            List<GuildMemberDigest> members;
+            lock (_guilds)
+                _guildMembers.TryGetValue(account.User.User.GuildId, out members);
+            var mates = group.Where(s => members != null && members.Any(m => m.Uid == s.Uid)).ToList();
+            var mine = mates.FindIndex(s => s.Uid == account.Uid);
+            return new Answer(Ok, new PrGetLastWeekEndlessGuildInfo
+            {
+                CurrentWeekLeague = EndlessGuildLeagueType.Beginner,
+                LastWeekGuildRecord = guild < 0 ? -1 : guilds[guild].Score,
+                LastWeekGuildRank = guild < 0 ? (int?)null : guild + 1,
+                LastWeekMyRecord = mine < 0 ? -1 : mates[mine].WeeklyMaxDistance,
+                LastWeekMyRank = mine < 0 ? (int?)null : mine + 1,
             });
         }
 

@@ -23,6 +23,7 @@ namespace Game.Tests
         {
             // The league placement is shown once a week to a uid; each test's new guest has the same.
             UnityEngine.PlayerPrefs.DeleteKey("EndlessLeaguePlacedWeek_" + G.Uid);
+            UnityEngine.PlayerPrefs.DeleteKey("EndlessGuildLeaguePlacedWeek_" + G.Uid);
             StartTests.FreshStart();
             _server.Stop();
         }
@@ -98,6 +99,23 @@ namespace Game.Tests
             Assert.Contains("IndividualDivision/MyRecord_Record: 0m", screen);
             // The guild division wants a guild.
             Assert.Contains("GroupUnlockToolTip/Label: 길드에 소속되어 있어야 참여 가능합니다.", screen);
+        }
+
+        // A guild's member (Alpha, made by the user) sees the guild division: the first guild league's placement with no
+        // last week's record, then the guilds held (J38).
+        [Fact]
+        public void EndlessGuildDivisionPlacesTheGuildAndListsTheGuilds()
+        {
+            _server.NewUserSetup = uc => (uc.User.MaxStage, uc.User.Gold) = (200708, 70000);
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click CommunityButton\nwait 1\nclick GuildButton\nwait 2\nclick CreateButton\nwait 1\n"
+                + "type CreateDialog/NameInput Alpha\nclick ButtonOk\nclick Button1\nwait 3\nclick NavBar_BackButton\nwait 2\n" + Challenge(3)
+                + "click DialogCloseButton\nwait 1\nclick GuildDivisionTabButton\nwait 3\nshow\nclick GuildLeaguePlacementDialog/DialogCloseButton\nwait 2\n");
+
+            Assert.Contains("GuildLeaguePlacementDialog/A/GuildNameLabel: Alpha 길드는", screen);
+            Assert.Contains("GuildLeaguePlacementDialog/A/LeagueDetailLabel: 길드전 기록을 높여 상위리그에 도전해보세요!", screen);
+            Assert.Contains("GuildLeaguePlacementDialog/A/NoGuildRecordLabel: 없음", screen);
+            Assert.Contains("GuildDivision/EndlessGuildRankingList/Slots/SlotTemplate(Clone)/NameLabel: Alpha", screen);
+            Assert.Contains("GuildDivision/GuildRewardPane_GuildCountInGroup: 총 길드 1개", screen);
         }
 
         [Fact]
