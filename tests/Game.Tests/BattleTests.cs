@@ -197,6 +197,30 @@ namespace Game.Tests
             Assert.Equal(0, G.GameContext.GameContinueCount);
         }
 
+        // Sky Fortress 7-2 (its own waves: Sky Slimes sized from its recommended power, 7,800) is lost by a new guest's starter
+        // alone: GameContinueDialog, then the give-up's defeat result; the stage stays uncleared.
+        [Fact]
+        public void TeamFarBelowTheRecommendedPowerLosesTheStage()
+        {
+            var server = StartTests.StartServer();
+            server.NewUserSetup = uc => (uc.User.MaxStage, uc.User.Stamina) = (200701, 30);
+            try
+            {
+                var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\n"
+                    + "click SlotTemplate(Clone)/StartButton#2\nwait 2\nshow\nclick StartButton\nwait 1\nclick Button1\nwait 60\nshow\nclick GiveUpButton\nwait 10\nclick Button1\nwait 2\nshow\n");
+
+                Assert.Contains("Adventure_Team/WinRateLabel: 22%", screen);
+                Assert.Contains("GameContinueDialog/GiveUpButton [button]", screen);
+                Assert.Equal(GameResult.GameOver, G.GameContext.Result);
+                Assert.Contains("DefeatReturnButtons/DefeatReturnButtons_OkButton [button]", screen);
+                Assert.Equal(200701, G.Uc.User.MaxStage);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
         [Fact]
         public void BackKeyPausesTheBattleUntilContinue()
         {
