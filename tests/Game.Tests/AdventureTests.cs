@@ -4,6 +4,7 @@ namespace Game.Tests
 {
     // J30: the world map's regions open their stage lists; a locked stage and a locked region are refused.
     // J36: the challenge selector's entries open their pages.
+    // A question box's X answers as its negative button.
     public class AdventureTests
     {
         const string ToSkyFortress = "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\n";
@@ -29,6 +30,17 @@ namespace Game.Tests
 
             screen = StartTests.Play("MainScene", "click AdventureButton\nwait 2\nclick RegionButton#9\nwait 2\n");
             Assert.Contains("UiMessageBox/MessageLabel: 잠겨 있는 지역입니다.", screen);
+        }
+
+        [Fact]
+        public void QuestionBoxClosedByItsXAnswersNo()
+        {
+            // The party page's start with no friend asks first; its X leaves the party page as No does.
+            var screen = StartTests.Play("MainScene", "click AdventureButton\nwait 2\nclick RegionButton#2\nwait 2\nclick SlotTemplate(Clone)/StartButton\nwait 3\n"
+                + "click StartButton\nwait 2\nclick UiMessageBox/DialogCloseButton\nwait 2\n");
+
+            Assert.Equal("Adventure_Team", G.ActivePageNavigator.CurrentPageName);
+            Assert.DoesNotContain("UiMessageBox", screen);
         }
 
         [Theory]

@@ -3,7 +3,7 @@ using UnityEngine;
 
 // Message and question boxes: a fresh UiMessageBox (Resources "Dialog/UiMessageBox") shown as a modal dialog and
 // destroyed when hidden. Buttons[0] gives the positive answer, Buttons[1] the negative one; the handle's ReturnValue
-// is the QuestionResult (the back button gives the negative one).
+// is the QuestionResult (the back button and the X give the negative one).
 public class UiMessageBox : UiDialog
 {
     public enum QuestionType
@@ -164,6 +164,12 @@ public class UiMessageBox : UiDialog
     public override void OnBackButtonClick()
     {
         Hide(_result);
+    }
+
+    // The dialog's X answers as the back button does.
+    public new void OnDialogCloseButtonClick()
+    {
+        OnBackButtonClick();
     }
 
     public override void OnHide()
