@@ -6,7 +6,9 @@
 // rewards of the waves cleared (the stage's HordeWaveRewards) and, for a first win, its HordeClearReward and the stage as
 // HordeMaxStage (the page's next stage opens, HordeStageTemplate's cleared and current stages); an event region's rankings
 // list the users' best scores there;
-// an endless finish keeps a new best distance, giving the GameRule max distance rewards it passes.
+// an endless finish keeps a new best distance, giving the GameRule max distance rewards it passes and the daily rewards
+// (GetEndlessDailyRewards) that the day's accumulated distance reaches first, and sets the user's guild's record (its
+// digest's MaxScore: its members' bests of the week summed), pushed as PcNoticeGuildContextChanged.
 // The scores kept of each user and day (DateHelper's day index; weeks from Monday): the horde's best play score
 // (GameRule.CalcHordePlayScore), the endless starts and the distances run. The horde's rankings are the day's bests and
 // the week's (their sum); the endless league is one group of the first league (Newbie 1) of the users who ran this
@@ -127,17 +129,26 @@ namespace GameServer
             var today = Today(account.Uid);
             today.EndlessDistance += distance;
             today.EndlessMax = System.Math.Max(today.EndlessMax, distance);
-            var reply = new PrFinishEndlessGame { IsMaxDistance = distance > uc.User.EndlessMaxDistance, AccumDistance = today.EndlessDistance, MaxDistanceRewards = new List<Goods>() };
+            var reply = new PrFinishEndlessGame { IsMaxDistance = distance > uc.User.EndlessMaxDistance, AccumDistance = today.EndlessDistance, MaxDistanceRewards = new List<Goods>(),
+                AccumDistanceRewards = GameRule.Data.GetEndlessDailyRewards(today.EndlessDistance).Skip(GameRule.Data.GetEndlessDailyRewards(today.EndlessDistance - distance).Length).ToList() };
             var distances = GameRule.Data.EndlessMaxDistanceRewardDistances;
             for (var i = uc.User.EndlessMaxDistanceRewardIndex; i < distances.Length && distances[i] <= distance; i++)
                 reply.MaxDistanceRewards.Add(GameRule.Data.EndlessMaxDistanceRewards[i]);
-            return Change(uc, u =>
+            var answer = Change(uc, u =>
             {
                 u.User.EndlessMaxDistance = System.Math.Max(distance, u.User.EndlessMaxDistance);
                 u.User.EndlessMaxDistanceRewardIndex += reply.MaxDistanceRewards.Count;
-                foreach (var goods in reply.MaxDistanceRewards)
+                foreach (var goods in reply.MaxDistanceRewards.Concat(reply.AccumDistanceRewards))
                     u.GainGoods(goods);
             }, reply);
+            GuildDigestData guild;
+            lock (_guilds)
+                if (_guilds.TryGetValue(uc.User.GuildId, out guild))
+                {
+                    guild.MaxScore = EndlessGroup(DateHelper.WeekIndex).Where(s => _guildMembers[guild.GuildId].Any(m => m.Uid == s.Uid)).Sum(s => s.WeeklyMaxDistance);
+                    answer.Pushes.Add(new PcNoticeGuildContextChanged { GuildDigestData = guild, GuildMembers = _guildMembers[guild.GuildId] });
+                }
+            return answer;
         }
 
         // A user's scores of a day: the horde's best (-1: no play), the endless starts, their distance and best (-1: none).

@@ -101,21 +101,24 @@ namespace Game.Tests
             Assert.Contains("GroupUnlockToolTip/Label: 길드에 소속되어 있어야 참여 가능합니다.", screen);
         }
 
-        // A guild's member (Alpha, made by the user) sees the guild division: the first guild league's placement with no
-        // last week's record, then the guilds held (J38).
+        // A guild's member (Alpha, made by the user) who has run sees the guild division: the first guild league's placement
+        // with no last week's record, then the guilds held and its guild's record, the run's distance (J38).
         [Fact]
         public void EndlessGuildDivisionPlacesTheGuildAndListsTheGuilds()
         {
             _server.NewUserSetup = uc => (uc.User.MaxStage, uc.User.Gold) = (200708, 70000);
+            _server.NewUserSetup += uc => Lead(uc, 11, uc.GainItem(10006423, 70).Key);
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click CommunityButton\nwait 1\nclick GuildButton\nwait 2\nclick CreateButton\nwait 1\n"
                 + "type CreateDialog/NameInput Alpha\nclick ButtonOk\nclick Button1\nwait 3\nclick NavBar_BackButton\nwait 2\n" + Challenge(3)
-                + "click DialogCloseButton\nwait 1\nclick GuildDivisionTabButton\nwait 3\nshow\nclick GuildLeaguePlacementDialog/DialogCloseButton\nwait 2\n");
+                + "click DialogCloseButton\nwait 1\nclick StartButton\nwait 2\nclick StartButton\nwait 1\nclick Button1\nwait 40\nclick DialogCloseButton\nwait 5\nclick ReturnButtons_OkButton\nwait 6\n"
+                + "click GuildDivisionTabButton\nwait 3\nshow\nclick GuildLeaguePlacementDialog/DialogCloseButton\nwait 2\n");
 
             Assert.Contains("GuildLeaguePlacementDialog/A/GuildNameLabel: Alpha 길드는", screen);
             Assert.Contains("GuildLeaguePlacementDialog/A/LeagueDetailLabel: 길드전 기록을 높여 상위리그에 도전해보세요!", screen);
             Assert.Contains("GuildLeaguePlacementDialog/A/NoGuildRecordLabel: 없음", screen);
             Assert.Contains("GuildDivision/EndlessGuildRankingList/Slots/SlotTemplate(Clone)/NameLabel: Alpha", screen);
             Assert.Contains("GuildDivision/GuildRewardPane_GuildCountInGroup: 총 길드 1개", screen);
+            Assert.Contains("GuildDivision/GuildRecord_Record: " + G.Uc.User.EndlessMaxDistance + "m", screen);
         }
 
         [Fact]
@@ -250,6 +253,25 @@ namespace Game.Tests
             // The next start gets the group's bests: the battle tells the distance left to the user's own.
             screen = StartTests.Play(null, "click StartButton\nwait 2\nclick StartButton\nwait 4\nclick TagButtonTemplate(Clone)/Button#2\nwait 20\n");
             Assert.Contains("EndlessDistanceNotice/Accessor/Labels_NameLabel: 내 최고 기록까지", screen);
+        }
+
+        // Four endless runs of a day (about 400 m each): the third's passes GameRule's first accumulated distance (1,000 m),
+        // whose daily reward, 1,000 gold, it gives; the fourth gives it no more (J38).
+        [Fact]
+        public void EndlessRunsOfADayGiveItsFirstDailyRewardOnceTheirDistancePassesIt()
+        {
+            _server.NewUserSetup = uc => uc.User.MaxStage = 200708;
+            _server.NewUserSetup += uc => Lead(uc, 11, uc.GainItem(10006423, 70).Key);
+            _server.NewUserSetup += uc => Lead(uc, 12, uc.GainItem(10000321, 1).Key);
+            _server.NewUserSetup += uc => Lead(uc, 13, uc.User.MainItemId);
+            const string Run = "click StartButton\nwait 2\nclick StartButton\nwait 4\nclick TagButtonTemplate(Clone)/Button#2\nwait 60\nshow\n"
+                + "click BestRecordRewardDialog/DialogCloseButton\nclick DialogCloseButton\nwait 5\nclick ReturnButtons_OkButton\nwait 6\n";
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(3) + "click DialogCloseButton\nwait 1\n" + Run + Run + Run + Run);
+
+            Assert.Single(screen.Split('\n'), l => l.EndsWith("BestRecordRewardDialog/Title: 일일 누적 기록 보상"));
+            Assert.Contains("BestRecordRewardDialog/ProductRoot/ProductSlot(Clone)(Clone)/CountLabel: 1,000", screen);
+            Assert.Equal(2000, G.Uc.User.Gold);
+            Assert.Contains("TopBar/StatBar_Gold_Label: 2,000", screen.Substring(screen.LastIndexOf("scene MainScene")));
         }
 
         // Only the first endless team has a leader: the warning's yes runs the battle; its result goes on to ResultScene
