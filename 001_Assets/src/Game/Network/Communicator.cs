@@ -299,6 +299,7 @@ public class Communicator
         try
         {
             var reader = new BinaryReader(link.Stream);
+            Action extras = null;
             while (true)
             {
                 int length = reader.ReadInt32();
@@ -313,7 +314,15 @@ public class Communicator
                 if (body.Length != length - kHeaderLength)
                     throw new EndOfStreamException();
 
-                Post(link, () => OnFrame(kind, requestId, code, alias, body));
+                // A request's extras reach the frame loop together with its reply, so a call stays waited for until then.
+                Action frame = () => OnFrame(kind, requestId, code, alias, body);
+                if (kind == kExtra)
+                {
+                    extras += frame;
+                    continue;
+                }
+                Post(link, extras + frame);
+                extras = null;
             }
         }
         catch (Exception e)
