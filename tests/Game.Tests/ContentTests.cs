@@ -225,15 +225,21 @@ namespace Game.Tests
             Assert.Contains("UiMessageBox/MessageLabel: 리더가 있어야 합니다!", screen);
         }
 
+        // A user past 7-8 whose endless teams are led: Pyra, a gunner, the main character.
+        static void EndlessTeamsLed(TrackableUserContext uc)
+        {
+            uc.User.MaxStage = 200708;
+            Lead(uc, 11, uc.GainItem(10006423, 70).Key);
+            Lead(uc, 12, uc.GainItem(10000321, 1).Key);
+            Lead(uc, 13, uc.User.MainItemId);
+        }
+
         // The endless battle: Pyra's team can't shoot; EndlessTagButton brings the second team, a gunner, who kills the waves,
         // so the distance grows; the result shows it as the best, and the league's page the play in the user's group (J38).
         [Fact]
         public void EndlessTagBringsAGunnerWhoseWavesMakeTheDistance()
         {
-            _server.NewUserSetup = uc => uc.User.MaxStage = 200708;
-            _server.NewUserSetup += uc => Lead(uc, 11, uc.GainItem(10006423, 70).Key);
-            _server.NewUserSetup += uc => Lead(uc, 12, uc.GainItem(10000321, 1).Key);
-            _server.NewUserSetup += uc => Lead(uc, 13, uc.User.MainItemId);
+            _server.NewUserSetup = EndlessTeamsLed;
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(3) + "click DialogCloseButton\nwait 1\nclick StartButton\nwait 2\nclick StartButton\nwait 4\n"
                 + "click TagButtonTemplate(Clone)/Button#2\nwait 60\nshow\nclick DialogCloseButton\nwait 5\nclick ReturnButtons_OkButton\nwait 6\n");
 
@@ -260,10 +266,7 @@ namespace Game.Tests
         [Fact]
         public void EndlessRunsOfADayGiveItsFirstDailyRewardOnceTheirDistancePassesIt()
         {
-            _server.NewUserSetup = uc => uc.User.MaxStage = 200708;
-            _server.NewUserSetup += uc => Lead(uc, 11, uc.GainItem(10006423, 70).Key);
-            _server.NewUserSetup += uc => Lead(uc, 12, uc.GainItem(10000321, 1).Key);
-            _server.NewUserSetup += uc => Lead(uc, 13, uc.User.MainItemId);
+            _server.NewUserSetup = EndlessTeamsLed;
             const string Run = "click StartButton\nwait 2\nclick StartButton\nwait 4\nclick TagButtonTemplate(Clone)/Button#2\nwait 60\nshow\n"
                 + "click BestRecordRewardDialog/DialogCloseButton\nclick DialogCloseButton\nwait 5\nclick ReturnButtons_OkButton\nwait 6\n";
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(3) + "click DialogCloseButton\nwait 1\n" + Run + Run + Run + Run);
