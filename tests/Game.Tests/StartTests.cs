@@ -24,9 +24,12 @@ namespace Game.Tests
             G.Uc = null;
             G.Uid = 0;
             GameCommon.Data.FestivalManager.Instance.SetData(new GameCommon.Data.Festival[0]);
-            // The statics of a new program: the Character page opens on its first tab, no item is marked new.
+            // The statics of a new program: the Character page opens on its first tab, no item is marked new, no character or
+            // card waits to be shown as acquired (else the next ResultScene plays an earlier test's cut scene).
             typeof(MainScene_Character).GetField("_lastTabIndex", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
             typeof(G).GetField("_itemUpdateTimeMap", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            G.ClearNewlyAddedItemList();
+            G.ClearNewlyCollectedCardList();
         }
 
         // A new guest's login, the intro game's skip and new player, as LoginTests runs them, to MainScene.
