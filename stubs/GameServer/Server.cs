@@ -215,9 +215,10 @@ namespace GameServer
                             Logger.DebugFormat("{0} -> {1} {2}", request == null ? "alias " + alias : request.GetType().Name, reply.Code, reply.Message == null ? "" : reply.Message.GetType().Name);
                             foreach (var extra in reply.Extras)
                                 Write(stream, kExtra, requestId, 0, extra);
-                            Write(stream, kReply, requestId, reply.Code, reply.Message);
+                            // The reply's pushes go before it under its request's id: the client takes them in with the reply.
                             foreach (var push in reply.Pushes)
-                                Write(stream, kSimple, 0, 0, push);
+                                Write(stream, kSimple, requestId, 0, push);
+                            Write(stream, kReply, requestId, reply.Code, reply.Message);
                         }
                         break;
 
@@ -296,7 +297,7 @@ namespace GameServer
 
         public List<MessageBase> Extras { get; private set; }
 
-        // One-way messages (Pc*) sent after the reply, as the server pushes them.
+        // One-way messages (Pc*) sent with the reply, as the server pushes them.
         public List<MessageBase> Pushes { get; private set; }
     }
 }

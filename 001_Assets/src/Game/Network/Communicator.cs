@@ -314,9 +314,9 @@ public class Communicator
                 if (body.Length != length - kHeaderLength)
                     throw new EndOfStreamException();
 
-                // A request's extras reach the frame loop together with its reply, so a call stays waited for until then.
+                // A request's extras and pushes reach the frame loop together with its reply, so a call stays waited for until then.
                 Action frame = () => OnFrame(kind, requestId, code, alias, body);
-                if (kind == kExtra)
+                if (kind == kExtra || (kind == kSimple && requestId != 0))
                 {
                     extras += frame;
                     continue;
