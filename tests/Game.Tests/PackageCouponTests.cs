@@ -100,7 +100,7 @@ namespace Game.Tests
         public void GrowPackageBuyIsNotPaidByTheStore()
         {
             // The guest's purchase warning: Yes.
-            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click GrowPackageButton\nwait 1\nclick Accessor/BuyButton\nclick Button1\nwait 2\n");
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click GrowPackageButton\nwait 1\nclick Accessor/BuyButton\nwait 1\nclick MultiAuthDialog/DialogCloseButton\nwait 1\nclick Button1\nwait 2\n");
 
             Assert.Contains("MessageLabel: " + Nls.Str("결제에 실패하였습니다.") + "\nnot paid(-1)", screen);
             Assert.Equal(0, G.Uc.User.GrowPackageRewardProgress);

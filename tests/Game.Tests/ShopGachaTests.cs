@@ -85,7 +85,7 @@ namespace Game.Tests
         {
             // No rubies for the gacha: its question leads to the ruby shop; the first ruby product, yes to the guest warning.
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + RubyGacha + "click CharacterInfoButtonOk\nwait 2\nclick SingleGachaButton\nwait 2\n"
-                + "click Button1\nwait 2\nclick RubyButtonTemplate(Clone)\nwait 2\nclick Button1\nwait 3\n");
+                + "click Button1\nwait 2\nclick RubyButtonTemplate(Clone)\nwait 2\nclick MultiAuthDialog/DialogCloseButton\nwait 1\nclick Button1\nwait 3\n");
 
             Assert.Contains("DialogRoot/RubyShopDialog/RubyButtons/RubyButtonTemplate(Clone)/CountLabel: 60", screen);
             Assert.Contains("UiMessageBox/MessageLabel: 결제에 실패하였습니다.\nnot paid(-1)", screen);
@@ -95,8 +95,9 @@ namespace Game.Tests
         [Fact]
         public void OfflineCashPurchaseEndsWithoutALogin() // J25, offline: the guest warning, then no server to prepare it
         {
-            var screen = StartTests.Play("MainScene", "click ShopButton\nwait 2\nclick RubyTabButton\nwait 1\nclick RubyProductTemplate(Clone)\nwait 2\nshow\nclick Button1\nwait 3\n");
+            var screen = StartTests.Play("MainScene", "click ShopButton\nwait 2\nclick RubyTabButton\nwait 1\nclick RubyProductTemplate(Clone)\nwait 2\nshow\nclick MultiAuthDialog/DialogCloseButton\nwait 1\nshow\nclick Button1\nwait 3\n");
 
+            Assert.Contains("MultiAuthDialog/Places/AuthButtonTemplate(Clone)/Button_Label: Sign in with Facebook", screen); // a guest is asked to link an account first
             Assert.Contains("UiMessageBox/CaptionLabel: 결제 경고", screen);
             screen = screen.Substring(screen.LastIndexOf("scene MainScene"));
             Assert.DoesNotContain("UiMessageBox", screen);
@@ -108,7 +109,7 @@ namespace Game.Tests
         {
             IapStoreGooglePlay.PaymentSucceeds = true;
 
-            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click RubyButton\nwait 2\nclick RubyProductTemplate(Clone)\nwait 1\nclick Button1\nwait 3\n"
+            var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click RubyButton\nwait 2\nclick RubyProductTemplate(Clone)\nwait 1\nclick MultiAuthDialog/DialogCloseButton\nwait 1\nclick Button1\nwait 3\n"
                 + "click Button1\nwait 3\nshow\nclick VipLevelUpDialog/DialogCloseButton\nwait 1\n");
 
             Assert.Contains("VipLevelUpDialog/Title: VIP1 특별 혜택", screen);
@@ -122,7 +123,7 @@ namespace Game.Tests
             IapStoreGooglePlay.PaymentSucceeds = true;
 
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click ShopButton\nwait 2\nclick Starter Package\nwait 1\nshow\nclick BuyButton\nwait 2\n"
-                + "click Button1\nwait 3\nshow\nclick PackageBuyResultDialog/DialogCloseButton\nwait 1\n");
+                + "click MultiAuthDialog/DialogCloseButton\nwait 1\nclick Button1\nwait 3\nshow\nclick PackageBuyResultDialog/DialogCloseButton\nwait 1\n");
 
             Assert.Contains("BuyShopProductDialog/Accessor/Slots/SlotTemplate(Clone)/Label: Gold 5000", screen);
             Assert.Contains("PackageBuyResultDialog/TitleLabel: Starter Package 구매 완료!", screen);

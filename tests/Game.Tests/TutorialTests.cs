@@ -210,7 +210,7 @@ namespace Game.Tests
                     + "click NavBar_BackButton\nwait 3\n" + Stage(2, 3) + "click Message/Button\nwait 3\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n"
                     + "click GachaButton\nwait 3\nclick PageTemplate(Clone)/SingleGachaButton\nclick GachaConfirmButton\nwait 5\nclick CharacterInfoButtonOk\nwait 3\n"
                     + "click Message/Button\nwait 3\nclick ButtonOk\nwait 2\nclick ButtonOk\nwait 3\nclick Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\n"
-                    + Stage(2, 4) + "click Next\nwait 3\n" + Stage(2, 5) + "click Next\nwait 3\nclick ButtonOk\nwait 2\nclick ButtonOk\nwait 2\nclick Button1\nwait 3\n"
+                    + Stage(2, 4) + "click Next\nwait 3\n" + Stage(2, 5) + "click MultiAuthDialog/DialogCloseButton\nwait 2\nshow\nclick Next\nwait 3\nclick ButtonOk\nwait 2\nclick ButtonOk\nwait 2\nclick Button1\nwait 3\n"
                     + Stage(3, 1) + "click Button1\nwait 3\nclick Button1\nwait 3\nclick NavBar_BackButton\nwait 3\n" + Stage(3, 2) + Stage(3, 3)
                     + "click Message/Button\nwait 3\nclick NavBar_BackButton\nwait 3\nclick CharacterButton\nwait 3\nclick Message/Button\nwait 2\n" + Slot + "4\nwait 3\n"
                     + "click Message/Button\nwait 3\n" + Slot + "5\nwait 2\n" + Slot + "6\nwait 2\nclick RaiseButton\nwait 1\nclick ButtonOk\nwait 12\nshow\n"

@@ -161,12 +161,11 @@ public static class MultiAuthProcessor {
 
 		// 현재 노출되는 final로드 화면에서 팝업이 여러개 나오는 경우 망가지는 것을 방지하기 위해서 체크.
 		var dialogGo = G.UiManager.FindFromDialogRoot(typeof(MultiAuthDialog).Name);
-		if (dialogGo == null) {
-			yield break;
-		}
-		var dialog = dialogGo.GetComponent<MultiAuthDialog>();
-		if (dialog == null) {
-			yield break;
+		if (dialogGo != null) {
+			var dialog = dialogGo.GetComponent<MultiAuthDialog>();
+			if (dialog != null && dialogGo.activeSelf) {
+				yield break;
+			}
 		}
 		
 		var handler = G.UiManager.ShowModalRoot<MultiAuthDialog>(new MultiAuthDialog.Argument { AuthLists = authTypeList }, UiManager.ShowModalOption.BlackCurtain);
