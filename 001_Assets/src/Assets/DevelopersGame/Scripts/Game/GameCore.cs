@@ -367,7 +367,7 @@ public class GameCore : GameControlObject
         }
         Vector3? hitPosition = info.HitPosition;
         Vector3 offset;
-        if (hitPosition.HasValue)
+        if (hitPosition.HasValue && source != null)
         {
             Vector3? hitPosition2 = info.HitPosition;
             offset = hitPosition2.Value - source.transform.position;
@@ -379,7 +379,7 @@ public class GameCore : GameControlObject
         ConditionItem<CoreCondition> invincibleCondition = GetCondition(CoreCondition.Invincible);
         if (invincibleCondition.Active)
         {
-            Controller.OnCoreHit(source.transform, MaxHp, info.Bullet, offset, Mathf.FloorToInt(info.Damage), 0);
+            Controller.OnCoreHit(source != null ? source.transform : transform, MaxHp, info.Bullet, offset, Mathf.FloorToInt(info.Damage), 0);
             yield break;
         }
         Tank tank = G.GameContext.Tank;
@@ -425,11 +425,11 @@ public class GameCore : GameControlObject
         TotalCoreDamage += ((!(Hp < 0)) ? finalDamage : lastHp);
         if (defenseCondition.Active)
         {
-            Controller.OnCoreHit(source.transform, MaxHp, info.Bullet, offset, Mathf.FloorToInt(info.Damage), finalDamage);
+            Controller.OnCoreHit(source != null ? source.transform : transform, MaxHp, info.Bullet, offset, Mathf.FloorToInt(info.Damage), finalDamage);
         }
         else
         {
-            Controller.OnCoreHit(source.transform, MaxHp, info.Bullet, offset, finalDamage);
+            Controller.OnCoreHit(source != null ? source.transform : transform, MaxHp, info.Bullet, offset, finalDamage);
         }
         Controller.OnCoreHpChanged(MaxHp, Hp);
         if (!string.IsNullOrEmpty(info.WeaponSoundType))
@@ -452,9 +452,13 @@ public class GameCore : GameControlObject
 
     private IEnumerator ProcessHpRegen(int healPerSec)
     {
-        while (Hp > 0)
+        while (true)
         {
             yield return StartCoroutine(CoroutineUtil.WaitForSecondsOnFixedUpdate(1f));
+            if (Hp <= 0)
+            {
+                continue;
+            }
             ObscuredInt lastHp = Hp;
             Hp = (ObscuredInt)Mathf.Min((int)Hp + healPerSec, MaxHp);
             TotalCoreHeal += Hp - lastHp;
