@@ -20,10 +20,7 @@ public class SocialPlatformManager : MonoBehaviour
         get { return _authType; }
         private set
         {
-            if (value == AuthType.GuestUser)
-            {
-                _authType = value;
-            }
+            _authType = value;
         }
     }
 
