@@ -186,7 +186,11 @@ public class TextSpine : MonoBehaviour
         foreach (var pair in _subtitleTextMap)
         {
             var index = pair.Key;
-            var text = _subtitleLabelMap[index];
+            UILabel text;
+            if (!_subtitleLabelMap.TryGetValue(index, out text))
+            {
+                continue;
+            }
 
             var slot = Spine.skeleton.FindSlot(pair.Value.SlotName);
 
