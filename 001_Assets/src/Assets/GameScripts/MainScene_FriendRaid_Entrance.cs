@@ -233,7 +233,7 @@ public class MainScene_FriendRaid_Entrance : PageItem
 		
 		UserInfo.NameLabel.text = G.Uc.User.Name;
 
-		UserInfo.CharacterSlot.GetComponent<CharacterSlot>().CharacterId = myData.TeamCharacterIds.First();
+		UserInfo.CharacterSlot.GetComponent<CharacterSlot>().CharacterId = myData.TeamCharacterIds != null && myData.TeamCharacterIds.Any() ? myData.TeamCharacterIds.First() : -1;
 		UserInfo.RemainingCount_Label.text = string.Format("{0} / {1}", raid.GetMaxPlayCount(G.Uc) - myData.PlayCount, raid.GetMaxPlayCount(G.Uc));
 		UserInfo.TotalDamage_Label.text = string.Format("{0} ({1:0.00%})", myData.Damage, (float)myData.Damage / (float)raid.BossMaxHp);
 
