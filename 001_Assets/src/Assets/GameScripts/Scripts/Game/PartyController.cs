@@ -330,6 +330,8 @@ public class PartyController : MonoBehaviour
         _characters.Clear();
         _characterControllers.Clear();
         SetTeamInternal();
+        foreach (var character in _characters)
+            character.CharacterController.SetTrackerEnable(true);
 
         _controller.OnTeamTaggedReady(CurrentTeamIndex);
         StartCoroutine(ProcessGatherItems());
