@@ -46,6 +46,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AgreementWhoseTermsCannotBeFetchedStepsAsideForTheLogin() // J2, no terms service without the server stand-in
+        {
+            FirstStart();
+            PlayerPrefs.DeleteKey("AgreementSigned");
+            Player.Program.Run("LoginScene", new StringReader("click DialogCloseButton\nwait 8\nquit\n"), new StringWriter());
+
+            Assert.Null(Object.FindObjectOfType<AgreementDialog>());
+            Assert.True(Login.LoginButton.activeSelf);
+        }
+
+        [Fact]
         public void PermissionDialogAndServerChoice() // J2
         {
             // The login buttons stand hidden under their parents while the dialog is up.

@@ -78,6 +78,7 @@ public class AgreementDialog : UiDialog
         if (www.error != null)
         {
             G.Logger.WarnFormat("ShowAgreement({0}) Failed - {1} ", requestUrl, www.error);
+            Hide(false);
             yield break;
         }
         
