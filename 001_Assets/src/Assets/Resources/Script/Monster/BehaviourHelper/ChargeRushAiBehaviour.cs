@@ -59,7 +59,7 @@ public class ChargeRushAiBehaviour : MonsterAiBehaviour
 	{
 		base.FixedUpdate();
 
-		if (_aiBehaviour.Enabled)
+		if (_aiBehaviour != null && _aiBehaviour.Enabled)
 			_aiBehaviour.FixedUpdate();
 	}
 
