@@ -131,7 +131,7 @@ public static class LoginTaskProcessor
 
                 if (callXc.Reply == null || callXc.Reply.Code < 0)
                 {
-                    var dlg = UiMessageBox.ShowMessageBox(((ResultCode)callXc.Reply.Code).ToLocaleString(), Nls.Str("로그인"), null);
+                    var dlg = UiMessageBox.ShowMessageBox(callXc.Reply == null ? Nls.Str("네트워크 오류로 로그인 할 수 없습니다.") : ((ResultCode)callXc.Reply.Code).ToLocaleString(), Nls.Str("로그인"), null);
                     yield return G.ApplicationComponent.StartCoroutine(dlg.WaitForHide());
                     Application.Quit();
                     yield break;
