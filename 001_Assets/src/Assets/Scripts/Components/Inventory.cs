@@ -875,6 +875,8 @@ public class Inventory : MonoBehaviour
 			accessor.CharacterSlot.ClassImage.alpha = 1f;
 			accessor.CharacterSlot.LevelText.alpha = 1f;
 			accessor.CharacterSlot.LevelLabel.alpha = 1f;
+			accessor.CharacterSlot.PowerLabel.alpha = 1f;
+			accessor.CharacterSlot.PowerLabelShadow.alpha = 1f;
 
 			accessor.ActiveSkillIcon_Active_Icon.alpha = 1f;
 			accessor.ActiveSkillIcon_Active_Label.alpha = 1f;
