@@ -138,6 +138,7 @@ public class CutSceneManager
     yield return _sceneObject.StartCoroutine(cutScene.ProcessPlayCutScene(arg));
     if (!arg.IsSucceeded)
     {
+      EnableCutSceneCamera(false);
       G.UiManager.HideInputBlocker();
       DestroyCutSceneGameObject(ref cutSceneGameObj);
       G.Logger.ErrorFormat("CutSceneObject.ProcessPlayCutScene() Failed");
