@@ -74,7 +74,7 @@ public class EventSystem
     if (!_eventMap.TryGetValue(type, out eventData))
       return;
 
-    foreach (var handler in eventData.Handlers)
+    foreach (var handler in eventData.Handlers.ToArray())
     {
       var action = handler.Value as Action;
       if (action != null)
