@@ -74,7 +74,9 @@ public class ClassElementIcon : MonoBehaviour
                 case IconStyle.Lobby:
 					if (c2 == default(CharacterClass))
 					{
-						ClassIcon.spriteName = string.Format("CharacterInfo_Element{0}_Stroke", (int) e);
+						ClassIcon.spriteName = string.Format("CharacterClass{0}", (int) c1);
+						if (SubClassIcon != null) SubClassIcon.gameObject.SetActive(false);
+						if (SubElementIcon != null) SubElementIcon.gameObject.SetActive(false);
 						ElementIcon.spriteName = "CharacterElement";
 						ElementIcon.color = e.GetColor();
 					}
@@ -108,6 +110,8 @@ public class ClassElementIcon : MonoBehaviour
                 case IconStyle.Lobby:
                     ElementIcon.spriteName = "CharacterElement";
                     ElementIcon.color = e.GetColor();
+                    if (SubClassIcon != null) SubClassIcon.gameObject.SetActive(false);
+                    if (SubElementIcon != null) SubElementIcon.gameObject.SetActive(false);
                     break;
             }
         }
