@@ -394,7 +394,7 @@ public class BulletBase : GameControlObject
     private void UpdateMoveSequence()
     {
         var moveSequence = Property.MoveSequence;
-        if (moveSequence == null)
+        if (moveSequence == null || moveSequence.Length == 0)
         {
             return;
         }
