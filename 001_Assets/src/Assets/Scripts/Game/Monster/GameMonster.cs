@@ -742,7 +742,7 @@ public class GameMonster : GameControlObject
 
 				if (freezeDuration > 0)
 				{
-					GetCondition(MonsterCondition.Sleep).SetIfLongerThan(freezeDuration);
+					GetCondition(MonsterCondition.Freeze).SetIfLongerThan(freezeDuration);
 				}
 			}
 		}
