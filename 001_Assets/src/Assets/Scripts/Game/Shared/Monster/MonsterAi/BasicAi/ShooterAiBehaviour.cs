@@ -135,7 +135,7 @@ public class ShooterAiBehaviour : MonsterAiBehaviour
                 break;
         }
 
-        for (var i = 0; i < _bulletSpawnPos.Length; i++)
+        for (var i = 0; _bulletSpawnPos != null && i < _bulletSpawnPos.Length; i++)
         {
             var randomRot = Quaternion.Euler(
                 UnityEngine.Random.Range(-_bulletRandomRot[i].x, _bulletRandomRot[i].x),
