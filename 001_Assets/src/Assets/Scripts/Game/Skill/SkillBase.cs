@@ -160,6 +160,7 @@ public partial class SkillBase : MonoBehaviour
             _coolDownReduceTimer.Stop();
             
             _coolDownTimer.Start(reduceDuration);
+            _coolDownSave = reduceDuration;
         }
         
         if (_useToggleAction && _toggled == true)
@@ -274,7 +275,7 @@ public partial class SkillBase : MonoBehaviour
     /// </summary>
     public void Use(UnityEngine.GameObject sender)
     {
-        if (RemainCount == 0)
+        if (RemainCount == 0 && _toggled == false)
         {
             return;
         }
