@@ -58,8 +58,7 @@ public static class SpineHelper
 		{
 			go.AddComponent<UIWidget>();
 		}
-		go.AddComponent<SpineExternalComponent>();
-		go.GetComponent<SpineExternalComponent>().Initialize(spine, slotName);
+		go.AddComponent<SpineExternalComponent>().Initialize(spine, slotName);
 	}
 
 	public static string GetResultAnimationName(RegionType region, bool victory = true, UserStageGrade grade = UserStageGrade.None)
