@@ -561,7 +561,10 @@ public class TopBar : MonoBehaviour
 	IEnumerator ProcessDayChange()
 	{
 		if (G.Comm == null)
+		{
+			_isCheckDayChangeBusy = false;
 			yield break;
+		}
 
 		Communicator.Call call = new Communicator.Call(new PqProcessDayChange());
 		yield return StartCoroutine(G.ChannelSend(call, SendOption.NoErrorDialog | SendOption.NoInputBlocking));
@@ -572,7 +575,10 @@ public class TopBar : MonoBehaviour
 	IEnumerator ProcessRefillStamina()
 	{
 		if (G.Comm == null)
+		{
+			_isRefillStaminaBusy = false;
 			yield break;
+		}
 
 		Communicator.Call call = new Communicator.Call(new PqRefillStamina());
 		yield return StartCoroutine(G.ChannelSend(call, SendOption.NoErrorDialog | SendOption.NoInputBlocking));
@@ -583,7 +589,10 @@ public class TopBar : MonoBehaviour
 	IEnumerator ProcessRefillRaidStamina()
 	{
 		if (G.Comm == null)
+		{
+			_isRefillRaidStaminaBusy = false;
 			yield break;
+		}
 
 		Communicator.Call call = new Communicator.Call(new PqRefillRaidStamina());
 		yield return StartCoroutine(G.ChannelSend(call, SendOption.NoErrorDialog | SendOption.NoInputBlocking));
