@@ -160,10 +160,14 @@ public class MainScene_Adventure_Team_NormalView : MonoBehaviour
     {
         if (_isTakableFriend)
         {
+            byte teamId;
+            if (!_pageTeamIdMap.TryGetValue(TeamPageControl.CurrentPageIndex, out teamId))
+                teamId = GameRule.Data.GetFirstTeamId(TeamType);
+
             TeamCoplayFrame.Show(
                 new TeamCoplayFrame.Argument
                 {
-                    TeamId = (byte)(TeamPageControl.CurrentPageIndex + 1),
+                    TeamId = teamId,
                     TeamArgument = _arg
                 });
         }
