@@ -219,7 +219,7 @@ public static class TutorialSequenceManager
                 G.MainContext.StageId = stage.NextStage.Id;
                 break;
         }
-        _logger.InfoFormat("InitTutorialMain User={0} SequenceId={1}", G.Uc.User.Tutorial, G.MainContext.TutorialSequenceId);
+        _logger.InfoFormat("InitTutorialMain User={0} SequenceId={1}", G.Uc != null ? (object)G.Uc.User.Tutorial : null, G.MainContext.TutorialSequenceId);
     }
 
     [SuppressMessage("StyleCopPlus.StyleCopPlusRules", "SP2101:MethodMustNotContainMoreLinesThan", Justification = "NotYet")]
