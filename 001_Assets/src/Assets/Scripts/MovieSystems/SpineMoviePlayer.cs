@@ -41,6 +41,7 @@ public class SpineMoviePlayer : MonoBehaviour
 	public IEnumerator Play(SpineMovieSubtitle.SpineMovieType type, string[] spinePaths, string backgroundMusic, float fadeOutTime = 0f)
 	{
 		_isPlaying = true;
+		_nextSubtitleIndex = 0;
 		SkeletonDataAsset[] movieModels = new SkeletonDataAsset[spinePaths.Length];
 		_subtitlesList = new List<SpineMovieSubtitle[]>();
 		for (int j = 0; j < spinePaths.Length; j++)
