@@ -269,7 +269,7 @@ public class LoginScene : SceneObject
         PermissionGranter.Instance.PermissionRequestCallback += PermissionRequestCallback;
         PermissionGranter.GrantPermission(permission);
 
-        if (!_permissionGranted.HasValue)
+        while (!_permissionGranted.HasValue)
         {
             yield return null;
         }
