@@ -93,11 +93,12 @@ public class SpecialRegionDialog : UiDialog
 		int num2 = ((region != null && _regionButtonMap.ContainsKey(region.Id)) ? region.Id : _selectedRegionId);
 		if (num2 == 0 || !Region.Table[num2].IsOpen(G.Uc))
 		{
-			num2 = (_regionButtonMap.Any((System.Collections.Generic.KeyValuePair<int, SelectRegionButtonAccessor> p) => Region.Table[p.Key].IsOpen(G.Uc)) ? _regionButtonMap.First((System.Collections.Generic.KeyValuePair<int, SelectRegionButtonAccessor> p) => Region.Table[p.Key].IsOpen(G.Uc)).Key : _regionButtonMap.First().Key);
+			num2 = (_regionButtonMap.Any((System.Collections.Generic.KeyValuePair<int, SelectRegionButtonAccessor> p) => Region.Table[p.Key].IsOpen(G.Uc)) ? _regionButtonMap.First((System.Collections.Generic.KeyValuePair<int, SelectRegionButtonAccessor> p) => Region.Table[p.Key].IsOpen(G.Uc)).Key : _regionButtonMap.Keys.FirstOrDefault());
 		}
 		if (num2 == 0)
 		{
 			Hide();
+			return;
 		}
 		_selectedRegionId = 0;
 		OnRegionSelected(num2);
