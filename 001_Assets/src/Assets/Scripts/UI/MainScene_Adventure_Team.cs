@@ -917,6 +917,10 @@ public class MainScene_Adventure_Team : PageItem {
 					Application.LoadLevel("MainScene");
 				}
 			}
+			else {
+				UiDialogHandle dlg = UiMessageBox.ShowMessageBox(((ResultCode)call.Reply.Code).ToLocaleString(), Core.Utility.Nls.Str("오류"));
+				yield return StartCoroutine(dlg.WaitForHide());
+			}
 		}
 		else {
 			// 오프라인 빠른전투 시작
@@ -1025,6 +1029,11 @@ public class MainScene_Adventure_Team : PageItem {
 							yield break;
 						}
 					}
+				}
+				else {
+					UiDialogHandle dlg = UiMessageBox.ShowMessageBox(((ResultCode)call.Reply.Code).ToLocaleString(), Core.Utility.Nls.Str("오류"));
+					yield return StartCoroutine(dlg.WaitForHide());
+					yield break;
 				}
 			}
 		}
