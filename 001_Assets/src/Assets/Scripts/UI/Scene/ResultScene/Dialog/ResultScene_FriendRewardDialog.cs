@@ -222,7 +222,7 @@ public class ResultScene_FriendRewardDialog : UiDialog
     /// <returns></returns>
     private IEnumerator ProcessGroupRequest(int uid)
     {
-        yield return G.ApplicationComponent.StartCoroutine(FriendTaskProcessor.ProcessGroupRequest(uid, name, FriendRequestType.General));
+        yield return G.ApplicationComponent.StartCoroutine(FriendTaskProcessor.ProcessGroupRequest(uid, G.UserDigestCache.Get(uid).Name, FriendRequestType.General));
 
         Hide();
     }
