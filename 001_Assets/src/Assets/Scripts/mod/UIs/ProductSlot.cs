@@ -133,11 +133,13 @@ public class ProductSlot : MonoBehaviour
             case GoodsType.EventRaidStamina:
                 IconImage.gameObject.SetActive(true);
                 IconImage.spriteName = "RewardItem_RaidStamina";
+                CountLabel.gameObject.SetActive(true);
                 CountLabel.text = string.Format("{0:#,###0}", g.Value);
                 break;
             case GoodsType.JackpotKey:
                 IconImage.gameObject.SetActive(true);
                 IconImage.spriteName = "RewardItem_JackpotKey";
+                CountLabel.gameObject.SetActive(true);
                 CountLabel.text = string.Format("{0:#,###0}", g.Value);
                 break;
             case GoodsType.NameOrder:
