@@ -96,9 +96,10 @@ public class FriendlyObstacle : GameControlObject
         if (_targetable == null)
             return;
 
-        if (_attackDamage > 0)
+        var sourceTargetable = source != null ? source.GetComponent<Targetable>() : null;
+        if (_attackDamage > 0 && sourceTargetable != null)
         {
-            _targetable.OnHit(
+            sourceTargetable.OnHit(
                 gameObject,
                 new HitInfo
                 {
