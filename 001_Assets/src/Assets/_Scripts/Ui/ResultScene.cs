@@ -737,7 +737,7 @@ public partial class ResultScene : SceneObject
                 }
             }
         }
-        else if (IsHorde)
+        else
         {
             activeButtons.Add(Accessor.ReturnButtons_OkButton);
         }
