@@ -65,6 +65,7 @@ public class UIScrollVirtualView : MonoBehaviour, IDragForwardTarget
             var max = Mathf.Max(ContentSize - ViewSize, 0);
             _viewOffset = Mathf.Clamp(value, 0, max);
             UpdateViewPositions();
+            _viewDirty = true;
         }
     }
 
@@ -450,6 +451,8 @@ public class UIScrollVirtualView : MonoBehaviour, IDragForwardTarget
         if (size > 0)
         {
             item.Size = size;
+            for (int i = item.Index + 1, iCount = _items.Count; i < iCount; i++)
+                _items[i].Pos = _items[i - 1].Pos + _items[i - 1].Size;
             _viewDirty = true;
         }
 
