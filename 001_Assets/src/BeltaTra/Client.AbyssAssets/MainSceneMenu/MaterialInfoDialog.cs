@@ -86,9 +86,9 @@ public class MaterialInfoDialog : UiDialog
             {
                 AddSlot(AcquisitionRoute.Adventure, s);
             }
-            else if (s.Type == RegionType.Festival && regionContext.IsRegionOpen(G.Uc, regionId))
+            else if (s.Type == RegionType.Festival)
             {
-                AddSlot(AcquisitionRoute.Adventure, s, true);
+                AddSlot(AcquisitionRoute.Adventure, s, !regionContext.IsRegionOpen(G.Uc, regionId));
             }
             else if (s.Type == RegionType.Superior)
             {
