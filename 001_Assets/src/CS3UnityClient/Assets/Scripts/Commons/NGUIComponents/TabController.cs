@@ -167,7 +167,7 @@ public class TabController : MonoBehaviour
         {
             if (i < _pages.Count)
             {
-                _pages[i] = new PageEntity { Item = TabPages[i], Inited = false };
+                _pages[i] = new PageEntity { Item = i < TabPages.Length ? TabPages[i] : null, Inited = false };
             }
         }
 
@@ -175,6 +175,9 @@ public class TabController : MonoBehaviour
         {
             if (_pages[i].Item != null) _pages[i].Item.gameObject.SetActive(false);
         }
+
+        if (_currentTabIndex >= 0) SetTabButtonStyle(_currentTabIndex, false);
+        _currentTabIndex = -1;
     }
 
     private void OnTabButtonClick(GameObject sender)
