@@ -15,7 +15,7 @@ public static class TeamAttackPowerHelper
         var captain = team[0];
         var leaderSkillItems = captain == null ? null : captain.LeaderSkillItems;
 
-        if (leaderSkillItems == null || leaderSkillItems.All(p => p.LeaderSkill == null) || leaderSkillItems.All(p => p.LeaderSkill.SkillType == LeaderSkillType.None))
+        if (leaderSkillItems == null || leaderSkillItems.All(p => p.LeaderSkill == null) || leaderSkillItems.All(p => p.LeaderSkill == null || p.LeaderSkill.SkillType == LeaderSkillType.None))
         {
             return GetBaseAttackPowers(targets);
         }
@@ -26,6 +26,7 @@ public static class TeamAttackPowerHelper
 
         foreach (var leaderSkillItem in leaderSkillItems)
         {
+            if (leaderSkillItem.LeaderSkill == null) continue;
             var bonuses = leaderSkillItem.LeaderSkill.IsHarmonicLeaderSkill()
                                 ? GetAttackPowerBonuses_Harmonic(targetArray, leaderSkillItem, team, slot)
                                 : GetAttackPowerBonuses_Normal(targetArray, leaderSkillItem);
@@ -65,7 +66,7 @@ public static class TeamAttackPowerHelper
         var character = userItem.Character;
         var skillType = leaderSkillItem.LeaderSkill.SkillType;
 
-        if (requirements == null) return GameRule.Data.GetBaseAttackPower(userItem);
+        if (requirements == null) return 0;
 
         switch (skillType)
         {
@@ -105,7 +106,7 @@ public static class TeamAttackPowerHelper
                 }
 
             default:
-                return GameRule.Data.GetBaseAttackPower(userItem);
+                return 0;
         }
     }
 
