@@ -30,6 +30,11 @@ public class ChangeSignArrow : MonoBehaviour
     {
         _isArrowActive = false;
     }
+
+    private void OnDisable()
+    {
+        _isArrowActive = false;
+    }
     
     private void InitializeArrow()
     {
