@@ -1027,6 +1027,11 @@ public class WaveManager
 			}
 
 			yield return _controller.StartCoroutine( ProcessNextWave( isFirst ) );
+			if( _currentWaveIndex >= TotalWaveCount )
+			{
+				_currentSkipCount = 0;
+				break;
+			}
 			yield return _controller.StartCoroutine( ProcessStartWave( isFirst ) );
 
 			isFirst = false;
@@ -1049,8 +1054,11 @@ public class WaveManager
 			_scrollEffect = null;
 		}
 
-		var desc = _levelDescriptor.Waves[_currentWaveIndex];
-		SetScrollScale( desc.ScrollScale );
+		if( _currentWaveIndex < TotalWaveCount )
+		{
+			var desc = _levelDescriptor.Waves[_currentWaveIndex];
+			SetScrollScale( desc.ScrollScale );
+		}
 	}
 
 	void ShowWaveLog()
