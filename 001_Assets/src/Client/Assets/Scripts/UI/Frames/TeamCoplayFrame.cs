@@ -283,7 +283,8 @@ public class TeamCoplayFrame : MonoBehaviour
         var slot = OnShowFriendItem(id);
         if (G.MainContext.TutorialSequenceId == 0)
         {
-            if (id == _guideRequiredUid)
+            var guideEntity = _friendList.ElementAtOrDefault(id - 1);
+            if (guideEntity != null && guideEntity.Info.Uid == _guideRequiredUid)
             {
                 var go = slot.GetComponent<TeamCoplaySlotAccessor>().SelectButton.gameObject;
                 Toolkit.PlayIndicator(go, Slots.GetComponent<UIPanel>(), TutorialIndicator.Type.Upper);
@@ -405,7 +406,8 @@ public class TeamCoplayFrame : MonoBehaviour
 
     private void OnHideItem(int id, GameObject go)
     {
-        if (id == _guideRequiredUid)
+        var guideEntity = _friendList.ElementAtOrDefault(id - 1);
+        if (guideEntity != null && guideEntity.Info.Uid == _guideRequiredUid)
         {
             Toolkit.HideIndicator();
         }
@@ -564,7 +566,7 @@ public class TeamCoplayFrame : MonoBehaviour
         var y_friend = G.Uc.GetFriend(y.Item1.Uid);
 
         // 길드 친구가 아님
-        if (x_friend == null || y_friend == null)
+        if (_listType != CoplayType.Guild && (x_friend == null || y_friend == null))
             return UserSort.Compare_TotalAttackPower(x, y);
 
         // 길드 마스터 우선 배치
