@@ -101,6 +101,8 @@ public class HallOfFameDialog_HordeWeekly : TabPage
         // 캐릭터 정보 넣어주기.
         UserItem[] ccu = data.Info.Characters.Select(c =>
         {
+            if (c == null)
+                return null;
             short lv = c.Level;
             byte tp = c.Transcendence;
             return new UserItem(Clock.ServiceNow, c.CharacterId, 0, lv, 0, c.PowerLevel, tp, 0, c.AwakeningData);

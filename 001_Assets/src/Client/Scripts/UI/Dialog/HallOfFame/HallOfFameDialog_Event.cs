@@ -106,6 +106,8 @@ public class HallOfFameDialog_Event : TabPage
 
 		GameCommon.Model.UserItem[] member = data.Info.Characters.Select(c =>
 		{
+			if (c == null)
+				return null;
 			short level = c.Level;
 			byte transcendence = (byte)c.Transcendence;
 			return new GameCommon.Model.UserItem(Clock.ServiceNow, c.CharacterId, 0, level, 0, c.PowerLevel, transcendence, 0, c.AwakeningData);
