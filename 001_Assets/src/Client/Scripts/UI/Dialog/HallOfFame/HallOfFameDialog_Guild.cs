@@ -105,9 +105,12 @@ public class HallOfFameDialog_Guild : TabPage
 		slot.Guild_Mark.spriteName = string.Format("GuildMark_{0:D2}", 1);
 		slot.Guild_Ranking.text = Nls.Format("{0}위", (id % 100) + 1);
 		slot.Guild_Name.text = guildData.Name;
-		slot.Leader_Profile_Texture.GetComponent<WebTexture>().Url = leaderData.PhotoUrl;
-		slot.Leader_Level.text = string.Format("Lv.{0}", leaderData.Level);
-		slot.Leader_Name.text = leaderData.Name;
+		if (leaderData != null)
+		{
+			slot.Leader_Profile_Texture.GetComponent<WebTexture>().Url = leaderData.PhotoUrl;
+			slot.Leader_Level.text = string.Format("Lv.{0}", leaderData.Level);
+			slot.Leader_Name.text = leaderData.Name;
+		}
 		slot.Reputation.text = string.Format("{0}", guildData.Reputation);
 
 		slot.MemberCount.text = string.Format("{0}/{1}", guildData.MemberCount, GameRule.Data.GetGuildMemberMaxCount(guildData.Level));
