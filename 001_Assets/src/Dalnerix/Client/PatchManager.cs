@@ -352,6 +352,14 @@ public class PatchManager : IDisposable
 
                 if (_patchResultCode == PatchResultCode.ValidationError)
                 {
+                    try
+                    {
+                        File.Delete(DownloadPath + fileInfo.FileName);
+                    }
+                    catch (Exception e)
+                    {
+                        G.Logger.InfoFormat("[PATCH] cannot delete fileInfo - {0}", e, fileInfo.FileName);
+                    }
                     PlayerPrefs.DeleteKey(fileInfo.FileName);
                     PlayerPrefs.Save();
                     G.Logger.WarnFormat("[PATCH] delete saved patch info ({0})", fileInfo.FileName);
