@@ -47,9 +47,9 @@ public class PartialScene : MonoBehaviour
                 childs [i] = transform.GetChild (i);
             }
             foreach (var child in childs) {
-                var localPosition = transform.localPosition;
-                var localRotation = transform.localRotation;
-                var localScale = transform.localScale;
+                var localPosition = child.localPosition;
+                var localRotation = child.localRotation;
+                var localScale = child.localScale;
 
                 child.parent = anchor.transform;
                 child.transform.localPosition = localPosition;
