@@ -111,7 +111,7 @@ public class PrivateChatConfirmDialog : UiDialog
         var request = _requests[index];
         yield return StartCoroutine(G.ChatManager.ProcessConfirmPrivateChatRequest(request.RequestId, request.Channel, ok, result => {
             _isChanged = true;
-            _requests.RemoveAt(index);
+            _requests.Remove(request);
             ShowRequests();
         }));
     }
