@@ -185,7 +185,7 @@ public class TutorialToolkit : MonoBehaviour
                 break;
             }
 
-            if (depthTarget.gameObject.activeInHierarchy == false)
+            if (depthTarget == null || depthTarget.gameObject.activeInHierarchy == false)
             {
                 break;
             }
@@ -194,7 +194,7 @@ public class TutorialToolkit : MonoBehaviour
         }
 
         // Gameobject 가 삭제되는 경우도 있다. 
-        if (button != null)
+        if (button != null && depthTarget != null)
         {
             // depth 원상복귀
             int depthIndex = 0;
@@ -496,6 +496,11 @@ public class TutorialToolkit : MonoBehaviour
             return go.GetComponent<BoxCollider>().size;
         }
 
+        if(go.GetComponent<BoxCollider2D>() != null)
+        {
+            return go.GetComponent<BoxCollider2D>().size;
+        }
+
         return new Vector2(go.GetComponentInChildren<UISprite>().width, go.GetComponentInChildren<UISprite>().height);
     }
 
@@ -532,8 +537,8 @@ public class TutorialToolkit : MonoBehaviour
         if (go.GetComponent<UIWidget> () != null) {
 			UIWidget widget = go.GetComponent<UIWidget> ();
 			Vector3[] corners = widget.worldCorners;
-			wourldPosCenter = gameObject.transform.worldToLocalMatrix * corners [0];
-			wourldPostLeftBottom = gameObject.transform.worldToLocalMatrix * corners [2];
+			wourldPosCenter = gameObject.transform.worldToLocalMatrix.MultiplyPoint3x4 (corners [0]);
+			wourldPostLeftBottom = gameObject.transform.worldToLocalMatrix.MultiplyPoint3x4 (corners [2]);
 		} else if (go.GetComponent<BoxCollider> () != null) {
 			BoxCollider boxCollider = go.GetComponent<BoxCollider> ();
 			Vector2 boxCenterLeftBottom = new Vector2 (boxCollider.center.x - (boxCollider.size.x * 0.5f), boxCollider.center.y - (boxCollider.size.y * 0.5f));
