@@ -326,7 +326,7 @@ public class TutorialTutor_Game : TutorialTutor
     {
         Vector3 viewportPos = GameController.MainCamera.WorldToViewportPoint(pos);
         Vector3 uiPos = UICamera.mainCamera.ViewportToWorldPoint(viewportPos);
-        Vector4 localPos = UICamera.mainCamera.transform.worldToLocalMatrix * (Vector4)uiPos;
+        Vector4 localPos = UICamera.mainCamera.transform.worldToLocalMatrix.MultiplyPoint3x4(uiPos);
         return (Vector3)localPos;
     }
 
