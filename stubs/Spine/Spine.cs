@@ -293,6 +293,9 @@ namespace Spine
         public List<Slot> DrawOrder { get; } = new List<Slot>();
         public float X { get; set; }
         public float Y { get; set; }
+        public float R { get; set; } = 1f;
+        public float G { get; set; } = 1f;
+        public float B { get; set; } = 1f;
         public float A { get; set; } = 1f;
 
         public Skeleton(SkeletonData data)

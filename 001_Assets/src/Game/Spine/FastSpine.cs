@@ -172,6 +172,9 @@ public class FastSpine : MonoBehaviour
 	{
 		if (Skeleton != null)
 		{
+			Skeleton.R = _color.r;
+			Skeleton.G = _color.g;
+			Skeleton.B = _color.b;
 			Skeleton.A = _color.a * _alpha;
 		}
 	}
