@@ -119,6 +119,8 @@ public class SkillButton : MonoBehaviour
     {
         _normalTexture = useToggleTexture ? _textures[2] : _textures[0];
         _darkTexture = useToggleTexture ? _textures[3] : _textures[1];
+
+        _accessor.Icon.mainTexture = _coolDownTimer.Active ? _darkTexture : _normalTexture;
     }
 
     protected void OnEnable()
@@ -197,11 +199,11 @@ public class SkillButton : MonoBehaviour
             _accessor.CoolDownGauge.gameObject.SetActive(false);
             _accessor.CoolDownLabelBg.gameObject.SetActive(false);
             _accessor.CoolDownLabel.gameObject.SetActive(false);
-            _accessor.Active.gameObject.SetActive(true);
+            _accessor.Active.gameObject.SetActive(_active);
 
-            _activeTweener.Restart();
+            if (_active) _activeTweener.Restart();
 
-            _eventSound.enabled = true;
+            _eventSound.enabled = _active;
         }
     }
 }
