@@ -71,7 +71,7 @@ namespace Data {
             UserDigestData xDigest = G.UserDigestCache.Get(x.Uid);
             UserDigestData yDigest = G.UserDigestCache.Get(y.Uid);
             if(xDigest == null)
-                return -1;
+                return yDigest == null ? 0 : -1;
             if(yDigest == null)
                 return 1;
             return String.CompareOrdinal(xDigest.Name, yDigest.Name);
@@ -86,7 +86,7 @@ namespace Data {
             UserDigestData xDigest = G.UserDigestCache.Get(x.Uid);
             UserDigestData yDigest = G.UserDigestCache.Get(y.Uid);
             if(xDigest == null)
-                return -1;
+                return yDigest == null ? 0 : -1;
             if(yDigest == null)
                 return 1;
             var result = yDigest.LastOnlineTime.CompareTo(xDigest.LastOnlineTime);
@@ -104,7 +104,7 @@ namespace Data {
             UserDigestData xDigest = G.UserDigestCache.Get(x.Uid);
             UserDigestData yDigest = G.UserDigestCache.Get(y.Uid);
             if(xDigest == null)
-                return -1;
+                return yDigest == null ? 0 : -1;
             if(yDigest == null)
                 return 1;
             var result = yDigest.Rank.CompareTo(xDigest.Rank);
@@ -122,7 +122,7 @@ namespace Data {
             UserDigestData xDigest = G.UserDigestCache.Get(x.Uid);
             UserDigestData yDigest = G.UserDigestCache.Get(y.Uid);
             if(xDigest == null)
-                return -1;
+                return yDigest == null ? 0 : -1;
             if(yDigest == null)
                 return 1;
             var result = yDigest.Level.CompareTo(xDigest.Level);
@@ -166,7 +166,7 @@ namespace Data {
             UserDigestData xDigest = G.UserDigestCache.Get(x.Uid);
             UserDigestData yDigest = G.UserDigestCache.Get(y.Uid);
             if(xDigest == null)
-                return -1;
+                return yDigest == null ? 0 : -1;
             if(yDigest == null)
                 return 1;
             var result = yDigest.EndlessLastLeagueId.CompareTo(xDigest.EndlessLastLeagueId);
