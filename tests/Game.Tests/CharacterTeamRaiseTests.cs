@@ -34,6 +34,15 @@ namespace Game.Tests
             Assert.Equal(2, shown.Split('\n').Count(l => l.EndsWith("CharacterStandeeTemplate(Clone)/Accessor/NameLabel: Coral")));
         }
 
+        // A member chosen again for its own slot leaves the team: the third slot's member is the 9th in the list then.
+        [Fact]
+        public void MemberChosenAgainForItsOwnSlotLeavesTheTeam()
+        {
+            Play(new[] { "click CharacterButton", "wait 2", "click " + Member + "3", "click " + Item + "9", "wait 1" });
+
+            Assert.Equal(new[] { 1, 2, 0, 4 }, G.Uc.Teams[1].Members);
+        }
+
         // Against the game-server stand-in: team 2 with a leader made the main team; a new login reads it back, its leader the
         // main character, alone on the Lobby.
         [Fact]

@@ -722,10 +722,6 @@ public class MainScene_Character_Team : TabPage
         }
 
         var teamInfo = G.Uc.Teams[_currentTeamId];
-        if (teamInfo.MembersContains(itemId))
-        {
-            return;
-        }
 
         var srcSlot = teamInfo.MembersIndexOf(itemId);
         
