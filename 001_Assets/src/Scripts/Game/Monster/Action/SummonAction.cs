@@ -121,7 +121,7 @@ public class SummonActionBehaviour : MonsterActionBehaviour
         _sequenceIdx = 0;
         _sequenceTimer = new ActiveTimer(TimerUpdateType.FixedUpdate, _desc.Sequence[0].Delay);
 
-        ShowSpawnEffect(0, 0);
+        ShowSpawnEffect(_patterns[0], 0);
 
         if (_desc.Invincible)
         {
@@ -251,7 +251,7 @@ public class SummonActionBehaviour : MonsterActionBehaviour
             // change position
             var spawn = pattern.Spawns[i];
 
-            var destPos = spawn.Length > 1 ? CommonUtil.RandomVector3Range(spawn[0].ToVector3(), spawn[1].ToVector3()) : spawn[0].ToVector3();
+            var destPos = spawn.Length > 1 ? _targetPositions[sequenceIdx][i] : spawn[0].ToVector3();
 
             if (pattern.Relative)
                 destPos += Transform.position;
