@@ -68,6 +68,13 @@ public class MonsterSlowSkill : SkillBase
         {
             StartCoroutine(ProcessSkill());
         }
+        else
+        {
+            foreach (var monster in Controller.WaveManager.GetSpawnedMonsters())
+            {
+                SlowMonster(monster, _durationTimer.RemainTime);
+            }
+        }
     }
     
     private IEnumerator ProcessSkill()
