@@ -229,14 +229,14 @@ public class MainScene_Guild_MemberListFrame : MonoBehaviour
 		if(_contributionKingList != null)
 		{
 			if (_contributionKingList.Contains(xMemberDigest.Uid) && _topRankerList.Contains(xMemberDigest.Uid))
-				return -1;
+				return (_contributionKingList.Contains(yMemberDigest.Uid) && _topRankerList.Contains(yMemberDigest.Uid)) ? GuildMemberSort.Compare_League(xMemberDigest, yMemberDigest) : -1;
 
 			if (_contributionKingList.Contains(yMemberDigest.Uid) && _topRankerList.Contains(yMemberDigest.Uid))
 				return 1;
 		}
 
 		if (_topRankerList.Contains(xMemberDigest.Uid))
-			return -1;
+			return _topRankerList.Contains(yMemberDigest.Uid) ? GuildMemberSort.Compare_League(xMemberDigest, yMemberDigest) : -1;
 
 		if (_topRankerList.Contains(yMemberDigest.Uid))
 			return 1;
@@ -244,7 +244,7 @@ public class MainScene_Guild_MemberListFrame : MonoBehaviour
 		if(_contributionKingList != null)
 		{
 			if (_contributionKingList.Contains(xMemberDigest.Uid))
-				return -1;
+				return _contributionKingList.Contains(yMemberDigest.Uid) ? GuildMemberSort.Compare_League(xMemberDigest, yMemberDigest) : -1;
 
 			if (_contributionKingList.Contains(yMemberDigest.Uid))
 				return 1;
