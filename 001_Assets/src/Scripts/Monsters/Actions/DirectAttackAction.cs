@@ -177,6 +177,7 @@ public class DirectAttackActionBehaviour : MonsterActionBehaviour
     {
         while (_sequenceIdx < _desc.Sequence.Length && !_sequenceTimer.Active) {
             var current = _desc.Sequence[_sequenceIdx];
+            var currentIdx = _sequenceIdx;
             ++_sequenceIdx;
             if (_desc.SequenceLoop) {
                 _sequenceIdx %= _desc.Sequence.Length;
@@ -209,7 +210,7 @@ public class DirectAttackActionBehaviour : MonsterActionBehaviour
             if (current.Snared != null) {
                 var isLookingTarget = targets.Any(t => t.GetComponent<GameCharacter>() != null);
                 if (isLookingTarget) {
-                    if (_snaredLayers[_sequenceIdx - 1].Contains(CollisionLayer.Core)) {
+                    if (_snaredLayers[currentIdx].Contains(CollisionLayer.Core)) {
                         var invincible = Monster.Controller.Core.GetCondition(CoreCondition.Invincible);
                         if (!invincible.Active) {
                             SpawnEffect(current.Snared.HitEffect, current.Snared.HitEffectScale);
@@ -217,7 +218,7 @@ public class DirectAttackActionBehaviour : MonsterActionBehaviour
                         }
                     }
 
-                    CollisionManager.QueryByBox(_snaredLayers[_sequenceIdx - 1], left, bottom, right, top, -1, CollisionPredicate.TargetablePredicate, out result, out resultLength);
+                    CollisionManager.QueryByBox(_snaredLayers[currentIdx], left, bottom, right, top, -1, CollisionPredicate.TargetablePredicate, out result, out resultLength);
                     foreach (var target in result.Take(resultLength).Select(r => r.Targetable)) {
                         target.OnHit(Go, new HitInfo()
                         {
