@@ -17,7 +17,7 @@ public class TutorialGameControlListner : GameControlListener
     {
         if (_oldMonsterCount > remainCount)
         {
-            _monsterDeadCount = _oldMonsterCount - remainCount;
+            _monsterDeadCount += _oldMonsterCount - remainCount;
         }
         _oldMonsterCount = remainCount;
     }
@@ -25,6 +25,7 @@ public class TutorialGameControlListner : GameControlListener
     public void ResetMonsterDeadCount()
     {
         _oldMonsterCount = 0;
+        _monsterDeadCount = 0;
     }
 
     public override void OnPowerUpBuffActivated(float duration)
