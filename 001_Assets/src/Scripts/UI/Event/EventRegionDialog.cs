@@ -210,7 +210,8 @@ public class EventRegionDialog : UiDialog
             yield break;
         }
         
-        var call = new Communicator.Call(new GameCommon.Message.PqGetEventRegionRankings{ RegionId = this._selectedRegionId });
+        int regionId = this._selectedRegionId;
+        var call = new Communicator.Call(new GameCommon.Message.PqGetEventRegionRankings{ RegionId = regionId });
         yield return StartCoroutine(G.ChannelSend(call, SendOption.NoInputBlocking));
 
         var pr = (GameCommon.Message.PrGetEventRegionRankings)call.Reply.Message;
@@ -225,9 +226,10 @@ public class EventRegionDialog : UiDialog
         data.Rankings = pr.Rankings ?? new List<EventRegionPlayData>();
         data.TopRankings = pr.TopRankings ?? new List<EventRegionPlayData>();
 
-        G.MainContext.RegionMaxScores[_selectedRegionId] = (int)(pr.MyScore ?? 0);
+        G.MainContext.RegionMaxScores[regionId] = (int)(pr.MyScore ?? 0);
 
-        UpdateRankingList(data);
+        if (regionId == this._selectedRegionId)
+            UpdateRankingList(data);
         data.UpdateTimer.Start(3 * 60); // 랭킹 요청주기 - 3분
     }
 
