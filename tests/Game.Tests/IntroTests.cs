@@ -89,12 +89,13 @@ namespace Game.Tests
             try
             {
                 // The texts change to the chosen language: the guest login's question in Korean.
-                var screen = Play("click DialogCloseButton\nwait 8\nclick LocalePanelWidget\nclick ko-KR\nclick OkButton\nclick LoginButton_Guest\nshow\nquit\n");
+                var screen = Play("click DialogCloseButton\nwait 8\nclick LocalePanelWidget\nclick OkButton\nclick LocalePanelWidget\nshow\nclick ko-KR\nclick OkButton\nclick LoginButton_Guest\nshow\nquit\n");
 
                 Assert.Equal("ko-KR", PlayerPrefs.GetString("Locale"));
                 Assert.Equal("ko-KR", LocalizationManager.GetLangKey());
                 Assert.Null(Object.FindObjectOfType<LocaleDialog>());
                 Assert.Contains("UiMessageBox/CaptionLabel: 게스트 로그인", screen);
+                Assert.Single(screen.Split('\n'), l => l.EndsWith("LocaleItem(Clone): ko-KR")); // the dialog shown again lists each language once
             }
             finally
             {

@@ -10,6 +10,8 @@ public class LocaleDialog : UiDialog {
 	private Dictionary<string, UILabel> _locale2LabelMap = new Dictionary<string, global::UILabel>();
 
 	public override void OnShow(object param) {
+		foreach (var oldLabel in _locale2LabelMap.Values)
+			Object.Destroy(oldLabel.gameObject);
 		_locale2LabelMap.Clear();
 
         _selectedLangKey = LocalizationManager.GetLangKey();
