@@ -99,7 +99,7 @@ public class ShopProductView : MonoBehaviour
 
     public void SelectProduct(int productId)
     {
-        var productPos = Slots.GetItemPos(productId);
+        var productPos = Slots.GetItemPos(_productList.IndexOf(productId)/ColsInRow);
         Slots.ViewOffset = productPos - Slots.ViewSize*0.5f + 155f;
     }
 
