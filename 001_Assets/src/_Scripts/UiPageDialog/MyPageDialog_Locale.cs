@@ -104,6 +104,7 @@ public class MyPageDialog_Locale : TabPage
         if (call.Reply.Code < 0)
         {
             G.Logger.WarnFormat("Locale Update to Server Failed");
+            G.UiManager.HideCallingIcon();
             yield break;
         }
 
