@@ -84,7 +84,7 @@ public class MyPageDialog_Option : TabPage
 	{
         var configFlag = (UserConfigFlag)(short)this._configFlag;
 
-		if (G.Uc.User.UserConfigFlag != configFlag)
+		if (G.Uc != null && G.Uc.User.UserConfigFlag != configFlag)
 		{
             G.Uc.User.UserConfigFlag = configFlag;
             G.NotificationManager.RefreshLocalNotification();
