@@ -154,6 +154,7 @@ public class EndlessDistanceNotice : MonoBehaviour
 			Accessor.Labels_DistanceLabel.gameObject.SetActive(false);
 			Accessor.Labels_AverageLabel.gameObject.SetActive(false);
 			Accessor.Labels_NameLabel.transform.SetLocalPositionY(0);
+			Accessor.Labels_NameLabel.text = oponent.Name;
 
 			Accessor.MessageLabel.gameObject.SetActive(false);
 			Accessor.Profile.SetActive(true);
