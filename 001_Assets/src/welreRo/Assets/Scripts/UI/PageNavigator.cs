@@ -248,7 +248,10 @@ public class PageNavigator : MonoBehaviour
             return false;
         }
         
-        this._history.RemoveAt(this._history.Count - 2);
+        if (this._history.Count > 1)
+        {
+            this._history.RemoveAt(this._history.Count - 2);
+        }
         return true;
     }
 
@@ -650,7 +653,7 @@ public class PageNavigator : MonoBehaviour
                 targetUnscaled * -4f,
                 TransitionTime,
                 loopType: LoopType.Restart,
-                hasInfiniteLoops: true,
+                hasInfiniteLoops: false,
                 easeType: EaseType.EaseInQuad
             ));
 
@@ -660,7 +663,7 @@ public class PageNavigator : MonoBehaviour
                 new Vector3(5f, 5f, 5f),
                 TransitionTime,
                 loopType: LoopType.Restart,
-                hasInfiniteLoops: true,
+                hasInfiniteLoops: false,
                 easeType: EaseType.EaseInQuad,
                 TweenCallback: () =>
                 {
@@ -680,7 +683,7 @@ public class PageNavigator : MonoBehaviour
                 Vector3.zero,
                 TransitionTime,
                 loopType: LoopType.Restart,
-                hasInfiniteLoops: true,
+                hasInfiniteLoops: false,
                 easeType: EaseType.EaseInQuad,
                 TweenCallback: null
             ));
@@ -693,7 +696,7 @@ public class PageNavigator : MonoBehaviour
                 Vector3.one,
                 TransitionTime,
                 loopType: LoopType.Restart,
-                hasInfiniteLoops: true,
+                hasInfiniteLoops: false,
                 easeType: EaseType.EaseInQuad,
                 TweenCallback: () =>
                 {
@@ -709,7 +712,7 @@ public class PageNavigator : MonoBehaviour
                 1f,
                 0.1f,
                 loopType: LoopType.Restart,
-                hasInfiniteLoops: true,
+                hasInfiniteLoops: false,
                 easeType: EaseType.EaseInQuad
             ));
         }
@@ -726,7 +729,7 @@ public class PageNavigator : MonoBehaviour
                 targetUnscaled,
                 TransitionTime,
                 loopType: LoopType.Restart,
-                hasInfiniteLoops: true,
+                hasInfiniteLoops: false,
                 easeType: EaseType.EaseOutQuad
             ));
 
@@ -736,7 +739,7 @@ public class PageNavigator : MonoBehaviour
                 new Vector3(0.3f, 0.3f, 0.3f),
                 TransitionTime,
                 loopType: LoopType.Restart,
-                hasInfiniteLoops: true,
+                hasInfiniteLoops: false,
                 easeType: EaseType.EaseOutQuad,
                 TweenCallback: () =>
                 {
@@ -752,7 +755,7 @@ public class PageNavigator : MonoBehaviour
                 0.1f,
                 TweenDelay: 0.1f,
                 loopType: LoopType.Restart,
-                hasInfiniteLoops: true,
+                hasInfiniteLoops: false,
                 easeType: EaseType.EaseOutQuad
             ));
 
@@ -765,7 +768,7 @@ public class PageNavigator : MonoBehaviour
                 Vector3.zero,
                 TransitionTime,
                 loopType: LoopType.Restart,
-                hasInfiniteLoops: true,
+                hasInfiniteLoops: false,
                 easeType: EaseType.EaseOutQuad
             ));
 
@@ -777,7 +780,7 @@ public class PageNavigator : MonoBehaviour
                 Vector3.one,
                 TransitionTime,
                 loopType: LoopType.Restart,
-                hasInfiniteLoops: true,
+                hasInfiniteLoops: false,
                 easeType: EaseType.EaseOutQuad,
                 TweenCallback: () =>
                 {
