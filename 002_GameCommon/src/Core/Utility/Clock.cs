@@ -43,9 +43,12 @@ namespace Core.Utility
 
         public static SyncData GetSyncData()
         {
-            var data = Data;
-            data.SystemUtcNow = UtcNow;
-            return data;
+            lock (_lock)
+            {
+                var data = _data;
+                data.SystemUtcNow = DateTime.SpecifyKind(DateTime.UtcNow + _serverOffset, DateTimeKind.Utc);
+                return data;
+            }
         }
 
         public static DateTime UtcNow
