@@ -707,17 +707,20 @@ namespace GameCommon.Model
 
         public static int GetRemainingRubyGachaCount(this TrackableUserContext uc)
         {
-            return uc.User.GetRuby() / uc.GetProductPrice(ShopProduct.Table[300301]);
+            var price = uc.GetProductPrice(ShopProduct.Table[300301]);
+            return (price > 0) ? uc.User.GetRuby() / price : 1;
         }
 
         public static int GetRemainingFameGachaCount(this TrackableUserContext uc)
         {
-            return uc.User.Fame / uc.GetProductPrice(ShopProduct.Table[300303]);
+            var price = uc.GetProductPrice(ShopProduct.Table[300303]);
+            return (price > 0) ? uc.User.Fame / price : 1;
         }
 
         public static int GetRemainingMedalGachaCount(this TrackableUserContext uc)
         {
-            return uc.User.Medal / uc.GetProductPrice(ShopProduct.Table[300325]);
+            var price = uc.GetProductPrice(ShopProduct.Table[300325]);
+            return (price > 0) ? uc.User.Medal / price : 1;
         }
 
         /// <summary>
