@@ -160,6 +160,21 @@ namespace GameCommon.Data
 		{
 			return "ChargeRushAiBehaviour";
 		}
+
+		public override IEnumerable<int> GetMonsterResources()
+		{
+			return Behaviour != null ? Behaviour.GetMonsterResources() : Enumerable.Empty<int>();
+		}
+
+		public override IEnumerable<string> GetPrefabResources()
+		{
+			return Behaviour != null ? Behaviour.GetPrefabResources() : Enumerable.Empty<string>();
+		}
+
+		public override IEnumerable<string> GetParticleResources()
+		{
+			return Behaviour != null ? Behaviour.GetParticleResources() : Enumerable.Empty<string>();
+		}
 	}
 
 	public class SkillImmuneCasterBehaviour : MonsterBehaviour
