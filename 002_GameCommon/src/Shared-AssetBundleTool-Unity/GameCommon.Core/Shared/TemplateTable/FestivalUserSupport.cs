@@ -30,6 +30,20 @@ namespace GameCommon.Data
                 {
                     if ( reward.Type != GoodsType.Character ) continue;
                     var character = Character.Table.TryGet( reward.Value );
+                    if ( character == null )
+                    {
+                        yield return new ValidationResult
+                        {
+                            ErrorMessage = string.Format( "존재하지 않는 캐릭터[{0}]에 속성 변환 옵션을 지정하였습니다.",
+                                reward.Value ),
+                            PropertyNames = new string[]
+                            {
+                                "Rewards",
+                                "ConvertToUserElement"
+                            }
+                        };
+                        continue;
+                    }
                     if
                     (
                         character.GetElementConvertedCharacter( CharacterElement.Fire ) != null &&
