@@ -138,7 +138,8 @@ namespace GameCommon.Data
 				.Select(p=>new LeaderSkillItem {LeaderSkill = p, AwakeningFactor = 0})
 				.ToArray();
 
-			leaderSkillItems[0].AwakeningFactor = GameRule.Data.GetAwakeningValue(awakeningData, AwakeningSkillType.LeaderSkillUp);
+			if(leaderSkillItems.Length > 0)
+				leaderSkillItems[0].AwakeningFactor = GameRule.Data.GetAwakeningValue(awakeningData, AwakeningSkillType.LeaderSkillUp);
 			return leaderSkillItems;
 		}
 
