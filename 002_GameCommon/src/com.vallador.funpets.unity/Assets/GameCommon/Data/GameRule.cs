@@ -540,7 +540,8 @@ namespace GameCommon.Data
 				}
 			}
 
-			ApplyLeaderSkillBonus(leaderSkillItems, characters, items);
+			if (leaderSkillItems != null)
+				ApplyLeaderSkillBonus(leaderSkillItems, characters, items);
 			return items;
 		}
 
