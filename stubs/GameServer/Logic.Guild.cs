@@ -1,4 +1,4 @@
-// Stand-in for the game server's answers to the social contents of issue 17's second half: the guilds it holds (create
+// Stand-in for the game server's answers about guilds and chat: the guilds it holds (create
 // by GameRule's name rule and gold cost, search by name, recommend, join (at once where the guild approves automatically,
 // else a join request its leader confirms or refuses), leave, a contribution of one of GameRule's contribution products
 // for its reputation (refused when the user can't pay), the leader's notice, auto approval, kick and new leader, the

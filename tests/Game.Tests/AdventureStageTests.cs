@@ -5,8 +5,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J31: the party page starts Sky Fortress' first stage (200701) with the team and tank chosen; J34: the won battle
-    // finishes back on MainScene; J32: a cleared stage's quick play; a coplay friend's skill.
+    // The party page starts Sky Fortress' first stage (200701) with the team and tank chosen; the won battle
+    // finishes back on MainScene; a cleared stage's quick play; a coplay friend's skill.
     public class AdventureStageTests
     {
         const string ToTeam = "click AdventureButton\nwait 2\nclick RegionButton#8\nwait 2\nclick SlotTemplate(Clone)/StartButton\nwait 2\n";
@@ -55,8 +55,8 @@ namespace Game.Tests
             Assert.Contains("SkillButtonAnchor4/SkillButtonTemplate(Clone)/Name: Arrow Rain", screen);
         }
 
-        // J34: Green Meadow's Boss Lair (its last stage) first won clears the region: its exp (the stage's stamina) levels the
-        // user up in the result, which plays the region's character's cut scene (J52) and has no next stage, and the world
+        // Green Meadow's Boss Lair (its last stage) first won clears the region: its exp (the stage's stamina) levels the
+        // user up in the result, which plays the region's character's cut scene and has no next stage, and the world
         // map's RankUpDialog shows rank 2.
         const string Skill = "click UI Root/GameScene/TopLeftAnchor/SkillButtonAnchor0/SkillButtonTemplate(Clone)\n";
 
@@ -133,7 +133,7 @@ namespace Game.Tests
             Assert.Contains("NormalRegionDialog/TitleLabel: Sky Fortress", screen);
         }
 
-        // J34: the box the key doesn't open holds the stage's reward not given (its character, 10003231); one more box bought
+        // The box the key doesn't open holds the stage's reward not given (its character, 10003231); one more box bought
         // for the product's 5 rubies gives it.
         [Fact]
         public void OneMoreBoxBoughtGivesTheStageRewardNotGiven()

@@ -2,8 +2,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J30: the world map's regions open their stage lists; a locked stage and a locked region are refused.
-    // J36: the challenge selector's entries open their pages.
+    // The world map's regions open their stage lists; a locked stage and a locked region are refused.
+    // The challenge selector's entries open their pages.
     // A question box's X answers as its negative button.
     public class AdventureTests
     {

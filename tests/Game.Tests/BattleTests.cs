@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The battle (J33): the offline game that LoginScene's dev panel starts runs the test stage in GameScene (or the
+    // The battle: the offline game that LoginScene's dev panel starts runs the test stage in GameScene (or the
     // first stage of the region that `regionClicks` clicks on its region list pick).
     public class BattleTests
     {

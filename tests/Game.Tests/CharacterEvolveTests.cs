@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue 12: the Character page's Evolve (J16), Transcend (J17) and Awaken (J18) tabs as a user runs them: offline from
+    // The Character page's Evolve, Transcend and Awaken tabs as a user runs them: offline from
     // MainScene, or against the game-server stand-in after a guest login.
     public class CharacterEvolveTests : IDisposable
     {
@@ -41,7 +41,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OfflineEvolvePlaysTheCutSceneOfTheEvolvedCharacter() // J16
+        public void OfflineEvolvePlaysTheCutSceneOfTheEvolvedCharacter()
         {
             // The offline user's Veteran Flame Pyra (item 9).
             var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\nclick EvolveTabButton\nwait 1\nclick Character" + Slot + "2\nwait 1\n"
@@ -54,7 +54,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EvolveOnTheServerTurnsTheCharacterIntoItsTargetForTheMaterialAndGold() // J16
+        public void EvolveOnTheServerTurnsTheCharacterIntoItsTargetForTheMaterialAndGold()
         {
             var screens = PlayOnServer(uc => uc.GainItem(10008921), "click EvolveTabButton\nwait 1\nclick Character" + Slot + "1\nwait 1\n"
                 + "click EvolveButton\nwait 5\nshow\nclick ButtonOk\nwait 3\n");
@@ -68,7 +68,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(999, false, "MessageLabel: 골드가 부족합니다.")]
         [InlineData(1000, true, "MessageLabel: 팀에 참가중인 상태의 캐릭터는 진화재료로 사용될 수 없습니다.")]
-        public void EvolveRefusesTooLittleGoldAndAMaterialInATeam(int gold, bool materialInTeam, string message) // J16
+        public void EvolveRefusesTooLittleGoldAndAMaterialInATeam(int gold, bool materialInTeam, string message)
         {
             var screens = PlayOnServer(uc =>
             {
@@ -92,7 +92,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OfflineTranscendShowsTheRaisedMaxLevel() // J17
+        public void OfflineTranscendShowsTheRaisedMaxLevel()
         {
             // Two of the offline user's Aqua Lumi.
             var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\n" + Transcend(10, 3) + "show\nclick TranscendDialog/DialogCloseButton\nwait 1\n");
@@ -102,7 +102,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TranscendOnTheServerTakesTheMaterialAndGold() // J17
+        public void TranscendOnTheServerTakesTheMaterialAndGold()
         {
             var screens = PlayOnServer(uc => uc.GainItem(10000321), Transcend(1, 2));
 
@@ -113,7 +113,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TranscendRefusesTooLittleGold() // J17
+        public void TranscendRefusesTooLittleGold()
         {
             var screens = PlayOnServer(uc =>
             {
@@ -127,7 +127,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AwakenOnTheServerFillsTheSlotForTheMaterialAndGold() // J18
+        public void AwakenOnTheServerFillsTheSlotForTheMaterialAndGold()
         {
             var screens = PlayOnServer(uc => uc.GainItem(10003221), "click AwakenTabButton\nwait 1\nclick Character" + Slot + "1\nwait 1\n"
                 + "click Character" + Slot + "2\nwait 1\nclick AwakenButton\nwait 20\n");
@@ -140,7 +140,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AwakenRefusesWithoutItsMaterials() // J18
+        public void AwakenRefusesWithoutItsMaterials()
         {
             var screens = StartTests.Play("MainScene", "click CharacterButton\nwait 2\nclick AwakenTabButton\nwait 1\nclick Character" + Slot + "30\nwait 1\n"
                 + "click AwakenButton\nwait 1\n");

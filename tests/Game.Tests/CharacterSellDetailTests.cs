@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue 12: the Character page's detail dialog and card book (J21), sell (J19), soul stone (J20) and dev (J22) tabs, as a
+    // The Character page's detail dialog and card book, sell, soul stone and dev tabs, as a
     // user runs them: offline from MainScene, or against the game-server stand-in after a guest login.
     public class CharacterSellDetailTests
     {
@@ -15,7 +15,7 @@ namespace Game.Tests
         const string SellSlot = "click Character/Inventory/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot #";
 
         [Fact]
-        public void SellGivesTheGoldAndRefusesInTeamAndLockedCharacters() // J19, with J21's lock
+        public void SellGivesTheGoldAndRefusesInTeamAndLockedCharacters() // the lock set in the detail dialog
         {
             var server = StartTests.StartServer();
             try
@@ -53,7 +53,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DevTabShowsInDeveloperModeAndPicksACharacter() // J22
+        public void DevTabShowsInDeveloperModeAndPicksACharacter()
         {
             var server = StartTests.StartServer();
             try
@@ -91,7 +91,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SoulStonesMakeTheirCharacter() // J20
+        public void SoulStonesMakeTheirCharacter()
         {
             var server = StartTests.StartServer();
             try
@@ -125,7 +125,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DetailDialogShowsEvolveAndMaterialInfoAndTheCardBookItsElements() // J21
+        public void DetailDialogShowsEvolveAndMaterialInfoAndTheCardBookItsElements()
         {
             var screen = StartTests.Play("MainScene", "click CharacterStandeeTemplate(Clone)\nshow\nclick EvolveInfo\nshow\nclick EvolveInfoDialog/DialogCloseButton\n"
                 + "click RewardStage\nshow\nclick MaterialInfoDialog/DialogCloseButton\nclick CharacterDetailDialog/DialogCloseButton\n"

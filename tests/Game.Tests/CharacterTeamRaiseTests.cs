@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J14 team setup and J15 raise on the Character page, by clicks from the offline start or after a guest login against
+    // Team setup and raise on the Character page, by clicks from the offline start or after a guest login against
     // the game-server stand-in. "NAME #N" clicks a list's Nth item on the screen.
     public class CharacterTeamRaiseTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Chat (J47), guild (J48), missions (J49) and festivals (J50) as a user runs them: the Player's frame loop and clicks,
+    // Chat, guild, missions and festivals as a user runs them: the Player's frame loop and clicks,
     // against the game-server stand-in after a guest login.
     public class ChatGuildTests : IDisposable
     {
@@ -25,7 +25,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MissionsShowTheirProgressAndAFinishedOnesRewardIsTaken() // J49
+        public void MissionsShowTheirProgressAndAFinishedOnesRewardIsTaken()
         {
             // A user before Green Meadow's boss lair wins stage 1-1, then 1-5 (a leader whose skill clears them): their missions
             // move; 1-1's is completed and opens the next, Clear Green Meadow, which the region's clear completes (its character's cut scene ended).
@@ -50,7 +50,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GuildRefusesAnEmptyOrLongNameAndIsCreatedContributedLeftFoundAndJoined() // J48
+        public void GuildRefusesAnEmptyOrLongNameAndIsCreatedContributedLeftFoundAndJoined()
         {
             _server.NewUserSetup = uc =>
             {
@@ -94,7 +94,7 @@ namespace Game.Tests
         // Two guests: the first creates a guild, the second asks to join it, the first logs in again and confirms in its
         // management tab; the second is a member.
         [Fact]
-        public void GuildJoinRequestIsConfirmedByTheLeader() // J48
+        public void GuildJoinRequestIsConfirmedByTheLeader()
         {
             const string ToGuild = "click CommunityButton\nwait 1\nclick GuildButton\nwait 2\n";
             string[] keys = { "AuthToken", "GuestAuthToken:Localhost" };
@@ -116,7 +116,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ChatMessageIsSentAndShownBackInItsChannel() // J47
+        public void ChatMessageIsSentAndShownBackInItsChannel()
         {
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click ChatButton\nwait 2\n");
             Assert.Contains("ChatDialog/Accessor/MessageSlots/ChatMessage(Clone)(Clone)/Accessor/MessageLabel: [f0ac54]", screen);
@@ -164,7 +164,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PrivateChatRequestOfAFriendIsAcceptedAndItsChannelJoined() // J47
+        public void PrivateChatRequestOfAFriendIsAcceptedAndItsChannelJoined()
         {
             var screen = Joined(_server);
 
@@ -176,7 +176,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ChatUserLinkShowsTheUserInfoAndThePrivateChannelListsItsUsers() // J47
+        public void ChatUserLinkShowsTheUserInfoAndThePrivateChannelListsItsUsers()
         {
             Joined(_server);
             // Guest2's name in its message is a link to its user info.
@@ -190,7 +190,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FestivalAttendanceUserSupportAndCustomVisitShowTheirDaysWithTheirRewards() // J50
+        public void FestivalAttendanceUserSupportAndCustomVisitShowTheirDaysWithTheirRewards()
         {
             // A user of two days' visits whose day changes: the third day's visit and its reward.
             _server.NewUserSetup = uc => (uc.User.FestivalVisitProgress, uc.User.DayChangeTime) = (2, uc.User.DayChangeTime.AddDays(-1));

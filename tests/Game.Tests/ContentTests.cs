@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
     // The contents as a user runs them, by clicks from MainScene (offline) or after a guest login to the game-server
-    // stand-in: tanks (J42), the hall of fame (J41), event dungeons (J35), horde (J37), endless league (J38), friend raid (J39).
+    // stand-in: tanks, the hall of fame, event dungeons, horde, endless league, friend raid.
     public class ContentTests : IDisposable
     {
         const string Tanks = "click TankButton\nwait 2\n";
@@ -29,7 +29,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OfflineTankIsFreeFromItsLevelAndItsRaiseWantsMedals() // J42
+        public void OfflineTankIsFreeFromItsLevelAndItsRaiseWantsMedals()
         {
             var screen = StartTests.Play("MainScene", Tanks + BuyBulwark + "click InfoPanel_Button\nwait 1\n");
 
@@ -39,7 +39,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TankBoughtAndRaisedForMedalsOrRefused() // J42
+        public void TankBoughtAndRaisedForMedalsOrRefused()
         {
             _server.NewUserSetup = uc => uc.User.Medal = 3600;
             _server.NewUserSetup += uc => uc.User.MaxStage = 200701;
@@ -56,7 +56,7 @@ namespace Game.Tests
 
         // The event's best scorer and a guild the user made (Alpha) are listed too.
         [Fact]
-        public void HallOfFameShowsTheHordeDaysAndWeeksTheEventsBestAndTheGuilds() // J41
+        public void HallOfFameShowsTheHordeDaysAndWeeksTheEventsBestAndTheGuilds()
         {
             _server.NewUserSetup = uc => uc.User.MaxStage = 200701;
             _server.NewUserSetup += uc => (uc.User.Gold, uc.RegionMaxScores[208200]) = (70000, 5000);
@@ -76,7 +76,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HordePageShowsItsStagesAndRankingsAndRefusesWhenNoPlayIsLeft() // J37
+        public void HordePageShowsItsStagesAndRankingsAndRefusesWhenNoPlayIsLeft()
         {
             _server.NewUserSetup = uc => uc.User.MaxStage = 200701;
             _server.NewUserSetup += uc => uc.RegionPlayCounts.Add(208000, 5);
@@ -89,7 +89,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EndlessLeagueShowsItsPlacementAndDivision() // J38
+        public void EndlessLeagueShowsItsPlacementAndDivision()
         {
             _server.NewUserSetup = uc => uc.User.MaxStage = 200708;
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(3) + "show\nclick DialogCloseButton\nwait 1\nclick LeagueCondition\nwait 1\n");
@@ -102,7 +102,7 @@ namespace Game.Tests
         }
 
         // A guild's member (Alpha, made by the user) who has run sees the guild division: the first guild league's placement
-        // with no last week's record, then the guilds held and its guild's record, the run's distance (J38).
+        // with no last week's record, then the guilds held and its guild's record, the run's distance.
         [Fact]
         public void EndlessGuildDivisionPlacesTheGuildAndListsTheGuilds()
         {
@@ -122,7 +122,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FriendRaidEntranceShowsTheRaidItsRewardsAndRefusesWithoutRaidStamina() // J39
+        public void FriendRaidEntranceShowsTheRaidItsRewardsAndRefusesWithoutRaidStamina()
         {
             var screen = StartTests.Play("MainScene", Challenge(1) + "click UnparticipatedTabButton\nwait 1\nclick EnterButton\nwait 3\nclick ClearReward\nwait 1\n");
 
@@ -137,7 +137,7 @@ namespace Game.Tests
 
         // Offline no festival opens an event region (the festivals come from the server); with the server Festival.json's does.
         [Fact]
-        public void EventRegionShowsItsStagesRankingsAndRewards() // J35
+        public void EventRegionShowsItsStagesRankingsAndRewards()
         {
             Assert.Contains("UiMessageBox/MessageLabel: 열려 있는 강림 던전이 없습니다.", StartTests.Play("MainScene", ToEventRegion));
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + ToEventRegion + "show\nclick RewardInfoButton\nwait 1\n");
@@ -150,7 +150,7 @@ namespace Game.Tests
             Assert.Contains("EventRewardInfoDialog/Rewards/RewardSlotTemplate(Clone)/Title: 2-10위", screen);
         }
 
-        // A won event stage's score, its result and best record reward (J34), and back to the event region (J35).
+        // A won event stage's score, its result and best record reward, and back to the event region.
         [Fact]
         public void EventBattleWonShowsItsScoreAndReturnsToTheRegion()
         {
@@ -184,7 +184,7 @@ namespace Game.Tests
         }
 
         // A horde start counts a play of the day; the starter gunner clears its ten waves: their rewards and the clear reward,
-        // and its score ranks the user on the page (J37).
+        // and its score ranks the user on the page.
         [Fact]
         public void HordeClearedShowsItsWaveRewardsAndItsClearReward()
         {
@@ -213,7 +213,7 @@ namespace Game.Tests
                 + "UI Root/MainScene/Pages/Adventure_Horde/Adventure_Horde/StagesRoot/StageButtonTemplate(Clone)/RewardCount: 2", page);
         }
 
-        // The endless league's start opens its party page on the first endless team, whose missing leader refuses it (J38).
+        // The endless league's start opens its party page on the first endless team, whose missing leader refuses it.
         [Fact]
         public void EndlessStartWantsALeaderInItsTeam()
         {
@@ -235,7 +235,7 @@ namespace Game.Tests
         }
 
         // The endless battle: Pyra's team can't shoot; EndlessTagButton brings the second team, a gunner, who kills the waves,
-        // so the distance grows; the result shows it as the best, and the league's page the play in the user's group (J38).
+        // so the distance grows; the result shows it as the best, and the league's page the play in the user's group.
         [Fact]
         public void EndlessTagBringsAGunnerWhoseWavesMakeTheDistance()
         {
@@ -262,7 +262,7 @@ namespace Game.Tests
         }
 
         // Four endless runs of a day (about 400 m each): the third's passes GameRule's first accumulated distance (1,000 m),
-        // whose daily reward, 1,000 gold, it gives; the fourth gives it no more (J38).
+        // whose daily reward, 1,000 gold, it gives; the fourth gives it no more.
         [Fact]
         public void EndlessRunsOfADayGiveItsFirstDailyRewardOnceTheirDistancePassesIt()
         {
@@ -278,7 +278,7 @@ namespace Game.Tests
         }
 
         // Only the first endless team has a leader: the warning's yes runs the battle; its result goes on to ResultScene
-        // with the user's level before the game (J38).
+        // with the user's level before the game.
         [Fact]
         public void EndlessWithTeamsWithoutLeaderRunsAfterTheWarningAndShowsItsResult()
         {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The cut scenes (J52) that TutorialTests, ShopGachaTests and CharacterEvolveTests don't play, run by clicks through the Player.
+    // The cut scenes that TutorialTests, ShopGachaTests and CharacterEvolveTests don't play, run by clicks through the Player.
     public class CutSceneTests
     {
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Friends (J43), a visit (J44), the plaza's gifts (J45), an adventurer's coplay (J31) and posts (J46) as a user runs them:
+    // Friends, a visit, the plaza's gifts, an adventurer's coplay and posts as a user runs them:
     // the Player's frame loop and clicks, against the game-server stand-in, where a second guest on the same server finds the first.
     public class FriendPostTests : IDisposable
     {
@@ -48,7 +48,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SecondGuestFindsAndAsksTheFirstWhoAcceptsThenDeletes() // J43
+        public void SecondGuestFindsAndAsksTheFirstWhoAcceptsThenDeletes()
         {
             var first = TwoGuests(null, _server);
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + FriendPage);
@@ -77,7 +77,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SecondGuestVisitsTheFirstFoundOnTheFriendPage() // J44
+        public void SecondGuestVisitsTheFirstFoundOnTheFriendPage()
         {
             TwoGuests(null, _server);
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + FriendPage + "click RequestPane/Slots/SlotTemplate(Clone)/VisitButton\nwait 3\n"
@@ -91,7 +91,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OfflineVisitOfAPlazaFriendShowsTheOfflineUsersTeam() // J44, offline
+        public void OfflineVisitOfAPlazaFriendShowsTheOfflineUsersTeam()
         {
             var screen = StartTests.Play("MainScene", "click PlazaButton\nwait 2\nclick FriendTemplate(Clone)\nwait 2\nclick CharacterDetailDialog/Accessor/Friend/VisitButton\nwait 3\n");
 
@@ -100,7 +100,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PlazaGiftFromAFriendIsTakenThenNoGiftIsLeft() // J45
+        public void PlazaGiftFromAFriendIsTakenThenNoGiftIsLeft()
         {
             TwoGuests(uc =>
             {
@@ -119,7 +119,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GuildCoplayWinSendsAGiftThatTheCoplayerTakesInThePlaza() // J45
+        public void GuildCoplayWinSendsAGiftThatTheCoplayerTakesInThePlaza()
         {
             // The first makes guild Alpha (joined without approval); the second joins it and quick-plays its cleared Sky Fortress 7-1 with the first's
             // character from the party page's guild tab (a guild mate's coplay gets gifts, ResultScene), and sends the first offered.
@@ -152,7 +152,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AdventurerListedOnThePartyPageCoplaysAndIsOfferedAGift() // J31, J45
+        public void AdventurerListedOnThePartyPageCoplaysAndIsOfferedAGift()
         {
             // A second guest of the adventurers' rank, not the first's friend, quick-plays its cleared Sky Fortress 7-1 with the
             // first's character from the party page's adventurers (an adventurer's coplay gets gifts, ResultScene).
@@ -169,7 +169,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PlazaGiftSettingKeepsTheGiftsChosenButNotFewerThanTwo() // J45
+        public void PlazaGiftSettingKeepsTheGiftsChosenButNotFewerThanTwo()
         {
             const string Slot = "click GiftSettingDialog/Slots/SlotTemplate(Clone)#";
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click PlazaButton\nwait 2\nclick GiftSettingButton\nwait 1\n"
@@ -180,7 +180,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OfflineFacebookSignInFailsAndTheListStaysEmpty() // J43, Facebook
+        public void OfflineFacebookSignInFailsAndTheListStaysEmpty()
         {
             var screen = StartTests.Play("MainScene", "click CommunityButton\nwait 1\nclick FriendButton\nwait 2\nclick FacebookInviteTabButton\nwait 1\nclick FacebookLoginButton\nwait 3\n"
                 + "show\nclick FacebookListTabButton\nwait 2\n");
@@ -191,7 +191,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PostsTakenOneThenAllAddTheirGoods() // J46
+        public void PostsTakenOneThenAllAddTheirGoods()
         {
             _server.NewUserSetup += uc =>
             {
@@ -209,7 +209,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OfflinePostTakenGoesToTheLocalUser() // J46, offline
+        public void OfflinePostTakenGoesToTheLocalUser()
         {
             var screen = StartTests.Play("MainScene", "click PostButton\nwait 2\nclick TakeButton #2\nwait 2\n");
 
@@ -221,7 +221,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PostThatWouldOverfillStaminaIsRefusedAndKept() // J46, the server's refusal
+        public void PostThatWouldOverfillStaminaIsRefusedAndKept() // the server's refusal
         {
             _server.NewUserSetup += uc => uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.Stamina(GameRule.Data.StaminaMax)));
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click PostButton\nwait 2\nclick TakeButton\nwait 2\n");

@@ -7,10 +7,10 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The friend raid's battle (J39) through the game-server stand-in: the raid the friend raid tutorial finds for the user,
+    // The friend raid's battle through the game-server stand-in: the raid the friend raid tutorial finds for the user,
     // entered from the challenge selector, fought in GameScene to GameFriendRaidResultDialog and back to its entrance; a raid
     // that a won quick play finds (the tutorial off), shown by EncounterFriendRaidDialog and entered, quick-played and felled
-    // for its finder's medals (J42: a tank bought with them); a friend who fells a found raid: the finder's reward as a post.
+    // for its finder's medals (a tank bought with them); a friend who fells a found raid: the finder's reward as a post.
     public class FriendRaidTests : IDisposable
     {
         readonly GameServer.Server _server = StartTests.StartServer();

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // LoginScene's start as a new user runs it (J1, J2, J3, J8): the Player's frame loop and clicks by name.
+    // LoginScene's start as a new user runs it: the Player's frame loop and clicks by name.
     public class IntroTests
     {
         // A first start on this device: no connection left from an earlier run, and the answers it kept are gone but the
@@ -36,7 +36,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PatchStepGoesOnToTheLoginButtons() // J1
+        public void PatchStepGoesOnToTheLoginButtons()
         {
             Play("click DialogCloseButton\nwait 8\nquit\n");
 
@@ -46,7 +46,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AgreementWhoseTermsCannotBeFetchedStepsAsideForTheLogin() // J2, no terms service without the server stand-in
+        public void AgreementWhoseTermsCannotBeFetchedStepsAsideForTheLogin() // no terms service without the server stand-in
         {
             FirstStart();
             PlayerPrefs.DeleteKey("AgreementSigned");
@@ -57,7 +57,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PermissionDialogAndServerChoice() // J2
+        public void PermissionDialogAndServerChoice()
         {
             // The login buttons stand hidden under their parents while the dialog is up.
             var screen = Play("show\nclick LoginButton_Guest\nclick DialogCloseButton\nwait 8\nclick ServerPanelWidget\nshow\nclick ServerItem(Clone)\nquit\n");
@@ -84,7 +84,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LocaleDialogSetsTheLocale() // J3
+        public void LocaleDialogSetsTheLocale()
         {
             try
             {
@@ -105,7 +105,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DevPanelStartsTheOfflineLobby() // J8
+        public void DevPanelStartsTheOfflineLobby()
         {
             var screen = Play("click DialogCloseButton\nwait 8\nclick DevPanelWidget\nshow\nclick OfflineLobbyButton\nwait 3\nshow\nquit\n");
 
@@ -115,7 +115,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OfflineGameDialogStartsTheTestStageWithAPartyOfEachClass() // J8
+        public void OfflineGameDialogStartsTheTestStageWithAPartyOfEachClass()
         {
             Play("click DialogCloseButton\nwait 8\nclick DevPanelWidget\nclick OfflineGameButton\nwait 1\nclick StartButton\nwait 0.1\nquit\n");
 
@@ -123,7 +123,7 @@ namespace Game.Tests
             Assert.True(G.GameContext.OfflineGameMode);
             Assert.Equal(209901, G.GameContext.StageId);
             Assert.Equal(new[] { 10000321, 10000221, 10000521, 10000621, 10000122 }, G.GameContext.Members.Select(m => m.CharacterId));
-            Assert.Equal("UI Root", Object.FindObjectOfType<LoadingScreen>().transform.parent.name); // J64
+            Assert.Equal("UI Root", Object.FindObjectOfType<LoadingScreen>().transform.parent.name);
         }
     }
 }

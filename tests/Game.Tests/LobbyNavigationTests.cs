@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J9: from the offline start the Lobby's buttons open their pages and dialogs, the TopBar's back button returns to the
+    // From the offline start the Lobby's buttons open their pages and dialogs, the TopBar's back button returns to the
     // page before, and the device's back key on the Lobby asks to quit.
     public class LobbyNavigationTests
     {

@@ -17,7 +17,7 @@ namespace Game.Tests
         const string NewGuestLogin = GuestLogin + "wait 4\nclick TutorialSkipButton\nwait 5\n";
         // CreateScene: the second starter character, the create dialog with the proposed name, OK and Yes.
         const string CreatePlayer = "click RightButton\nclick CreateButton\nclick ButtonOk\nclick Button1\nwait 5\n";
-        // The game's logout from MainScene (J6): TopBar's config button opens MyPageDialog, whose locale tab logs out
+        // The game's logout from MainScene: TopBar's config button opens MyPageDialog, whose locale tab logs out
         // after the language changes: the other language, Yes.
         const string Logout = "click ConfigButton\nclick LocaleTabButton\nclick ko_KR\nclick Button1\nwait 5\n";
 
@@ -26,7 +26,7 @@ namespace Game.Tests
         public LoginTests()
         {
             _server = Player.Program.StartServer();
-            // The user answered the permission and agreement dialogs before (J2); no account on this device yet.
+            // The user answered the permission and agreement dialogs before; no account on this device yet.
             PlayerPrefs.SetInt("PermissionDialog", 1);
             PlayerPrefs.SetInt("AgreementSigned", 1);
             PlayerPrefs.SetInt("PushSignedExt", 1);
@@ -59,7 +59,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FirstStartAsksForTheAgreementsAndGoesOnToLogin() // J2
+        public void FirstStartAsksForTheAgreementsAndGoesOnToLogin()
         {
             PlayerPrefs.DeleteKey("AgreementSigned");
             PlayerPrefs.DeleteKey("PushSignedExt");
@@ -89,7 +89,7 @@ namespace Game.Tests
         [Fact]
         public void LogoutGoesBackToLoginSceneAndTheUserLogsInAgainToMainScene()
         {
-            // Push turned off in the options first (J12).
+            // Push turned off in the options first.
             var screen = Play("LoginScene", NewGuestLogin + CreatePlayer + "click ConfigButton\nclick ReceiveNotification/ToggleButton\nclick Button1\n"
                 + "click MyPageDialog/DialogCloseButton\n" + Logout);
 

@@ -26,7 +26,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ProfileShowsTheUserLevelAndTheVipTabOpensTheVipGuide() // J11
+        public void ProfileShowsTheUserLevelAndTheVipTabOpensTheVipGuide()
         {
             var screen = StartTests.Play("MainScene", "click ProfileButton\nshow\nclick VipTabButton\nclick VipAdvantageInformationButton\n");
 
@@ -38,7 +38,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PushOptionTurnedOnIsReadBackWhenTheOptionsOpenAgain() // J12
+        public void PushOptionTurnedOnIsReadBackWhenTheOptionsOpenAgain()
         {
             var screen = StartTests.Play("MainScene", "click ConfigButton\nclick ReceiveNotification/ToggleButton\nshow\nclick Button1\n" + Close + "click ConfigButton\n");
 
@@ -48,7 +48,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MusicTurnedOffIsStillOffAfterTheSceneStartsAgain() // J12
+        public void MusicTurnedOffIsStillOffAfterTheSceneStartsAgain()
         {
             StartTests.Play("MainScene", "click ConfigButton\nclick Music/ToggleButton\n" + Close);
             G.Config.Load(); // a new start reads its config from PlayerPrefs
@@ -61,7 +61,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LinkingGoogleEndsInTheSignInFailedMessage() // J5
+        public void LinkingGoogleEndsInTheSignInFailedMessage()
         {
             var screen = StartTests.Play("MainScene", "click ProfileButton\nclick InformationTabButton\nclick GooglePlusLoginButton\nwait 5\n");
 
@@ -71,7 +71,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void StaminaRefillPushOnSchedulesItsNotification() // J63
+        public void StaminaRefillPushOnSchedulesItsNotification()
         {
             StartTests.Play("MainScene", "click ConfigButton\nclick ReceiveNotification/ToggleButton\nclick Button1\nclick ReceiveNightNotification/ToggleButton\n"
                 + "click Button1\nclick ReceiveNotificationStaminaRefill/ToggleButton\n" + Close);

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The Lobby's package and gift dialogs (J26-J29) as a user runs them: the Player's frame loop and clicks, offline from
+    // The Lobby's package and gift dialogs as a user runs them: the Player's frame loop and clicks, offline from
     // MainScene or against the game-server stand-in after a guest login.
     public class PackageCouponTests : IDisposable
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The patch step (J1) from the start, against the game-server stand-in's patch service as the Player's --server
+    // The patch step from the start, against the game-server stand-in's patch service as the Player's --server
     // points it (Program.UsePatchService): the service info, the file list, the zip's download and extraction into
     // AssetBundleLoader.DataPath (this run's temp folder), then the login at the address the service info gave.
     public class PatchTests : IDisposable

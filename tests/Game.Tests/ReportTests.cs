@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The client's reports (J64): an error logged in the running game goes to the report service, or is kept for the next
+    // The client's reports: an error logged in the running game goes to the report service, or is kept for the next
     // login when no report service answers.
     public class ReportTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The gacha (J23), the shop's products (J24) and the ruby shop (J25) as a user runs them: the Player's frame loop and
+    // The gacha, the shop's products and the ruby shop as a user runs them: the Player's frame loop and
     // clicks, offline from MainScene or against the game-server stand-in after a guest login.
     public class ShopGachaTests : IDisposable
     {
@@ -27,7 +27,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OfflineRubyGachasShowTheCharactersGained() // J23
+        public void OfflineRubyGachasShowTheCharactersGained()
         {
             var screen = StartTests.Play("MainScene", RubyGacha);
 
@@ -40,7 +40,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RubyGachaGivesTheGachaGoodsForItsPriceThenRefusesWithoutRubies() // J23
+        public void RubyGachaGivesTheGachaGoodsForItsPriceThenRefusesWithoutRubies()
         {
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + RubyGacha + "show\nclick CharacterInfoButtonOk\nwait 2\nclick SingleGachaButton\nwait 2\n");
 
@@ -51,7 +51,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ShopGachaProductRunsTheGachaForItsPrice() // J23, the shop's gacha
+        public void ShopGachaProductRunsTheGachaForItsPrice()
         {
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click ShopButton\nwait 2\nclick Ruby Summon\nwait 1\nshow\nclick ButtonConfirm\nwait 5\n");
 
@@ -61,7 +61,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ShopProductAddsItsGoodsForItsPriceThenRefusesWithoutRubies() // J24
+        public void ShopProductAddsItsGoodsForItsPriceThenRefusesWithoutRubies()
         {
             const string BuyGoldPouch = "click Gold Pouch\nwait 1\nclick BuyButton\nwait 2\n";
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click ShopButton\nwait 2\nclick FunctionalTabButton\nwait 1\n" + BuyGoldPouch
@@ -81,7 +81,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RubyShopPurchaseTheStoreDidNotPayIsRefused() // J25
+        public void RubyShopPurchaseTheStoreDidNotPayIsRefused()
         {
             // No rubies for the gacha: its question leads to the ruby shop; the first ruby product, yes to the guest warning.
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + RubyGacha + "click CharacterInfoButtonOk\nwait 2\nclick SingleGachaButton\nwait 2\n"
@@ -93,7 +93,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OfflineCashPurchaseEndsWithoutALogin() // J25, offline: the guest warning, then no server to prepare it
+        public void OfflineCashPurchaseEndsWithoutALogin() // offline: the guest warning, then no server to prepare it
         {
             var screen = StartTests.Play("MainScene", "click ShopButton\nwait 2\nclick RubyTabButton\nwait 1\nclick RubyProductTemplate(Clone)\nwait 2\nshow\nclick MultiAuthDialog/DialogCloseButton\nwait 1\nshow\nclick Button1\nwait 3\n");
 
@@ -105,7 +105,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RubiesTheStoreReportsPaidRaiseTheVipLevel() // J25
+        public void RubiesTheStoreReportsPaidRaiseTheVipLevel()
         {
             IapStoreGooglePlay.PaymentSucceeds = true;
 
@@ -118,7 +118,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PackageTheStoreReportsPaidGivesItsGoods() // J25
+        public void PackageTheStoreReportsPaidGivesItsGoods()
         {
             IapStoreGooglePlay.PaymentSucceeds = true;
 

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The top bar's resource bar (J10) and the Lobby's notices (J13) as a user runs them: the Player's frame loop and
+    // The top bar's resource bar and the Lobby's notices as a user runs them: the Player's frame loop and
     // clicks, offline from MainScene or against the game-server stand-in after a guest login.
     public class TopBarNoticeTests : IDisposable
     {
@@ -121,7 +121,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LobbyNoticeButtonsShowTheEventNoticeAndTheFestivals() // J13
+        public void LobbyNoticeButtonsShowTheEventNoticeAndTheFestivals()
         {
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click EventNoticeButton\nwait 3\n");
 

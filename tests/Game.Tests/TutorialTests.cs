@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The tutorial (J51) and the cut scenes and movies (J52), run by clicks through the Player.
+    // The tutorial and the cut scenes and movies, run by clicks through the Player.
     public class TutorialTests
     {
         // A new guest's login and creation, then the commands.
