@@ -156,7 +156,7 @@ namespace GameServer
             stat.Exp = stat.UserExp = stage.RequiredStamina;
             uc.GainExp(stat.Exp);
             var members = uc.Teams.TryGetValue(teamId, out var team) ? team.Members : new int[4];
-            stat.CharacterOldLevels = members.Select(id => uc.GetItem(id)?.Level ?? (short)0).ToList();
+            stat.CharacterOldLevels = members.Select(id => uc.GetItem(id)?.Level ?? 0).ToList();
             stat.CharacterOldExps = members.Select(id => uc.GetItem(id)?.Exp ?? 0).ToList();
             foreach (var id in members.Where(id => uc.GetItem(id) != null))
                 uc.Items[id] = uc.Items[id].GainExp(stat.Exp);

@@ -115,8 +115,8 @@ namespace GameServer
             var mine = ranked.FindIndex(d => d.Uid == account.Uid);
             return new Answer(Ok, new PrGetEventRegionRankings
             {
-                MyRanking = mine < 0 ? (int?)null : mine,
-                MyScore = mine < 0 ? (int?)null : ranked[mine].Score,
+                MyRanking = mine < 0 ? null : mine,
+                MyScore = mine < 0 ? null : ranked[mine].Score,
                 TotalRankingCount = ranked.Count,
                 TopRankings = ranked.Take(count).ToList(),
                 Rankings = ranked.Skip(System.Math.Max(0, mine - count / 2)).Take(count).ToList(),
@@ -196,7 +196,7 @@ namespace GameServer
             top = scores.Take(GameRule.Data.HordeRankShowCount).ToList();
             friends = scores.Where(s => s.Uid == account.Uid || account.User.Friends.ContainsKey(s.Uid)).ToList();
             var mine = scores.FindIndex(s => s.Uid == account.Uid);
-            return mine < 0 ? (int?)null : mine;
+            return mine < 0 ? null : mine;
         }
 
         // The users who ran in the week, by their week's best distance (up to GameRule's group size).
@@ -215,7 +215,7 @@ namespace GameServer
             {
                 LeagueId = (int)EndlessLeagueType.Newbie,
                 GroupId = 1,
-                Rank = mine < 0 ? (int?)null : mine,
+                Rank = mine < 0 ? null : mine,
                 MaxDistance = mine < 0 ? -1 : group[mine].WeeklyMaxDistance,
                 AccumDistance = today.EndlessDistance,
                 PlayCount = today.EndlessPlays,
@@ -249,9 +249,9 @@ namespace GameServer
             {
                 CurrentWeekLeague = EndlessGuildLeagueType.Beginner,
                 LastWeekGuildRecord = guild < 0 ? -1 : guilds[guild].Score,
-                LastWeekGuildRank = guild < 0 ? (int?)null : guild + 1,
+                LastWeekGuildRank = guild < 0 ? null : guild + 1,
                 LastWeekMyRecord = mine < 0 ? -1 : mates[mine].WeeklyMaxDistance,
-                LastWeekMyRank = mine < 0 ? (int?)null : mine + 1,
+                LastWeekMyRank = mine < 0 ? null : mine + 1,
             });
         }
 

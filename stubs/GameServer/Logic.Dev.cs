@@ -79,7 +79,7 @@ namespace GameServer
             var medal = request as PqDevGainMedal;
             var stamina = request as PqDevGainStamina;
             return gold != null ? Goods.Gold(gold.Amount) : ruby != null ? Goods.Ruby(ruby.Amount) : fame != null ? Goods.Fame(fame.Amount)
-                : medal != null ? Goods.Medal(medal.Amount) : stamina != null ? Goods.Stamina(stamina.Amount) : (Goods?)null;
+                : medal != null ? Goods.Medal(medal.Amount) : stamina != null ? Goods.Stamina(stamina.Amount) : null;
         }
     }
 }

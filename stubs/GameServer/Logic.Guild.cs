@@ -92,7 +92,7 @@ namespace GameServer
             if (ranking != null)
             {
                 var index = _guilds.Values.OrderByDescending(g => g.Reputation).ToList().FindIndex(g => g.GuildId == ranking.GuildId);
-                return new Answer(Ok, new PrGetGuildReputationRanking { Ranking = index < 0 ? (int?)null : index });
+                return new Answer(Ok, new PrGetGuildReputationRanking { Ranking = index < 0 ? null : index });
             }
             var scores = request as PqGetGuildMemberScores;
             if (scores != null && _guildMembers.ContainsKey(scores.GuildId))

@@ -16,7 +16,7 @@ public static class NGUITools
     // Clones the template under the parent (layer of the parent, active).
     public static GameObject AddChild(GameObject parent, GameObject prefab)
     {
-        var go = Object.Instantiate(prefab) as GameObject;
+        var go = Object.Instantiate(prefab);
         if (go != null)
         {
             Attach(parent, go);

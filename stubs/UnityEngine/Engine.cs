@@ -877,7 +877,7 @@ namespace UnityEngine
             {
                 var path = json.GetString();
                 var go = path.Length == 0 ? root : root.transform.Find(path)?.gameObject;
-                return go == null || type == typeof(GameObject) ? go : (object)go.components.FirstOrDefault(type.IsInstanceOfType);
+                return go == null || type == typeof(GameObject) ? go : go.components.FirstOrDefault(type.IsInstanceOfType);
             }
             if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
             {

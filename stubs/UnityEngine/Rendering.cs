@@ -26,7 +26,7 @@ namespace UnityEngine
 
         public Material material
         {
-            get { return _material ?? (_material = new Material((Shader)null)); }
+            get { return _material ?? (_material = new Material(null)); }
             set { _material = value; }
         }
     }
@@ -55,7 +55,7 @@ namespace UnityEngine
         readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
 
         // A blank placeholder, for Resources.Load when no art stands behind a path.
-        Material() : this((Shader)null)
+        Material() : this(null)
         {
         }
 

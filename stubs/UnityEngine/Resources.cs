@@ -67,7 +67,7 @@ namespace UnityEngine
                     return null;
                 }
                 var go = Engine.NewPlaceholder(name, type, content);
-                return type == null || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
+                return type == null || type == typeof(GameObject) ? go : go.GetComponent(type);
             }
             if (type.IsAbstract || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
             {

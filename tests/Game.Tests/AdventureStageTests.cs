@@ -82,7 +82,7 @@ namespace Game.Tests
                 Assert.Contains("ReturnButtons/ReturnButtons_OkButton [button]", result);
                 Assert.DoesNotContain("ReturnButtons_NextStageButton", result);
                 Assert.Contains("RankUpDialog/RankUp_ClearLabel: 지역 1스테이지를 모두 클리어 하였습니다.", screen);
-                Assert.Equal((200105, 2, 2, 1), (G.Uc.User.MaxStage, (int)G.Uc.User.Rank, (int)G.Uc.User.Level, G.Uc.User.Exp));
+                Assert.Equal((200105, 2, 2, 1), (G.Uc.User.MaxStage, G.Uc.User.Rank, G.Uc.User.Level, G.Uc.User.Exp));
             }
             finally
             {

@@ -170,7 +170,7 @@ public class UiManager
             return null;
         }
 
-        var go = (GameObject)UnityEngine.Object.Instantiate(prefab, DialogRoot.transform);
+        var go = UnityEngine.Object.Instantiate(prefab, DialogRoot.transform);
         go.name = typeof(T).Name;
         LocalizeUi(go);
         return go.GetComponent<T>() ?? go.AddComponent<T>();
@@ -236,7 +236,7 @@ public class UiManager
 
     public TalkBoxHandle ShowTalkBox(GameObject talkBoxPrefab, int talkSequenceId)
     {
-        var go = (GameObject)UnityEngine.Object.Instantiate(talkBoxPrefab, DialogRoot.transform);
+        var go = UnityEngine.Object.Instantiate(talkBoxPrefab, DialogRoot.transform);
         go.SetActive(true);
         var talkBox = go.GetComponent<TalkBox>() ?? go.AddComponent<TalkBox>();
         var handle = new TalkBoxHandle { TalkBox = talkBox, Visible = true };

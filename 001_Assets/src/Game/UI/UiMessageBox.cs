@@ -91,7 +91,7 @@ public class UiMessageBox : UiDialog
     {
         var manager = G.UiManager;
         var prefab = Resources.Load<GameObject>("Dialog/" + typeof(UiMessageBox).Name);
-        var go = (GameObject)Instantiate(prefab, manager.DialogRoot.transform);
+        var go = Instantiate(prefab, manager.DialogRoot.transform);
         go.name = typeof(UiMessageBox).Name;
         var box = go.GetComponent<UiMessageBox>() ?? go.AddComponent<UiMessageBox>();
         return manager.ShowModal(box, arg, UiManager.ShowModalOption.BlackCurtain);

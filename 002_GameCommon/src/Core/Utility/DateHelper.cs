@@ -24,7 +24,7 @@ namespace Core.Utility
         // The week's Monday, e.g. "2024-01-08".
         public static string GetWeekKey(DateTime time)
         {
-            var monday = new DateTime((long)(GetDayIndex(time) / 7 * 7) * TimeSpan.TicksPerDay);
+            var monday = new DateTime((GetDayIndex(time) / 7 * 7) * TimeSpan.TicksPerDay);
             return monday.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         }
     }

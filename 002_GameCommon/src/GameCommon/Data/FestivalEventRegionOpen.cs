@@ -27,7 +27,7 @@ namespace GameCommon.Data
 
         public TimeSpan? GetLeftTimeUntilClose(DateTime now)
         {
-            return IsActive(now) ? EndTime - now : (TimeSpan?)null;
+            return IsActive(now) ? EndTime - now : null;
         }
     }
 

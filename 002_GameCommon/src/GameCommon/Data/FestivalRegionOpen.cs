@@ -15,7 +15,7 @@ namespace GameCommon.Data
         // The time left until the festival closes, or null when it is not running at that time.
         public TimeSpan? GetLeftTimeUntilClose(DateTime now)
         {
-            return IsActive(now) ? EndTime - now : (TimeSpan?)null;
+            return IsActive(now) ? EndTime - now : null;
         }
     }
 

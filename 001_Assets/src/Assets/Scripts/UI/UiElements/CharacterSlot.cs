@@ -225,7 +225,7 @@ public class CharacterSlot : MonoBehaviour
 
     public void BindClickToDetailDialog(bool bind = true)
     {
-        Clicked = bind ? OnDetailDialog : (Action<CharacterSlot>)null;
+        Clicked = bind ? OnDetailDialog : null;
     }
 
     // signalFullInfo: an inventory item shows its full item page (level, exp, lock) rather than the bare character.
@@ -237,7 +237,7 @@ public class CharacterSlot : MonoBehaviour
 
     public void BindClickToHallOfFameDetailDialog(bool bind = true)
     {
-        Clicked = bind ? OnHallOfFameDetailDialog : (Action<CharacterSlot>)null;
+        Clicked = bind ? OnHallOfFameDetailDialog : null;
     }
 
     private void OnDetailDialog(CharacterSlot sender)
