@@ -31,7 +31,7 @@ namespace GameServer
             FriendRaidData raid;
             if (request is PqCreateTutorialFriendRaid)
             {
-                raid = NewRaid(220099, account.Uid);
+                raid = NewRaid(EidTable.FriendRaid.Tutorial, account.Uid);
                 raid.FinderRewardTaken = true;
                 return Change(account.User, u => u.User.Tutorial |= UserTutorial.FriendRaid, new PrCreateTutorialFriendRaid { Instance = raid });
             }

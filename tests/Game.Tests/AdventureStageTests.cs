@@ -152,7 +152,7 @@ namespace Game.Tests
         public void ServerSecondStageIsWonByClicks()
         {
             var server = StartTests.StartServer();
-            server.NewUserSetup = uc => uc.User.MaxStage = 200101;
+            server.NewUserSetup = uc => uc.User.MaxStage = GameCommon.Data.EidTable.Stage.FirstStage;
             const string Skill = "click SkillButtonAnchor0/SkillButtonTemplate(Clone)\nwait 5\n";
             try
             {

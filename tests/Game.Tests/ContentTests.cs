@@ -79,7 +79,7 @@ namespace Game.Tests
         public void HordePageShowsItsStagesAndRankingsAndRefusesWhenNoPlayIsLeft()
         {
             _server.NewUserSetup = uc => uc.User.MaxStage = 200701;
-            _server.NewUserSetup += uc => uc.RegionPlayCounts.Add(208000, 5);
+            _server.NewUserSetup += uc => uc.RegionPlayCounts.Add(GameCommon.Data.EidTable.Region.Horde, 5);
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + Challenge(2) + "click WeeklyTabButton\nwait 1\nclick AllTabButton\nwait 1\nclick StartButton\nwait 1\n");
 
             Assert.Contains("StagesRoot/StageButtonTemplate(Clone)/StageName: Horde 1 도전", screen);
@@ -196,14 +196,14 @@ namespace Game.Tests
             Assert.Contains("GameHordeResultDialog/WaveLabel: 10/10", screen);
             Assert.Contains("GameHordeResultDialog/Reward1/CountLabel: 100", screen);
             Assert.Contains("GameHordeClearRewardDialog/Description1: 축하 선물로 루비 1개가 지급되었습니다.", screen);
-            Assert.Equal((1000 + 100, 30 + 1, 1), (G.Uc.User.Gold, G.Uc.User.GetRuby(), G.Uc.GetRegionPlayCount(208000)));
+            Assert.Equal((1000 + 100, 30 + 1, 1), (G.Uc.User.Gold, G.Uc.User.GetRuby(), G.Uc.GetRegionPlayCount(GameCommon.Data.EidTable.Region.Horde)));
             Assert.Contains("Adventure_Horde/PlayCountLabel: 4", screen);
             // The battle had the day's element the page shows; the first clear opens Horde 2.
             Assert.Equal(G.GetHordeDailyElement(), (GameCommon.Data.CharacterElement)(2 + G.GameContext.DailyElementIndex));
-            Assert.Equal(208001, G.Uc.User.HordeMaxStage);
+            Assert.Equal(GameCommon.Data.EidTable.Stage.FirstHordeStage, G.Uc.User.HordeMaxStage);
             var page = screen.Substring(screen.LastIndexOf("scene MainScene"));
             // The play's score ranks the user first of the day, in its friends' list too.
-            var score = GameCommon.Data.GameRule.Data.CalcHordePlayScore(208001, G.GameContext.WaveProgress, G.GameContext.WavePlayTimes);
+            var score = GameCommon.Data.GameRule.Data.CalcHordePlayScore(GameCommon.Data.EidTable.Stage.FirstHordeStage, G.GameContext.WaveProgress, G.GameContext.WavePlayTimes);
             Assert.Contains("GameHordeResultDialog/ScoreLabel: " + score, screen);
             Assert.Contains("Adventure_Horde/MyRankLabel: [3C3A39]내 전체 순위:[-] [3C3A39]1위[-]", page);
             Assert.Contains("InnerTabController/Friend/Slots/SlotTemplate(Clone)/ScoreLabel: " + score, page);

@@ -73,7 +73,7 @@ namespace Game.Tests
         [Fact]
         public void CharacterPickTicketRefusesNoChoiceAndGivesTheChosen()
         {
-            _server.NewUserSetup = uc => uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.CharacterPickTicket(320001)));
+            _server.NewUserSetup = uc => uc.GainPost(new UserPost(0, PostSendReason.Etc, default(DateTime), default(DateTime), Goods.CharacterPickTicket(EidTable.CharacterPickTicket.FirstPickTicket)));
             var screen = StartTests.Play("LoginScene", StartTests.ToMainScene + "click PostButton\nwait 2\nclick TakeButton\nwait 1\nclick PickButton\n");
             Assert.Contains("MessageLabel: " + Nls.Str("캐릭터를 선택해 주세요."), screen);
 

@@ -12,8 +12,6 @@ using UnityEngine;
 // unlock tool tips, the user's normal teams (starting at the main team) and the lobby background.
 public class MainScene_Lobby : PageItem
 {
-    private const int JackpotBoxProductId = 300304;
-
     private MainSceneLobbyAccessor _accessor;
     private KeyValuePair<byte, UserTeam>[] _teams = new KeyValuePair<byte, UserTeam>[0];
     private int _userLevel;
@@ -54,7 +52,7 @@ public class MainScene_Lobby : PageItem
         a.MissionButton.BindOnClick(_ => { if (CheckUnlocked(a.MissionButton_UnlockToolTip)) ShowDialog<MissionDialog>(); });
         a.HallOfFameButton.BindOnClick(_ => { if (CheckUnlocked(a.HallOfFameButton_UnlockToolTip)) ShowDialog<HallOfFameDialog>(); });
         a.FreeRubyButton.BindOnClick(_ => ShowDialog<FreeRubyDialog>());
-        a.JackpotBoxButton.BindOnClick(_ => ShowDialog<JackpotBoxDialog>(new JackpotBoxDialog.Argument { ProductId = JackpotBoxProductId, OnBuyJackpotBox = RefreshButtons }));
+        a.JackpotBoxButton.BindOnClick(_ => ShowDialog<JackpotBoxDialog>(new JackpotBoxDialog.Argument { ProductId = EidTable.ShopProduct.JackpotBox, OnBuyJackpotBox = RefreshButtons }));
         a.GrowPackageButton.BindOnClick(_ => ShowDialog<GrowPackageDialog>());
         a.RubySubscriptionButton.BindOnClick(_ => OnRubySubscriptionButtonClick());
         a.CouponButton.BindOnClick(_ => ShowDialog<CouponDialog>());
@@ -138,7 +136,7 @@ public class MainScene_Lobby : PageItem
 
         SetBadge(a.FreeRubyButton_Badge, a.FreeRubyButton_Badge_Count, uc.User.GetRubyMakeCount());
 
-        var jackpotProduct = ShopProduct.Table.TryGet(JackpotBoxProductId);
+        var jackpotProduct = ShopProduct.Table.TryGet(EidTable.ShopProduct.JackpotBox);
         var jackpotBox = jackpotProduct != null ? festivals.JackpotBoxContext.GetFestivalJackpotBox(uc.User.RegisterCountry, jackpotProduct.Type) : null;
         a.JackpotBoxButton.gameObject.SetActive(jackpotBox != null);
         SetBadge(a.JackpotBoxButton_Badge, a.JackpotBoxButton_Badge_Count, uc.User.JackpotKey);

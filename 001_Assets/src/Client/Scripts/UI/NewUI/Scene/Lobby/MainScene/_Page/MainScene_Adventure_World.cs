@@ -150,7 +150,7 @@ public class MainScene_Adventure_World : PageItem
         }
 
         // stage 바뀜
-        var nextStageId = G.Uc.User.MaxStage == 0 ? 200101 : Stage.Table[G.Uc.User.MaxStage].NextStage.Id;
+        var nextStageId = G.Uc.User.MaxStage == 0 ? EidTable.Stage.FirstStage : Stage.Table[G.Uc.User.MaxStage].NextStage.Id;
         var regionId = EidHelper.GetRegionId(nextStageId);
         var worldMapRegion = _regionIdMap[regionId];
 
