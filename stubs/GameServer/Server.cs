@@ -132,8 +132,7 @@ namespace GameServer
             Logger.InfoFormat("Listening on {0}", Address);
             foreach (var listener in _listeners.ToList())
             {
-                var l = listener;
-                Task.Run(() => AcceptLoop(l));
+                Task.Run(() => AcceptLoop(listener));
             }
         }
 
