@@ -560,7 +560,7 @@ public class MainScene_Character_Evolve : TabPage
 
         if (G.Comm != null && descriptor.EvolutionCost > G.Uc.User.Gold)
         {
-            PurchaseInductionDialog.AskAndShow(300206, (result) => { if (result) OnEvolveButtonClick(); } );
+            PurchaseInductionDialog.AskAndShow(EidTable.ShopProduct.Gold, (result) => { if (result) OnEvolveButtonClick(); } );
             return;
         }
 

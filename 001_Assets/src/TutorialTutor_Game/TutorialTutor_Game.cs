@@ -81,8 +81,8 @@ public class TutorialTutor_Game : TutorialTutor
                 RubyEvent = 10, 
                 RubyCash = 0,
                 MainTankId = GameRule.Data.TankInitial, 
-                MaxStage = 200001, 
-                MainStage = 200001, 
+                MaxStage = EidTable.Stage.IntroStage, 
+                MainStage = EidTable.Stage.IntroStage, 
                 MainItemId = 1, 
                 InventoryExtraSize = 20, 
             },
@@ -100,7 +100,7 @@ public class TutorialTutor_Game : TutorialTutor
         G.GameContext = new GameContext
         {
             TutorialSequenceId = TutorialSequenceId.IntroGame,
-            StageId = 200001,
+            StageId = EidTable.Stage.IntroStage,
             TankId = GameRule.Data.TankInitial,
             Members = new GameContext.Member[5],
         };

@@ -583,7 +583,7 @@ public class MainScene_Character_Raise : TabPage
 
         if (G.Comm != null && totalCost > G.Uc.User.Gold)
         {
-            PurchaseInductionDialog.AskAndShow(300206, (result) => { if (result) OnRaiseButtonClick(); }, ResourceType.Gold);
+            PurchaseInductionDialog.AskAndShow(EidTable.ShopProduct.Gold, (result) => { if (result) OnRaiseButtonClick(); }, ResourceType.Gold);
             return;
         }
 

@@ -107,7 +107,7 @@ public static class UserExtensions
             return 0;
         }
 
-        return 300404;
+        return EidTable.ShopProduct.RewardAdditional;
     }
 
     public static System.TimeSpan GetStaminaRefillRemainingTime(this TrackableUserContext uc)

@@ -16,7 +16,7 @@ public class MainScene_Adventure_Horde_RewardInfoDialog : UiDialog
 
     void Awake()
     {
-        var stages = Region.Table[208000].Stages;
+        var stages = Region.Table[EidTable.Region.Horde].Stages;
 
         var colors = new Color32[] {
             new Color32(245, 226, 140, 255),

@@ -252,7 +252,7 @@ public class MainScene_Gacha : PageItem
 			case FameGachaProductId:
 				productCount = Math.Min(G.Uc.GetRemainingFameGachaCount(), product.BuyCountLimitAtOneTime);
 				break;
-			case 300325:
+			case EidTable.ShopProduct.MedalGachaMultiple:
 				productCount = Math.Min(G.Uc.GetRemainingMedalGachaCount(), product.BuyCountLimitAtOneTime);
 				break;
 			default:

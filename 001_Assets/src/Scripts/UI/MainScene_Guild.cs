@@ -132,7 +132,7 @@ public class MainScene_Guild : PageItem
 
 			if (G.Uc.User.Gold < GameRule.Data.CreateGuildGoldCost)
 			{
-				PurchaseInductionDialog.AskAndShow(300206, purchaseResult =>
+				PurchaseInductionDialog.AskAndShow(EidTable.ShopProduct.Gold, purchaseResult =>
 				{
 					if (purchaseResult)
 						StartCoroutine(ProcessCreateGuild(guildName));

@@ -20,7 +20,7 @@ public class RubyGachaDialog : UiDialog
         
         // Single Gacha
         {
-            var shopProduct = ShopProduct.Table[300301];
+            var shopProduct = ShopProduct.Table[EidTable.ShopProduct.RubyGacha];
             var price = G.Uc.GetProductPrice(shopProduct);
 
             Accessor.SingleGachaButton_Label.text = Nls.Format("{0}회 뽑기", shopProduct.Value);
@@ -34,7 +34,7 @@ public class RubyGachaDialog : UiDialog
         
         // Multiple Gacha
         {
-            var shopProduct = ShopProduct.Table[300305];
+            var shopProduct = ShopProduct.Table[EidTable.ShopProduct.RubyGachaMultiple];
             var price = G.Uc.GetProductPrice(shopProduct);
 
             Accessor.MultipleGachaButton_Label.text = Nls.Format("{0}회 뽑기", shopProduct.Value);

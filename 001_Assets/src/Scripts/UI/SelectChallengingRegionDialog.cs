@@ -23,10 +23,10 @@ public class SelectChallengingRegionDialog : UiDialog
             var openedRaidCount = G.FriendRaidInstances.Count(f => f.Value.IsEnterable(G.Uc, G.Uid));
             infoList.Add(new ButtonInfo
             {
-                RegionId = 209000,
+                RegionId = EidTable.Region.FriendRaid,
                 CanPlay = GameRule.Data.CanUserPlayFriendRaid(G.Uc.User),
                 ShowRaidStamina = true,
-                NameText = Region.Table[209000].Name,
+                NameText = Region.Table[EidTable.Region.FriendRaid].Name,
                 DescriptionText = Nls.Str("절친과 함께 레이드를 토벌하고 메달을 획득하라"),
                 ConditionText = GameRule.Data.FriendRaidRequiredStageId.GetDescription(),
                 PageName = "FriendRaid_List",
@@ -37,38 +37,38 @@ public class SelectChallengingRegionDialog : UiDialog
         {
             infoList.Add(new ButtonInfo
             {
-                RegionId = 209000,
+                RegionId = EidTable.Region.FriendRaid,
                 CanPlay = false,
-                NameText = Region.Table[209000].Name,
+                NameText = Region.Table[EidTable.Region.FriendRaid].Name,
                 ConditionText = Nls.Str("업데이트 준비 중입니다."),
             });
         }
 
         if (GameRule.Data.EnableHorde)
         {
-            bool showEventTag = FestivalManager.Instance.StageRewardContext.CheckRegionHasEventStage(G.Uc, 208000);
+            bool showEventTag = FestivalManager.Instance.StageRewardContext.CheckRegionHasEventStage(G.Uc, EidTable.Region.Horde);
             bool showEventTag2 = FestivalManager.Instance.RegionRewardContext.GetFestivals(G.Uc).Any(r =>
                 r.RegionIds.Any(i => Region.Table[i].Type == RegionType.Challenge));
             
             infoList.Add(new ButtonInfo
             {
-                RegionId = 208000,
+                RegionId = EidTable.Region.Horde,
                 CanPlay = GameRule.Data.CanUserPlayHorde(G.Uc.User),
                 ShowEventTag = showEventTag || showEventTag2,
-                NameText = Region.Table[208000].Name,
+                NameText = Region.Table[EidTable.Region.Horde].Name,
                 DescriptionText = Nls.Str("도전적인 난이도의 랭킹 배틀에 참여하라"),
                 ConditionText = GameRule.Data.HordeRequiredStageId.GetDescription(),
                 PageName = "Adventure_Horde",
-                InfoText = Nls.Str("남은 도전 횟수") + string.Format(" : {0}", G.Uc.GetRemainingPlayCount(208000)),
+                InfoText = Nls.Str("남은 도전 횟수") + string.Format(" : {0}", G.Uc.GetRemainingPlayCount(EidTable.Region.Horde)),
             });
         }
         else
         {
             infoList.Add(new ButtonInfo
             {
-                RegionId = 208000,
+                RegionId = EidTable.Region.Horde,
                 CanPlay = false,
-                NameText = Region.Table[208000].Name,
+                NameText = Region.Table[EidTable.Region.Horde].Name,
                 ConditionText = Nls.Str("업데이트 준비 중입니다."),
             });
         }
@@ -77,9 +77,9 @@ public class SelectChallengingRegionDialog : UiDialog
         {
             infoList.Add(new ButtonInfo
             {
-                RegionId = 209100,
+                RegionId = EidTable.Region.Endless,
                 CanPlay = GameRule.Data.CanUserPlayEndless(G.Uc.User),
-                NameText = Region.Table[209100].Name,
+                NameText = Region.Table[EidTable.Region.Endless].Name,
                 DescriptionText = Nls.Str("팀을 태그하며 돌파하는\n끝이 없는 웨이브"),
                 ConditionText = GameRule.Data.EndlessRequiredStageId.GetDescription(),
                 PageName = "Adventure_Endless",
@@ -90,7 +90,7 @@ public class SelectChallengingRegionDialog : UiDialog
         {
             infoList.Add(new ButtonInfo
             {
-                RegionId = 209100,
+                RegionId = EidTable.Region.Endless,
                 CanPlay = false,
                 NameText = Nls.Str("준비중"),
                 ConditionText = Nls.Str("업데이트 준비 중입니다."),

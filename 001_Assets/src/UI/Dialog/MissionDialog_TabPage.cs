@@ -314,7 +314,7 @@ public class MissionDialog_TabPage : TabPage
 		case MissionType.TributeBurn:
 			activePageNavigator.AddPageHistory("Shop", new MainScene_Shop.Argument
 			{
-				ProductId = 300303
+				ProductId = EidTable.ShopProduct.FameGachaMultiple
 			}, null);
 			break;
 		case MissionType.FriendAddOtherUser:

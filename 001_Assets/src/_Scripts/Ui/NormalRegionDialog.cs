@@ -82,7 +82,7 @@ public class NormalRegionDialog : UiDialog
 
     IEnumerator ProcessShowIndicator()
     {
-        if (_region.Id != 200100)
+        if (_region.Id != EidTable.Region.FirstRegion)
             yield break;
 
         if (G.Uc.User.Rank > 1)

@@ -53,7 +53,7 @@ public class MyPageDialog_Vip : TabPage
         }
 
         texts.Add(Nls.Format("매일 빠른전투 티켓 {0}장 지급", GameRule.Data.DailyIncreaseQuickPlayTicketCounts[level]));
-        texts.Add(Nls.Format("빠른전투 구매 가능 횟수 {0}회", ShopProduct.Table[300205].GetQuota(level)));
+        texts.Add(Nls.Format("빠른전투 구매 가능 횟수 {0}회", ShopProduct.Table[EidTable.ShopProduct.RechargeQuickPlayCount].GetQuota(level)));
 
         if (level > 0 && GameRule.Data.GroupBaseSizes[level - 1] != GameRule.Data.GroupBaseSizes[level])
         {

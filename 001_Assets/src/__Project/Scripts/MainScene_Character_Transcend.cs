@@ -610,7 +610,7 @@ public class MainScene_Character_Transcend : TabPage
 		
 		if (G.Comm != null && totalCost > G.Uc.User.Gold)
 		{
-			PurchaseInductionDialog.AskAndShow(300206, (bool result) =>
+			PurchaseInductionDialog.AskAndShow(EidTable.ShopProduct.Gold, (bool result) =>
 			{
 				if (result)
 					OnTranscendButtonClick();

@@ -434,11 +434,11 @@ namespace GameCommon.Model
         public static bool HasFirstFreeProduct(this TrackableUserContext uc, ShopProduct product)
         {
             // 스테미너 회복 상품 첫 구입 시
-            if ((uc.User.UserFlag & UserFlag.FirstFreeStaminaRefill) == 0 && product.Id == 300201)
+            if ((uc.User.UserFlag & UserFlag.FirstFreeStaminaRefill) == 0 && product.Id == EidTable.ShopProduct.RefillStamina)
                 return true;
 
             // 계속 하기 상품 첫 구입 시
-            if ((uc.User.UserFlag & UserFlag.FirstFreeContinue) == 0 && product.Id == 300403)
+            if ((uc.User.UserFlag & UserFlag.FirstFreeContinue) == 0 && product.Id == EidTable.ShopProduct.ContinueGame)
                 return true;
 
             return false;
@@ -448,11 +448,11 @@ namespace GameCommon.Model
         {
             switch (product.Id)
             {
-                case 300201:
+                case EidTable.ShopProduct.RefillStamina:
                     uc.User.UserFlag |= UserFlag.FirstFreeStaminaRefill;
                     break;
 
-                case 300403:
+                case EidTable.ShopProduct.ContinueGame:
                     uc.User.UserFlag |= UserFlag.FirstFreeContinue;
                     break;
 
@@ -707,19 +707,19 @@ namespace GameCommon.Model
 
         public static int GetRemainingRubyGachaCount(this TrackableUserContext uc)
         {
-            var price = uc.GetProductPrice(ShopProduct.Table[300301]);
+            var price = uc.GetProductPrice(ShopProduct.Table[EidTable.ShopProduct.RubyGacha]);
             return (price > 0) ? uc.User.GetRuby() / price : 1;
         }
 
         public static int GetRemainingFameGachaCount(this TrackableUserContext uc)
         {
-            var price = uc.GetProductPrice(ShopProduct.Table[300303]);
+            var price = uc.GetProductPrice(ShopProduct.Table[EidTable.ShopProduct.FameGachaMultiple]);
             return (price > 0) ? uc.User.Fame / price : 1;
         }
 
         public static int GetRemainingMedalGachaCount(this TrackableUserContext uc)
         {
-            var price = uc.GetProductPrice(ShopProduct.Table[300325]);
+            var price = uc.GetProductPrice(ShopProduct.Table[EidTable.ShopProduct.MedalGachaMultiple]);
             return (price > 0) ? uc.User.Medal / price : 1;
         }
 

@@ -510,7 +510,7 @@ public class MainScene_Character_Awaken : TabPage
 		int characterAwakeningCost = GameRule.Data.GetCharacterAwakeningCost(item.CharacterId);
 		if (characterAwakeningCost > G.Uc.User.Gold)
 		{
-			PurchaseInductionDialog.AskAndShow(300206, delegate(bool result)
+			PurchaseInductionDialog.AskAndShow(EidTable.ShopProduct.Gold, delegate(bool result)
 			{
 				if (result)
 				{

@@ -18,7 +18,7 @@ public class MainScene_FriendRaid_List_Unparticipated : TabPage
         if (G.MainContext.TutorialSequenceId == TutorialSequenceId.FriendRaid)
         {
             return G.FriendRaidInstances
-                .Where(r => r.Value.FriendRaidId == 220099)
+                .Where(r => r.Value.FriendRaidId == EidTable.FriendRaid.Tutorial)
                 .Select(f => f.Value).ToList();
         }
 

@@ -519,7 +519,7 @@ public static class LoginTaskProcessor
             foreach (var instance in pr.Instances)
             {
                 // 쥬르츠의 비밀 서적 숨기기
-                if (instance.FriendRaidId == 220099 && instance.FinderUid != G.Uid)
+                if (instance.FriendRaidId == EidTable.FriendRaid.Tutorial && instance.FinderUid != G.Uid)
                 {
                     continue;
                 }
@@ -884,7 +884,7 @@ public static class LoginTaskProcessor
         }
 
         // 쥬르츠의 비밀 서적 숨기기
-        if (pc.Instance.FriendRaidId == 220099 && pc.Instance.FinderUid != G.Uid)
+        if (pc.Instance.FriendRaidId == EidTable.FriendRaid.Tutorial && pc.Instance.FinderUid != G.Uid)
         {
             return;
         }
@@ -1020,7 +1020,7 @@ public static class LoginTaskProcessor
         foreach (var instance in pc.Instances)
         {
             // 쥬르츠의 비밀 서적 숨기기
-            if (instance.FriendRaidId == 220099 && 
+            if (instance.FriendRaidId == EidTable.FriendRaid.Tutorial && 
                 instance.FinderUid != G.Uid)
             {
                 continue;

@@ -13,7 +13,7 @@ public static class TutorialSequenceManager
         {
             {TutorialSequenceId.None, 0},
             {TutorialSequenceId.Start, 0},
-            {TutorialSequenceId.Team, 200101}, // デフォルトフォーメーションでの探索開始からチュートリアルスタート（Stage.FirstStage()とする）
+            {TutorialSequenceId.Team, EidTable.Stage.FirstStage}, // デフォルトフォーメーションでの探索開始からチュートリアルスタート（Stage.FirstStage()とする）
             {TutorialSequenceId.Evolve, 200102},
             {TutorialSequenceId.RubyGacha, 200103}, // 進化ステージクリア後のポップアップで進行
             {TutorialSequenceId.RegionBoss, 200104}, // ルビーガチャステージクリア後のポップアップで進行

@@ -62,7 +62,7 @@ public static class GameSceneExtension_Finish
         {
             Rewards = gameScene.Rewards,
             RewardMores = gameScene.RewardMores,
-            BuyMoreProductId = 300404,
+            BuyMoreProductId = EidTable.ShopProduct.RewardAdditional,
             Result = GameCommon.Message.GameResult.Win
         }, UiManager.ShowModalOption.None);
         yield return gameScene.StartCoroutine(dlg.WaitForHide());
@@ -135,7 +135,7 @@ public static class GameSceneExtension_Finish
             if (GameRule.Data.GameContinueCountMax < 0 ||
                 G.GameContext.GameContinueCount < GameRule.Data.GameContinueCountMax)
             {
-                if (G.Uc.User.VipLevel >= ShopProduct.Table[300403].VipLevel
+                if (G.Uc.User.VipLevel >= ShopProduct.Table[EidTable.ShopProduct.ContinueGame].VipLevel
                     && G.GameContext.StageDesc.Type != RegionType.Gauntlet)
                 {
                     Time.timeScale = 0f;
@@ -589,7 +589,7 @@ public static class GameSceneExtension_Finish
     
     private static bool IsStageNextToMaxStage(int stageId)
     {
-        if (G.Uc.User.MaxStage == 0 && stageId == 200101)
+        if (G.Uc.User.MaxStage == 0 && stageId == EidTable.Stage.FirstStage)
         {
             return true;
         }

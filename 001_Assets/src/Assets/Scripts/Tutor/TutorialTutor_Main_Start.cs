@@ -20,7 +20,7 @@ public class TutorialTutor_Main_Start : TutorialTutor_Main_Base
     public override IEnumerator StartTutorial(TutorialTutor_Main tutorMain)
     {
         _tutorMain = tutorMain;
-        _firstRegion = Region.Table[200100];
+        _firstRegion = Region.Table[EidTable.Region.FirstRegion];
 
         yield return StartCoroutine(tutorMain.WaitForPageChange("Lobby"));
         yield return StartCoroutine(tutorMain.WaitForBlackScreen(1.0f));

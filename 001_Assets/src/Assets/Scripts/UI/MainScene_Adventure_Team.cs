@@ -143,7 +143,7 @@ public class MainScene_Adventure_Team : PageItem {
 		if(this._arg == null) {
 			if(G.Comm == null) {
 				OfflineHelper.Init();
-				G.MainContext.StageId = 200101;
+				G.MainContext.StageId = EidTable.Stage.FirstStage;
 				this._arg = new MainScene_Adventure_Team.Argument { StageId = G.MainContext.StageId };
 			}
 			else {
@@ -242,7 +242,7 @@ public class MainScene_Adventure_Team : PageItem {
 			(this._arg.RegionType == RegionType.Epic ||
 			this._arg.RegionType == RegionType.Event ||
 			G.Uc.GetStageGrade(this._arg.StageDesc.GradeId) >= UserStageGrade.B) &&
-			this._arg.StageDesc.ParentRegion.Id != 208700 && winRate > minWinRate));
+			this._arg.StageDesc.ParentRegion.Id != EidTable.Region.Goddess && winRate > minWinRate));
 
 		// 예상 장비 승률에 따라서 Switch 기능 활성화 여부 설정
 		if(this._showQuickPlay) {
@@ -590,7 +590,7 @@ public class MainScene_Adventure_Team : PageItem {
 		}
 		else {
 			if(G.Uc.User.Stamina < this._arg.StageDesc.GetRequiredStamina(this._arg.CoplayQuickBonus, this._arg.StageDesc.IsDiscountable(G.Uc))) {
-				PurchaseInductionDialog.Show(300201,  result => {
+				PurchaseInductionDialog.Show(EidTable.ShopProduct.RefillStamina,  result => {
 					if(result) {
 						this.OnStartButtonClick();
 					}
@@ -981,7 +981,7 @@ public class MainScene_Adventure_Team : PageItem {
 						UiDialogHandle dlg = G.UiManager.ShowModalRoot<GameSelectRewardDialog>(new GameSelectRewardDialog.Argument {
 							Rewards = pr.Rewards,
 							RewardMores = pr.RewardMores,
-							BuyMoreProductId = 300404,
+							BuyMoreProductId = EidTable.ShopProduct.RewardAdditional,
 							Result = GameResult.Victory,
 							IsQuickPlay = true
 						}, UiManager.ShowModalOption.BlackCurtain);
@@ -1249,7 +1249,7 @@ public class MainScene_Adventure_Team : PageItem {
 
 	private bool CheckQuickPlayCondition() {
 		// 자유전투, 코어 디펜스, 이벤트 시나리오에서는 예상승률 설정 기능을 표시하지 않는다.
-		if(this._arg.RegionType == RegionType.Horde || this._arg.RegionType == RegionType.EventScenario || this._arg.RegionType == RegionType.FriendRaid || this._arg.RegionType == RegionType.Endless || this._arg.StageDesc.ParentRegion.Id == 208700)
+		if(this._arg.RegionType == RegionType.Horde || this._arg.RegionType == RegionType.EventScenario || this._arg.RegionType == RegionType.FriendRaid || this._arg.RegionType == RegionType.Endless || this._arg.StageDesc.ParentRegion.Id == EidTable.Region.Goddess)
 			return false;
 
 		if(!G.Uc.IsStageCleared(this._arg.StageDesc.Id))

@@ -165,7 +165,7 @@ public class StageSlotTemplate : MonoBehaviour
         // 인벤토리에 빈 공간이 남아있지 않으면 진입할 수 없다.
         if (!G.Uc.CheckInventorySize())
         {
-            PurchaseInductionDialog.Show(300202, result =>
+            PurchaseInductionDialog.Show(EidTable.ShopProduct.InventorySize, result =>
             {
                 if (result)
                     OnStartButtonClick(sender);

@@ -43,7 +43,7 @@ public partial class ResultScene : SceneObject
 
             G.GameContext = new GameContext()
             {
-                StageId = 200101,
+                StageId = EidTable.Stage.FirstStage,
                 Members = new GameContext.Member[] {
                     new GameContext.Member() {InventoryItemId = 1, CharacterId = 10003231, Level = 1},
                     new GameContext.Member() {InventoryItemId = 2, CharacterId = 10007441, Level = 2},
@@ -96,9 +96,9 @@ public partial class ResultScene : SceneObject
             G.Uc.Items[4] = G.Uc.Items[4].SetLevelAndExp(20, 250);
 
             int scoreListIndex = Math.Max(G.GameContext.RegionMaxScoreRewards.Count - 1, 0);
-            G.Uc.RegionMaxScores[200100] = GameRule.Data.EventRegionMaxScoreRewardScores[scoreListIndex] + 100;
-            G.MainContext.RegionId = 200100;
-            G.MainContext.StageId = 200101;
+            G.Uc.RegionMaxScores[EidTable.Region.FirstRegion] = GameRule.Data.EventRegionMaxScoreRewardScores[scoreListIndex] + 100;
+            G.MainContext.RegionId = EidTable.Region.FirstRegion;
+            G.MainContext.StageId = EidTable.Stage.FirstStage;
         }
     }
 
@@ -878,7 +878,7 @@ public partial class ResultScene : SceneObject
         short staminaRequired = stage.GetRequiredStamina(G.GameContext.CoplayQuickBonus, stage.IsDiscountable(G.Uc, false));
         if (G.Uc.User.Stamina < staminaRequired)
         {
-            PurchaseInductionDialog.Show(300201, r =>
+            PurchaseInductionDialog.Show(EidTable.ShopProduct.RefillStamina, r =>
             {
                 if (r)
                 {
@@ -890,7 +890,7 @@ public partial class ResultScene : SceneObject
 
         if (!G.Uc.CheckInventorySize())
         {
-            PurchaseInductionDialog.Show(300202, r =>
+            PurchaseInductionDialog.Show(EidTable.ShopProduct.InventorySize, r =>
             {
                 if (r)
                 {

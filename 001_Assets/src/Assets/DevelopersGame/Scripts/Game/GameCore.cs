@@ -91,7 +91,7 @@ public class GameCore : GameControlObject
                 }
             }
         }
-        bool guideMode = G.GameContext.StageDesc.Id == 200001;
+        bool guideMode = G.GameContext.StageDesc.Id == EidTable.Stage.IntroStage;
         int coreHp = GameRule.Data.GetCoreHp(leaderSkills.ToArray(), G.GameContext.UserLevel, G.GameContext.TankId, G.GameContext.TankLevel, guideMode);
         MaxHp = coreHp;
         TotalCoreDamage = 0;

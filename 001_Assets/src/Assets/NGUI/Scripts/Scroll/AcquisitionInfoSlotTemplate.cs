@@ -251,13 +251,13 @@ public class AcquisitionInfoSlotTemplate : MonoBehaviour
 	
 	public void GoToHorde(GameObject go)
 	{
-		Utility.SetBoundParameter(Accessor.Button.gameObject, 208001);
+		Utility.SetBoundParameter(Accessor.Button.gameObject, EidTable.Stage.FirstHordeStage);
 		GoToStage(go);
 	}		
 
 	public void GoToEndless(GameObject go)
 	{
-		Utility.SetBoundParameter(Accessor.Button.gameObject, 209101);
+		Utility.SetBoundParameter(Accessor.Button.gameObject, EidTable.Stage.EndlessStage);
 		GoToStage(go);
 	}	
 	
@@ -284,7 +284,7 @@ public class AcquisitionInfoSlotTemplate : MonoBehaviour
 		if (modalHandle != null)
 	        modalHandle.Dialog.Hide(null);	
 				
-		G.UiManager.ShowModalRoot<JackpotBoxDialog>(new JackpotBoxDialog.Argument(){ProductId = 300304}, UiManager.ShowModalOption.BlackCurtain);		
+		G.UiManager.ShowModalRoot<JackpotBoxDialog>(new JackpotBoxDialog.Argument(){ProductId = EidTable.ShopProduct.JackpotBox}, UiManager.ShowModalOption.BlackCurtain);		
 
 		var modalHandleMaterial = G.UiManager.GetModalHandle<MaterialInfoDialog>();
 		if (modalHandleMaterial != null)

@@ -55,7 +55,7 @@ public class MainScene_Adventure_Horde : PageItem
 
 		for (int i = 0; i < GameRule.Data.HordeStageSlotCount; i++)
 		{
-			int stageId = 208001 + i;
+			int stageId = EidTable.Stage.FirstHordeStage + i;
 			var sTemplate = NGUITools.AddChild(StagesRoot, StageButtonTemplate);
 			sTemplate.transform.SetLocalPositionY(185 - (i * 81));
 			var sTemplateCtrl = sTemplate.GetComponent<HordeStageTemplate>();
@@ -78,7 +78,7 @@ public class MainScene_Adventure_Horde : PageItem
 
 	public override void OnPageShow(object parameter, bool forward)
 	{
-		var horde = Region.Table[208000];
+		var horde = Region.Table[EidTable.Region.Horde];
 		PlayCountLabel.text = string.Format("{0}", G.Uc.GetRemainingPlayCount(horde.Id));
 
 		var element = G.GetHordeDailyElement();
@@ -119,8 +119,8 @@ public class MainScene_Adventure_Horde : PageItem
 
 	HordeStageState GetHordeStageState(int stageId)
 	{
-		if( G.Uc.User.HordeMaxStage < 208001) 
-			return stageId == 208001 ? HordeStageState.Current : HordeStageState.Locked ;
+		if( G.Uc.User.HordeMaxStage < EidTable.Stage.FirstHordeStage) 
+			return stageId == EidTable.Stage.FirstHordeStage ? HordeStageState.Current : HordeStageState.Locked ;
 
 		if (!Stage.Table.ContainsKey(stageId))
 			return HordeStageState.Locked;
@@ -262,14 +262,14 @@ public class MainScene_Adventure_Horde : PageItem
 
 	public void OnStartButtonClick()
 	{
-		var horde = Region.Table[208000];
+		var horde = Region.Table[EidTable.Region.Horde];
 		if (G.Uc.GetRemainingPlayCount(horde.Id) == 0)
 		{
 			UiMessageBox.ShowMessageBox(Nls.Str("남은 도전 횟수가 없습니다.\n도전 횟수는 매일 밤 12시에 초기화됩니다."), Nls.Str("도전의 땅"), null);
 			return;
 		}
 
-		var maxStage = G.Uc.User.HordeMaxStage >= 208001 ? G.Uc.User.HordeMaxStage - 208001 + 1 : 0;
+		var maxStage = G.Uc.User.HordeMaxStage >= EidTable.Stage.FirstHordeStage ? G.Uc.User.HordeMaxStage - EidTable.Stage.FirstHordeStage + 1 : 0;
 		if (_currentIndex > maxStage)
 		{
 			UiMessageBox.ShowMessageBox(Nls.Str("이전 난이도를 클리어해야 도전할 수 있습니다!"), Nls.Str("도전의 땅"), null);
@@ -308,19 +308,19 @@ public class MainScene_Adventure_Horde : PageItem
 
 	public void OnResetPlayCountButtonClick()
 	{
-		if (G.Uc.GetRemainingPlayCount(208000) > 0)
+		if (G.Uc.GetRemainingPlayCount(EidTable.Region.Horde) > 0)
 		{
 			UiMessageBox.ShowMessageBox(Nls.Str("도전 횟수가 없을때만 사용할 수 있습니다."), Nls.Str("알림"), null);
 			return;
 		}
 
-		PurchaseInductionDialog.Show(300204, result =>
+		PurchaseInductionDialog.Show(EidTable.ShopProduct.ResetRegionPlayCount, result =>
 		                                     {
 			                                     if (result)
 			                                     {
 													 //횟수 갱신
-				                                     PlayCountLabel.text = G.Uc.GetRemainingPlayCount(208000).ToString();		 
+				                                     PlayCountLabel.text = G.Uc.GetRemainingPlayCount(EidTable.Region.Horde).ToString();		 
 			                                     }
-		                                     }, 208000);
+		                                     }, EidTable.Region.Horde);
 	}
 }

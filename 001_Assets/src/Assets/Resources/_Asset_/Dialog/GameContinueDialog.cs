@@ -11,7 +11,7 @@ public class GameContinueDialog : UiDialog {
 	public UILabel PriceLabel;
 
 	public override void OnShow(object param) {
-		var product = ShopProduct.Table[300403];
+		var product = ShopProduct.Table[EidTable.ShopProduct.ContinueGame];
 		var freeCount = FestivalManager.Instance.ShopProductContext.GetDailyFreeCount(G.Uc, product.Id) - G.Uc.GetProductBuyCount(product);
 
 		Description.text = "[" + "282828" + "]" + product.DetailDescription + "[-]" + (G.GameContext.StageDesc.Type != RegionType.Raid ? string.Empty :
@@ -39,7 +39,7 @@ public class GameContinueDialog : UiDialog {
 	}
 
 	IEnumerator ProcessGameContinue() {
-		var product = ShopProduct.Table[300403];
+		var product = ShopProduct.Table[EidTable.ShopProduct.ContinueGame];
 		var price = G.Uc.GetProductPrice(product);
 
 		if (G.Uc.User.GetRuby() < price) {
@@ -67,7 +67,7 @@ public class GameContinueDialog : UiDialog {
 			yield break;
 		}
 
-		var call = new Communicator.Call(new PqContinueGame { ShopProductId = 300403 });
+		var call = new Communicator.Call(new PqContinueGame { ShopProductId = EidTable.ShopProduct.ContinueGame });
 		yield return StartCoroutine(G.ChannelSend(call, SendOption.Normal));
 		Hide(call.Reply.Code >= 0);
 	}

@@ -35,7 +35,7 @@ public class VipAdvantageGuideDialog : UiDialog
             accessor.GroupGiftSlotCount.text = string.Format("{0}", GameRule.Data.GroupPostBoxBaseSizes[lv - 1]);
             accessor.QuickPlayTicket.text = GameRule.Data.DailyIncreaseQuickPlayTicketCounts[lv].ToString();
             accessor.QuickPlayChargeCount.text =
-                ShopProduct.Table[300205].GetQuota((short) lv).ToString();
+                ShopProduct.Table[EidTable.ShopProduct.RechargeQuickPlayCount].GetQuota((short) lv).ToString();
         }
         Slots.GetComponent<UIGrid>().Reposition();
         Slots.GetComponent<UIScrollView>().ResetPosition();

@@ -241,7 +241,7 @@ public class ShopProductView : MonoBehaviour
 
         ShopProduct product = ShopProduct.Table[id];
 
-        if (product.Id == 300303)
+        if (product.Id == EidTable.ShopProduct.FameGachaMultiple)
         {
             var remainingCount =
                 Math.Min(G.Uc.GetRemainingFameGachaCount(), product.BuyCountLimitAtOneTime);
@@ -254,7 +254,7 @@ public class ShopProductView : MonoBehaviour
                 string.Format("{0}", Math.Max(price*remainingCount, price));
         }
 
-        if (product.Id == 300325) // 사자의 메달 뽑기 10회의 경우...
+        if (product.Id == EidTable.ShopProduct.MedalGachaMultiple) // 사자의 메달 뽑기 10회의 경우...
         {
             var remainingCount =
                 Math.Min(G.Uc.GetRemainingMedalGachaCount(), product.BuyCountLimitAtOneTime);
@@ -504,11 +504,11 @@ public class ShopProductView : MonoBehaviour
 
         switch (productId)
         {
-            case 300303:
+            case EidTable.ShopProduct.FameGachaMultiple:
                 productCount =
                     Math.Min(G.Uc.GetRemainingFameGachaCount(), product.BuyCountLimitAtOneTime);
                 break;
-            case 300325:
+            case EidTable.ShopProduct.MedalGachaMultiple:
                 productCount =
                     Math.Min(G.Uc.GetRemainingMedalGachaCount(), product.BuyCountLimitAtOneTime);
                 break;

@@ -612,7 +612,7 @@ public class TopBar : MonoBehaviour
 			{
 				MainScene_Shop.Argument arg = new MainScene_Shop.Argument
 				{
-					ProductId = 300201
+					ProductId = EidTable.ShopProduct.RefillStamina
 				};
 				_navigator.CurrentPageItem.GoTo("Shop", arg);
 			}
@@ -655,7 +655,7 @@ public class TopBar : MonoBehaviour
 		{
 			MainScene_Shop.Argument arg = new MainScene_Shop.Argument
 			{
-				ProductId = 300206
+				ProductId = EidTable.ShopProduct.Gold
 			};
 
 			if (_navigator.CurrentPageName != "Shop")
@@ -689,7 +689,7 @@ public class TopBar : MonoBehaviour
 		{
 			MainScene_Shop.Argument arg = new MainScene_Shop.Argument
 			{
-				ProductId = 300107
+				ProductId = EidTable.ShopProduct.Ruby
 			};
 
 			if (_navigator.CurrentPageName != "Shop")

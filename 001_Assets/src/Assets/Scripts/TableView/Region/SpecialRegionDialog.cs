@@ -45,7 +45,7 @@ public class SpecialRegionDialog : UiDialog
 			else if (item.IsOpenDay)
 			{
 				System.TimeSpan timeSpan = System.TimeSpan.FromDays(1.0) - Clock.ServiceNow.TimeOfDay;
-				if (item.Id != 208700)
+				if (item.Id != EidTable.Region.Goddess)
 				{
 					System.DayOfWeek dayOfWeek = Clock.ServiceNow.DayOfWeek;
 					for (int i = 0; i < 7; i++)

@@ -431,7 +431,7 @@ public class GameSelectRewardDialog : UiDialog
 
 		switch (buyMoreProductId)
 		{
-			case 300404: // 5 Reward
+			case EidTable.ShopProduct.RewardAdditional: // 5 Reward
 				{
 					BuyMoreButton.FindChildComponent<UILabel>("Label").text = Core.Utility.Nls.Format("{0}개를 사용해 한 번 더 열기",
 						G.Uc.GetProductPrice(buyMoreProduct, RewardMoreIndex));
@@ -728,13 +728,13 @@ public class GameSelectRewardDialog : UiDialog
 			if (_rewardBoxes[i].IsOpened) continue;
 
 			SetRewardBoxEffect(i, 1); // spawn effect of horizontal light ( closed box opened )
-			if (_buyMoreProductId == 300404)
+			if (_buyMoreProductId == EidTable.ShopProduct.RewardAdditional)
 			{
 				EnableArrowOnTheBox(i, true);
 			}
 		}
 
-		if (_buyMoreProductId == 300404)
+		if (_buyMoreProductId == EidTable.ShopProduct.RewardAdditional)
 		{
 			BuildKeys(1);
 			Keys.SetActive(true);

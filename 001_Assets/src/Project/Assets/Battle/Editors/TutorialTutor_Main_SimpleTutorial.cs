@@ -280,7 +280,7 @@ public class TutorialTutor_Main_SimpleTutorial : TutorialTutor_Main_Base
                     FinderUid = G.Uid,
                     FinisherUid = 0,
                     FinishTime = Clock.ServiceNow.AddDays(1),
-                    FriendRaidId = 220099,
+                    FriendRaidId = EidTable.FriendRaid.Tutorial,
                     StartTime = Clock.ServiceNow.AddHours(-1),
                 };
         }

@@ -153,7 +153,7 @@ public class DevCharacterScene : SceneObject
         OfflineHelper.Init();
 
         GameContext context = new GameContext();
-        context.StageId = 200101;
+        context.StageId = GameCommon.Data.EidTable.Stage.FirstStage;
         context.DevCharacterToolMode = true;
         context.DevCharacterToolMonsterOverrideId = monster?.Id ?? 0;
         context.Members = new GameContext.Member[5];

@@ -296,10 +296,10 @@ public class ApplicationComponent : MonoBehaviour
 						switch ((ResultCode)call.Reply.Code)
 						{
 							case ResultCode.NotEnoughGeoleGold:
-								inductionId = 300201;
+								inductionId = EidTable.ShopProduct.RefillStamina;
 								break;
 							case ResultCode.NotEnoughGold:
-								inductionId = 300206;
+								inductionId = EidTable.ShopProduct.Gold;
 								break;
 							default:
 								break;

@@ -36,13 +36,13 @@ public class BuyShopProductConfirmDialog : UiDialog
         }
         else if (shopProduct.IsGacha())
         {
-            if ((shopProduct.Id == 300302) || (shopProduct.Id == 300303))
+            if ((shopProduct.Id == EidTable.ShopProduct.FameGacha) || (shopProduct.Id == EidTable.ShopProduct.FameGachaMultiple))
             {
                 amount = G.Uc.User.Fame;
                 costMessage = Nls.Format("{0}의 우정포인트가 소모됩니다.", cost);
                 costCaption = Nls.Str("보유우정");
             }
-            if ((shopProduct.Id == 300325))
+            if ((shopProduct.Id == EidTable.ShopProduct.MedalGachaMultiple))
             {
                 amount = G.Uc.User.Medal;
                 costMessage = Nls.Format("{0}의 메달포인트가 소모됩니다.", cost);
@@ -50,10 +50,10 @@ public class BuyShopProductConfirmDialog : UiDialog
             }
             switch (shopProduct.Id)
             {
-                case 300303:
+                case EidTable.ShopProduct.FameGachaMultiple:
                     message = Nls.Format("{0}회 연속 우정 뽑기를 진행하시겠습니까?", arg.Count);
                     break;
-                case 300325:
+                case EidTable.ShopProduct.MedalGachaMultiple:
                     message = Nls.Format("{0}회 연속 메달 뽑기를 진행하시겠습니까?", arg.Count);
                     break;
                 default:

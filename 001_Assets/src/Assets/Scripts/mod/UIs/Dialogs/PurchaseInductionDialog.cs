@@ -47,7 +47,7 @@ public class PurchaseInductionDialog : UiDialog
 
         var productName = _product.Name;
         var gold = _product.Value;
-        var staminaCapacity = ShopProduct.Table[300202].Value;
+        var staminaCapacity = ShopProduct.Table[EidTable.ShopProduct.InventorySize].Value;
 
         var price = G.Uc.GetProductPrice(_product);
 
@@ -57,40 +57,40 @@ public class PurchaseInductionDialog : UiDialog
         string captionString2;
         switch (argument.ProductId)
         {
-        case 300201:
+        case EidTable.ShopProduct.RefillStamina:
 
             captionString1 = Nls.Str("행동력이 부족해서 입장할 수 없습니다.");
             captionString2 = Nls.Format("루비 {0}개를 사용하여 행동력을 {1}만큼 채울 수 있습니다.", price, G.Uc.User.GetStaminaMaxCount()) + "\n\n";
             break;
 
-        case 300202:
+        case EidTable.ShopProduct.InventorySize:
 
             captionString1 = Nls.Str("캐릭터가방의 공간이 부족해 진행 할 수 없습니다.");
             captionString2 = Nls.Str("캐릭터가방을 확장 하시겠습니까?") + "\n" + Nls.Format("(1회 구매시 {0}칸 확장)", staminaCapacity);
             break;
 
-        case 300206:
+        case EidTable.ShopProduct.Gold:
 
             captionString1 = Nls.Str("골드를 충전하시겠습니까");
             captionString2 = Nls.Format("1회 구매 시 {0}골드가 충전됩니다.", gold);
             break;
 
-        case 300403:
+        case EidTable.ShopProduct.ContinueGame:
 
             captionString1 = "TODO";
             captionString2 = "TODO";
             break;
-        case 300203:
+        case EidTable.ShopProduct.ResetFriendsCoolTime:
 
             captionString1 = Nls.Str("친구 대기시간 초기화를 구매 하시겠습니까?");
             captionString2 = Nls.Str("(모든 친구의 대기시간이 초기화 됩니다.)");
             break;
-        case 300204:
+        case EidTable.ShopProduct.ResetRegionPlayCount:
             int regionId=_parameter;
             captionString1 = Nls.Format("이 지역의 도전 횟수를 {0}회로 초기화 하시겠습니까?",GameRule.Data.GetDailyMaxPlayCount(G.Uc,regionId));
             captionString2 = string.Empty;
             break;
-        case 300205:
+        case EidTable.ShopProduct.RechargeQuickPlayCount:
             captionString1 = Nls.Format("빠른 전투 티켓을 {0}개 구입하시겠습니까?", _product.Value);
             captionString2 = string.Empty;
             break;
@@ -168,11 +168,11 @@ public class PurchaseInductionDialog : UiDialog
         switch (productId)
         {
         //골드가 부족할 경우
-        case 300206:
+        case EidTable.ShopProduct.Gold:
             message = Nls.Str("골드가 부족합니다.") + "\n" + Nls.Str("지금 바로 충전 하시겠습니까?");
             question = Nls.Str("골드 충전");
             break;
-        case 300205:
+        case EidTable.ShopProduct.RechargeQuickPlayCount:
             message = Nls.Str("빠른전투 티켓을 모두 소모 하였습니다.") + "\n" + Nls.Str("지금 바로 구입 하시겠습니까?");
             question = Nls.Str("빠른전투 구입");
             break;

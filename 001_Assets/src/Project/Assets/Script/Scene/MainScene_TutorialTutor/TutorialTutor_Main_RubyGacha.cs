@@ -183,7 +183,7 @@ public class TutorialTutor_Main_RubyGacha : TutorialTutor_Main_Base
 		yield return StartCoroutine(_tutorMain.Toolkit.Release());
 
 		Goods goodsGacha = Goods.ShopProduct(G.Uc.Items[G.Uc.Items.Keys.Max()].CharacterId, 0);
-		yield return G.ActiveSceneObject.StartCoroutine(TutorialTutor_Main.ProcessAppReviewByRubyGacha(ShopProduct.Table[300301], new[] { goodsGacha }));
+		yield return G.ActiveSceneObject.StartCoroutine(TutorialTutor_Main.ProcessAppReviewByRubyGacha(ShopProduct.Table[EidTable.ShopProduct.RubyGacha], new[] { goodsGacha }));
 
 		yield return StartCoroutine(_tutorMain.Toolkit.ShowBackButtonGuide("Gacha"));
 	}

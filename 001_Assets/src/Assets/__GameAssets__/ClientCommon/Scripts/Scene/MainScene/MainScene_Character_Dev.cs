@@ -240,13 +240,13 @@ public class MainScene_Character_Dev : TabPage
     {
         short count;
         if (short.TryParse(RubyGachaCountInput.value, out count))
-            StartCoroutine(ProcessGacha(300301, count));
+            StartCoroutine(ProcessGacha(EidTable.ShopProduct.RubyGacha, count));
     }
     public void OnFameGachaButtonClick()
     {
         short count;
         if (short.TryParse(FameGachaCountInput.value, out count))
-            StartCoroutine(ProcessGacha(300302, count));
+            StartCoroutine(ProcessGacha(EidTable.ShopProduct.FameGacha, count));
     }
     private IEnumerator ProcessGacha(int productId, short count)
     {

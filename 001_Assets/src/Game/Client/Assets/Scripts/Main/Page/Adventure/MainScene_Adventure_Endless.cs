@@ -137,8 +137,8 @@ public class MainScene_Adventure_Endless : PageItem
 
     public void OnStartButtonClick()
     {
-        G.MainContext.RegionId = 209100;
-        G.MainContext.StageId = 209101;
+        G.MainContext.RegionId = EidTable.Region.Endless;
+        G.MainContext.StageId = EidTable.Stage.EndlessStage;
         GoTo("Adventure_Team", new MainScene_Adventure_Team.Argument()
         {
             StageId = G.MainContext.StageId

@@ -469,13 +469,13 @@ public class MainScene_Adventure_World : PageItem
 
     public void Tutorial_SelectFirstRegion()
     {
-        var worldMapRegion = _regionIdMap[200100];
+        var worldMapRegion = _regionIdMap[EidTable.Region.FirstRegion];
         SelectRegion(worldMapRegion);
     }
 
     public WorldMapRegion Tutorial_GetFirstWorldMapRegion()
     {
-        return _regionIdMap[200100];
+        return _regionIdMap[EidTable.Region.FirstRegion];
     }
 
     void SelectRegion(WorldMapRegion worldMapRegion, bool forceScroll = true)
