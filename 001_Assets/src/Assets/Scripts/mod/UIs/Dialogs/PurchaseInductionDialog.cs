@@ -47,7 +47,7 @@ public class PurchaseInductionDialog : UiDialog
 
         var productName = _product.Name;
         var gold = _product.Value;
-        var staminaCapacity = ShopProduct.Table[EidTable.ShopProduct.InventorySize].Value;
+        var inventoryExpansion = ShopProduct.Table[EidTable.ShopProduct.InventorySize].Value;
 
         var price = G.Uc.GetProductPrice(_product);
 
@@ -66,7 +66,7 @@ public class PurchaseInductionDialog : UiDialog
         case EidTable.ShopProduct.InventorySize:
 
             captionString1 = Nls.Str("캐릭터가방의 공간이 부족해 진행 할 수 없습니다.");
-            captionString2 = Nls.Str("캐릭터가방을 확장 하시겠습니까?") + "\n" + Nls.Format("(1회 구매시 {0}칸 확장)", staminaCapacity);
+            captionString2 = Nls.Str("캐릭터가방을 확장 하시겠습니까?") + "\n" + Nls.Format("(1회 구매시 {0}칸 확장)", inventoryExpansion);
             break;
 
         case EidTable.ShopProduct.Gold:
