@@ -7,7 +7,6 @@ using GameCommon.Message;
 using GameCommon.Data;
 using GameCommon.Model;
 using Core.Utility;
-using CoroutineTask = System.Collections.Generic.IEnumerator<object>;
 
 public class MainScene_Guild_InfoFrame : MonoBehaviour
 {

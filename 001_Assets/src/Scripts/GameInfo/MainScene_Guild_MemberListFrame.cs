@@ -11,7 +11,6 @@ using GameCommon.Data;
 using Data;
 
 using Core.Utility;
-using CoroutineTask = System.Collections.Generic.IEnumerator<object>;
 
 public class MainScene_Guild_MemberListFrame : MonoBehaviour
 {
