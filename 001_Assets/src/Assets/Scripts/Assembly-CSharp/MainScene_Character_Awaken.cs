@@ -96,17 +96,17 @@ public class MainScene_Character_Awaken : TabPage
 			ShowDefault();
 			return;
 		}
-		bool flag = false;
+		bool materialRemoved = false;
 		for (int i = 0; i < _materialItemIds.Length; i++)
 		{
-			int num = _materialItemIds[i];
-			if (!G.Uc.Items.ContainsKey(num))
+			int materialItemId = _materialItemIds[i];
+			if (!G.Uc.Items.ContainsKey(materialItemId))
 			{
 				_materialItemIds[i] = 0;
-				flag = true;
+				materialRemoved = true;
 			}
 		}
-		if (flag)
+		if (materialRemoved)
 		{
 			ShowInformation();
 		}
@@ -191,10 +191,10 @@ public class MainScene_Character_Awaken : TabPage
 			int selectedAwakeningSlotId = 1;
 			for (int i = 0; i < GameRule.Data.CharacterAwakeningSlotMaxCount; i++)
 			{
-				int num = i + 1;
-				if (item.GetAwakeningId(num) == 0)
+				int slotId = i + 1;
+				if (item.GetAwakeningId(slotId) == 0)
 				{
-					selectedAwakeningSlotId = num;
+					selectedAwakeningSlotId = slotId;
 					break;
 				}
 			}
@@ -211,13 +211,13 @@ public class MainScene_Character_Awaken : TabPage
 				{
 					return result;
 				}
-				UserItem userItem = G.Uc.Items[x];
-				UserItem userItem2 = G.Uc.Items[y];
-				if (CanBeAwakeningMaterial(item.CharacterId, userItem.Character.Id) && !CanBeAwakeningMaterial(item.CharacterId, userItem2.Character.Id))
+				UserItem itemX = G.Uc.Items[x];
+				UserItem itemY = G.Uc.Items[y];
+				if (CanBeAwakeningMaterial(item.CharacterId, itemX.Character.Id) && !CanBeAwakeningMaterial(item.CharacterId, itemY.Character.Id))
 				{
 					return -1;
 				}
-				if (!CanBeAwakeningMaterial(item.CharacterId, userItem.Character.Id) && CanBeAwakeningMaterial(item.CharacterId, userItem2.Character.Id))
+				if (!CanBeAwakeningMaterial(item.CharacterId, itemX.Character.Id) && CanBeAwakeningMaterial(item.CharacterId, itemY.Character.Id))
 				{
 					return 1;
 				}
@@ -237,23 +237,23 @@ public class MainScene_Character_Awaken : TabPage
 				return;
 			}
 			GameCommon.Data.Character descriptor = G.Uc.GetItem(itemId).GetDescriptor();
-			GameCommon.Data.Character descriptor2 = G.Uc.GetItem(_baseItemId).GetDescriptor();
-			if (!CanBeAwakeningMaterial(descriptor2.Id, descriptor.Id))
+			GameCommon.Data.Character baseDescriptor = G.Uc.GetItem(_baseItemId).GetDescriptor();
+			if (!CanBeAwakeningMaterial(baseDescriptor.Id, descriptor.Id))
 			{
 				return;
 			}
-			int num2 = _materialItemIds[descriptor.Grade - 1];
+			int previousMaterialItemId = _materialItemIds[descriptor.Grade - 1];
 			_materialItemIds[descriptor.Grade - 1] = ((_materialItemIds[descriptor.Grade - 1] != itemId) ? itemId : 0);
 			List<int> list = _materialItemIds.Where((int m) => m > 0).ToList();
-			GameCommon.Data.Character character = descriptor2.BaseCharacter;
-			int num3 = Math.Min(character.Grade, GameRule.Data.AwakeningMaterialMaxGrade);
-			if (num3 == list.Count())
+			GameCommon.Data.Character character = baseDescriptor.BaseCharacter;
+			int materialCount = Math.Min(character.Grade, GameRule.Data.AwakeningMaterialMaxGrade);
+			if (materialCount == list.Count())
 			{
 				SetLayout(LayoutType.MaterialFull);
 			}
-			if (num2 != 0 && num2 != itemId)
+			if (previousMaterialItemId != 0 && previousMaterialItemId != itemId)
 			{
-				Inventory.RefreshItem(num2);
+				Inventory.RefreshItem(previousMaterialItemId);
 			}
 			Inventory.RefreshItem(itemId);
 			if (G.Config.Sound)
@@ -268,12 +268,12 @@ public class MainScene_Character_Awaken : TabPage
 	{
 		for (int i = 0; i < GameRule.Data.CharacterAwakeningSlotMaxCount; i++)
 		{
-			int num = i + 1;
+			int slotId = i + 1;
 			GameObject gameObject = NGUITools.AddChild(AwakeningSkillSlots, AwakeningSkillSlotTemplate);
 			gameObject.SetActive(true);
-			Utility.BindOnClick(gameObject, OnAwakeningSkillClick, num);
-			_awakeningSlotMap.Add(num, gameObject);
-			int awakeningId = item.GetAwakeningId(num);
+			Utility.BindOnClick(gameObject, OnAwakeningSkillClick, slotId);
+			_awakeningSlotMap.Add(slotId, gameObject);
+			int awakeningId = item.GetAwakeningId(slotId);
 			Awakening awakening = Awakening.Table.TryGet(awakeningId);
 			gameObject.transform.localPosition = new Vector3(116f + 65f * (float)i, 0f, 0f);
 			BaseCharacterAwakeningSkillSlotAccessor component = gameObject.GetComponent<BaseCharacterAwakeningSkillSlotAccessor>();
@@ -402,7 +402,7 @@ public class MainScene_Character_Awaken : TabPage
 			flags |= Inventory.ItemShowFlags.AwakenTarget;
 			return;
 		}
-		UserItem userItem = G.Uc.GetItem(_baseItemId);
+		UserItem baseItem = G.Uc.GetItem(_baseItemId);
 		UserItem userItem2 = item;
 		if (_materialItemIds.Contains(itemId))
 		{
@@ -419,7 +419,7 @@ public class MainScene_Character_Awaken : TabPage
 			flags |= Inventory.ItemShowFlags.IsOverlay;
 			flags |= Inventory.ItemShowFlags.IsFavorite;
 		}
-		else if (userItem != null && !CanBeAwakeningMaterial(userItem.CharacterId, userItem2.CharacterId))
+		else if (baseItem != null && !CanBeAwakeningMaterial(baseItem.CharacterId, userItem2.CharacterId))
 		{
 			flags |= Inventory.ItemShowFlags.Invincible;
 		}
@@ -501,8 +501,8 @@ public class MainScene_Character_Awaken : TabPage
 		}
 		List<int> list = _materialItemIds.Where((int m) => m > 0).ToList();
 		GameCommon.Data.Character character = item.Character.BaseCharacter;
-		int num = Math.Min(character.Grade, GameRule.Data.AwakeningMaterialMaxGrade);
-		if (num != list.Count())
+		int materialCount = Math.Min(character.Grade, GameRule.Data.AwakeningMaterialMaxGrade);
+		if (materialCount != list.Count())
 		{
 			UiMessageBox.ShowMessageBox(Nls.Str("각성 재료가 부족합니다."), Nls.Str("각성"));
 			return;

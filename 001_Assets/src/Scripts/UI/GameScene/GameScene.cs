@@ -225,13 +225,13 @@ public class GameScene : SceneObject
 		OnStart();
 		GameContext.Member[] members = G.GameContext.Members;
 		Character[] characters = members.Select((GameContext.Member m) => m.CharacterDesc).ToArray();
-		LeaderSkill[] array = ((members[0].CharacterId == 0) ? null : Character.Table[members[0].CharacterId].LeaderSkills);
-		int num = 0;
-		if (array != null)
+		LeaderSkill[] leaderSkills = ((members[0].CharacterId == 0) ? null : Character.Table[members[0].CharacterId].LeaderSkills);
+		int leaderSkillTargetCount = 0;
+		if (leaderSkills != null)
 		{
-			num = array.Sum((LeaderSkill p) => p.AreTargets(characters).Count((bool val) => val == true));
+			leaderSkillTargetCount = leaderSkills.Sum((LeaderSkill p) => p.AreTargets(characters).Count((bool val) => val == true));
 		}
-		LeaderSkill[] array2 = null;
+		LeaderSkill[] friendLeaderSkills = null;
 		if (G.GameContext.CoplayFriendUid != 0)
 		{
 			if (G.GameContext.CoplayType == CoplayType.Guild)
@@ -239,7 +239,7 @@ public class GameScene : SceneObject
 				GuildMemberDigest guildMemberDigest = G.Guild.GetGuildMember(G.GameContext.CoplayFriendUid);
 				if (members[4].CharacterId != 0 && guildMemberDigest != null)
 				{
-					array2 = Character.Table[members[4].CharacterId].LeaderSkills;
+					friendLeaderSkills = Character.Table[members[4].CharacterId].LeaderSkills;
 				}
 			}
 			else if (G.GameContext.CoplayType == CoplayType.Friend)
@@ -247,23 +247,23 @@ public class GameScene : SceneObject
 				UserFriend friend = G.Uc.GetFriend(G.GameContext.CoplayFriendUid);
 				if (members[4].CharacterId != 0 && friend != null)
 				{
-					array2 = Character.Table[members[4].CharacterId].LeaderSkills;
+					friendLeaderSkills = Character.Table[members[4].CharacterId].LeaderSkills;
 				}
 			}
 		}
-		int num2 = 0;
-		if (array2 != null)
+		int friendLeaderSkillTargetCount = 0;
+		if (friendLeaderSkills != null)
 		{
-			num2 = array2.Sum((LeaderSkill p) => p.AreTargets(characters).Count((bool val) => val == true));
+			friendLeaderSkillTargetCount = friendLeaderSkills.Sum((LeaderSkill p) => p.AreTargets(characters).Count((bool val) => val == true));
 		}
 		LodingTipImageType imageType = LodingTipImageType.None;
 		if (G.GameContext.StageDesc.Type == RegionType.Stage || G.GameContext.StageDesc.Type == RegionType.Event || G.GameContext.StageDesc.Type == RegionType.Colosseum || G.GameContext.StageDesc.Type == RegionType.Encounter)
 		{
-			if (num < 3)
+			if (leaderSkillTargetCount < 3)
 			{
 				imageType = LodingTipImageType.LeaderSkill;
 			}
-			else if (num2 < 3)
+			else if (friendLeaderSkillTargetCount < 3)
 			{
 				imageType = LodingTipImageType.FriendLeaderSkill;
 			}
@@ -375,12 +375,12 @@ public class GameScene : SceneObject
 
 	public void UpdatePartyPowerUpInfo()
 	{
-		int num = GameRule.Data.EndlessPartyPowerUpCounts.Length - 1;
-		int num2 = Math.Min(Controller.Party.GetPartyPowerUpTier(), num);
-		int num3 = ((num2 > 0) ? (GameRule.Data.EndlessPartyPowerUpCounts[num2] - GameRule.Data.EndlessPartyPowerUpCounts[num2 - 1]) : GameRule.Data.EndlessPartyPowerUpCounts[num2]);
-		int count = ((num2 > 0) ? (Controller.Party.PartyPowerUpItemCount - GameRule.Data.EndlessPartyPowerUpCounts[num2 - 1]) : Controller.Party.PartyPowerUpItemCount);
-		count = Math.Min(count, GameRule.Data.EndlessPartyPowerUpCounts[num] - GameRule.Data.EndlessPartyPowerUpCounts[num - 1]);
-		EndlessPowerUpBar.Refresh(Controller.Party.GetPartyPowerUpTier(), Controller.Party.PartyAttackPower, count, num3);
+		int maxTier = GameRule.Data.EndlessPartyPowerUpCounts.Length - 1;
+		int tier = Math.Min(Controller.Party.GetPartyPowerUpTier(), maxTier);
+		int tierItemCount = ((tier > 0) ? (GameRule.Data.EndlessPartyPowerUpCounts[tier] - GameRule.Data.EndlessPartyPowerUpCounts[tier - 1]) : GameRule.Data.EndlessPartyPowerUpCounts[tier]);
+		int count = ((tier > 0) ? (Controller.Party.PartyPowerUpItemCount - GameRule.Data.EndlessPartyPowerUpCounts[tier - 1]) : Controller.Party.PartyPowerUpItemCount);
+		count = Math.Min(count, GameRule.Data.EndlessPartyPowerUpCounts[maxTier] - GameRule.Data.EndlessPartyPowerUpCounts[maxTier - 1]);
+		EndlessPowerUpBar.Refresh(Controller.Party.GetPartyPowerUpTier(), Controller.Party.PartyAttackPower, count, tierItemCount);
 	}
 
 	protected void FixedUpdate()
@@ -718,16 +718,16 @@ public class GameScene : SceneObject
 		{
 			skillButton.gameObject.SetActive(false);
 		}
-		GameCharacter[] array = Controller.Party.GetCharacters().ToArray();
-		foreach (GameCharacter gameCharacter in array)
+		GameCharacter[] partyCharacters = Controller.Party.GetCharacters().ToArray();
+		foreach (GameCharacter gameCharacter in partyCharacters)
 		{
 			if (gameCharacter.Descriptor.Id != 0 && gameCharacter.ActiveSkillId != 0)
 			{
 				ActiveSkill activeSkill = ActiveSkill.Table[gameCharacter.ActiveSkillId];
 				if (!(activeSkill == null))
 				{
-					bool flag = gameCharacter.Index == 4;
-					SkillButton skillButton2 = SkillButtonUi[gameCharacter.Index];
+					bool isCoplayFriend = gameCharacter.Index == 4;
+					SkillButton characterSkillButton = SkillButtonUi[gameCharacter.Index];
 					List<Texture2D> list = new List<Texture2D>();
 					if (_activeSkillIcons.TryGetValue($"SkillIcon/{activeSkill.Id}", out var value))
 					{
@@ -748,9 +748,9 @@ public class GameScene : SceneObject
 							list.Add(value);
 						}
 					}
-					int uid = (flag ? G.GameContext.CoplayFriendUid : 0);
-					skillButton2.Init(uid, activeSkill.Name, list.ToArray());
-					skillButton2.gameObject.SetActive(true);
+					int uid = (isCoplayFriend ? G.GameContext.CoplayFriendUid : 0);
+					characterSkillButton.Init(uid, activeSkill.Name, list.ToArray());
+					characterSkillButton.gameObject.SetActive(true);
 				}
 			}
 		}
@@ -781,9 +781,9 @@ public class GameScene : SceneObject
 		}
 		EnableMenuButtons(enable: true);
 		EnableSkillButtons(enable: true);
-		bool @bool = CanActiveSpeedUpPlay() && PlayerPrefs.GetInt("LastGameSpeedUpEnabled", 0) != 0;
-		bool flag = G.GameContext.DevTestMode != null && G.GameContext.DevTestMode.FasterGame;
-		_speedUpModeEnabled = @bool || flag;
+		bool lastSpeedUp = CanActiveSpeedUpPlay() && PlayerPrefs.GetInt("LastGameSpeedUpEnabled", 0) != 0;
+		bool fasterGame = G.GameContext.DevTestMode != null && G.GameContext.DevTestMode.FasterGame;
+		_speedUpModeEnabled = lastSpeedUp || fasterGame;
 		SwitchAutoPlayMode(CanActiveAutoPlay());
 		Controller.StartLevel();
 	}
@@ -1226,9 +1226,9 @@ public class GameScene : SceneObject
 	{
 		SetupGameSpeed();
 		SpeedUpButton.gameObject.SetActive(Controller.AutoPlayModeEnabled);
-		bool flag = Controller.AutoPlayModeEnabled && _speedUpModeEnabled;
-		SpeedUpButtonMark.gameObject.SetActive(flag);
-		if (flag)
+		bool speedUp = Controller.AutoPlayModeEnabled && _speedUpModeEnabled;
+		SpeedUpButtonMark.gameObject.SetActive(speedUp);
+		if (speedUp)
 		{
 			SpeedUpButton.normalSprite = "Btn_SpeedUp_On";
 			_speedUpButtonMarkTweener.Restart();

@@ -22,12 +22,12 @@ public class SpecialRegionDialog : UiDialog
 		_regionButtonMap.Clear();
 		Utility.DestroyChildAll(Menus);
 		System.Collections.Generic.List<GameCommon.Data.Region> list = Region.Table.Values.Where((GameCommon.Data.Region r) => r.Type == RegionType.Special && r.StandOrder != 0).OrderBy((GameCommon.Data.Region r) => r.StandOrder).ToList();
-		int num = 0;
+		int buttonIndex = 0;
 		foreach (GameCommon.Data.Region item in list)
 		{
 			GameObject gameObject = NGUITools.AddChild(Menus, SelectRegionButton.gameObject);
 			gameObject.SetActive(true);
-			gameObject.transform.localPosition = new Vector3(0f, -69 * num, 0f);
+			gameObject.transform.localPosition = new Vector3(0f, -69 * buttonIndex, 0f);
 			SelectRegionButtonAccessor component = gameObject.GetComponent<SelectRegionButtonAccessor>();
 			_regionButtonMap.Add(item.Id, component);
 			component.LockIcon.gameObject.SetActive(false);
@@ -87,21 +87,21 @@ public class SpecialRegionDialog : UiDialog
 			{
 				OnRegionSelected(Utility.GetBoundParameter<int>(sender));
 			}, item.Id);
-			num++;
+			buttonIndex++;
 		}
 		GameCommon.Data.Region region = (GameCommon.Data.Region)param;
-		int num2 = ((region != null && _regionButtonMap.ContainsKey(region.Id)) ? region.Id : _selectedRegionId);
-		if (num2 == 0 || !Region.Table[num2].IsOpen(G.Uc))
+		int regionId = ((region != null && _regionButtonMap.ContainsKey(region.Id)) ? region.Id : _selectedRegionId);
+		if (regionId == 0 || !Region.Table[regionId].IsOpen(G.Uc))
 		{
-			num2 = (_regionButtonMap.Any((System.Collections.Generic.KeyValuePair<int, SelectRegionButtonAccessor> p) => Region.Table[p.Key].IsOpen(G.Uc)) ? _regionButtonMap.First((System.Collections.Generic.KeyValuePair<int, SelectRegionButtonAccessor> p) => Region.Table[p.Key].IsOpen(G.Uc)).Key : _regionButtonMap.Keys.FirstOrDefault());
+			regionId = (_regionButtonMap.Any((System.Collections.Generic.KeyValuePair<int, SelectRegionButtonAccessor> p) => Region.Table[p.Key].IsOpen(G.Uc)) ? _regionButtonMap.First((System.Collections.Generic.KeyValuePair<int, SelectRegionButtonAccessor> p) => Region.Table[p.Key].IsOpen(G.Uc)).Key : _regionButtonMap.Keys.FirstOrDefault());
 		}
-		if (num2 == 0)
+		if (regionId == 0)
 		{
 			Hide();
 			return;
 		}
 		_selectedRegionId = 0;
-		OnRegionSelected(num2);
+		OnRegionSelected(regionId);
 	}
 
 	private string GetFormatString(System.TimeSpan leftTime, bool toBeOpened)

@@ -57,8 +57,8 @@ public class WhirlwindSkill : SkillBase
             gm.TryCancelingAction();
         }
         Func<GameMonster, bool> immunePredicate = (GameMonster m) => m.IsImmuneSkill() || m.ImmuneCancelingAction;
-        GameMonster[] array2 = affectMonsters.Where(immunePredicate).ToArray();
-        foreach (GameMonster imm in array2)
+        GameMonster[] immuneMonsters = affectMonsters.Where(immunePredicate).ToArray();
+        foreach (GameMonster imm in immuneMonsters)
         {
             imm.SpawnImmuneEffect();
         }
