@@ -403,7 +403,6 @@ public class MainScene_Character_Awaken : TabPage
 			return;
 		}
 		UserItem baseItem = G.Uc.GetItem(_baseItemId);
-		UserItem userItem2 = item;
 		if (_materialItemIds.Contains(itemId))
 		{
 			bottomNumber = "[ff0000]" + Nls.Str("선택취소") + "[-]";
@@ -419,7 +418,7 @@ public class MainScene_Character_Awaken : TabPage
 			flags |= Inventory.ItemShowFlags.IsOverlay;
 			flags |= Inventory.ItemShowFlags.IsFavorite;
 		}
-		else if (baseItem != null && !CanBeAwakeningMaterial(baseItem.CharacterId, userItem2.CharacterId))
+		else if (baseItem != null && !CanBeAwakeningMaterial(baseItem.CharacterId, item.CharacterId))
 		{
 			flags |= Inventory.ItemShowFlags.Invincible;
 		}

@@ -713,8 +713,7 @@ public class GameScene : SceneObject
 
 	public void ProcessInitSkillUi()
 	{
-		SkillButton[] skillButtonUi = SkillButtonUi;
-		foreach (SkillButton skillButton in skillButtonUi)
+		foreach (SkillButton skillButton in SkillButtonUi)
 		{
 			skillButton.gameObject.SetActive(false);
 		}

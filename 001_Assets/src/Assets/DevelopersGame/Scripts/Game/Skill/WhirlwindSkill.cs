@@ -51,8 +51,7 @@ public class WhirlwindSkill : SkillBase
         GameMonster[] affectMonsters = (from sm in Controller.WaveManager.GetSpawnedMonsters()
                                         where Vector3.Distance(sm.transform.position, TargetPosition) <= Range
                                         select sm).ToArray();
-        GameMonster[] array = affectMonsters;
-        foreach (GameMonster gm in array)
+        foreach (GameMonster gm in affectMonsters)
         {
             gm.TryCancelingAction();
         }
@@ -62,18 +61,16 @@ public class WhirlwindSkill : SkillBase
         {
             imm.SpawnImmuneEffect();
         }
-        GameMonster[] array3 = (from sm in affectMonsters
-                                where !immunePredicate(sm)
-                                orderby Vector3.Distance(sm.transform.position, TargetPosition)
-                                select sm).ToArray();
-        GameMonster[] monsters = array3;
+        GameMonster[] monsters = (from sm in affectMonsters
+                                  where !immunePredicate(sm)
+                                  orderby Vector3.Distance(sm.transform.position, TargetPosition)
+                                  select sm).ToArray();
         if (!monsters.Any())
         {
             return;
         }
         List<Vector2[]> datas = new List<Vector2[]>();
-        GameMonster[] array4 = monsters;
-        foreach (GameMonster m in array4)
+        foreach (GameMonster m in monsters)
         {
             CollisionInstance col = m.Collision;
             datas.Add(new Vector2[2]
@@ -83,8 +80,7 @@ public class WhirlwindSkill : SkillBase
             });
             m.Collision.SetEnable(false);
         }
-        array4 = monsters;
-        foreach (GameMonster gm2 in array4)
+        foreach (GameMonster gm2 in monsters)
         {
             Vector3 dir = TargetPosition - gm2.transform.position;
             Vector3 dirNormalized = dir.normalized;
