@@ -630,25 +630,25 @@ public class MainScene_Character_Awaken : TabPage
 	private bool CanBeAwakeningMaterial(int baseCharacterId, int materialCharacterId)
 	{
 		int id = baseCharacterId - baseCharacterId % 10 + 1;
-		GameCommon.Data.Character character = GameCommon.Data.Character.Table.TryGet(id);
-		GameCommon.Data.Character character2 = GameCommon.Data.Character.Table.TryGet(materialCharacterId);
-		if (character == null || character2 == null)
+		GameCommon.Data.Character baseCharacter = GameCommon.Data.Character.Table.TryGet(id);
+		GameCommon.Data.Character materialCharacter = GameCommon.Data.Character.Table.TryGet(materialCharacterId);
+		if (baseCharacter == null || materialCharacter == null)
 		{
 			return false;
 		}
-		if (character2.Grade > character.Grade)
+		if (materialCharacter.Grade > baseCharacter.Grade)
 		{
 			return false;
 		}
-		if (character2.IsMaterial && character2.Class != CharacterClass.Wing)
+		if (materialCharacter.IsMaterial && materialCharacter.Class != CharacterClass.Wing)
 		{
 			return false;
 		}
-		if (character.Element != CharacterElement.None && character.Element != character2.Element && character2.Class != CharacterClass.Wing)
+		if (baseCharacter.Element != CharacterElement.None && baseCharacter.Element != materialCharacter.Element && materialCharacter.Class != CharacterClass.Wing)
 		{
 			return false;
 		}
-		if (character2.Grade > GameRule.Data.AwakeningMaterialMaxGrade)
+		if (materialCharacter.Grade > GameRule.Data.AwakeningMaterialMaxGrade)
 		{
 			return false;
 		}

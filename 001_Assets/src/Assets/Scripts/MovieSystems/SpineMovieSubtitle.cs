@@ -62,11 +62,11 @@ public class SpineMovieSubtitle
 			{
 				TranslationTable translationTable = JsonHelper.DeserializeObjectFromData<TranslationTable>(tuple.Item2, JsonUnityHelper.DeserializerSettings);
 				{
-					foreach (SpineMovieSubtitle item2 in list)
+					foreach (SpineMovieSubtitle subtitle in list)
 					{
-						if (!string.IsNullOrEmpty(item2.Text))
+						if (!string.IsNullOrEmpty(subtitle.Text))
 						{
-							item2.Text = translationTable.Str(item2.Text);
+							subtitle.Text = translationTable.Str(subtitle.Text);
 						}
 					}
 					return dictionary;

@@ -80,9 +80,9 @@ public class WhirlwindSkill : SkillBase
             });
             m.Collision.SetEnable(false);
         }
-        foreach (GameMonster gm2 in monsters)
+        foreach (GameMonster monster in monsters)
         {
-            Vector3 dir = TargetPosition - gm2.transform.position;
+            Vector3 dir = TargetPosition - monster.transform.position;
             Vector3 dirNormalized = dir.normalized;
             float gap = G.GameSettings.MonsterCollisionGap;
             int count = (int)(dir.magnitude / (gap + 1f));
@@ -98,11 +98,11 @@ public class WhirlwindSkill : SkillBase
                     break;
                 }
             }
-            gm2.SetStun(DragTime + _stuntime, true);
-            gm2.Movement.StartForceMove(DragTime, Back.EaseInOut, pos - gm2.transform.position);
-            gm2.Collision.SetEnable(true);
-            CollisionManager.SetSize(gm2.Collision, gap, gap);
-            CollisionManager.SetPosition(gm2.Collision, pos);
+            monster.SetStun(DragTime + _stuntime, true);
+            monster.Movement.StartForceMove(DragTime, Back.EaseInOut, pos - monster.transform.position);
+            monster.Collision.SetEnable(true);
+            CollisionManager.SetSize(monster.Collision, gap, gap);
+            CollisionManager.SetPosition(monster.Collision, pos);
         }
         for (int j = 0; j < monsters.Length; j++)
         {
