@@ -275,7 +275,7 @@ public class MainScene_Character_Awaken : TabPage
 			_awakeningSlotMap.Add(slotId, gameObject);
 			int awakeningId = item.GetAwakeningId(slotId);
 			Awakening awakening = Awakening.Table.TryGet(awakeningId);
-			gameObject.transform.localPosition = new Vector3(116f + 65f * (float)i, 0f, 0f);
+			gameObject.transform.localPosition = new Vector3(116f + 65f * i, 0f, 0f);
 			BaseCharacterAwakeningSkillSlotAccessor component = gameObject.GetComponent<BaseCharacterAwakeningSkillSlotAccessor>();
 			if (awakening != null)
 			{
@@ -309,7 +309,7 @@ public class MainScene_Character_Awaken : TabPage
 		{
 			GameObject gameObject = NGUITools.AddChild(MaterialSlots, MaterialSlotTemplate);
 			gameObject.SetActive(true);
-			Utility.SetLocalPositionX(gameObject.transform, 96f * (float)i);
+			Utility.SetLocalPositionX(gameObject.transform, 96f * i);
 			CharacterAwakenMaterialSlotAccessor component = gameObject.GetComponent<CharacterAwakenMaterialSlotAccessor>();
 			component.CharacterSlot.gameObject.SetActive(false);
 			component.EmptySlot.gameObject.SetActive(true);
@@ -344,7 +344,7 @@ public class MainScene_Character_Awaken : TabPage
 		{
 			GameObject gameObject = NGUITools.AddChild(MaterialSlots, MaterialSlotTemplate);
 			gameObject.SetActive(true);
-			Utility.SetLocalPositionX(gameObject.transform, 96f * (float)i);
+			Utility.SetLocalPositionX(gameObject.transform, 96f * i);
 			CharacterAwakenMaterialSlotAccessor component = gameObject.GetComponent<CharacterAwakenMaterialSlotAccessor>();
 			if (i < character.Grade)
 			{

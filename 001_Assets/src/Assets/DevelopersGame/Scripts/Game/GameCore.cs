@@ -117,7 +117,7 @@ public class GameCore : GameControlObject
         }
         if (regenPower > 0f)
         {
-            RegenHp(Mathf.FloorToInt((float)coreHp * regenPower));
+            RegenHp(Mathf.FloorToInt(coreHp * regenPower));
         }
         Controller.OnCoreHpChanged(MaxHp, Hp);
     }
@@ -194,7 +194,7 @@ public class GameCore : GameControlObject
         }
         ObscuredInt lastHp = Hp;
         int bodyHp = GameRule.Data.GetCoreHpWithoutMutiplierBonus(G.GameContext.UserLevel);
-        int heal = Mathf.FloorToInt((float)bodyHp * percent);
+        int heal = Mathf.FloorToInt(bodyHp * percent);
         Hp += heal;
         Hp = (ObscuredInt)Mathf.Min((int)Hp, MaxHp);
         TotalCoreHeal += Hp - lastHp;
@@ -401,14 +401,14 @@ public class GameCore : GameControlObject
             damage *= 1f - farDamageReduce;
             Controller.OnTankStatUsed(TankStatType.REDUCE_FAR_DAMAGE);
         }
-        float bigDamageThreshold = (float)(int)MaxHp * G.GameSettings.BigDamageRatio;
+        float bigDamageThreshold = (int)MaxHp * G.GameSettings.BigDamageRatio;
         float bigDamageReduce = tank.GetBigDamageReduce(G.GameContext.TankLevel);
         if (bigDamageReduce > 0f && damage > bigDamageThreshold)
         {
             damage -= bigDamageReduce * (damage - bigDamageThreshold);
             Controller.OnTankStatUsed(TankStatType.REDUCE_BIG_DAMAGE);
         }
-        float smallDamageThreshold = (float)(int)MaxHp * G.GameSettings.SmallDamageRatio;
+        float smallDamageThreshold = (int)MaxHp * G.GameSettings.SmallDamageRatio;
         float smallDamageReduce = tank.GetSmallDamageReduce(G.GameContext.TankLevel);
         if (smallDamageReduce > 0f && damage < smallDamageThreshold)
         {

@@ -20,16 +20,16 @@ public class BigDamageReduceTankSkill : TankSkillBase
     public BigDamageReduceTankSkill(GameCore core, BigDamageReduceTankSkillDesc desc, short level) : base(core, desc, level)
     {
         _desc = desc;
-        _requireDamage = (float)_desc.RequireDamageRate * (float)(int)base.Core.MaxHp;
+        _requireDamage = _desc.RequireDamageRate * (int)base.Core.MaxHp;
     }
 
     public override int? OnDamaged(HitInfo info, int damage)
     {
-        if (_coolDownTimer.Active || (float)damage < _requireDamage)
+        if (_coolDownTimer.Active || damage < _requireDamage)
         {
             return null;
         }
-        damage = Mathf.FloorToInt((float)damage * (1f - _desc.ReduceRate));
+        damage = Mathf.FloorToInt(damage * (1f - _desc.ReduceRate));
         _coolDownTimer.Start(CoolDown);
         base.Core.Controller.OnTankStatUsed(TankStatType.REDUCE_BIG_DAMAGE);
         return damage;

@@ -35,7 +35,7 @@ public class ChargedAirWallTankSkill : TankSkillBase
 
     public override bool CanExecute()
     {
-        float requiredDamage = (float)(int)base.Core.MaxHp * _desc.RequiredDamage[Level];
+        float requiredDamage = (int)base.Core.MaxHp * _desc.RequiredDamage[Level];
         if (_damage >= requiredDamage)
         {
             _damage -= requiredDamage;
