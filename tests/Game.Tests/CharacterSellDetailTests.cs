@@ -129,7 +129,7 @@ namespace Game.Tests
         {
             var screen = StartTests.Play("MainScene", "click CharacterStandeeTemplate(Clone)\nshow\nclick EvolveInfo\nshow\nclick EvolveInfoDialog/DialogCloseButton\n"
                 + "click RewardStage\nshow\nclick MaterialInfoDialog/DialogCloseButton\nclick CharacterDetailDialog/DialogCloseButton\n"
-                + "click CharacterButton\nwait 2\nclick CardBookButton\nshow\nclick Water\n");
+                + "click CharacterButton\nwait 2\nclick CardBookButton\nshow\nclick Water\nclick CardBookDialog/Slots/New Game Object/SlotTemplate(Clone)/CharacterSlot\n");
 
             Assert.Contains("CharacterDetailDialog/Accessor/Base_Name: Legendary Flame Pyra", screen);
             Assert.Contains("CharacterDetailDialog/Accessor/Item_Level_Label: Lv. 70", screen);
@@ -137,6 +137,8 @@ namespace Game.Tests
             Assert.Contains("MaterialInfoDialog/Grid/SlotTemplate(Clone)/Accessor/Label: Veteran Flame Pyra 진화", screen);
             Assert.Contains("CardBookDialog/CountLabel: 전체 캐릭터  15/ ", screen);
             Assert.Contains("CardBookDialog/CountLabel: Water 캐릭터  5/ ", screen);
+            // A card's character (no item of the user's) shows its experience in the character layout.
+            Assert.Contains("CharacterDetailDialog/Accessor/Character_Level_ExpLabel: 0/35", screen);
         }
     }
 }

@@ -360,13 +360,13 @@ public class CharacterDetailDialog : UiDialog
 		if (level < cd.MaxLevel)
 		{
 			int maxExp = GameRule.Data.GetCharacterLevelExp(cd.ExpTableId, level);
-			Accessor.Item_Level_ExpLabel.text = string.Format("{0}/{1}", exp, maxExp);
-			Accessor.Item_Level_ExpBar.value = ((float)exp / (float)maxExp);
+			Accessor.Character_Level_ExpLabel.text = string.Format("{0}/{1}", exp, maxExp);
+			Accessor.Character_Level_ExpBar.value = ((float)exp / (float)maxExp);
 		}
 		else
 		{
-			Accessor.Item_Level_ExpLabel.text = "MAX";
-			Accessor.Item_Level_ExpBar.value = 1.0f;
+			Accessor.Character_Level_ExpLabel.text = "MAX";
+			Accessor.Character_Level_ExpBar.value = 1.0f;
 		}
 	}
 
