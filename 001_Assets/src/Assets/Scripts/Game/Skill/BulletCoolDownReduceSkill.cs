@@ -122,6 +122,7 @@ public class BulletCoolDownReduceSkill : SkillBase
 				{
 					ReduceCoolDown(ReduceMin);
 					_reduceResult = ReduceMin;
+					_isFirstReduce = false;
 				}
 				else
 				{
@@ -156,7 +157,7 @@ public class BulletCoolDownReduceSkill : SkillBase
 	IEnumerator ProcessSkill()
 	{
 		GameCharacter[] _characters = Controller.Party.GetCharacters().ToArray();
-		_isFirstReduce = false;
+		_isFirstReduce = true;
 		_reduceResult = 0;
 		foreach (Vector2 target in Targets)
 		{
