@@ -50,14 +50,14 @@ namespace Data
         };
 
         // 지정된 기준에 따른 유저 비교자를 얻는다.
-        public static Comparison<Tuple<UserDigestData, UserItem>> GetComparison(Criteria criteria)
+        public static Comparison<Tuple<UserDigestData, UserItem>> GetComparison(UserSort.Criteria criteria)
         {
-            return Comparisons[Array.IndexOf(Enum.GetValues(typeof(Criteria)), criteria)];
+            return Comparisons[Array.IndexOf(Enum.GetValues(typeof(UserSort.Criteria)), criteria)];
         }
 
-        public static Comparison<UserDigestData> GetSimpleComparison(Criteria criteria)
+        public static Comparison<UserDigestData> GetSimpleComparison(UserSort.Criteria criteria)
         {
-            return SimpleComparisons[Array.IndexOf(Enum.GetValues(typeof(Criteria)), criteria)];
+            return SimpleComparisons[Array.IndexOf(Enum.GetValues(typeof(UserSort.Criteria)), criteria)];
         }
 
         // 코플레이 가능한 유저순으로 정렬한다.
